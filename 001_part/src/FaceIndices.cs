@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// One OBJ face corner: the vertex, texture coordinate and normal indices.
+/// </summary>
+public struct FaceIndices{
+	public int vi;
+	public int vu;
+	public int vn;
+}
