@@ -96,6 +96,170 @@ public partial class ComponentXml : MonoBehaviour
         }
     }
 
+    #region Component values
+    private static Dictionary<string, Type> ComponentTypes = new Dictionary<string, Type>();
+
+    /// <summary>
+    /// With a component, writes its values as one element named after its full type name. With
+    /// none, reads such an element (xml, whose tag is the type name) back onto the component of
+    /// that type on BuildGO, adding the component when the object lacks it. Engine components keep
+    /// the properties ComponentProperties lists; the project's scripts keep their public fields.
+    /// </summary>
+    public static string GetSetXML(Component c, string xml, string tag)
+    {
+        if (c != null)
+        {
+            Type T = c.GetType();
+            string[] targets = ComponentProperties(T);
+            if (targets != null)
+            {
+                if (targets.Length == 0) return string.Empty;
+                string pxml = PropertiesToXml(c, targets, null);
+                if (c is Animation) pxml = XGetAnimationClips(pxml, c);
+                if (T.Name.EndsWith("ParticleEmitter")) pxml = XGetMeshOrEllipsoid(pxml, c);
+                return pxml;
+            }
+            if (!(c is MonoBehaviour)) return string.Empty;
+            string fxml = FieldsToXml(c);
+            try
+            {
+                // A field value that is no valid XML would spoil the whole project file.
+                new XmlDocument().LoadXml(fxml);
+            }
+            catch (XmlException)
+            {
+                Debug.Log("ComponentXml: the values of " + T.FullName + " on " + c.gameObject.name + " can't be written");
+                return string.Empty;
+            }
+            return fxml;
+        }
+
+        if (xml == null || tag == null || BuildGO == null) return string.Empty;
+        // the marker XGetMeshOrEllipsoid writes beside an emitter
+        if (tag == "MeshParticleEmitter" || tag == "EllipsoidParticleEmitter")
+        {
+            if (BuildGO.transform.GetComponent(tag) == null) BuildGO.AddComponent(tag);
+            return tag;
+        }
+        Type CT = ComponentType(tag);
+        if (CT == null || !typeof(Component).IsAssignableFrom(CT) || CT.IsAbstract)
+        {
+            Debug.Log("ComponentXml: no component type " + tag);
+            return string.Empty;
+        }
+        string[] props = ComponentProperties(CT);
+        if (props != null && props.Length == 0) return string.Empty;
+        Component comp = BuildGO.GetComponent(CT);
+        if (comp == null) comp = BuildGO.AddComponent(CT);
+        if (comp == null) return string.Empty;
+        try
+        {
+            if (props != null)
+            {
+                XmlToProperties(xml, comp, props, null);
+                if (comp is Animation) XSetAnimationClips(xml, comp);
+            }
+            else
+            {
+                XmlToFields(ReadableFields(xml, CT), comp);
+                if (isPrefab)
+                {
+                    // A prefab copy was set up from the prefab's own values when it was made; it
+                    // sets itself up again from the values just read.
+                    MethodInfo awake = CT.GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                    if (awake != null) awake.Invoke(comp, null);
+                }
+            }
+        }
+        catch (Exception e)
+        {
+            Exception inner = (e is TargetInvocationException && e.InnerException != null) ? e.InnerException : e;
+            Debug.Log("ComponentXml: the values of " + tag + " on " + BuildGO.name + " were not all restored: " + inner.Message);
+        }
+        return tag;
+    }
+
+    /// <summary>
+    /// The properties kept for an engine component; an empty list keeps nothing (those the
+    /// prefab or the program makes itself), null means a script whose fields are kept.
+    /// </summary>
+    private static string[] ComponentProperties(Type T)
+    {
+        if (typeof(Transform).IsAssignableFrom(T))
+            return new string[] { "localPosition", "localRotation", "localScale" };
+        if (T.Namespace != "UnityEngine")
+            return null;
+        if (typeof(MeshFilter).IsAssignableFrom(T))
+            return isPrefab ? new string[0] : new string[] { T.GetProperty("sharedMesh") != null ? "sharedMesh" : "mesh" };
+        if (typeof(Renderer).IsAssignableFrom(T))
+        {
+            if (GetMaterials)
+                return new string[] { "enabled", "castShadows", "receiveShadows", "sharedMaterials" };
+            return new string[] { "enabled", "castShadows", "receiveShadows" };
+        }
+        if (typeof(Collider).IsAssignableFrom(T))
+        {
+            if (isPrefab) return new string[0];
+            if (typeof(BoxCollider).IsAssignableFrom(T)) return new string[] { "enabled", "isTrigger", "center", "size" };
+            if (typeof(SphereCollider).IsAssignableFrom(T)) return new string[] { "enabled", "isTrigger", "center", "radius" };
+            if (typeof(CapsuleCollider).IsAssignableFrom(T)) return new string[] { "enabled", "isTrigger", "center", "radius", "height", "direction" };
+            if (typeof(MeshCollider).IsAssignableFrom(T)) return new string[] { "enabled", "convex", "sharedMesh" };
+            return new string[] { "enabled", "isTrigger" };
+        }
+        if (typeof(Light).IsAssignableFrom(T))
+            return new string[] { "enabled", "type", "color", "intensity", "range", "spotAngle", "shadows", "cullingMask" };
+        if (typeof(Animation).IsAssignableFrom(T))
+            return new string[] { "enabled", "*Clips" };
+        if (T.Name.EndsWith("ParticleEmitter"))
+            return new string[] { "emit", "minSize", "maxSize", "minEnergy", "maxEnergy", "minEmission", "maxEmission" };
+        // cameras, rigid bodies and the rest are the program's, not the project's
+        return new string[0];
+    }
+
+    private static Type ComponentType(string name)
+    {
+        Type T;
+        if (ComponentTypes.TryGetValue(name, out T)) return T;
+        foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+        {
+            T = a.GetType(name, false);
+            if (T != null) break;
+        }
+        ComponentTypes[name] = T;
+        return T;
+    }
+
+    /// <summary>
+    /// Leaves out of a script's element the fields XmlToFields can't read back: empty arrays and
+    /// lists, lists other than of the serializable kinds, and, on prefab copies, links to objects
+    /// and components (the copy keeps its own; by name they would find another copy's).
+    /// </summary>
+    private static string ReadableFields(string xml, Type T)
+    {
+        XmlDocument xmlDoc = new XmlDocument();
+        xmlDoc.LoadXml(xml);
+        XmlElement xComponent = (XmlElement)xmlDoc.GetElementsByTagName(T.FullName)[0];
+        if (xComponent == null) return xml;
+        List<XmlNode> drop = new List<XmlNode>();
+        foreach (XmlNode n in xComponent.ChildNodes)
+        {
+            FieldInfo FI = T.GetField(n.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (FI == null) continue;
+            Type FT = FI.FieldType;
+            Type ET = FT.IsArray ? FT.GetElementType() : FT;
+            bool isList = IsSubclassOfRawGeneric(typeof(List<>), FT);
+            if ((FT.IsArray || isList) && !n.HasChildNodes)
+                drop.Add(n);
+            else if (isList && !unitySerializable(FT))
+                drop.Add(n);
+            else if (isPrefab && (ET == typeof(GameObject) || typeof(Component).IsAssignableFrom(ET)))
+                drop.Add(n);
+        }
+        foreach (XmlNode n in drop) xComponent.RemoveChild(n);
+        return xmlDoc.OuterXml;
+    }
+    #endregion
+
     #region AssetManager use
     public static string MaterialToXml(Material M)
     {

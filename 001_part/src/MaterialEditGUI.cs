@@ -3,8 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using ImagePicker;
-using ColorPick;
+using static ImagePicker;
+using static ColorPick;
 
 public class MaterialEditGUI : MonoBehaviour {
 	
@@ -292,7 +292,6 @@ public class MaterialEditGUI : MonoBehaviour {
 		
 		DialogueBox = new Rect((FGUI.ScreenWidth/2)-(DialogueWidth/2),(FGUI.ScreenHeight/2)-(DialogueHeight/2),DialogueWidth,DialogueHeight); 
 		MDialogueBox = new Rect((FGUI.ScreenWidth/2)-(DialogueWidth/2),(FGUI.ScreenHeight/2)-(MDialogueHeight/2),MDialogueWidth,MDialogueHeight); 
-		FGUI.LOCKMOUSE = true;
 		
 		ImageBox = new GUIStyle();
 		InspectImageBox = new GUIStyle();

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using ColorPick;
+using static ColorPick;
 using System;
 
 

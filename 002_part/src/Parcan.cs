@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ColorPick;
+using static ColorPick;
 
 /// <summary>
 /// A PAR-can lamp whose light, mesh and collider follow wattage, beam type, gel colour, intensity

@@ -1,10 +1,10 @@
 using UnityEngine;
 
-public class CollidingInfo : MonoBehaviour {
+public class ColliderInfo : MonoBehaviour {
 	
 	public bool Hit = false;
-	public Vector3 Point = Vector3.zero;
-	public Quaternion Rotation = Quaternion.identity;
+	public Vector3 local = Vector3.zero;
+	public Quaternion localR = Quaternion.identity;
 	
 	/// <summary>
 	/// Only contacts with project objects count; the first contact sets the point, and the rotation
@@ -15,9 +15,9 @@ public class CollidingInfo : MonoBehaviour {
 			Hit = true;
 			
 			ContactPoint contact = collision.contacts[0];
-			Point = contact.point;
+			local = contact.point;
 			
-			Rotation = Quaternion.FromToRotation(Vector3.up, contact.normal);
+			localR = Quaternion.FromToRotation(Vector3.up, contact.normal);
 		}
 	}
 	
