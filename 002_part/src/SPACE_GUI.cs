@@ -1026,7 +1026,7 @@ public class SPACE_GUI : MonoBehaviour {
 			FileIO.ProjectsMenu();
 		}
 		
-		if ( (Input.GetKey(KeyCode.LeftControl) == true) && (Input.GetKeyDown(KeyCode.S) == true) || (Input.GetKey(KeyCode.LeftApple) == true) && (Input.GetKeyDown(KeyCode.S)==true) )
+		if ( (Input.GetKey(KeyCode.LeftShift) == false) && ((Input.GetKey(KeyCode.LeftControl) == true) && (Input.GetKeyDown(KeyCode.S) == true) || (Input.GetKey(KeyCode.LeftApple) == true) && (Input.GetKeyDown(KeyCode.S)==true)) )
 		{
 			FileIO.ProjectSave();
 		}
