@@ -25,9 +25,9 @@ public static class Scene
         symbolMat = Mat("Light_Symbol", new Color(1, 0.8f, 0));
 
         DrawingPrefabs = new GameObject[14];
-        DrawingPrefabs[0] = Block("Box_Stage", new Vector3(2, 0.5f, 2), Shared("Box_Stage_Material", new Color(0.3f, 0.2f, 0.1f)));
+        DrawingPrefabs[0] = BoxStage();
         DrawingPrefabs[1] = RakedSeating();
-        DrawingPrefabs[2] = Block("Steps", new Vector3(1, 0.5f, 1), Shared("Steps_Material", new Color(0.3f, 0.2f, 0.1f)));
+        DrawingPrefabs[2] = StepsPrefab();
         DrawingPrefabs[3] = StagePrefab();
         DrawingPrefabs[4] = VenueOutline();
         DrawingPrefabs[5] = ProfileSpot();
@@ -127,13 +127,6 @@ public static class Scene
 
     // ---- drawing prefabs (index map: shared/jobs.md) ----
 
-    static GameObject Block(string name, Vector3 size, Material mat)
-    {
-        GameObject t = Template(name);
-        Solid(t, Box(name + "_Mesh", size, new Vector3(0, size.y / 2, 0)), new Material[] { mat }, true);
-        return t;
-    }
-
     // A generated-mesh prefab: its script fills the mesh and the mesh collider.
     static GameObject MeshPrefab(string name, Material[] mats)
     {
@@ -180,6 +173,36 @@ public static class Scene
         r.PrefabMaterials = mats;
         r.Seat = Box("Seat_Mesh", new Vector3(1, 1, 1), new Vector3(0, 0.5f, 0), 3);
         // The values InitData gives a new block, so Awake builds a sound (empty) block too.
+        r.Steps = 5; r.SeatHeight = 0.97f; r.SeatWidth = 0.54f; r.SeatDepth = 0.67f; r.LegRoom = 0.33f;
+        r.Leftsize = 0; r.Middlesize = 1; r.Rightsize = 0;
+        return t;
+    }
+
+    // The box stage is a box of the drawn size: Canvas_Box builds it, under its own name.
+    static GameObject BoxStage()
+    {
+        Material[] mats = { Shared("Box_Stage_Material", new Color(0.3f, 0.2f, 0.1f)) };
+        GameObject t = MeshPrefab("Box_Stage", mats);
+        Canvas_Box c = t.AddComponent<Canvas_Box>();
+        c.PrefabName = "Box_Stage";
+        c.SettingsSkin = Skin("Settings_Skin");
+        c.PrefabMaterials = mats;
+        return t;
+    }
+
+    // A flight of steps is the stepped block Raked_Seating builds, under its own name; it seats
+    // the seat mesh of the seating block only on treads deeper than a row.
+    static GameObject StepsPrefab()
+    {
+        Raked_Seating seating = DrawingPrefabs[1].GetComponent<Raked_Seating>();
+        Material[] mats = { Shared("Steps_Treads", new Color(0.3f, 0.2f, 0.1f)), Shared("Steps_Block", new Color(0.25f, 0.15f, 0.1f)),
+            seating.PrefabMaterials[2], seating.PrefabMaterials[3], seating.PrefabMaterials[4] };
+        GameObject t = MeshPrefab("Steps", mats);
+        Raked_Seating r = t.AddComponent<Raked_Seating>();
+        r.PrefabName = "Steps";
+        r.SettingsSkin = Skin("Settings_Skin");
+        r.PrefabMaterials = mats;
+        r.Seat = seating.Seat;
         r.Steps = 5; r.SeatHeight = 0.97f; r.SeatWidth = 0.54f; r.SeatDepth = 0.67f; r.LegRoom = 0.33f;
         r.Leftsize = 0; r.Middlesize = 1; r.Rightsize = 0;
         return t;

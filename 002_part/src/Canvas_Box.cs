@@ -53,7 +53,7 @@ public class Canvas_Box : MonoBehaviour {
 	private List<int[]> alltriangles = new List<int[]>();
 	
 	// Utility Variables
-	private string PrefabName = "Canvas_Box";
+	public string PrefabName = "Canvas_Box";
 	private string PName;
 	
 	// Undo History Objects

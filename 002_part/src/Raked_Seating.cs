@@ -53,7 +53,7 @@ public class Raked_Seating : MonoBehaviour
     /// row is shown.
     /// </summary>
     private float dhOsize = 350.0f;
-    private string PrefabName = "Raked_Seating";
+    public string PrefabName = "Raked_Seating";
 
     private bool ShowSettings;
     private float SettingsWidth;
