@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// A placed figure. Its direct children tagged FController/FControllerMain are the control points
 /// the user moves: CPPos/CPRot hold their local poses, OCPPos/OCPRot the poses it was made with.
 /// DeleteCopyPaste copies these through a Clipboard_Figure; a pasted figure takes its pose from
-/// them at Start. Pose and settings are its undo steps.
+/// them at Start.
 /// </summary>
 public class Figure : MonoBehaviour {
 	public bool Gravity = true;
@@ -19,17 +19,6 @@ public class Figure : MonoBehaviour {
 	public Quaternion[] OCPRot = new Quaternion[0];
 	
 	private List<Transform> controls = new List<Transform>();
-	private List<UndoHistory> undohistory = new List<UndoHistory>();
-	private List<UndoHistory> redohistory = new List<UndoHistory>();
-	
-	class UndoHistory {
-		public bool Gravity;
-		public string CharacterName;
-		public Color CharColor;
-		public int CurrentTexture;
-		public Vector3[] CPPos;
-		public Quaternion[] CPRot;
-	}
 	
 	void Awake() {
 		controls = new List<Transform>();
@@ -51,7 +40,10 @@ public class Figure : MonoBehaviour {
 	}
 	
 	void Start() {
-		ApplyPose();
+		for (int i = 0; i < controls.Count && i < CPPos.Length; i++) {
+			controls[i].localPosition = CPPos[i];
+			controls[i].localRotation = CPRot[i];
+		}
 	}
 	
 	// The pose follows the controls, so a copy taken at any time holds the current one.
@@ -62,16 +54,9 @@ public class Figure : MonoBehaviour {
 		}
 	}
 	
-	void ApplyPose() {
-		for (int i = 0; i < controls.Count && i < CPPos.Length; i++) {
-			controls[i].localPosition = CPPos[i];
-			controls[i].localRotation = CPRot[i];
-		}
-	}
-	
 	/// <summary>
-	/// Sent when the figure is placed: it becomes the drawn object, its controls are selected (as
-	/// a pick in the scene does) and its first undo step is recorded.
+	/// Sent when the figure is placed: it becomes the drawn object and its controls are selected,
+	/// as a pick in the scene does.
 	/// </summary>
 	void InitData() {
 		Toolset.DrawObjectCurrent = gameObject;
@@ -81,69 +66,13 @@ public class Figure : MonoBehaviour {
 				Toolset.ForceSelectObjects.Add(c.gameObject);
 			}
 		}
-		if (Toolset.ForceSelectObjects.Count == 0) {
-			Toolset.ForceSelectObjects.Add(gameObject);
-		}
 		Toolset.ForceSelect = true;
-		RecordUndo();
 	}
 	
 	/// <summary>
-	/// Sent to the copy that follows the cursor before placing: it neither collides nor shows its
-	/// name.
+	/// Sent to the copy that follows the cursor before placing: it does not show its name.
 	/// </summary>
 	void Previs() {
-		if (nameholder != null) {
-			nameholder.SetActiveRecursively(false);
-		}
-		foreach (Transform child in transform) {
-			if (child.rigidbody) {
-				child.rigidbody.isKinematic = true;
-				child.rigidbody.detectCollisions = false;
-			}
-		}
-	}
-	
-	public void RecordUndo() {
-		redohistory.Clear();
-		if (undohistory.Count >= UndoClass.UndoLength) {
-			undohistory.RemoveRange(0, undohistory.Count - UndoClass.UndoLength);
-		}
-		UndoHistory u = new UndoHistory();
-		u.Gravity = Gravity;
-		u.CharacterName = CharacterName;
-		u.CharColor = CharColor;
-		u.CurrentTexture = CurrentTexture;
-		u.CPPos = (Vector3[])CPPos.Clone();
-		u.CPRot = (Quaternion[])CPRot.Clone();
-		undohistory.Add(u);
-		UndoClass.UndoRegister(this);
-	}
-	
-	void SetUndoValues(UndoHistory u) {
-		Gravity = u.Gravity;
-		CharacterName = u.CharacterName;
-		CharColor = u.CharColor;
-		CurrentTexture = u.CurrentTexture;
-		CPPos = (Vector3[])u.CPPos.Clone();
-		CPRot = (Quaternion[])u.CPRot.Clone();
-		ApplyPose();
-	}
-	
-	public void Undo() {
-		// The last entry is the current state, so undo restores the one before it.
-		if (undohistory.Count > 1) {
-			SetUndoValues(undohistory[undohistory.Count - 2]);
-			redohistory.Add(undohistory[undohistory.Count - 1]);
-			undohistory.RemoveAt(undohistory.Count - 1);
-		}
-	}
-	
-	public void Redo() {
-		if (redohistory.Count > 0) {
-			SetUndoValues(redohistory[redohistory.Count - 1]);
-			undohistory.Add(redohistory[redohistory.Count - 1]);
-			redohistory.RemoveAt(redohistory.Count - 1);
-		}
+		nameholder.SetActiveRecursively(false);
 	}
 }
