@@ -476,7 +476,9 @@ public class DAE : MonoBehaviour
                         {
                             XmlNode inl = nn.Clone();
                             nl[n].ParentNode.ReplaceChild(inl, nl[n]);
-                            ReplaceInstances(nl[n] as XmlElement, Libnodes);
+                            ReplaceInstances(inl as XmlElement, Libnodes);
+                            // the live list has lost the replaced node, so the next one is at n
+                            n--;
                             break;
                         }
                     }
@@ -1585,8 +1587,8 @@ public class DAE : MonoBehaviour
             }
         }
 
-        // Returns an empty string when neither a direct image id nor the newparam chain resolves.
-        return gvtpath;
+        // Returns null when neither a direct image id nor the newparam chain resolves.
+        return (gvtpath == String.Empty) ? null : gvtpath;
     }
 
     /// <summary>
