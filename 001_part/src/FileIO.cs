@@ -440,8 +440,8 @@ public static class FileIO
 
 	/// <summary>
 	/// Hands path to the reader for it: the project data file to ProjectLoad, a library bundle to
-	/// AssetBundleLoad, .dae to DAE and an image, when the image picker asked for one, to the
-	/// texture reader. The readers report back through Loaded.
+	/// AssetBundleLoad, .dae to DAE, .obj to OBJ and an image, when the image picker asked for one,
+	/// to the texture reader. The readers report back through Loaded.
 	/// </summary>
 	public static void LoadHandle()
 	{
@@ -491,8 +491,13 @@ public static class FileIO
 		else if (ext == ".obj")
 		{
 			LoadType = REQ_MODEL;
-			Debug.Log("OBJ import is not available in this version, please use a .dae file: " + p);
-			Loaded(false);
+			// OBJ, like DAE, builds the model on its own object, which is the model's root.
+			GameObject model = new GameObject(Path.GetFileNameWithoutExtension(p));
+			model.transform.parent = ProjectGO.transform;
+			OBJ obj = model.AddComponent<OBJ>();
+			obj.objPath = p;
+			obj.MakeCollider = ImportColliders;
+			obj.SaveToProject = ImportToProject;
 		}
 		else
 		{
