@@ -1,0 +1,137 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+// J7-J9: import a COLLADA model, import an OBJ model, insert a library model. The models are the
+// hand-written files in tests/data, put where the import dialog opens (<data>/Projects/models).
+public class ImportTests
+{
+    static string DataDir([CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "data");
+
+    // A data folder holding the test models, and the script that creates and opens "MyShow" there
+    // (the create dialog lists the models folder, so the name field is control 44).
+    static string NewData()
+    {
+        string data = Planner.NewDataFolder();
+        string models = Path.Combine(data, "Projects", "models");
+        Directory.CreateDirectory(models);
+        foreach (string f in Directory.GetFiles(DataDir()))
+            File.Copy(f, Path.Combine(models, Path.GetFileName(f)));
+        return data;
+    }
+
+    static readonly string[] Open = { "click Start Application", "frames 1", "click Create New", "frames 1", "field 44 MyShow", "click Create", "frames 5" };
+
+    static string[] Menu(string item) => new[] { "click Show Main Menu", "frames 10", "click file", "frames 2", "click " + item, "frames 2" };
+
+    static string[] Import(string file)
+    {
+        var s = new List<string>(Open);
+        s.AddRange(Menu("Import 3d Model"));
+        s.AddRange(new[] { "click models", "frames 1", "click " + file, "frames 10", "scene", "screen" });
+        return s.ToArray();
+    }
+
+    static string[] SaveAndReopen()
+    {
+        var s = new List<string>(Menu("Save Project"));
+        s.Add("frames 5");
+        s.AddRange(Menu("Open/New Project"));
+        s.AddRange(new[] { "click MyShow", "frames 10", "scene" });
+        return s.ToArray();
+    }
+
+    static string[] Join(params string[][] parts)
+    {
+        var s = new List<string>();
+        foreach (string[] p in parts) s.AddRange(p);
+        return s.ToArray();
+    }
+
+    // The project's objects in the last `scene` print.
+    static string LastProject(string output)
+    {
+        string p = output.Substring(output.LastIndexOf("\"Project:MyShow\""));
+        int end = p.IndexOf("\n\"", 1);
+        return end < 0 ? p : p.Substring(0, end);
+    }
+
+    static string ProjectFile(string data, params string[] parts) => Path.Combine(data, "Projects", "myshow_space", Path.Combine(parts));
+
+    // A platform and a crate in centimetres: 400 x 150 x 300 scaled to fit ModelMaxSize (20) is
+    // 40 x 15 x 30. DAE places the crate by its node, OBJ has it in the vertices.
+    static void AssertPlatformAndCrate(string output, string data, string cratePos, string crateMaterial, string texture)
+    {
+        Assert.DoesNotContain("Exception", output);
+        string first = output.Substring(output.IndexOf("\"Project:MyShow\""));
+        Assert.Matches("\"Platform\"[^\n]*\n[^\n]*\n\\s*mesh \"Platform[^\"]*\" vertices 8 triangles \\[12\\]\n\\s*material \"[^\"]*\" shader \"Diffuse\" color \\(0.8,0.1,0.1,1\\)", first);
+        Assert.Matches("\"Crate\"[^\n]*pos \\(" + cratePos + "\\)[^\n]*\n[^\n]*\n\\s*mesh \"Crate[^\"]*\" vertices 20 triangles \\[12\\]\n\\s*material \"" + crateMaterial + "\" shader \"Diffuse\" color \\(1,1,1,1\\)", first);
+        // both selected, at the fitted size
+        Assert.Contains("Transform Group", first);
+        Assert.Contains("W : 40m , H : 15m , D : 30m", first);
+        Assert.True(File.Exists(ProjectFile(data, "Textures", texture)), "texture written");
+        Assert.Equal(2, Directory.GetFiles(ProjectFile(data, "Meshes")).Length);
+        string xml = File.ReadAllText(ProjectFile(data, "project.space"));
+        Assert.Contains("<UnityEngine.Texture2D>" + Path.GetFileNameWithoutExtension(texture) + "</UnityEngine.Texture2D>", xml);
+        string reopened = LastProject(output);
+        Assert.Contains("\"Platform\"", reopened);
+        Assert.Matches("mesh \"Crate[^\"]*\" vertices 20 triangles \\[12\\]", reopened);
+        Assert.Contains("\"Crate\"", reopened);
+    }
+
+    [Fact]
+    public void ImportDaeBuildsNodesWithMaterialsAndTextureAndTheyComeBackAfterReopen()
+    {
+        string data = NewData();
+        string output = Planner.Run(data, Join(Import("stage.dae"), SaveAndReopen()));
+        AssertPlatformAndCrate(output, data, "10,5,0", "[^\"]*", "Wood-material_MainTex.png");
+    }
+
+    [Fact]
+    public void ImportObjBuildsGroupsWithMtlMaterialsAndTextureAndTheyComeBackAfterReopen()
+    {
+        string data = NewData();
+        string output = Planner.Run(data, Join(Import("set.obj"), SaveAndReopen()));
+        AssertPlatformAndCrate(output, data, "0,0,0", "Wood", "Wood_MainTex.png");
+    }
+
+    [Fact]
+    public void InsertLibraryModelAddsItSelectedAndSaveListsItUnderLibAssetData()
+    {
+        string data = NewData();
+        var s = new List<string>(Open);
+        s.AddRange(Menu("Insert Library Model"));
+        s.AddRange(new[] { "click LibImageButton", "frames 5", "scene", "screen" });
+        string output = Planner.Run(data, Join(s.ToArray(), SaveAndReopen()));
+        Assert.DoesNotContain("Exception", output);
+        string first = output.Substring(output.IndexOf("\"Project:MyShow\""));
+        Assert.Matches("\"Crate_Lib_Prefab\"[^\n]*\n[^\n]*\n\\s*mesh \"Crate_Mesh[^\"]*\" vertices 24 triangles \\[12\\]", first);
+        Assert.Contains("Transform Single", first);
+        string xml = File.ReadAllText(ProjectFile(data, "project.space"));
+        Assert.Matches("<LibAsset_Data>\\s*<AssetName>Crate</AssetName>\\s*</LibAsset_Data>", xml);
+        Assert.Contains("<GOName>Crate_Lib_Prefab</GOName>", xml);
+        Assert.Matches("\"Crate_Lib_Prefab\"[^\n]*\n[^\n]*\n\\s*mesh \"Crate_Mesh\" vertices 24 triangles \\[12\\]", LastProject(output));
+    }
+
+    [Fact]
+    public void DaeRefusesAGeometryWithALinesElement()
+    {
+        string output = LastProject(Planner.Run(NewData(), Import("rail.dae")));
+        Assert.Contains("mesh \"Base\" vertices 4 triangles [2]", output);
+        Assert.DoesNotContain("Rail", output);
+    }
+
+    // Library nodes placed by instance_node (DAE.cs:479 walks the live list) and a texture that
+    // names no image (DAE.cs:1589): both nodes come in, and the material stays opaque.
+    [Fact]
+    public void DaeReadsInstancedLibraryNodesAndIgnoresATextureNamingNoImage()
+    {
+        string output = Planner.Run(NewData(), Import("props.dae"));
+        Assert.DoesNotContain("Exception", output);
+        string scene = LastProject(output);
+        Assert.Contains("material \"Platform_Material\" shader \"Diffuse\"", scene);
+        Assert.Matches("\"CrateSpot\"[^\n]*\n\\s*\"Crate\"[^\n]*\n[^\n]*\n\\s*mesh \"Crate\" vertices 20", scene);
+        Assert.Matches("\"BoxSpot\"[^\n]*\n\\s*\"Box\"[^\n]*\n[^\n]*\n\\s*mesh \"Box\" vertices 20", scene);
+    }
+}
