@@ -78,7 +78,8 @@ namespace UnityEngine
 
         public Mesh sharedMesh { get => m_Mesh; set => m_Mesh = value; }
 
-        // The first read copies the shared mesh ("<name> Instance"), or makes an empty one, and keeps using it.
+        // The first read copies the shared mesh ("<name> Instance"), or makes an empty one, and keeps using it;
+        // a mesh assigned here is taken as that copy.
         public Mesh mesh
         {
             get
@@ -89,7 +90,7 @@ namespace UnityEngine
                 else c = new Mesh();
                 return m_Mesh = m_Instance = c;
             }
-            set => m_Mesh = value;
+            set => m_Mesh = m_Instance = value;
         }
 
         internal override void OnCloned() => m_Instance = null;
