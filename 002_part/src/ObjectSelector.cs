@@ -310,7 +310,7 @@ public class ObjectSelector : MonoBehaviour {
 					
 					Toolset.SelectionChanged = true;
 					
-					Toolset.Created = true;
+					Toolset.Created = Toolset.DrawEditReturn == null || !Toolset.ForceSelectObjects.Contains(Toolset.DrawEditReturn.gameObject);
 				}
 				
 				if(Toolset.DrawingRelease){

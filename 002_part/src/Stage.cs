@@ -45,6 +45,7 @@ public class Stage : MonoBehaviour {
 	
 	List<UndoHistory> undohistory = new List<UndoHistory>();
 	List<UndoHistory> redohistory = new List<UndoHistory>();
+	Vector3 editshift;
 	
 	#region World Functions
 	// Use this for initialization
@@ -478,6 +479,7 @@ public class Stage : MonoBehaviour {
 			normals.Clear();
 			uv.Clear();
 			alltriangles.Clear();
+			editshift = transform.InverseTransformPoint(Toolset.PolyCentre);
 			transform.position = Toolset.PolyCentre;
 
 			PolyPoints =  Toolset.PolyPoints.ToArray();
@@ -507,6 +509,8 @@ public class Stage : MonoBehaviour {
 				Toolset.ForceSelect = true;
 
 			ShowEdit();
+			GetSettings();
+			Invoke("RecordUndo", 0f);
 		}
 		
 		public void EditCancel()
@@ -821,6 +825,9 @@ public class Stage : MonoBehaviour {
 			newundo.sd = sd;
 			newundo.StretchTexture = StretchTexture;
 			newundo.xScale = transform.localScale;
+			newundo.PolyPoints = (Vector3[])PolyPoints.Clone();
+			newundo.shift = editshift;
+			editshift = Vector3.zero;
 			return newundo;
 		}
 		
@@ -835,6 +842,9 @@ public class Stage : MonoBehaviour {
 			sh = restoreundo.sh;
 			StretchTexture = restoreundo.StretchTexture;
 			transform.localScale = restoreundo.xScale;
+			PolyPoints = (Vector3[])restoreundo.PolyPoints.Clone();
+			width = sw;
+			depth = sd;
 			
 			SettingsApply();
 			GetSettings();
@@ -846,6 +856,8 @@ public class Stage : MonoBehaviour {
 			public float sw,sh,sd;
 			public bool StretchTexture;
 			public Vector3 xScale;
+			public Vector3[] PolyPoints;
+			public Vector3 shift;
 		}
 
 		
@@ -890,6 +902,7 @@ public class Stage : MonoBehaviour {
 			if(undohistory.Count > 1)
 			{
 				UndoHistory restoreundo = undohistory[undohistory.Count-2];
+				transform.position = transform.TransformPoint(-undohistory[undohistory.Count-1].shift);
 				restoreundo = SetUndoValues(restoreundo);
 				
 				redohistory.Add(undohistory[undohistory.Count-1]);
@@ -906,6 +919,7 @@ public class Stage : MonoBehaviour {
 			if(redohistory.Count > 0)
 			{
 				UndoHistory restoreundo = redohistory[redohistory.Count-1];
+				transform.position = transform.TransformPoint(restoreundo.shift);
 				restoreundo = SetUndoValues(restoreundo);
 			
 				undohistory.Add(redohistory[redohistory.Count-1]);

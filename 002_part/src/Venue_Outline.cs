@@ -65,9 +65,12 @@ public class Venue_Outline : MonoBehaviour {
 		public float sd;
 		public bool StretchTexture;
 		public Vector3 xScale;
+		public Vector3[] PolyPoints;
+		public Vector3 shift;
 	}
 	List<UndoHistory> undohistory = new List<UndoHistory>();
 	List<UndoHistory> redohistory = new List<UndoHistory>();
+	Vector3 editshift;
 	////////////////////////////////////////////////////////////////////////////////////////////
 	
 	// Use this for initialization
@@ -489,6 +492,7 @@ public class Venue_Outline : MonoBehaviour {
 		
 		// The object is moved to the new centre, and the world-space points are converted into its
 		// local space, so the mesh stays centred on its pivot.
+		editshift = transform.InverseTransformPoint(Toolset.PolyCentre);
 		transform.position = Toolset.PolyCentre;
 		
 		PolyPoints = Toolset.PolyPoints.ToArray();
@@ -512,6 +516,8 @@ public class Venue_Outline : MonoBehaviour {
 		Toolset.ForceSelect = true;
 		
 		ShowEdit();
+		GetSettings();
+		Invoke("RecordUndo", 0f);
 		
 	}
 	
@@ -766,6 +772,9 @@ public class Venue_Outline : MonoBehaviour {
 		newundo.sd = sd;
 		newundo.StretchTexture = StretchTexture;
 		newundo.xScale = transform.localScale;
+		newundo.PolyPoints = (Vector3[])PolyPoints.Clone();
+		newundo.shift = editshift;
+		editshift = Vector3.zero;
 		return newundo;
 	}
 	private UndoHistory SetUndoValues(UndoHistory restoreundo){
@@ -774,6 +783,9 @@ public class Venue_Outline : MonoBehaviour {
 		sh = restoreundo.sh;
 		StretchTexture = restoreundo.StretchTexture;
 		transform.localScale = restoreundo.xScale;
+		PolyPoints = (Vector3[])restoreundo.PolyPoints.Clone();
+		width = sw;
+		depth = sd;
 		SettingsApply();
 		GetSettings();
 		return restoreundo;
@@ -808,6 +820,7 @@ public class Venue_Outline : MonoBehaviour {
 	public void Undo(){
 		if(undohistory.Count>1){
 			UndoHistory restoreundo = undohistory[undohistory.Count-2];
+			transform.position = transform.TransformPoint(-undohistory[undohistory.Count-1].shift);
 			restoreundo = SetUndoValues(restoreundo);
 			redohistory.Add(undohistory[undohistory.Count-1]);
 			undohistory.RemoveAt(undohistory.Count-1);
@@ -816,6 +829,7 @@ public class Venue_Outline : MonoBehaviour {
 	public void Redo(){
 		if(redohistory.Count>0){
 			UndoHistory restoreundo = redohistory[redohistory.Count-1];
+			transform.position = transform.TransformPoint(restoreundo.shift);
 			restoreundo = SetUndoValues(restoreundo);
 			undohistory.Add(redohistory[redohistory.Count-1]);
 			redohistory.RemoveAt(redohistory.Count-1);
