@@ -402,6 +402,9 @@ public static class Scene
         Handle(scale, "Xaxis", new Vector3(1.0f, 0, 0), new Vector3(0.15f, 0.15f, 0.15f), x);
         Handle(scale, "Yaxis", new Vector3(0, 1.0f, 0), new Vector3(0.15f, 0.15f, 0.15f), y);
         Handle(scale, "Zaxis", new Vector3(0, 0, 1.0f), new Vector3(0.15f, 0.15f, 0.15f), z);
+        Handle(scale, "XaxisYaxis", new Vector3(0.5f, 0.5f, 0), new Vector3(0.25f, 0.25f, 0.02f), p);
+        Handle(scale, "YaxisZaxis", new Vector3(0, 0.5f, 0.5f), new Vector3(0.02f, 0.25f, 0.25f), p);
+        Handle(scale, "XaxisZaxis", new Vector3(0.5f, 0, 0.5f), new Vector3(0.25f, 0.02f, 0.25f), p);
         Handle(scale, "Center", Vector3.zero, new Vector3(0.2f, 0.2f, 0.2f), c);
         t.AddComponent<GizmoHideSelect>();
         return t;

@@ -1246,14 +1246,14 @@ public class TransformGizmo : MonoBehaviour {
 							curSclOffset = dragchild.transform.localPosition;
 						} else {
 							// A centre drag has all three axes and averages the three components;
-							// a two-axis drag divides the three-component sum by 3, not by 2.
-							float dragcount = (dir.x + dir.y + dir.z) > 2 ? 2 : 3;
+							// a two-axis drag averages its two (the third is 0 on its plane).
+							float dragcount = (dir.x + dir.y + dir.z) > 2 ? 3 : 2;
 							float dragdist = (dragchild.transform.localPosition.x + dragchild.transform.localPosition.y + dragchild.transform.localPosition.z) / dragcount;
 							Vector3 DragChildPos = new Vector3(dragdist, dragdist, dragdist);
 							dragchild.transform.localPosition = Vector3.Scale(DragChildPos, dir);
 							curSclOffset = dragchild.transform.localPosition;
 						}
-						if (Vector3.Distance(TransOrig, curSclOffset) > Toolset.MaxMoveDistance) {
+						if (Vector3.Distance(TransOrig, TransOrig + curSclOffset) > Toolset.MaxMoveDistance) {
 							curSclOffset = OldOffset;
 						}
 						OldOffset = curSclOffset;
