@@ -67,7 +67,7 @@ namespace UnityEngine
               .Append(" pos ").Append(V(t.position)).Append(" rot ").Append(V(new Vector3(A(t.eulerAngles.x), A(t.eulerAngles.y), A(t.eulerAngles.z)))).Append(" scale ").Append(V(t.localScale)).Append('\n');
             List<string> names = new List<string>();
             foreach (Component c in go.GetComponents<Component>())
-                if (c != null && !(c is Transform)) names.Add(c.GetType().Name);
+                if (c != null && !(c is Transform)) names.Add(c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : ""));
             if (names.Count > 0) sb.Append(ind).Append("  components: ").Append(string.Join(", ", names)).Append('\n');
             MeshFilter mf = go.GetComponent<MeshFilter>();
             if (mf != null)
