@@ -480,6 +480,8 @@ namespace UnityEngine
                 if (fe == null) fe = new Event { type = EventType.MouseUp, button = 0 };
                 Pass(ordered, fe, true);
                 if (fe.type == EventType.MouseUp) GUI.s_Hot = null;
+                // A press that no control or window takes ends the keyboard focus, as in the engine.
+                if (fe.type == EventType.MouseDown && !GUI.s_Consumed && GUI.s_TopWindow == null) GUIUtility.keyboardControl = 0;
             }
             Pass(ordered, new Event { type = EventType.Repaint }, false);
             GUI.s_LastScreen = GUI.s_Frame;
