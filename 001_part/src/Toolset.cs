@@ -190,7 +190,7 @@ public class Toolset : MonoBehaviour {
 		BGColor = new Color(PlayerPrefs.GetFloat("BGr", 0.031F),PlayerPrefs.GetFloat("BGg",0.047F),PlayerPrefs.GetFloat("BGb",0.082F),PlayerPrefs.GetFloat("BGa",0.019F));
 		AmbientColor = new Color(PlayerPrefs.GetFloat("ACr",0.031F),PlayerPrefs.GetFloat("ACg",0.031F),PlayerPrefs.GetFloat("ACb",0.063F),PlayerPrefs.GetFloat("ACa",1.0F));
 		HGOSS = (PlayerPrefs.GetInt("HGOSS",1)==1) ? true:false;
-		TBOSS = (PlayerPrefs.GetInt("TBOSS",1)==1) ? true:false;
+		TBOSS = (PlayerPrefs.GetInt("TBOSS",0)==1) ? true:false;
 		ShowStartMenu = (PlayerPrefs.GetInt("ShowStartMenu",1)==1) ? true:false;
 		SSAO = (PlayerPrefs.GetInt("SSAO",1)==1) ? true:false;
 		DoubleClickSpd = PlayerPrefs.GetFloat("DoubleClickSpd", 0.35F);

@@ -44,10 +44,11 @@ namespace UnityEngine
             return sb.ToString();
         }
 
-        // Every GameObject under the roots, indented by depth.
+        // The ambient light, then every GameObject under the roots, indented by depth.
         public static string Scene()
         {
             StringBuilder sb = new StringBuilder();
+            sb.Append("ambient light ").Append(C(RenderSettings.ambientLight)).Append('\n');
             foreach (GameObject go in new List<GameObject>(GameObject.s_All))
                 if (go != null && go.transform.parent == null) Print(sb, go, 0);
             return sb.ToString();
@@ -99,6 +100,8 @@ namespace UnityEngine
             if (l != null)
                 sb.Append(ind).Append("  light ").Append(l.type).Append(" intensity ").Append(F(l.intensity)).Append(" range ").Append(F(l.range))
                   .Append(" spotAngle ").Append(F(l.spotAngle)).Append(" color ").Append(C(l.color)).Append(l.enabled ? "" : " disabled").Append('\n');
+            Camera cam = go.GetComponent<Camera>();
+            if (cam != null) sb.Append(ind).Append("  camera background ").Append(C(cam.backgroundColor)).Append(cam.enabled ? "" : " disabled").Append('\n');
             foreach (Transform child in t)
                 Print(sb, child.gameObject, depth + 1);
         }
