@@ -480,6 +480,8 @@ namespace UnityEngine
                 if (fe == null) fe = new Event { type = EventType.MouseUp, button = 0 };
                 Pass(ordered, fe, true);
                 if (fe.type == EventType.MouseUp) GUI.s_Hot = null;
+                // A mouse press that no control used (a click on empty space) takes the keyboard focus away.
+                if (fe.type == EventType.MouseDown && !GUI.s_Consumed) GUIUtility.keyboardControl = 0;
             }
             Pass(ordered, new Event { type = EventType.Repaint }, false);
             GUI.s_LastScreen = GUI.s_Frame;
