@@ -53,6 +53,7 @@ public static class Scene
         l.type = LightType.Directional;
         l.intensity = 0.5f;
         l.color = new Color(1, 1, 1);
+        MainCamera.GetComponent<SPACE_GUI>().DefaultLights = new Light[] { l };   // the house lights
     }
 
     // Scene objects are built inactive and switched on once their fields are set, so Awake and

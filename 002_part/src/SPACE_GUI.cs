@@ -113,6 +113,7 @@ public class SPACE_GUI : MonoBehaviour {
 	private string[] AboutTText = new string[8];
 	
 	public GameObject[] HideGizmoNSTs;
+	public Light[] DefaultLights;
 	
 	/********* Tooltips ***********/
 
@@ -2060,6 +2061,9 @@ public class SPACE_GUI : MonoBehaviour {
 					Toolset.WorkingLightMode = 0;
 				}
 				break;
+		}
+		foreach (Light dlight in DefaultLights) {
+			dlight.enabled = (Toolset.WorkingLightMode == 0);
 		}
 
 		xpos += butwidth;
