@@ -1085,6 +1085,9 @@ public class MaterialEditGUI : MonoBehaviour {
 			mat.name = FileIO.userMTprefix+GenerateUniqueMaterialName("DefaultTexture",ref AssetManager.UserMaterial);
 			mat.color = Color.gray;
 			AssetManager.UserMaterial.Add(mat);
+			PlaceinAM = AssetManager.UserMaterial.Count-1;
+			DeletedMat = mat;
+			RecordUndo(2);
 			MaterialEditor.ActiveMaterial = AssetManager.UserMaterial.Count-1;
 			MaterialEditor.SelectedMaterial = MaterialEditor.ActiveMaterial;
 			MaterialEditor.ShaderType = MaterialEditor.UseableShaders.FindIndex(item => item.name == AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader.name);
