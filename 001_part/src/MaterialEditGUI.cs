@@ -354,6 +354,7 @@ public class MaterialEditGUI : MonoBehaviour {
 		UpdateMaterial = true;
 		MaterialEditor.ShowingMat = true;
 		GetShaderProps(AssetManager.UserMaterial[MaterialEditor.SelectedMaterial], false);
+		GetInitUndo();
 	}
 	
 	public void RefreshMat()
@@ -370,6 +371,7 @@ public class MaterialEditGUI : MonoBehaviour {
 		UpdateMaterial = true;
 		MaterialEditor.ShowingMat = true;
 		GetShaderProps(AssetManager.UserMaterial[MaterialEditor.SelectedMaterial], true);
+		GetInitUndo();
 	}
 	
 	public void ShowMain()
@@ -522,7 +524,6 @@ public class MaterialEditGUI : MonoBehaviour {
 		DeletedMat.CopyPropertiesFromMaterial(AssetManager.UserMaterial[MaterialEditor.SelectedMaterial]);
 		DeletedMat.name = AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].name;
 		PlaceinAM = MaterialEditor.SelectedMaterial;
-		RecordUndo(3);
 	}
 	
 	void OnGUI()
@@ -895,6 +896,7 @@ public class MaterialEditGUI : MonoBehaviour {
 		if (oldST != MaterialEditor.ShaderType)
 		{
 			oldST = MaterialEditor.ShaderType;
+			RecordUndo(3);
 			AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader = MaterialEditor.UseableShaders[MaterialEditor.ShaderType];
 			CloseAnyWindows();
 			ShowMat();
@@ -929,14 +931,10 @@ public class MaterialEditGUI : MonoBehaviour {
 				chc = 0;
 			}
 		}
-		// Snapshot after the change for undo. The refresh re-reads the properties into
-		// CurrentShader.
+		// Records the snapshot taken when the material was last shown, the state before the change.
+		// The refresh re-reads the properties into CurrentShader and snapshots the new state.
 		if (undoit)
 		{
-			DeletedMat = new Material(AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader);
-			DeletedMat.CopyPropertiesFromMaterial(AssetManager.UserMaterial[MaterialEditor.SelectedMaterial]);
-			DeletedMat.name = AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].name;
-			PlaceinAM = MaterialEditor.SelectedMaterial;
 			RecordUndo(3);
 			RefreshMat();
 		}
@@ -1224,7 +1222,7 @@ public class MaterialEditGUI : MonoBehaviour {
 				if (MaterialEditor.ActiveMaterial != -1)
 				{
 					MaterialEditor.SelectedMaterial = MaterialEditor.ActiveMaterial;
-					// Records the material's state before inspection begins, so the first edit can
+					// Snapshots the material's state before inspection begins, so the first edit can
 					// be undone back to it.
 					GetInitUndo();
 					if (!DisplayMat)
