@@ -1,0 +1,155 @@
+// Jobs J32-J35: the material selector, the material editor, get/put material and a bump map
+// made from an image, each through the started program and an input script.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class MaterialTests
+{
+	// A new project with the library crate and a canvas box (whose mesh collider lets the
+	// material tools find the submesh under the pointer), then the selector with a new material.
+	static readonly string[] Opening = {
+		"click Start Application", "frames 1", "click Create New", "frames 1", "field 43 MyShow", "click Create", "frames 5",
+		"click Show Main Menu", "frames 5", "mouse 100 10", "click file", "frames 10", "mouse 100 60",
+		"click Insert Library Model", "frames 5", "click LibImageButton", "frames 10",
+		"mouse 500 600", "frames 2", "click Set Tools", "frames 3", "click Draw Canvas Box", "frames 3",
+		"mouse 640 420", "frames 2", "press", "drag 740 470 5", "release", "frames 2", "drag 740 380 5", "press", "release", "frames 5",
+		"click Material Selector", "frames 5", "click New", "frames 5",
+	};
+	static readonly string[] PutOnCanvas = { "click Put Material", "frames 3", "mouse 690 440", "frames 2", "press", "release", "frames 3", "click Put Material", "frames 3" };
+	static readonly string[] OpenEditor = { "click Material Editor", "frames 5", "mouse 800 200", "frames 2", "screen" };
+	static readonly string[] Save = { "hold LeftControl", "key S", "let LeftControl", "frames 10" };
+
+	static string Run(string data, params string[][] parts) => Planner.Run(data, Opening.Concat(parts.SelectMany(p => p)).ToArray());
+
+	static string[] S(params string[] lines) => lines;
+
+	// The material line of the drawn canvas box in each `scene` printed, in order.
+	static List<string> CanvasMaterials(string output)
+	{
+		string[] lines = output.Split('\n');
+		List<string> found = new List<string>();
+		for (int i = 0; i < lines.Length - 3; i++)
+		{
+			if (lines[i].StartsWith("  \"Canvas_Box_Prefab\"") && !lines[i].Contains("pos (0,0,0)")) found.Add(lines[i + 3].Trim());
+		}
+		return found;
+	}
+
+	static string ProjectFile(string data) => File.ReadAllText(Path.Combine(data, "Projects", "myshow_space", "project.space"));
+
+	static List<string> SavedMaterials(string data)
+	{
+		string xml = ProjectFile(data);
+		xml = xml.Substring(xml.IndexOf("<Material_Data>"));
+		return Regex.Matches(xml, @"<name>\s*<System.String>(.*?)</System.String>").Select(m => m.Groups[1].Value).ToList();
+	}
+
+	// An 8 x 8 grey ramp running left to right, placed where the image browser opens.
+	static void PutImage(string data)
+	{
+		UnityEngine.Texture2D t = new UnityEngine.Texture2D(8, 8);
+		for (int y = 0; y < 8; y++) for (int x = 0; x < 8; x++) t.SetPixel(x, y, new UnityEngine.Color(x / 8f, x / 8f, x / 8f, 1));
+		Directory.CreateDirectory(Path.Combine(data, "Projects"));
+		File.WriteAllBytes(Path.Combine(data, "Projects", "brick.png"), t.EncodeToPNG());
+	}
+
+	[Fact]
+	public void SelectorNewCopyAndDeleteAreUndoable()
+	{
+		string data = Planner.NewDataFolder();
+		string output = Run(data, S("click Copy", "frames 5"), PutOnCanvas, S("scene", "click Delete", "frames 5", "scene", "click Undo", "frames 5", "scene",
+			"click New", "frames 5", "click Undo", "frames 5"), Save);
+		List<string> canvas = CanvasMaterials(output);
+		Assert.Equal(3, canvas.Count);
+		Assert.StartsWith("material \"user_DefaultTexture_1\" shader \"Diffuse\"", canvas[0]);
+		Assert.Equal("material none", canvas[1]);
+		Assert.StartsWith("material \"user_DefaultTexture_1\"", canvas[2]);
+		List<string> saved = SavedMaterials(data);
+		Assert.Contains("user_DefaultTexture", saved);
+		Assert.Contains("user_DefaultTexture_1", saved);
+		Assert.DoesNotContain("user_DefaultTexture_2", saved);
+	}
+
+	[Fact]
+	public void EditorChangesSurviveSaveAndReopen()
+	{
+		string data = Planner.NewDataFolder();
+		PutImage(data);
+		string output = Run(data, PutOnCanvas, OpenEditor, S(
+			"field 63 Velvet", "key Return", "frames 3", "screen",
+			"click #66", "frames 3", "screen", "slide 96 1", "click Apply", "frames 5",
+			"mouse 800 200", "frames 2", "field 76 2", "key Return", "frames 3",
+			"click #81", "frames 3", "click Load Image", "frames 3", "click brick.png", "frames 5", "screen", "click #89", "frames 3", "click OK", "frames 5",
+			"click Diffuse", "frames 3", "click Bumped Specular", "frames 5"), Save, S(
+			"click Show Main Menu", "frames 5", "mouse 100 10", "click file", "frames 10", "mouse 100 40",
+			"click Open/New Project", "frames 5", "click MyShow", "frames 10", "scene"));
+		List<string> canvas = CanvasMaterials(output);
+		Assert.Equal("material \"user_Velvet\" shader \"Bumped Specular\" color (1,0.5,0.5,1)", canvas.Last());
+		Assert.True(File.Exists(Path.Combine(data, "Projects", "myshow_space", "Textures", "user_brick.png")), output);
+		string xml = ProjectFile(data);
+		Assert.Matches(@"<mainTexture>\s*<UnityEngine.Texture2D>user_brick</UnityEngine.Texture2D>", xml);
+		Assert.Matches(@"<mainTextureScale>\s*<Vector2>\s*<x>2</x>", xml);
+	}
+
+	[Fact]
+	public void UndoTakesBackTheLastEditTheFirstOneIncluded()
+	{
+		string output = Run(Planner.NewDataFolder(), PutOnCanvas, OpenEditor, S(
+			"click Diffuse", "frames 3", "click Specular", "frames 5", "mouse 800 200", "frames 2", "screen",
+			"click #66", "frames 3", "screen", "slide 101 1", "click Apply", "frames 5", "scene",
+			"click Undo", "frames 5", "scene", "click Undo", "frames 5", "scene"));
+		List<string> canvas = CanvasMaterials(output);
+		Assert.Equal(new[] {
+			"material \"user_DefaultTexture\" shader \"Specular\" color (1,0.5,0.5,1)",
+			"material \"user_DefaultTexture\" shader \"Specular\" color (0.5,0.5,0.5,1)",
+			"material \"user_DefaultTexture\" shader \"Diffuse\" color (0.5,0.5,0.5,1)" }, canvas);
+	}
+
+	[Fact]
+	public void GetAndPutMaterialByClickingAnObject()
+	{
+		string output = Run(Planner.NewDataFolder(), PutOnCanvas, S("scene", "click Undo", "frames 5", "scene",
+			"click Get Material", "frames 3", "mouse 690 440", "frames 2", "press", "release", "frames 3", "click Get Material", "frames 3"), OpenEditor);
+		List<string> canvas = CanvasMaterials(output);
+		Assert.StartsWith("material \"user_DefaultTexture\"", canvas[0]);
+		Assert.StartsWith("material \"Canvas_Box_Cloth\"", canvas[1]);
+		string editor = output.Substring(output.LastIndexOf("Material Editor:"));
+		Assert.Contains("Label \"Canvas_Box_Cloth\" style TextField", editor);
+	}
+
+	[Fact]
+	public void DeleteRefusesAMaterialWithoutTheUserPrefix()
+	{
+		string data = Planner.NewDataFolder();
+		string output = Run(data, S("click Get Material", "frames 3", "mouse 690 440", "frames 2", "press", "release", "frames 3", "click Get Material", "frames 3",
+			"click Delete", "frames 5", "scene"), Save);
+		Assert.StartsWith("material \"Canvas_Box_Cloth\"", CanvasMaterials(output).Last());
+		Assert.Contains("Canvas_Box_Cloth", SavedMaterials(data));
+	}
+
+	[Fact]
+	public void BumpWindowMakesANormalMapFromAnImage()
+	{
+		string data = Planner.NewDataFolder();
+		PutImage(data);
+		string output = Run(data, PutOnCanvas, OpenEditor, S(
+			"click Diffuse", "frames 3", "click Bumped Diffuse", "frames 5", "mouse 800 200", "frames 2", "screen",
+			"click #95", "frames 3", "click Load Image", "frames 3", "click brick.png", "frames 5", "screen", "click #103", "frames 3", "click OK", "frames 5", "screen",
+			"slide 102 2", "frames 2", "click #104", "frames 2", "click Apply Bump/Normal Image", "frames 5"), Save);
+		Assert.Contains("Apply Bump/Normal Image", output);
+		string file = Path.Combine(data, "Projects", "myshow_space", "Textures", "user_brick_BumpMap.png");
+		Assert.True(File.Exists(file), output);
+		UnityEngine.Texture2D map = new UnityEngine.Texture2D(2, 2);
+		map.LoadImage(File.ReadAllBytes(file));
+		// The ramp rises 1/8 a pixel: strength 2 gives a slope of -0.5 across x, inverted to 0.75;
+		// nothing changes along y (0.5); blue is 1.
+		UnityEngine.Color c = map.GetPixel(3, 4);
+		Assert.InRange(c.r, 0.73f, 0.77f);
+		Assert.InRange(c.g, 0.48f, 0.52f);
+		Assert.Equal(1f, c.b, 2);
+		Assert.Matches(@"<_BumpMap>\s*<UnityEngine.Texture2D>user_brick_BumpMap</UnityEngine.Texture2D>", ProjectFile(data));
+	}
+}
