@@ -38,6 +38,18 @@ public class MaterialTests
 		return found;
 	}
 
+	// The number `screen` gave the first control matching pattern after the anchor text, in the
+	// last screen printed; used for controls that have no text of their own.
+	static int Number(string output, string anchor, string pattern)
+	{
+		string rest = output.Substring(output.LastIndexOf(anchor));
+		return int.Parse(Regex.Match(rest, @"\n\s+(\d+) " + pattern).Groups[1].Value);
+	}
+
+	// The colour swatch at (x,y) opens the colour picker; red is dragged to full and applied.
+	static string[] RedThroughPicker(int x, int y) => S("mouse " + x + " " + y, "frames 2", "press", "release", "frames 3",
+		"mouse 537 392", "frames 2", "press", "drag 560 392 2", "release", "frames 2", "click Apply", "frames 5");
+
 	static string ProjectFile(string data) => File.ReadAllText(Path.Combine(data, "Projects", "myshow_space", "project.space"));
 
 	static List<string> SavedMaterials(string data)
@@ -78,11 +90,14 @@ public class MaterialTests
 	{
 		string data = Planner.NewDataFolder();
 		PutImage(data);
+		string probe = Run(Planner.NewDataFolder(), PutOnCanvas, OpenEditor);
+		int name = Number(probe, "Material Editor:", "TextField style textfield");
+		int tiling = Number(probe, "Tiling", "TextField");
 		string output = Run(data, PutOnCanvas, OpenEditor, S(
-			"field 63 Velvet", "key Return", "frames 3", "screen",
-			"click #66", "frames 3", "screen", "slide 96 1", "click Apply", "frames 5",
-			"mouse 800 200", "frames 2", "field 76 2", "key Return", "frames 3",
-			"click #81", "frames 3", "click Load Image", "frames 3", "click brick.png", "frames 5", "screen", "click #89", "frames 3", "click OK", "frames 5",
+			"field " + name + " Velvet", "key Return", "frames 3"), RedThroughPicker(950, 381), S(
+			"mouse 800 200", "frames 2", "screen", "field " + tiling + " 2", "key Return", "frames 3",
+			"mouse 948 458", "frames 2", "press", "release", "frames 3", "click Load Image", "frames 3", "click brick.png", "frames 5",
+			"click user_brick", "frames 3", "click OK", "frames 5",
 			"click Diffuse", "frames 3", "click Bumped Specular", "frames 5"), Save, S(
 			"click Show Main Menu", "frames 5", "mouse 100 10", "click file", "frames 10", "mouse 100 40",
 			"click Open/New Project", "frames 5", "click MyShow", "frames 10", "scene"));
@@ -98,8 +113,7 @@ public class MaterialTests
 	public void UndoTakesBackTheLastEditTheFirstOneIncluded()
 	{
 		string output = Run(Planner.NewDataFolder(), PutOnCanvas, OpenEditor, S(
-			"click Diffuse", "frames 3", "click Specular", "frames 5", "mouse 800 200", "frames 2", "screen",
-			"click #66", "frames 3", "screen", "slide 101 1", "click Apply", "frames 5", "scene",
+			"click Diffuse", "frames 3", "click Specular", "frames 5"), RedThroughPicker(802, 381), S("scene",
 			"click Undo", "frames 5", "scene", "click Undo", "frames 5", "scene"));
 		List<string> canvas = CanvasMaterials(output);
 		Assert.Equal(new[] {
@@ -135,11 +149,14 @@ public class MaterialTests
 	{
 		string data = Planner.NewDataFolder();
 		PutImage(data);
-		string output = Run(data, PutOnCanvas, OpenEditor, S(
-			"click Diffuse", "frames 3", "click Bumped Diffuse", "frames 5", "mouse 800 200", "frames 2", "screen",
-			"click #95", "frames 3", "click Load Image", "frames 3", "click brick.png", "frames 5", "screen", "click #103", "frames 3", "click OK", "frames 5", "screen",
-			"slide 102 2", "frames 2", "click #104", "frames 2", "click Apply Bump/Normal Image", "frames 5"), Save);
-		Assert.Contains("Apply Bump/Normal Image", output);
+		string[] bumped = S("click Diffuse", "frames 3", "click Bumped Diffuse", "frames 5", "mouse 800 200", "frames 2", "screen");
+		int picker = Number(Run(Planner.NewDataFolder(), PutOnCanvas, OpenEditor, bumped), "BumpMap : ", "Button \"\" at");
+		// The picker of the bump slot lies below the editor's visible area, so it is clicked by number.
+		string output = Run(data, PutOnCanvas, OpenEditor, bumped, S(
+			"click #" + picker, "frames 3", "click Load Image", "frames 3", "click brick.png", "frames 5", "click user_brick", "frames 3", "click OK", "frames 5",
+			"mouse 494 297", "frames 2", "press", "release", "frames 2", "mouse 539 321", "frames 2", "press", "release", "frames 2", "screen",
+			"click Apply Bump/Normal Image", "frames 5"), Save);
+		Assert.Contains("Label \"Amount : 2\"", output);
 		string file = Path.Combine(data, "Projects", "myshow_space", "Textures", "user_brick_BumpMap.png");
 		Assert.True(File.Exists(file), output);
 		UnityEngine.Texture2D map = new UnityEngine.Texture2D(2, 2);
