@@ -262,10 +262,11 @@ void ShowEdit() {
 		GUILayout.EndHorizontal();
 			GUILayout.FlexibleSpace();
 			GUILayout.EndVertical();
+            int lastbeam=beamtype;
             comboBoxControl1.List(dropdown, ref showingBeams,ref beamtype, Toolset.floodlightspec[0].BeamTypes[beamtype], Toolset.floodlightspec[0].BeamTypes.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
-            // A beam change is detected by comparing with the shared last-used type. That shared
-            // value then also becomes the default for new floods.
-            if (Toolset.LastFloodBeamType != beamtype) {
+            // A beam change is detected by comparing with this flood's type before the list. The
+            // shared last-used type then also becomes the default for new floods.
+            if (lastbeam != beamtype) {
                 Toolset.LastFloodBeamType=beamtype;
                 recordchange=true;
             }

@@ -141,8 +141,9 @@ public partial class Fresnel : MonoBehaviour {
 			GUILayout.EndVertical();
 
 			//Lists
+			int lastbeam = beamtype;
 			comboBoxControl1.List(btmRect,ref showingBeams,ref beamtype,Toolset.fresnellightspec[0].BeamTypes[beamtype],Toolset.fresnellightspec[0].BeamTypes.ToArray(),"ListDropButton","ListDropBack","ListDrop");
-			if (Toolset.LastFresnelBeamType != beamtype) {
+			if (lastbeam != beamtype) {
 				Toolset.LastFresnelBeamType = beamtype;
 				// Keeps the angle inside the new beam type's range before the limits are swapped.
 				beamangle = Mathf.Clamp(beamangle,Toolset.fresnellightspec[0].MinAngle[beamtype],Toolset.fresnellightspec[0].MaxAngle[beamtype]);

@@ -95,6 +95,7 @@ public class Parcan : MonoBehaviour {
 		oldIntensity = Intensity;
 		beamtype = Toolset.LastParcanBeamType;
 		wattage = Toolset.LastParcanWattage;
+		owattage = wattage;
 		SetLightSettings();
 		Toolset.DrawObjectCurrent = gameObject;
 		Toolset.ForceSelectObjects.Clear();
@@ -307,9 +308,10 @@ public class Parcan : MonoBehaviour {
 			// The beam list is drawn only while the wattage list is closed, so the two drop-downs
 			// never open over each other.
 			if(!showingWattage) {
+				int lastbeam = beamtype;
 				comboBoxControl2.List(LCrect2, ref showingBeams, ref beamtype, Toolset.parcanlightspec[wattage].BeamTypes[beamtype],
 			              			  Toolset.parcanlightspec[wattage].BeamTypes.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
-				if(Toolset.LastParcanBeamType != beamtype) {
+				if(lastbeam != beamtype) {
 					Toolset.LastParcanBeamType = beamtype;
 
 					changesmade = true;

@@ -122,6 +122,8 @@ public class Profile_Spot : MonoBehaviour {
 		oldfocus=focus;
 		beamtype=Toolset.LastProfileBeamType;
 		wattage=Toolset.LastWattage;
+		obeamtype=beamtype;
+		owattage=wattage;
 		selectedgobo=-1;
 		// A new fixture starts at the midpoint of the remembered beam type's angle range.
 		beamangle=(Toolset.profilelightspec[wattage].MinAngle[beamtype]+Toolset.profilelightspec[wattage].MaxAngle[beamtype])/2;
