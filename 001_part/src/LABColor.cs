@@ -58,9 +58,9 @@ public struct LABColor {
 		float bg = c.b;
 		
 		//convert from srgb to rgb
-		rg = rg > 0.04045f ? Mathf.Pow((rg + 0.055f)/1.055f, 2.2f) : rg / 12.92f;
-		gg = gg > 0.04045f ? Mathf.Pow((gg + 0.055f)/1.055f, 2.2f) : gg / 12.92f;
-		bg = bg > 0.04045f ? Mathf.Pow((bg + 0.055f)/1.055f, 2.2f) : bg / 12.92f;
+		rg = rg > 0.04045f ? Mathf.Pow((rg + 0.055f)/1.055f, 2.4f) : rg / 12.92f;
+		gg = gg > 0.04045f ? Mathf.Pow((gg + 0.055f)/1.055f, 2.4f) : gg / 12.92f;
+		bg = bg > 0.04045f ? Mathf.Pow((bg + 0.055f)/1.055f, 2.4f) : bg / 12.92f;
 		
 		// http://en.wikipedia.org/wiki/SRGB
 		float x = rg*0.4124f + gg*0.3576f + bg*0.1805f;
@@ -113,7 +113,7 @@ public struct LABColor {
 		
 		//convert from xyz to rgb			
 		float r = x *  3.241f - y * 1.5374f  - z * 0.4986f;
-		float g = -x * 0.9692f + y * 1.876f  - z * 0.0416f;
+		float g = -x * 0.9692f + y * 1.876f  + z * 0.0416f;
 		float b = x *  0.0556f - y * 0.204f  + z * 1.057f;
 		
 		// 0.41666666 is 1/2.4, the sRGB encoding exponent.
