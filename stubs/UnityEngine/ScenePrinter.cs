@@ -98,9 +98,20 @@ namespace UnityEngine
             Light l = go.GetComponent<Light>();
             if (l != null)
                 sb.Append(ind).Append("  light ").Append(l.type).Append(" intensity ").Append(F(l.intensity)).Append(" range ").Append(F(l.range))
-                  .Append(" spotAngle ").Append(F(l.spotAngle)).Append(" color ").Append(C(l.color)).Append(l.enabled ? "" : " disabled").Append('\n');
+                  .Append(" spotAngle ").Append(F(l.spotAngle)).Append(" color ").Append(C(l.color)).Append(l.enabled ? "" : " disabled")
+                  .Append(l.shadows != LightShadows.None ? " shadows " + l.shadows : "").Append(Cookie(l.cookie as Texture2D)).Append('\n');
             foreach (Transform child in t)
                 Print(sb, child.gameObject, depth + 1);
+        }
+
+        // The light's cookie by name and mean alpha (what the light lets through).
+        static string Cookie(Texture2D t)
+        {
+            if (t == null) return "";
+            Color[] px = t.GetPixels();
+            float sum = 0;
+            foreach (Color p in px) sum += p.a;
+            return " cookie " + GUI.Q(t.name) + " alpha " + F(px.Length > 0 ? sum / px.Length : 0);
         }
 
         // The mesh without making the per-filter instance that MeshFilter.mesh makes.
