@@ -62,7 +62,7 @@ public class LightTests
 		// 1200 W, 11-26 deg at 20: (2.3-1.45)*0.4+1.45 = 1.79, half of it; shadows off; the mesh of that wattage.
 		string[] lights = Lights(output);
 		Assert.StartsWith("light Spot intensity 0.895 range 25 spotAngle 20 color (1,1,1,1) cookie", lights[lights.Length - 1]);
-		Assert.Contains("mesh \"Profile_Spot_Lantern1 Instance\"", output.Substring(output.LastIndexOf("\"Project:MyShow\"")));
+		Assert.Contains("mesh \"Profile_Spot_Lantern1\"", output.Substring(output.LastIndexOf("\"Project:MyShow\"")));
 	}
 
 	[Fact]
