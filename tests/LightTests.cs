@@ -159,6 +159,16 @@ public class LightTests
 	}
 
 	[Fact]
+	public void CtrlZTakesBackOnlyTheLastChange()
+	{
+		string output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "slide 69 50", "frames 3",
+			"hold LeftControl", "key Z", "let LeftControl", "frames 3", "scene"));
+		string project = output.Substring(output.LastIndexOf("\"Project:MyShow\""));
+		Assert.StartsWith("light Spot intensity 2.2 range 20", Lights(output).Single());
+		Assert.Contains("\"Parcan_Prefab\" active", project.Substring(0, project.IndexOf("\"DeletedObjects\"") < 0 ? project.Length : project.IndexOf("\"DeletedObjects\"")));
+	}
+
+	[Fact]
 	public void NewLightsKeepTheLastUsedWattageAndBeam()
 	{
 		// Profile Spot: 1200 W and its second beam; the next one placed starts on both.

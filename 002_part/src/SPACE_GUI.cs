@@ -1736,10 +1736,10 @@ public class SPACE_GUI : MonoBehaviour {
 		//UNDO
 		if (UndoClass.isUndo && !allinactive)
 		{
-			// The undo shortcut fires on key release, and a menu request arrives through
-			// Toolset.MenuUndo. Both are handled here, so they only work while this toolbox is
+			// The undo shortcut fires on key release, once a frame (in the Repaint pass, as OnGUI runs
+			// several times a frame), and a menu request arrives through Toolset.MenuUndo. Both are handled here, so they only work while this toolbox is
 			// drawn.
-			if (GUI.Button(new Rect(xpos, 0, butwidth , buthi),new GUIContent(string.Empty,"Undo ^ Undo your last action ^ [LCtrl/LApple + Z]"),"Undo") || (Input.GetKey(KeyCode.LeftControl) == true) && (Input.GetKeyUp(KeyCode.Z) == true) || ((Input.GetKey(KeyCode.LeftApple) == true) && (Input.GetKeyUp(KeyCode.Z)==true)) || Toolset.MenuUndo)
+			if (GUI.Button(new Rect(xpos, 0, butwidth , buthi),new GUIContent(string.Empty,"Undo ^ Undo your last action ^ [LCtrl/LApple + Z]"),"Undo") || (Event.current.type == EventType.Repaint && ((Input.GetKey(KeyCode.LeftControl) == true) && (Input.GetKeyUp(KeyCode.Z) == true) || ((Input.GetKey(KeyCode.LeftApple) == true) && (Input.GetKeyUp(KeyCode.Z)==true)))) || Toolset.MenuUndo)
 			{
 				UndoClass.Undo();
 				Toolset.MenuUndo = false;
@@ -1764,7 +1764,7 @@ public class SPACE_GUI : MonoBehaviour {
 						
 		if (UndoClass.isRedo && !allinactive)
 		{
-			if (GUI.Button(new Rect(xpos, 0, butwidth , buthi),new GUIContent(string.Empty,"Redo ^ Redo your last action ^ [LCtrl + Y] / [LApple + LShift + Z]"),"Redo") || ((Input.GetKey(KeyCode.LeftControl) == true) && (Input.GetKeyUp(KeyCode.Y) == true)) || ((Input.GetKey(KeyCode.LeftApple) == true) && (Input.GetKey(KeyCode.LeftShift) == true) && (Input.GetKeyUp(KeyCode.Z)==true)) || Toolset.MenuRedo) 
+			if (GUI.Button(new Rect(xpos, 0, butwidth , buthi),new GUIContent(string.Empty,"Redo ^ Redo your last action ^ [LCtrl + Y] / [LApple + LShift + Z]"),"Redo") || (Event.current.type == EventType.Repaint && (((Input.GetKey(KeyCode.LeftControl) == true) && (Input.GetKeyUp(KeyCode.Y) == true)) || ((Input.GetKey(KeyCode.LeftApple) == true) && (Input.GetKey(KeyCode.LeftShift) == true) && (Input.GetKeyUp(KeyCode.Z)==true)))) || Toolset.MenuRedo) 
 			{
 				UndoClass.Redo();
 				Toolset.MenuRedo = false;
