@@ -128,10 +128,11 @@ public static class Scene
 
     // ---- drawing prefabs (index map: shared/jobs.md) ----
 
-    // A generated-mesh prefab: its script fills the mesh and the mesh collider.
+    // A generated-mesh prefab: its script fills the mesh and the mesh collider. A drawing prefab is
+    // named as its drawn objects are (PrefabName + FileIO.GOPrefabName), so a project load finds it.
     static GameObject MeshPrefab(string name, Material[] mats)
     {
-        GameObject t = Template(name);
+        GameObject t = Template(name + FileIO.GOPrefabName);
         Mesh m = new Mesh();
         m.name = name + "_Mesh";
         t.AddComponent<MeshFilter>().mesh = m;
@@ -247,7 +248,7 @@ public static class Scene
     // "LightSymbol" gizmo child. count = lantern meshes the script indexes (Toolset spec tables).
     static GameObject Lantern(string name, int count, out Mesh[] lanterns)
     {
-        GameObject t = Template(name);
+        GameObject t = Template(name + FileIO.GOPrefabName);
         t.tag = "EditableLight";
         lanterns = new Mesh[count];
         for (int i = 0; i < count; i++)

@@ -565,42 +565,20 @@ public static class FileIO
 		}
 	}
 
-	// The drawing tools' prefabs are what drawn objects are rebuilt from when a project loads.
+	// The drawing tools' prefabs are what drawn objects are rebuilt from when a project loads; each is
+	// named as its drawn objects are.
 	static void RegisterDrawingPrefabs()
 	{
-		foreach (UnityEngine.Object o in Resources.FindObjectsOfTypeAll(typeof(DrawObject)))
+		foreach (DrawObject d in Resources.FindObjectsOfTypeAll(typeof(DrawObject)))
 		{
-			DrawObject d = o as DrawObject;
-			if (d == null || d.DrawingPrefabs == null) continue;
 			foreach (GameObject g in d.DrawingPrefabs)
 			{
-				if (g == null) continue;
-				// A drawn object is named PrefabName + GOPrefabName, the name the prefab must carry
-				// to be found again.
-				string pn = PrefabNameOf(g);
-				if (pn != null && g.name != pn + GOPrefabName)
-				{
-					g.name = pn + GOPrefabName;
-				}
-				if (!AssetManager.ProjectPrefabs.Exists(x => x != null && x.name == g.name))
+				if (!AssetManager.ProjectPrefabs.Contains(g))
 				{
 					AssetManager.ProjectPrefabs.Add(g);
 				}
 			}
 		}
-	}
-
-	static string PrefabNameOf(GameObject g)
-	{
-		foreach (MonoBehaviour mb in g.GetComponents<MonoBehaviour>())
-		{
-			FieldInfo f = mb.GetType().GetField("PrefabName", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			if (f != null && f.FieldType == typeof(string))
-			{
-				return f.GetValue(mb) as string;
-			}
-		}
-		return null;
 	}
 
 	static void LoadTextureFile(string p)
