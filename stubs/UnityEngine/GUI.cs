@@ -519,7 +519,7 @@ namespace UnityEngine
         {
             public char kind; // L leaf, S space, F flexible, H horizontal, V vertical, C scroll view
             public float minW, minH, px;
-            public bool stretchW, stretchH, flexW, flexH, originFrame;
+            public bool stretchW, stretchH, flexW, flexH;
             public List<Entry> children;
             public Rect rect, content;
             public Entry parent;

@@ -95,21 +95,16 @@ namespace UnityEngine
             return s;
         }
 
-        internal GUIStyle FindStyle(string n) => GetStyle(n);
-
         public GUIStyle box => GetStyle("box");
         public GUIStyle verticalSlider => GetStyle("verticalslider");
         internal GUIStyle button => GetStyle("button");
         internal GUIStyle label => GetStyle("label");
         internal GUIStyle textField => GetStyle("textfield");
-        internal GUIStyle textArea => GetStyle("textarea");
         internal GUIStyle window => GetStyle("window");
         internal GUIStyle toggle => GetStyle("toggle");
         internal GUIStyle horizontalSlider => GetStyle("horizontalslider");
         internal GUIStyle horizontalSliderThumb => GetStyle("horizontalsliderthumb");
         internal GUIStyle verticalSliderThumb => GetStyle("verticalsliderthumb");
-        internal GUIStyle horizontalScrollbar => GetStyle("horizontalscrollbar");
-        internal GUIStyle verticalScrollbar => GetStyle("verticalscrollbar");
 
         internal static GUISkin MakeDefault()
         {

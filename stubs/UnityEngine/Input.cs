@@ -89,9 +89,6 @@ namespace UnityEngine
             s_PrevPointer = s_Pointer;
         }
 
-        internal static bool IsHeld(KeyCode k) => s_Held.Contains(k);
-        internal static bool anyButton => s_Btn[0] || s_Btn[1] || s_Btn[2];
-
         public static bool GetKey(KeyCode key) => s_Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);

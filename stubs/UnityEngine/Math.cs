@@ -282,17 +282,6 @@ namespace UnityEngine
             return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).Normalized();
         }
 
-        internal static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            double d = Dot(a, b);
-            if (d < 0) { d = -d; b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
-            if (d > 0.9995) return Lerp(a, b, t);
-            double th = Math.Acos(Math.Min(d, 1.0)), s = Math.Sin(th);
-            double wa = Math.Sin((1 - t) * th) / s, wb = Math.Sin(t * th) / s;
-            return new Quaternion((float)(a.x * wa + b.x * wb), (float)(a.y * wa + b.y * wb), (float)(a.z * wa + b.z * wb), (float)(a.w * wa + b.w * wb)).Normalized();
-        }
-
         internal static float Angle(Quaternion a, Quaternion b)
         {
             float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
@@ -340,9 +329,6 @@ namespace UnityEngine
         internal static Matrix4x4 identity { get { var m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1; return m; } }
 
         public Vector4 GetColumn(int i) => new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]);
-        internal Vector4 GetRow(int i) => new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
-        internal void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
-        internal void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
 
         public Matrix4x4 transpose
         {
@@ -364,13 +350,6 @@ namespace UnityEngine
             m10 * v.x + m11 * v.y + m12 * v.z,
             m20 * v.x + m21 * v.y + m22 * v.z);
 
-        internal Vector3 MultiplyPoint(Vector3 v)
-        {
-            Vector3 p = MultiplyPoint3x4(v);
-            float w = 1f / (m30 * v.x + m31 * v.y + m32 * v.z + m33);
-            return p * w;
-        }
-
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             Matrix4x4 m = new Matrix4x4();
@@ -379,16 +358,6 @@ namespace UnityEngine
             m.m10 = 2 * (x * y + w * z) * s.x; m.m11 = (1 - 2 * (x * x + z * z)) * s.y; m.m12 = 2 * (y * z - w * x) * s.z;
             m.m20 = 2 * (x * z - w * y) * s.x; m.m21 = 2 * (y * z + w * x) * s.y; m.m22 = (1 - 2 * (x * x + y * y)) * s.z;
             m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z; m.m33 = 1;
-            return m;
-        }
-
-        // OpenGL-style projection, as Camera.projectionMatrix (fov in degrees, vertical).
-        internal static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-        {
-            Matrix4x4 m = new Matrix4x4();
-            float cot = 1f / (float)Math.Tan(fov * Math.PI / 360.0), d = zNear - zFar;
-            m.m00 = cot / aspect; m.m11 = cot;
-            m.m22 = (zFar + zNear) / d; m.m23 = 2f * zFar * zNear / d; m.m32 = -1f;
             return m;
         }
 
@@ -460,7 +429,6 @@ namespace UnityEngine
         public const float PI = 3.14159274f;
         public const float Infinity = float.PositiveInfinity;
         public const float Deg2Rad = PI * 2f / 360f;
-        internal const float Rad2Deg = 360f / (PI * 2f);
         internal const float Epsilon = float.Epsilon;
 
         public static float Abs(float f) => Math.Abs(f);
@@ -485,8 +453,6 @@ namespace UnityEngine
         internal static float Asin(float f) => (float)Math.Asin(f);
         internal static float Atan(float f) => (float)Math.Atan(f);
         internal static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-        internal static float Ceil(float f) => (float)Math.Ceiling(f);
-        internal static int CeilToInt(float f) => (int)Math.Ceiling(f);
         internal static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
         internal static bool Approximately(float a, float b) =>
             Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
@@ -586,28 +552,6 @@ namespace UnityEngine
         }
         internal Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
 
-        // Slab test; distance along the ray (0 if the origin is inside).
-        internal bool IntersectRay(Ray ray, out float distance)
-        {
-            double tmin = double.NegativeInfinity, tmax = double.PositiveInfinity;
-            Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Math.Abs(d[i]) < 1E-12)
-                {
-                    if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0; return false; }
-                    continue;
-                }
-                double t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-                if (t1 > t2) (t1, t2) = (t2, t1);
-                tmin = Math.Max(tmin, t1); tmax = Math.Min(tmax, t2);
-                if (tmin > tmax) { distance = 0; return false; }
-            }
-            if (tmax < 0) { distance = 0; return false; }
-            distance = (float)Math.Max(tmin, 0);
-            return true;
-        }
-
         public override bool Equals(object o) => o is Bounds b && m_Center.Equals(b.m_Center) && m_Extents.Equals(b.m_Extents);
         public override int GetHashCode() => HashCode.Combine(m_Center, m_Extents);
         public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
@@ -642,8 +586,6 @@ namespace UnityEngine
 
         internal Vector3 normal => m_Normal;
         internal float distance => m_Distance;
-        internal float GetDistanceToPoint(Vector3 p) => Vector3.Dot(m_Normal, p) + m_Distance;
-        internal bool GetSide(Vector3 p) => GetDistanceToPoint(p) > 0f;
 
         // False (enter 0) when parallel; false with a negative enter when the plane is behind the ray.
         public bool Raycast(Ray ray, out float enter)

@@ -134,21 +134,6 @@ namespace UnityEngine
             m_Bounds = new Bounds((lo + hi) * 0.5f, hi - lo);
         }
 
-        // Smooth normals per vertex index, each triangle weighted by its area.
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[m_Vertices.Length];
-            foreach (var s in m_SubMeshes)
-                for (int i = 0; i + 2 < s.Length; i += 3)
-                {
-                    Vector3 a = m_Vertices[s[i]], b = m_Vertices[s[i + 1]], c = m_Vertices[s[i + 2]];
-                    Vector3 f = Vector3.Cross(b - a, c - a);
-                    n[s[i]] += f; n[s[i + 1]] += f; n[s[i + 2]] += f;
-                }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            m_Normals = n;
-        }
-
         // Used by the primitives: sets every channel at once.
         internal void Set(string name, Vector3[] v, Vector3[] n, Vector2[] uv, Vector4[] t, int[] tris)
         {

@@ -178,6 +178,5 @@ namespace UnityEngine
 
         // The colour Camera.Render cleared this texture to; ReadPixels copies it.
         internal Color fill;
-        internal Color clearColor { get => fill; set => fill = value; }
     }
 }
