@@ -21,7 +21,7 @@ public class TriPoly {
 			nrm.x += (a.y - b.y) * (a.z + b.z);
 			nrm.y += (a.z - b.z) * (a.x + b.x);
 			nrm.z += (a.x - b.x) * (a.y + b.y);
-			scale = Mathf.Max(scale, Dot(b - a, b - a));
+			scale = Mathf.Max(scale, Vector3.Dot(b - a, b - a));
 		}
 		List<int> tris = new List<int>();
 		if (nrm.magnitude <= scale * 1e-7f) {
@@ -41,7 +41,7 @@ public class TriPoly {
 			int m = idx.Count, ear = -1, convex = -1, flat = -1;
 			for (int i = 0; i < m && ear < 0; i++) {
 				Vector3 a = pts[idx[(i + m - 1) % m]], b = pts[idx[i]], c = pts[idx[(i + 1) % m]];
-				float turn = Dot(Vector3.Cross(b - a, c - b), nrm);
+				float turn = Vector3.Dot(Vector3.Cross(b - a, c - b), nrm);
 				if (turn <= eps) {
 					if (turn >= -eps && flat < 0) {
 						flat = i;
@@ -57,7 +57,7 @@ public class TriPoly {
 					if (j == i || j == (i + m - 1) % m || j == (i + 1) % m || p == a || p == b || p == c) {
 						continue;
 					}
-					empty = !(Dot(Vector3.Cross(b - a, p - a), nrm) >= 0f && Dot(Vector3.Cross(c - b, p - b), nrm) >= 0f && Dot(Vector3.Cross(a - c, p - c), nrm) >= 0f);
+					empty = !(Vector3.Dot(Vector3.Cross(b - a, p - a), nrm) >= 0f && Vector3.Dot(Vector3.Cross(c - b, p - b), nrm) >= 0f && Vector3.Dot(Vector3.Cross(a - c, p - c), nrm) >= 0f);
 				}
 				if (empty) {
 					ear = i;
@@ -76,13 +76,9 @@ public class TriPoly {
 			tris.Add(idx[(ear + mm - 1) % mm]); tris.Add(idx[(ear + 1) % mm]); tris.Add(idx[ear]);
 			idx.RemoveAt(ear);
 		}
-		if (Mathf.Abs(Dot(Vector3.Cross(pts[idx[1]] - pts[idx[0]], pts[idx[2]] - pts[idx[1]]), nrm)) > eps || tris.Count == 0) {
+		if (Mathf.Abs(Vector3.Dot(Vector3.Cross(pts[idx[1]] - pts[idx[0]], pts[idx[2]] - pts[idx[1]]), nrm)) > eps || tris.Count == 0) {
 			tris.Add(idx[0]); tris.Add(idx[2]); tris.Add(idx[1]);
 		}
 		return tris.ToArray();
-	}
-
-	private static float Dot(Vector3 a, Vector3 b) {
-		return a.x * b.x + a.y * b.y + a.z * b.z;
 	}
 }

@@ -58,7 +58,7 @@ public static class MeshOp {
 			Dictionary<(int, int, int, int), List<int>> faces = new Dictionary<(int, int, int, int), List<int>>();
 			for (int i = 0; i < count; i++) {
 				Vector3 nn = n[i].normalized;
-				var key = (Mathf.RoundToInt(nn.x * 1000f), Mathf.RoundToInt(nn.y * 1000f), Mathf.RoundToInt(nn.z * 1000f), Mathf.RoundToInt(Dot(nn, v[i]) * 1000f));
+				var key = (Mathf.RoundToInt(nn.x * 1000f), Mathf.RoundToInt(nn.y * 1000f), Mathf.RoundToInt(nn.z * 1000f), Mathf.RoundToInt(Vector3.Dot(nn, v[i]) * 1000f));
 				List<int> f;
 				if (!faces.TryGetValue(key, out f)) {
 					f = new List<int>();
@@ -83,12 +83,12 @@ public static class MeshOp {
 		Vector4[] tangents = new Vector4[count];
 		for (int i = 0; i < count; i++) {
 			Vector3 nn = n[i].magnitude > 0f ? n[i] / n[i].magnitude : Vector3.up;
-			Vector3 t = su[i] - nn * Dot(nn, su[i]);
+			Vector3 t = su[i] - nn * Vector3.Dot(nn, su[i]);
 			if (t.magnitude < 1e-12f) {
 				t = Vector3.Cross(nn, Mathf.Abs(nn.y) < 0.9f ? Vector3.up : Vector3.right);
 			}
 			t = t / t.magnitude;
-			float w = Dot(Vector3.Cross(nn, t), sv[i]) < 0f ? -1f : 1f;
+			float w = Vector3.Dot(Vector3.Cross(nn, t), sv[i]) < 0f ? -1f : 1f;
 			tangents[i] = new Vector4(t.x, t.y, t.z, w);
 		}
 		mesh.tangents = tangents;
@@ -101,7 +101,7 @@ public static class MeshOp {
 		float d = s1 * t2 - s2 * t1;
 		du = Vector3.zero;
 		dv = Vector3.zero;
-		if (Mathf.Abs(d) < 1e-12f || Dot(Vector3.Cross(e1, e2), Vector3.Cross(e1, e2)) < 1e-20f) {
+		if (Mathf.Abs(d) < 1e-12f || Vector3.Dot(Vector3.Cross(e1, e2), Vector3.Cross(e1, e2)) < 1e-20f) {
 			return false;
 		}
 		du = (e1 * t2 - e2 * t1) * (1f / d);
@@ -157,7 +157,7 @@ public static class MeshOp {
 			po[i] = r.GetPoint(0f);
 			pn[i] = Vector3.Cross(r.GetPoint(1f) - po[i], r2.GetPoint(1f) - po[i]);
 			// Face each plane's normal into the rectangle.
-			if (Dot(pn[i], mid.GetPoint(1f) - po[i]) < 0f) {
+			if (Vector3.Dot(pn[i], mid.GetPoint(1f) - po[i]) < 0f) {
 				pn[i] = pn[i] * -1f;
 			}
 		}
@@ -174,9 +174,9 @@ public static class MeshOp {
 			bool all = true;
 			for (int c = 0; c < 8 && all; c++) {
 				Vector3 p = min + new Vector3((c & 1) == 0 ? 0f : size.x, (c & 2) == 0 ? 0f : size.y, (c & 4) == 0 ? 0f : size.z);
-				all = Dot(p - eye, look) > 0f;
+				all = Vector3.Dot(p - eye, look) > 0f;
 				for (int i = 0; i < 4 && all; i++) {
-					all = Dot(p - po[i], pn[i]) >= 0f;
+					all = Vector3.Dot(p - po[i], pn[i]) >= 0f;
 				}
 			}
 			if (all) {
@@ -312,9 +312,5 @@ public static class MeshOp {
 			}
 			mc.sharedMesh = reduced;
 		}
-	}
-	
-	private static float Dot(Vector3 a, Vector3 b) {
-		return a.x * b.x + a.y * b.y + a.z * b.z;
 	}
 }
