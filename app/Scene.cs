@@ -4,9 +4,9 @@ using UnityEngine;
 
 public static class Scene
 {
-    public static GameObject Holder, MainCamera, Tools, DefaultLight;
-    public static GameObject[] DrawingPrefabs;
-    public static GameObject ControlCubePrefab, GizmoPrefab, ClipboardFigurePrefab;
+    static GameObject Holder, MainCamera;
+    static GameObject[] DrawingPrefabs;
+    static GameObject ControlCubePrefab, GizmoPrefab, ClipboardFigurePrefab;
 
     static readonly List<Material> prefabMats = new List<Material>();
     static Material lanternBody, lanternYoke, lanternLens, symbolMat;
@@ -47,9 +47,9 @@ public static class Scene
         BuildMainCamera();
         BuildTools();
 
-        DefaultLight = new GameObject("Default Light");
-        DefaultLight.transform.rotation = Quaternion.Euler(50, -30, 0);
-        Light l = DefaultLight.AddComponent<Light>();
+        GameObject house = new GameObject("Default Light");
+        house.transform.rotation = Quaternion.Euler(50, -30, 0);
+        Light l = house.AddComponent<Light>();
         l.type = LightType.Directional;
         l.intensity = 0.5f;
         l.color = new Color(1, 1, 1);
@@ -115,7 +115,7 @@ public static class Scene
 
     static void BuildTools()
     {
-        GameObject go = Tools = new GameObject("Tools");
+        GameObject go = new GameObject("Tools");
         go.active = false;
         DeleteCopyPaste dcp = go.AddComponent<DeleteCopyPaste>();
         dcp.TempHolderPrefabs = new GameObject[] { ClipboardFigurePrefab };
@@ -486,7 +486,7 @@ public static class Scene
     }
 
     /// A box placeholder mesh of the given size around center, its six faces spread over subs submeshes.
-    public static Mesh Box(string name, Vector3 size, Vector3 center, int subs = 1)
+    static Mesh Box(string name, Vector3 size, Vector3 center, int subs = 1)
     {
         Vector3[] normal = { new Vector3(1, 0, 0), new Vector3(-1, 0, 0), new Vector3(0, 1, 0), new Vector3(0, -1, 0), new Vector3(0, 0, 1), new Vector3(0, 0, -1) };
         Vector3[] verts = new Vector3[24], norms = new Vector3[24];
