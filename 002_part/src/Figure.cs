@@ -59,6 +59,7 @@ public class Figure : MonoBehaviour {
 	/// as a pick in the scene does.
 	/// </summary>
 	void InitData() {
+		gameObject.name = "Figure" + FileIO.GOPrefabName;
 		Toolset.DrawObjectCurrent = gameObject;
 		Toolset.ForceSelectObjects.Clear();
 		foreach (Transform c in controls) {
