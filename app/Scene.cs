@@ -344,7 +344,7 @@ public static class Scene
         body.tag = "Figure";
         Solid(body, Box("Figure_Mesh", new Vector3(0.5f, 1.8f, 0.3f), new Vector3(0, 0.9f, 0)), new Material[] { skin }, false);
         GameObject nameholder = Child("nameholder", t.transform, new Vector3(0, 2.0f, 0));
-        Mesh ctrlMesh = Box("FController_Mesh", new Vector3(0.15f, 0.15f, 0.15f), Vector3.zero);
+        Mesh ctrlMesh = Box("FController_Mesh", new Vector3(1.5f, 1.5f, 1.5f), Vector3.zero);
         GameObject main = Child("FControllerMain", t.transform, new Vector3(0, 1.0f, 0));
         main.tag = "FControllerMain";
         Solid(main, Box("FControllerMain_Mesh", new Vector3(0.2f, 0.2f, 0.2f), Vector3.zero), new Material[] { Mat("Figure_MainControl", new Color(1, 0, 0)) }, true);
@@ -355,6 +355,7 @@ public static class Scene
         {
             GameObject c = Child(names[i], t.transform, at[i]);
             c.tag = "FController";
+            c.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);   // the body controls' size, which TransformGizmo keeps
             Solid(c, ctrlMesh, new Material[] { ctrl }, true);
             controls[i] = c;
         }
