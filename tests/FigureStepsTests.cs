@@ -82,7 +82,7 @@ public class FigureStepsTests
         Assert.Contains("Transform Group", screens[2]);
         Assert.Contains(controls, screens[2]);
         string project = Object(output, "\"Project:MyShow\"");
-        Assert.Contains("  \"Figure_Prefab(Clone)\" active tag Figure layer 0 pos (-0.322,0,-1.801)", project);
+        Assert.Contains("  \"Figure_Prefab\" active tag Figure layer 0 pos (-0.322,0,-1.801)", project);
         Assert.DoesNotContain("not finding", output);
     }
 
