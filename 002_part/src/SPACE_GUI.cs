@@ -1736,9 +1736,9 @@ public class SPACE_GUI : MonoBehaviour {
 		//UNDO
 		if (UndoClass.isUndo && !allinactive)
 		{
-			// The undo shortcut fires on key release, once a frame (in the Repaint pass, as OnGUI runs
-			// several times a frame), and a menu request arrives through Toolset.MenuUndo. Both are handled here, so they only work while this toolbox is
-			// drawn.
+			// The undo shortcut fires on key release, and a menu request arrives through
+			// Toolset.MenuUndo. Both are handled here, so they only work while this toolbox is
+			// drawn. The shortcuts are read in the Repaint pass alone: OnGUI runs several times a frame.
 			if (GUI.Button(new Rect(xpos, 0, butwidth , buthi),new GUIContent(string.Empty,"Undo ^ Undo your last action ^ [LCtrl/LApple + Z]"),"Undo") || (Event.current.type == EventType.Repaint && ((Input.GetKey(KeyCode.LeftControl) == true) && (Input.GetKeyUp(KeyCode.Z) == true) || ((Input.GetKey(KeyCode.LeftApple) == true) && (Input.GetKeyUp(KeyCode.Z)==true)))) || Toolset.MenuUndo)
 			{
 				UndoClass.Undo();
