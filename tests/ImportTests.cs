@@ -57,7 +57,7 @@ public class ImportTests
         return end < 0 ? p : p.Substring(0, end);
     }
 
-    static string ProjectFile(string data, params string[] parts) => Path.Combine(data, "Projects", "myshow_space", Path.Combine(parts));
+    static string ProjectFile(string data, params string[] parts) => Path.Combine(data, "Projects", "myshow_stage", Path.Combine(parts));
 
     // A platform and a crate in centimetres: 400 x 150 x 300 scaled to fit ModelMaxSize (20) is
     // 40 x 15 x 30. DAE places the crate by its node, OBJ has it in the vertices.
@@ -72,7 +72,7 @@ public class ImportTests
         Assert.Contains("W : 40m , H : 15m , D : 30m", first);
         Assert.True(File.Exists(ProjectFile(data, "Textures", texture)), "texture written");
         Assert.Equal(2, Directory.GetFiles(ProjectFile(data, "Meshes")).Length);
-        string xml = File.ReadAllText(ProjectFile(data, "project.space"));
+        string xml = File.ReadAllText(ProjectFile(data, "project.stage"));
         Assert.Contains("<UnityEngine.Texture2D>" + Path.GetFileNameWithoutExtension(texture) + "</UnityEngine.Texture2D>", xml);
         string reopened = LastProject(output);
         Assert.Contains("\"Platform\"", reopened);
@@ -108,7 +108,7 @@ public class ImportTests
         string first = output.Substring(output.IndexOf("\"Project:MyShow\""));
         Assert.Matches("\"Crate_Lib_Prefab\"[^\n]*\n[^\n]*\n\\s*mesh \"Crate_Mesh[^\"]*\" vertices 24 triangles \\[12\\]", first);
         Assert.Contains("Transform Single", first);
-        string xml = File.ReadAllText(ProjectFile(data, "project.space"));
+        string xml = File.ReadAllText(ProjectFile(data, "project.stage"));
         Assert.Matches("<LibAsset_Data>\\s*<AssetName>Crate</AssetName>\\s*</LibAsset_Data>", xml);
         Assert.Contains("<GOName>Crate_Lib_Prefab</GOName>", xml);
         Assert.Matches("\"Crate_Lib_Prefab\"[^\n]*\n[^\n]*\n\\s*mesh \"Crate_Mesh\" vertices 24 triangles \\[12\\]", LastProject(output));

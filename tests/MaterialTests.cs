@@ -50,7 +50,7 @@ public class MaterialTests
 	static string[] RedThroughPicker(int x, int y) => S("mouse " + x + " " + y, "frames 2", "press", "release", "frames 3",
 		"mouse 537 392", "frames 2", "press", "drag 560 392 2", "release", "frames 2", "click Apply", "frames 5");
 
-	static string ProjectFile(string data) => File.ReadAllText(Path.Combine(data, "Projects", "myshow_space", "project.space"));
+	static string ProjectFile(string data) => File.ReadAllText(Path.Combine(data, "Projects", "myshow_stage", "project.stage"));
 
 	static List<string> SavedMaterials(string data)
 	{
@@ -103,7 +103,7 @@ public class MaterialTests
 			"click Open/New Project", "frames 5", "click MyShow", "frames 10", "scene"));
 		List<string> canvas = CanvasMaterials(output);
 		Assert.Equal("material \"user_Velvet\" shader \"Bumped Specular\" color (1,0.5,0.5,1)", canvas.Last());
-		Assert.True(File.Exists(Path.Combine(data, "Projects", "myshow_space", "Textures", "user_brick.png")), output);
+		Assert.True(File.Exists(Path.Combine(data, "Projects", "myshow_stage", "Textures", "user_brick.png")), output);
 		string xml = ProjectFile(data);
 		Assert.Matches(@"<mainTexture>\s*<UnityEngine.Texture2D>user_brick</UnityEngine.Texture2D>", xml);
 		Assert.Matches(@"<mainTextureScale>\s*<Vector2>\s*<x>2</x>", xml);
@@ -157,7 +157,7 @@ public class MaterialTests
 			"mouse 494 297", "frames 2", "press", "release", "frames 2", "mouse 539 321", "frames 2", "press", "release", "frames 2", "screen",
 			"click Apply Bump/Normal Image", "frames 5"), Save);
 		Assert.Contains("Label \"Amount : 2\"", output);
-		string file = Path.Combine(data, "Projects", "myshow_space", "Textures", "user_brick_BumpMap.png");
+		string file = Path.Combine(data, "Projects", "myshow_stage", "Textures", "user_brick_BumpMap.png");
 		Assert.True(File.Exists(file), output);
 		UnityEngine.Texture2D map = new UnityEngine.Texture2D(2, 2);
 		map.LoadImage(File.ReadAllBytes(file));

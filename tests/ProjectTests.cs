@@ -81,7 +81,7 @@ public class ProjectTests
         List<string> s = Create("My Show");
         s.Add("scene");
         string output = Run(data, s);
-        string file = Path.Combine(Projects(data), "my_show_space", FileIO.projectdatafile);
+        string file = Path.Combine(Projects(data), "my_show_stage", FileIO.projectdatafile);
         Assert.True(File.Exists(file), output);
         Assert.Contains("<Project_Name>My Show</Project_Name>", File.ReadAllText(file));
         Assert.StartsWith("\"Project:My Show\" active", ProjectTree(output));
@@ -94,7 +94,7 @@ public class ProjectTests
     public void J2_RefusedNames_ForbiddenCharacterAndExistingFolder_CreateNothing()
     {
         string data = Planner.NewDataFolder();
-        Directory.CreateDirectory(Path.Combine(Projects(data), "my_show_space"));
+        Directory.CreateDirectory(Path.Combine(Projects(data), "my_show_stage"));
         // the folder is listed in the dialog, so the name field is number 44
         List<string> s = Create("bad/name", 44);
         s.AddRange(new[] { "screen", "field 44 My Show", "click Create", "frames 5", "screen", "scene" });
@@ -102,7 +102,7 @@ public class ProjectTests
         Assert.Contains("Please remove these \\\\ / : * ? \\\" < > | ' & # symbols from project name!", output);
         Assert.Contains("Folder with this project name already exists!", output);
         Assert.Single(Directory.GetDirectories(Projects(data)));
-        Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(Projects(data), "my_show_space")));
+        Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(Projects(data), "my_show_stage")));
         Assert.DoesNotContain("Project loaded", output);
         Assert.DoesNotContain("\"Project:", output);
     }
@@ -117,10 +117,10 @@ public class ProjectTests
         s.AddRange(new[] { "key LeftControl+O", "frames 2", "click Create New", "frames 1", "field 44 Beta", "click Create", "frames 5" });
         Run(data, s);
         // Beta is found through the folders only
-        File.WriteAllText(Path.Combine(data, "projects.txt"), Path.Combine(Projects(data), "alpha_space") + "\n");
+        File.WriteAllText(Path.Combine(data, "projects.txt"), Path.Combine(Projects(data), "alpha_stage") + "\n");
 
         string output = Planner.Run(data, "click Start Application", "frames 1", "click Alpha", "frames 5", "scene",
-            "key LeftControl+O", "frames 2", "click Find Existing", "frames 1", "click beta_space", "frames 5", "scene");
+            "key LeftControl+O", "frames 2", "click Find Existing", "frames 1", "click beta_stage", "frames 5", "scene");
         string alpha = ProjectTree(output.Substring(0, output.IndexOf("Project loaded: Beta")));
         Assert.StartsWith("\"Project:Alpha\"", alpha);
         Assert.Contains("\"Crate_Lib_Prefab\"", alpha);
@@ -140,9 +140,9 @@ public class ProjectTests
         s.AddRange(new[] { "screen", "click #42", "frames 2", "screen", "slide 102 0.5", "frames 2", "click Apply", "frames 2",
             "key LeftControl+S", "frames 5", "click Cancel", "frames 2", "scene" });
         string saved = Run(data, s);
-        string file = Path.Combine(Projects(data), "dae_show_space", FileIO.projectdatafile);
+        string file = Path.Combine(Projects(data), "dae_show_stage", FileIO.projectdatafile);
         Assert.Contains("<BGColor>0.5:", File.ReadAllText(file));
-        Assert.NotEmpty(Directory.GetFiles(Path.Combine(Projects(data), "dae_show_space", FileIO.projectmeshfolder), "*" + FileIO.projectmeshext));
+        Assert.NotEmpty(Directory.GetFiles(Path.Combine(Projects(data), "dae_show_stage", FileIO.projectmeshfolder), "*" + FileIO.projectmeshext));
         string before = ProjectTree(saved);
         Assert.Contains("vertices 4 triangles [2]", before);
 
@@ -181,14 +181,14 @@ public class ProjectTests
         List<string> s = CreateWithImport(data);
         s.AddRange(new[] { "key LeftControl+S", "frames 5" });
         Run(data, s);
-        string old = Path.Combine(Projects(data), "dae_show_space");
+        string old = Path.Combine(Projects(data), "dae_show_stage");
         File.Copy(Path.Combine(data, "Library", "[01] Staging", "Crate.png"), Path.Combine(old, FileIO.projecttexturefolder, "wood.png"));
 
         List<string> open = new List<string> { "click Start Application", "frames 1", "click Dae Show", "frames 5" };
         open.AddRange(Menu("file", "Save Project As..."));
         open.AddRange(new[] { "screen", "field 51 Copy Show", "click Save", "frames 5", "scene" });
         string output = Planner.Run(data, open.ToArray());
-        string copy = Path.Combine(Projects(data), "copy_show_space");
+        string copy = Path.Combine(Projects(data), "copy_show_stage");
         Assert.True(File.Exists(Path.Combine(copy, FileIO.projectdatafile)), output);
         Assert.Contains("<Project_Name>Copy Show</Project_Name>", File.ReadAllText(Path.Combine(copy, FileIO.projectdatafile)));
         Assert.True(File.Exists(Path.Combine(copy, FileIO.projecttexturefolder, "wood.png")));
@@ -208,7 +208,7 @@ public class ProjectTests
         string output = Run(data, s);
         Assert.Contains("\"Save Project As\"", output);
         Assert.DoesNotContain("Project saved", output);
-        Assert.DoesNotContain("Project_LastEdit", File.ReadAllText(Path.Combine(Projects(data), "keys_space", FileIO.projectdatafile)));
+        Assert.DoesNotContain("Project_LastEdit", File.ReadAllText(Path.Combine(Projects(data), "keys_stage", FileIO.projectdatafile)));
     }
 
     [Theory]
@@ -224,7 +224,7 @@ public class ProjectTests
         int asked = output.IndexOf("Would you like to save your project?");
         Assert.True(asked >= 0, output);
         Assert.DoesNotContain("window ", output.Substring(asked));
-        Assert.Equal(saves, File.ReadAllText(Path.Combine(Projects(data), "leaving_space", FileIO.projectdatafile)).Contains("Project_LastEdit"));
+        Assert.Equal(saves, File.ReadAllText(Path.Combine(Projects(data), "leaving_stage", FileIO.projectdatafile)).Contains("Project_LastEdit"));
     }
 
     [Fact]

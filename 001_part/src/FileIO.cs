@@ -21,9 +21,9 @@ public static class FileIO
 	public static float AppVersion = 1.0f;
 	// 0 Windows, 1 a platform whose file names are case sensitive (FileGUI lists both spellings).
 	public static int OS = (Path.DirectorySeparatorChar == '\\') ? 0 : 1;
-	public static string projectXMLmainbodytag = "SPACE_Project";
-	public static string projectdatafile = "project.space";
-	public static string projectfolderamend = "_space";
+	public static string projectXMLmainbodytag = "Stage_Project";
+	public static string projectdatafile = "project.stage";
+	public static string projectfolderamend = "_stage";
 	public static string projectmeshfolder = "Meshes";
 	public static string projectmeshext = ".mesh";
 	public static string projecttexturefolder = "Textures";
