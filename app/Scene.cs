@@ -317,7 +317,8 @@ public static class Scene
         return t;
     }
 
-    // The walkthrough person: a body and a child camera that takes over while walking.
+    // The walkthrough person: a body, a child camera that takes over while walking, and the
+    // stand-in first-person controller that walks and turns it.
     static GameObject Walker()
     {
         GameObject t = Template("Walker");
@@ -330,6 +331,7 @@ public static class Scene
         cam.nearClipPlane = 0.1f;
         cam.farClipPlane = 1000;
         cam.clearFlags = CameraClearFlags.SolidColor;
+        t.AddComponent<FirstPersonController>().view = camgo.transform;
         return t;
     }
 
