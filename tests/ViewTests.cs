@@ -235,4 +235,20 @@ public class ViewTests
         Assert.DoesNotContain("Walker(Clone)", scenes[1]);
         Assert.Matches("\"Main Camera\" active.*\\n  components: Camera, CameraOrbit", scenes[1]);
     }
+
+    [Fact]
+    public void J22_WWalksTheWalkerAlongItsFacingAndTheMouseTurnsIt()
+    {
+        string o = Run(Open, Boxes,
+            S("click Walkthrough", "frames 2", "dblclick 408 320", "frames 5", "scene"),
+            S("hold W", "frames 50", "let W", "frames 1", "scene", "mouse 458 320", "frames 2", "scene"));
+        string[] scenes = o.Split("\"Prefabs\" inactive").Skip(1).ToArray();
+        float[] at = Get(scenes[0], "Walker(Clone)", "pos"), walked = Get(scenes[1], "Walker(Clone)", "pos");
+        // Facing +z, about a second at a walking pace, at the same height.
+        Assert.Equal(new float[] { 0, 0, 0 }, Get(scenes[1], "Walker(Clone)", "rot"));
+        Assert.Equal(at[0], walked[0]);
+        Assert.Equal(at[1], walked[1]);
+        Assert.InRange(walked[2] - at[2], 1, 2);
+        Near(75, Get(scenes[2], "Walker(Clone)", "rot")[1], 0.01f);
+    }
 }
