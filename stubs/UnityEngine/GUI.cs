@@ -484,6 +484,8 @@ namespace UnityEngine
                 if (fe.type == EventType.MouseDown && !GUI.s_Consumed && GUI.s_TopWindow == null) GUIUtility.keyboardControl = 0;
             }
             Pass(ordered, new Event { type = EventType.Repaint }, false);
+            // Typing ends with the frame that no longer draws the field: the program's own string holds the text.
+            if (GUI.s_Field != null && !GUI.s_Frame.Exists(g => g.controls.Exists(c => c.controlId == GUI.s_Field.controlId))) GUI.s_Field = null;
             GUI.s_LastScreen = GUI.s_Frame;
             GUI.s_InputPass = false;
             Event.current = new Event { type = EventType.Layout, mousePosition = GUI.PointerGUI };

@@ -6,7 +6,9 @@
 //                     input pass; the pointer moves onto it first. `click #N` clicks control N, `click #N:K` item K of it.
 //                     Tried for up to 10 frames, then prints "no control matches TEXT" and the screen.
 //   field N TEXT      text field N (numbered by `screen`) takes keyboard focus and returns TEXT from the next frame on,
-//                     for as long as it keeps the focus (e.g. until the code drops it on Return).
+//                     for as long as it keeps the focus (e.g. until the code drops it on Return) and is drawn in
+//                     every frame; once a frame does not draw it (its dialog closed), a field opened later there
+//                     shows the program's own text.
 //   slide N VALUE     slider/scrollbar N returns VALUE: pressed there in one frame, released in the next.
 //   key K[+K...]      keys down in one frame, up in the next.   hold K / let K: key down / up (one frame).
 //   mouse X Y         move the pointer (pixels, origin top left), one frame.
