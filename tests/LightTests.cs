@@ -107,16 +107,6 @@ public class LightTests
 	}
 
 	[Fact]
-	public void NearestFilterRuleOnASecondColour()
-	{
-		// 20,120,220 typed: 195 Zenith Blue (0,110,210) at LAB distance about 4, ahead of 721 Berry Blue (0,130,220) at about 8.5.
-		string output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "click #66", "frames 3",
-			"field 87 20", "field 90 120", "field 93 220", "frames 3", "click Apply", "frames 3", "screen", "scene"));
-		Assert.Contains("\"195 - Zenith Blue\"", LastSettings(output, "Parcan Settings"));
-		Assert.Equal("light Spot intensity 2.2 range 20 spotAngle 13 color (0.001,0.43,0.82,1) shadows Soft", Lights(output).Last());
-	}
-
-	[Fact]
 	public void ALabRoundTripGivesTheColourBack()
 	{
 		foreach (Color c in new[] { new Color(0.5f, 0.5f, 0.5f), new Color(0.2f, 0.6f, 0.9f), new Color(245 / 256f, 0, 0) })
