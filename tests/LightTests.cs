@@ -6,177 +6,177 @@ using Xunit;
 // J29: Profile Spot, Fresnel, Flood and Parcan placed by a double click and edited in their settings window.
 public class LightTests
 {
-	// Opens a new project, picks "Add <light>" in Lighting Tools and double clicks the ground in front of the camera.
-	static string[] Place(string light, params string[] more)
-	{
-		string[] open = { "click Start Application", "frames 1", "click Create New", "frames 1", "field 43 MyShow",
-			"click Create", "frames 5", "click Lighting Tools", "frames 2", "click Add " + light, "frames 2",
-			"mouse 512 450", "frames 2", "dblclick 512 450", "frames 5" };
-		return open.Concat(more).ToArray();
-	}
+    // Opens a new project, picks "Add <light>" in Lighting Tools and double clicks the ground in front of the camera.
+    static string[] Place(string light, params string[] more)
+    {
+        string[] open = { "click Start Application", "frames 1", "click Create New", "frames 1", "field 43 MyShow",
+            "click Create", "frames 5", "click Lighting Tools", "frames 2", "click Add " + light, "frames 2",
+            "mouse 512 450", "frames 2", "dblclick 512 450", "frames 5" };
+        return open.Concat(more).ToArray();
+    }
 
-	// The "light ..." lines of every placed light, in scene order (the templates under "Prefabs" left out).
-	static string[] Lights(string output)
-	{
-		string project = output.Substring(output.LastIndexOf("\"Project:MyShow\""));
-		return project.Split('\n').Where(l => l.TrimStart().StartsWith("light ")).Select(l => l.Trim()).ToArray();
-	}
+    // The "light ..." lines of every placed light, in scene order (the templates under "Prefabs" left out).
+    static string[] Lights(string output)
+    {
+        string project = output.Substring(output.LastIndexOf("\"Project:MyShow\""));
+        return project.Split('\n').Where(l => l.TrimStart().StartsWith("light ")).Select(l => l.Trim()).ToArray();
+    }
 
-	// The first light line under the project: the light as placed, in the first scene printed.
-	static string FirstLight(string output)
-	{
-		string project = output.Substring(output.IndexOf("\"Project:MyShow\""));
-		return project.Split('\n').First(l => l.TrimStart().StartsWith("light ")).Trim();
-	}
+    // The first light line under the project: the light as placed, in the first scene printed.
+    static string FirstLight(string output)
+    {
+        string project = output.Substring(output.IndexOf("\"Project:MyShow\""));
+        return project.Split('\n').First(l => l.TrimStart().StartsWith("light ")).Trim();
+    }
 
-	// The light line of the placed light whose object line shows this position, in the last scene.
-	static string LightAt(string output, string pos)
-	{
-		string project = output.Substring(output.LastIndexOf("\"Project:MyShow\""));
-		string rest = project.Substring(project.IndexOf(pos));
-		return rest.Split('\n').First(l => l.TrimStart().StartsWith("light ")).Trim();
-	}
+    // The light line of the placed light whose object line shows this position, in the last scene.
+    static string LightAt(string output, string pos)
+    {
+        string project = output.Substring(output.LastIndexOf("\"Project:MyShow\""));
+        string rest = project.Substring(project.IndexOf(pos));
+        return rest.Split('\n').First(l => l.TrimStart().StartsWith("light ")).Trim();
+    }
 
-	// The last screen's settings-window text from its title on.
-	static string LastSettings(string output, string title)
-	{
-		return output.Substring(output.LastIndexOf(title));
-	}
+    // The last screen's settings-window text from its title on.
+    static string LastSettings(string output, string title)
+    {
+        return output.Substring(output.LastIndexOf(title));
+    }
 
-	[Fact]
-	public void ProfileSpotIsPlacedSelectedAndItsSettingsChangeTheLight()
-	{
-		string output = Planner.Run(Planner.NewDataFolder(), Place("Profile Spot", "scene",
-			"click 650 W", "click 1200 W", "frames 2", "slide 72 20", "slide 74 50", "slide 76 10", "click #78", "frames 2", "screen", "scene"));
-		string placed = output.Substring(output.IndexOf("\"Project:MyShow\""));
-		Assert.Contains("\"Profile_Spot_Prefab\" active tag EditableLight", placed);
-		Assert.Contains("components: MeshFilter, MeshRenderer, BoxCollider, Light, Profile_Spot", placed);
-		Assert.Contains("\"LightSymbol\"", placed);
-		// 650 W, 16-32 deg: range 16, angle 24 (the middle), intensity (1.4-0.7)*0.5+0.7.
-		Assert.StartsWith("light Spot intensity 1.05 range 16 spotAngle 24 color (1,1,1,1) shadows Soft cookie", FirstLight(output));
-		string settings = LastSettings(output, "Profile Spot Settings");
-		Assert.Contains("Button \"1200 W\"", settings);
-		Assert.Contains("Beam Angle : 20", settings);
-		Assert.Contains("Intensity : 50", settings);
-		Assert.Contains("Focus : 10", settings);
-		// 1200 W, 11-26 deg at 20: (2.3-1.45)*0.4+1.45 = 1.79, half of it; shadows off; the mesh of that wattage.
-		string[] lights = Lights(output);
-		Assert.StartsWith("light Spot intensity 0.895 range 25 spotAngle 20 color (1,1,1,1) cookie", lights[lights.Length - 1]);
-		Assert.Contains("mesh \"Profile_Spot_Lantern1\"", output.Substring(output.LastIndexOf("\"Project:MyShow\"")));
-	}
+    [Fact]
+    public void ProfileSpotIsPlacedSelectedAndItsSettingsChangeTheLight()
+    {
+        string output = Planner.Run(Planner.NewDataFolder(), Place("Profile Spot", "scene",
+            "click 650 W", "click 1200 W", "frames 2", "slide 72 20", "slide 74 50", "slide 76 10", "click #78", "frames 2", "screen", "scene"));
+        string placed = output.Substring(output.IndexOf("\"Project:MyShow\""));
+        Assert.Contains("\"Profile_Spot_Prefab\" active tag EditableLight", placed);
+        Assert.Contains("components: MeshFilter, MeshRenderer, BoxCollider, Light, Profile_Spot", placed);
+        Assert.Contains("\"LightSymbol\"", placed);
+        // 650 W, 16-32 deg: range 16, angle 24 (the middle), intensity (1.4-0.7)*0.5+0.7.
+        Assert.StartsWith("light Spot intensity 1.05 range 16 spotAngle 24 color (1,1,1,1) shadows Soft cookie", FirstLight(output));
+        string settings = LastSettings(output, "Profile Spot Settings");
+        Assert.Contains("Button \"1200 W\"", settings);
+        Assert.Contains("Beam Angle : 20", settings);
+        Assert.Contains("Intensity : 50", settings);
+        Assert.Contains("Focus : 10", settings);
+        // 1200 W, 11-26 deg at 20: (2.3-1.45)*0.4+1.45 = 1.79, half of it; shadows off; the mesh of that wattage.
+        string[] lights = Lights(output);
+        Assert.StartsWith("light Spot intensity 0.895 range 25 spotAngle 20 color (1,1,1,1) cookie", lights[lights.Length - 1]);
+        Assert.Contains("mesh \"Profile_Spot_Lantern1\"", output.Substring(output.LastIndexOf("\"Project:MyShow\"")));
+    }
 
-	[Fact]
-	public void FresnelWattageListChangesTheLight()
-	{
-		string output = Planner.Run(Planner.NewDataFolder(), Place("Fresnel", "scene", "click 650 W", "click 2000 W", "frames 2", "screen", "scene"));
-		Assert.Contains("Fresnel Settings", output);
-		Assert.Equal("light Spot intensity 0.825 range 16 spotAngle 24.5 color (1,1,1,1) shadows Soft", FirstLight(output));
-		Assert.Contains("Button \"2000 W\"", LastSettings(output, "Fresnel Settings"));
-		Assert.Contains("[13..70]", LastSettings(output, "Fresnel Settings"));
-		Assert.Equal("light Spot intensity 3.175 range 16 spotAngle 24.5 color (1,1,1,1) shadows Soft", Lights(output).Last());
-	}
+    [Fact]
+    public void FresnelWattageListChangesTheLight()
+    {
+        string output = Planner.Run(Planner.NewDataFolder(), Place("Fresnel", "scene", "click 650 W", "click 2000 W", "frames 2", "screen", "scene"));
+        Assert.Contains("Fresnel Settings", output);
+        Assert.Equal("light Spot intensity 0.825 range 16 spotAngle 24.5 color (1,1,1,1) shadows Soft", FirstLight(output));
+        Assert.Contains("Button \"2000 W\"", LastSettings(output, "Fresnel Settings"));
+        Assert.Contains("[13..70]", LastSettings(output, "Fresnel Settings"));
+        Assert.Equal("light Spot intensity 3.175 range 16 spotAngle 24.5 color (1,1,1,1) shadows Soft", Lights(output).Last());
+    }
 
-	[Fact]
-	public void FloodAndItsSettingsSurviveSaveAndReopen()
-	{
-		string data = Planner.NewDataFolder();
-		string first = Planner.Run(data, Place("Flood", "scene", "click 500 W", "click 1000 W", "frames 2", "slide 68 40", "frames 2", "key LeftControl+S", "frames 5"));
-		Assert.Equal("light Spot intensity 0.4 range 10 spotAngle 90 color (1,1,1,1) shadows Soft", FirstLight(first));
-		string output = Planner.Run(data, "click Start Application", "frames 1", "click MyShow", "frames 5", "scene",
-			"dblclick 512 450", "frames 5", "screen");
-		Assert.Equal("light Spot intensity 0.32 range 10 spotAngle 90 color (1,1,1,1) shadows Soft", Lights(output).Single());
-		string settings = LastSettings(output, "Flood Settings");
-		Assert.Contains("Button \"1000 W\"", settings);
-		Assert.Contains("Intensity : 40", settings);
-	}
+    [Fact]
+    public void FloodAndItsSettingsSurviveSaveAndReopen()
+    {
+        string data = Planner.NewDataFolder();
+        string first = Planner.Run(data, Place("Flood", "scene", "click 500 W", "click 1000 W", "frames 2", "slide 68 40", "frames 2", "key LeftControl+S", "frames 5"));
+        Assert.Equal("light Spot intensity 0.4 range 10 spotAngle 90 color (1,1,1,1) shadows Soft", FirstLight(first));
+        string output = Planner.Run(data, "click Start Application", "frames 1", "click MyShow", "frames 5", "scene",
+            "dblclick 512 450", "frames 5", "screen");
+        Assert.Equal("light Spot intensity 0.32 range 10 spotAngle 90 color (1,1,1,1) shadows Soft", Lights(output).Single());
+        string settings = LastSettings(output, "Flood Settings");
+        Assert.Contains("Button \"1000 W\"", settings);
+        Assert.Contains("Intensity : 40", settings);
+    }
 
-	[Fact]
-	public void ParcanGelSnapsToTheNearestLeeFilterOrKeepsTheRawColourWhenOverridden()
-	{
-		// 250,5,5 typed: nearest by LAB is 182 Light Red (245,0,0), ahead of 164 Flame Red (255,50,0); the light takes the filter's colour.
-		string output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "scene", "click #66", "frames 3",
-			"field 87 250", "field 90 5", "field 93 5", "frames 3", "click Apply", "frames 3", "screen", "scene"));
-		Assert.Equal("light Spot intensity 2.2 range 20 spotAngle 13 color (1,1,1,1) shadows Soft", FirstLight(output));
-		Assert.Contains("\"182 - Light Red\"", LastSettings(output, "Parcan Settings"));
-		Assert.Equal("light Spot intensity 2.2 range 20 spotAngle 13 color (0.957,0,0,1) shadows Soft", Lights(output).Last());
+    [Fact]
+    public void ParcanGelSnapsToTheNearestLeeFilterOrKeepsTheRawColourWhenOverridden()
+    {
+        // 250,5,5 typed: nearest by LAB is 182 Light Red (245,0,0), ahead of 164 Flame Red (255,50,0); the light takes the filter's colour.
+        string output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "scene", "click #66", "frames 3",
+            "field 87 250", "field 90 5", "field 93 5", "frames 3", "click Apply", "frames 3", "screen", "scene"));
+        Assert.Equal("light Spot intensity 2.2 range 20 spotAngle 13 color (1,1,1,1) shadows Soft", FirstLight(output));
+        Assert.Contains("\"182 - Light Red\"", LastSettings(output, "Parcan Settings"));
+        Assert.Equal("light Spot intensity 2.2 range 20 spotAngle 13 color (0.957,0,0,1) shadows Soft", Lights(output).Last());
 
-		output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "click #66", "frames 3",
-			"field 87 250", "field 90 5", "field 93 5", "frames 3", "click Overide Filter", "frames 3", "screen", "scene"));
-		Assert.Contains("\"Overidden - Custom Filter\"", LastSettings(output, "Parcan Settings"));
-		Assert.Equal("light Spot intensity 2.2 range 20 spotAngle 13 color (0.977,0.02,0.02,1) shadows Soft", Lights(output).Last());
-	}
+        output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "click #66", "frames 3",
+            "field 87 250", "field 90 5", "field 93 5", "frames 3", "click Overide Filter", "frames 3", "screen", "scene"));
+        Assert.Contains("\"Overidden - Custom Filter\"", LastSettings(output, "Parcan Settings"));
+        Assert.Equal("light Spot intensity 2.2 range 20 spotAngle 13 color (0.977,0.02,0.02,1) shadows Soft", Lights(output).Last());
+    }
 
-	[Fact]
-	public void ALabRoundTripGivesTheColourBack()
-	{
-		foreach (Color c in new[] { new Color(0.5f, 0.5f, 0.5f), new Color(0.2f, 0.6f, 0.9f), new Color(245 / 256f, 0, 0) })
-		{
-			Color back = LABColor.FromColor(c).ToColor();
-			Assert.True(System.Math.Abs(back.r - c.r) < 0.002f && System.Math.Abs(back.g - c.g) < 0.002f && System.Math.Abs(back.b - c.b) < 0.002f,
-				c + " came back as " + back);
-		}
-	}
+    [Fact]
+    public void ALabRoundTripGivesTheColourBack()
+    {
+        foreach (Color c in new[] { new Color(0.5f, 0.5f, 0.5f), new Color(0.2f, 0.6f, 0.9f), new Color(245 / 256f, 0, 0) })
+        {
+            Color back = LABColor.FromColor(c).ToColor();
+            Assert.True(System.Math.Abs(back.r - c.r) < 0.002f && System.Math.Abs(back.g - c.g) < 0.002f && System.Math.Abs(back.b - c.b) < 0.002f,
+                c + " came back as " + back);
+        }
+    }
 
-	[Fact]
-	public void ProfileSpotGoboFromTheImagePickerBecomesTheCookie()
-	{
-		string data = Planner.NewDataFolder();
-		string images = Path.Combine(data, "img");
-		Directory.CreateDirectory(images);
-		Texture2D checker = new Texture2D(128, 128, TextureFormat.ARGB32, false);
-		for (int y = 0; y < 128; y++)
-			for (int x = 0; x < 128; x++)
-				checker.SetPixel(x, y, new Color(1, 1, 1, (x / 16 + y / 16) % 2 == 0 ? 1 : 0));
-		File.WriteAllBytes(Path.Combine(images, "Checker.png"), checker.EncodeToPNG());
-		var script = Place("Profile Spot", "scene", "click #69", "frames 3", "click Load Image", "frames 3", "click FILEIO_folder_ps_img", "frames 2", "click /", "frames 2").ToList();
-		foreach (string dir in images.Split('/').Where(d => d.Length > 0))
-			script.AddRange(new[] { "click " + dir, "frames 2" });
-		script.AddRange(new[] { "click Checker.png", "frames 5", "click user_Checker_Gobo", "frames 2", "click OK", "frames 5", "screen", "scene" });
-		string output = Planner.Run(data, script.ToArray());
-		Assert.EndsWith("cookie \"Protected_LensBlur\" alpha 0.969", FirstLight(output));
-		Assert.Contains("Label \"user_Checker_Gobo\"", LastSettings(output, "Profile Spot Settings"));
-		// Half the checker is clear, so about half the light passes.
-		Assert.EndsWith("cookie \"Protected_LensBlur\" alpha 0.485", Lights(output).Last());
-	}
+    [Fact]
+    public void ProfileSpotGoboFromTheImagePickerBecomesTheCookie()
+    {
+        string data = Planner.NewDataFolder();
+        string images = Path.Combine(data, "img");
+        Directory.CreateDirectory(images);
+        Texture2D checker = new Texture2D(128, 128, TextureFormat.ARGB32, false);
+        for (int y = 0; y < 128; y++)
+            for (int x = 0; x < 128; x++)
+                checker.SetPixel(x, y, new Color(1, 1, 1, (x / 16 + y / 16) % 2 == 0 ? 1 : 0));
+        File.WriteAllBytes(Path.Combine(images, "Checker.png"), checker.EncodeToPNG());
+        var script = Place("Profile Spot", "scene", "click #69", "frames 3", "click Load Image", "frames 3", "click FILEIO_folder_ps_img", "frames 2", "click /", "frames 2").ToList();
+        foreach (string dir in images.Split('/').Where(d => d.Length > 0))
+            script.AddRange(new[] { "click " + dir, "frames 2" });
+        script.AddRange(new[] { "click Checker.png", "frames 5", "click user_Checker_Gobo", "frames 2", "click OK", "frames 5", "screen", "scene" });
+        string output = Planner.Run(data, script.ToArray());
+        Assert.EndsWith("cookie \"Protected_LensBlur\" alpha 0.969", FirstLight(output));
+        Assert.Contains("Label \"user_Checker_Gobo\"", LastSettings(output, "Profile Spot Settings"));
+        // Half the checker is clear, so about half the light passes.
+        Assert.EndsWith("cookie \"Protected_LensBlur\" alpha 0.485", Lights(output).Last());
+    }
 
-	[Fact]
-	public void UndoTakesBackASettingsChange()
-	{
-		string output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "slide 69 50", "frames 3", "scene", "click Undo", "frames 3", "screen", "scene"));
-		Assert.Contains("light Spot intensity 1.1 range 20", output);
-		Assert.StartsWith("light Spot intensity 2.2 range 20", Lights(output).Last());
-		Assert.Contains("Intensity : 100", LastSettings(output, "Parcan Settings"));
-	}
+    [Fact]
+    public void UndoTakesBackASettingsChange()
+    {
+        string output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "slide 69 50", "frames 3", "scene", "click Undo", "frames 3", "screen", "scene"));
+        Assert.Contains("light Spot intensity 1.1 range 20", output);
+        Assert.StartsWith("light Spot intensity 2.2 range 20", Lights(output).Last());
+        Assert.Contains("Intensity : 100", LastSettings(output, "Parcan Settings"));
+    }
 
-	[Fact]
-	public void CtrlZTakesBackOnlyTheLastChange()
-	{
-		string output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "slide 69 50", "frames 3",
-			"hold LeftControl", "key Z", "let LeftControl", "frames 3", "scene"));
-		string project = output.Substring(output.LastIndexOf("\"Project:MyShow\""));
-		Assert.StartsWith("light Spot intensity 2.2 range 20", Lights(output).Single());
-		Assert.Contains("\"Parcan_Prefab\" active", project.Substring(0, project.IndexOf("\"DeletedObjects\"") < 0 ? project.Length : project.IndexOf("\"DeletedObjects\"")));
-	}
+    [Fact]
+    public void CtrlZTakesBackOnlyTheLastChange()
+    {
+        string output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "slide 69 50", "frames 3",
+            "hold LeftControl", "key Z", "let LeftControl", "frames 3", "scene"));
+        string project = output.Substring(output.LastIndexOf("\"Project:MyShow\""));
+        Assert.StartsWith("light Spot intensity 2.2 range 20", Lights(output).Single());
+        Assert.Contains("\"Parcan_Prefab\" active", project.Substring(0, project.IndexOf("\"DeletedObjects\"") < 0 ? project.Length : project.IndexOf("\"DeletedObjects\"")));
+    }
 
-	[Fact]
-	public void NewLightsKeepTheLastUsedWattageAndBeam()
-	{
-		// Profile Spot: 1200 W and its second beam; the next one placed starts on both.
-		string output = Planner.Run(Planner.NewDataFolder(), Place("Profile Spot", "click 650 W", "click 1200 W", "frames 2",
-			"click 11-26 deg", "click 18-32 deg", "frames 2", "click Add Profile Spot", "frames 2", "mouse 400 450", "frames 2",
-			"dblclick 400 450", "frames 5", "screen", "scene"));
-		string settings = LastSettings(output, "Profile Spot Settings");
-		Assert.Contains("Button \"1200 W\"", settings);
-		Assert.Contains("Button \"18-32 deg\"", settings);
-		Assert.StartsWith("light Spot intensity 1.625 range 25 spotAngle 25", LightAt(output, "pos (-2.485"));
+    [Fact]
+    public void NewLightsKeepTheLastUsedWattageAndBeam()
+    {
+        // Profile Spot: 1200 W and its second beam; the next one placed starts on both.
+        string output = Planner.Run(Planner.NewDataFolder(), Place("Profile Spot", "click 650 W", "click 1200 W", "frames 2",
+            "click 11-26 deg", "click 18-32 deg", "frames 2", "click Add Profile Spot", "frames 2", "mouse 400 450", "frames 2",
+            "dblclick 400 450", "frames 5", "screen", "scene"));
+        string settings = LastSettings(output, "Profile Spot Settings");
+        Assert.Contains("Button \"1200 W\"", settings);
+        Assert.Contains("Button \"18-32 deg\"", settings);
+        Assert.StartsWith("light Spot intensity 1.625 range 25 spotAngle 25", LightAt(output, "pos (-2.485"));
 
-		// Parcan: Par64 1000 W and its second beam; the next one placed starts on both.
-		output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "click Par64 500 W", "click Par64 1000 W", "frames 2",
-			"click CP61 Narrow Spot", "click CP62 Medium Flood", "frames 2", "click Add Parcan", "frames 2", "mouse 400 450", "frames 2",
-			"dblclick 400 450", "frames 5", "screen", "scene"));
-		settings = LastSettings(output, "Parcan Settings");
-		Assert.Contains("Button \"Par64 1000 W\"", settings);
-		Assert.Contains("Button \"CP62 Medium Flood\"", settings);
-		Assert.StartsWith("light Spot intensity 3.4 range 25 spotAngle 24", LightAt(output, "pos (-2.485"));
-	}
+        // Parcan: Par64 1000 W and its second beam; the next one placed starts on both.
+        output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "click Par64 500 W", "click Par64 1000 W", "frames 2",
+            "click CP61 Narrow Spot", "click CP62 Medium Flood", "frames 2", "click Add Parcan", "frames 2", "mouse 400 450", "frames 2",
+            "dblclick 400 450", "frames 5", "screen", "scene"));
+        settings = LastSettings(output, "Parcan Settings");
+        Assert.Contains("Button \"Par64 1000 W\"", settings);
+        Assert.Contains("Button \"CP62 Medium Flood\"", settings);
+        Assert.StartsWith("light Spot intensity 3.4 range 25 spotAngle 24", LightAt(output, "pos (-2.485"));
+    }
 }
