@@ -32,8 +32,8 @@ public static class AssetManager {
 		}
 		CurrentImageToSave = null;
 		foreach (MonoBehaviour script in Resetter.ToArray()) {
-			if (script != null) {
-				script.GetType().GetMethod("Reset", System.Type.EmptyTypes)?.Invoke(script, null);
+			if (script != null && script.GetType().GetMethod("Reset", System.Type.EmptyTypes) != null) {
+				script.GetType().GetMethod("Reset", System.Type.EmptyTypes).Invoke(script, null);
 			}
 		}
 	}

@@ -2062,7 +2062,8 @@ public class SPACE_GUI : MonoBehaviour {
 				}
 				break;
 		}
-		foreach (Light dlight in DefaultLights) {
+		foreach (Light dlight in DefaultLights)
+		{
 			dlight.enabled = (Toolset.WorkingLightMode == 0);
 		}
 
