@@ -80,7 +80,7 @@ public class GeometryBuffer {
 	/// <summary>
 	/// Drops empty groups and objects (one object always stays) and checks every object against
 	/// the mesh limits the project's mesh files keep: false if one needs more than 65535 vertices
-	/// or 65535 triangles. verbose logs the counts.
+	/// or 65535 triangles.
 	/// </summary>
 	public bool PreProcessAndCheck(bool verbose) {
 		foreach (ObjectData o in objects) {
@@ -97,16 +97,13 @@ public class GeometryBuffer {
 		}
 		bool ok = true;
 		foreach (ObjectData o in objects) {
-			HashSet<(int, int, int)> corners = new HashSet<(int, int, int)>();
+			HashSet<FaceIndices> corners = new HashSet<FaceIndices>();
 			foreach (GroupData g in o.groups) {
 				foreach (FaceIndices f in g.faces) {
-					corners.Add(Key(f));
+					corners.Add(f);
 				}
 			}
 			int tris = FaceCount(o) / 3;
-			if (verbose) {
-				Debug.Log(o.name + ": " + corners.Count + " vertices, " + tris + " triangles, " + o.groups.Count + " materials");
-			}
 			if (corners.Count > 65535 || tris > 65535) {
 				ok = false;
 			}
@@ -141,7 +138,7 @@ public class GeometryBuffer {
 			if (o.name != DefaultName) {
 				gs[i].name = o.name;
 			}
-			Dictionary<(int, int, int), int> corner = new Dictionary<(int, int, int), int>();
+			Dictionary<FaceIndices, int> corner = new Dictionary<FaceIndices, int>();
 			List<Vector3> v = new List<Vector3>();
 			List<Vector3> n = new List<Vector3>();
 			List<Vector2> uv = new List<Vector2>();
@@ -155,9 +152,9 @@ public class GeometryBuffer {
 				for (int c = 0; c < gd.faces.Count; c++) {
 					FaceIndices f = gd.faces[c];
 					int k;
-					if (!corner.TryGetValue(Key(f), out k)) {
+					if (!corner.TryGetValue(f, out k)) {
 						k = v.Count;
-						corner.Add(Key(f), k);
+						corner.Add(f, k);
 						v.Add(f.vi >= 0 && f.vi < vertices.Count ? vertices[f.vi] : Vector3.zero);
 						uv.Add(hasUV && f.vu >= 0 && f.vu < uvs.Count ? uvs[f.vu] : new Vector2(0f, 0f));
 						n.Add(hasN && f.vn >= 0 && f.vn < normals.Count ? normals[f.vn] : Vector3.zero);
@@ -201,10 +198,5 @@ public class GeometryBuffer {
 			c += g.faces.Count;
 		}
 		return c;
-	}
-
-	// One vertex per distinct position/uv/normal index triple.
-	private (int, int, int) Key(FaceIndices f) {
-		return (f.vi, f.vu, f.vn);
 	}
 }

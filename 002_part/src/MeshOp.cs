@@ -55,10 +55,10 @@ public static class MeshOp {
 				}
 			}
 		} else if (uv.Length == count) {
-			Dictionary<(int, int, int, int), List<int>> faces = new Dictionary<(int, int, int, int), List<int>>();
+			Dictionary<string, List<int>> faces = new Dictionary<string, List<int>>();
 			for (int i = 0; i < count; i++) {
 				Vector3 nn = n[i].normalized;
-				var key = (Mathf.RoundToInt(nn.x * 1000f), Mathf.RoundToInt(nn.y * 1000f), Mathf.RoundToInt(nn.z * 1000f), Mathf.RoundToInt(Vector3.Dot(nn, v[i]) * 1000f));
+				string key = Mathf.RoundToInt(nn.x * 1000f) + " " + Mathf.RoundToInt(nn.y * 1000f) + " " + Mathf.RoundToInt(nn.z * 1000f) + " " + Mathf.RoundToInt(Vector3.Dot(nn, v[i]) * 1000f);
 				List<int> f;
 				if (!faces.TryGetValue(key, out f)) {
 					f = new List<int>();
@@ -280,12 +280,12 @@ public static class MeshOp {
 			List<int> nt = new List<int>();
 			for (int res = 1024; ; res /= 2) {
 				float cell = extent > 0f ? extent / res : 1f;
-				Dictionary<(int, int, int), int> weld = new Dictionary<(int, int, int), int>();
+				Dictionary<string, int> weld = new Dictionary<string, int>();
 				int[] remap = new int[v.Length];
 				nv.Clear();
 				nt.Clear();
 				for (int i = 0; i < v.Length; i++) {
-					var key = (Mathf.FloorToInt((v[i].x - lo.x) / cell), Mathf.FloorToInt((v[i].y - lo.y) / cell), Mathf.FloorToInt((v[i].z - lo.z) / cell));
+					string key = Mathf.FloorToInt((v[i].x - lo.x) / cell) + " " + Mathf.FloorToInt((v[i].y - lo.y) / cell) + " " + Mathf.FloorToInt((v[i].z - lo.z) / cell);
 					if (!weld.TryGetValue(key, out remap[i])) {
 						remap[i] = nv.Count;
 						weld.Add(key, nv.Count);
