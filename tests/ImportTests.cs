@@ -122,6 +122,37 @@ public class ImportTests
         Assert.DoesNotContain("Rail", output);
     }
 
+    // A floor with normals and a box without them (only VERTEX and TEXCOORD): saved, every box
+    // normal points out of the box (the mesh file holds a header, the positions, then the normals),
+    // and the floor keeps its own (0,1,0).
+    [Fact]
+    public void DaePartWithoutNormalsGetsNormalsOutOfItsFaces()
+    {
+        string data = NewData();
+        Assert.DoesNotContain("Exception", Planner.Run(data, Join(Import("mixed.dae"), Menu("Save Project"), new[] { "frames 5" })));
+        float[][] box = PositionsAndNormals(data, "Box.mesh"), floor = PositionsAndNormals(data, "Floor.mesh");
+        int n = box[0].Length / 3;
+        float[] c = new float[3];
+        for (int i = 0; i < 3 * n; i++) c[i % 3] += box[0][i] / n;
+        for (int i = 0; i < n; i++)
+            Assert.True((box[0][3 * i] - c[0]) * box[1][3 * i] + (box[0][3 * i + 1] - c[1]) * box[1][3 * i + 1] + (box[0][3 * i + 2] - c[2]) * box[1][3 * i + 2] > 0, "box normal " + i + " points out");
+        for (int i = 0; i < floor[1].Length; i++)
+            Assert.Equal(i % 3 == 1 ? 1f : 0f, floor[1][i]);
+    }
+
+    static float[][] PositionsAndNormals(string data, string mesh)
+    {
+        using (var r = new BinaryReader(File.OpenRead(ProjectFile(data, "Meshes", mesh))))
+        {
+            int subs = r.ReadInt32(), n = r.ReadInt32();
+            for (int i = 0; i <= subs; i++) r.ReadInt32(); // triangle counts, flags
+            float[][] f = { new float[3 * n], new float[3 * n] };
+            foreach (float[] a in f)
+                for (int i = 0; i < a.Length; i++) a[i] = r.ReadSingle();
+            return f;
+        }
+    }
+
     // Library nodes placed by instance_node (DAE.cs:479 walks the live list) and a texture that
     // names no image (DAE.cs:1589): both nodes come in, and the material stays opaque.
     [Fact]

@@ -6,5 +6,6 @@ using UnityEngine;
 public struct FaceIndices{
 	public int vi;
 	public int vu;
-	public int vn;
+	public int vn = -1; // -1: the corner has no normal of its own
+	public FaceIndices() { }
 }

@@ -128,11 +128,11 @@ public class GeometryBuffer {
 
 	/// <summary>
 	/// Object i becomes the mesh of gs[i], which is named after it: each distinct corner is one
-	/// vertex, each material group one submesh with mats[group name] as its material. Normals
-	/// missing from the model are made from the faces.
+	/// vertex, each material group one submesh with mats[group name] as its material. A corner
+	/// without a normal of its own in the model gets one made from its faces.
 	/// </summary>
 	public void PopulateMeshes(GameObject[] gs, Dictionary<string, Material> mats) {
-		bool hasUV = uvs.Count > 0, hasN = normals.Count > 0;
+		bool hasUV = uvs.Count > 0;
 		for (int i = 0; i < gs.Length && i < objects.Count; i++) {
 			ObjectData o = objects[i];
 			if (o.name != DefaultName) {
@@ -157,22 +157,20 @@ public class GeometryBuffer {
 						corner.Add(f, k);
 						v.Add(f.vi >= 0 && f.vi < vertices.Count ? vertices[f.vi] : Vector3.zero);
 						uv.Add(hasUV && f.vu >= 0 && f.vu < uvs.Count ? uvs[f.vu] : new Vector2(0f, 0f));
-						n.Add(hasN && f.vn >= 0 && f.vn < normals.Count ? normals[f.vn] : Vector3.zero);
+						n.Add(Vector3.zero);
 					}
 					subs[g][c] = k;
 				}
-				if (!hasN) {
-					for (int c = 0; c + 2 < subs[g].Length; c += 3) {
-						int a = subs[g][c], b = subs[g][c + 1], d = subs[g][c + 2];
-						Vector3 fn = Vector3.Cross(v[b] - v[a], v[d] - v[a]);
-						n[a] = n[a] + fn; n[b] = n[b] + fn; n[d] = n[d] + fn;
-					}
+				for (int c = 0; c + 2 < subs[g].Length; c += 3) {
+					int a = subs[g][c], b = subs[g][c + 1], d = subs[g][c + 2];
+					Vector3 fn = Vector3.Cross(v[b] - v[a], v[d] - v[a]);
+					n[a] = n[a] + fn; n[b] = n[b] + fn; n[d] = n[d] + fn;
 				}
 			}
-			if (!hasN) {
-				for (int c = 0; c < n.Count; c++) {
-					n[c] = n[c].magnitude > 0f ? n[c] / n[c].magnitude : Vector3.up;
-				}
+			// A corner with a normal of its own keeps it; the others take their faces' summed normal.
+			foreach (KeyValuePair<FaceIndices, int> c in corner) {
+				Vector3 s = n[c.Value];
+				n[c.Value] = c.Key.vn >= 0 && c.Key.vn < normals.Count ? normals[c.Key.vn] : (s.magnitude > 0f ? s / s.magnitude : Vector3.up);
 			}
 			Mesh mesh = new Mesh();
 			mesh.name = o.name;
