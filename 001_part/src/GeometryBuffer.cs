@@ -80,7 +80,7 @@ public class GeometryBuffer {
 	/// <summary>
 	/// Drops empty groups and objects (one object always stays) and checks every object against
 	/// the mesh limits the project's mesh files keep: false if one needs more than 65535 vertices
-	/// or 65535 triangles. verbose logs the counts.
+	/// or 65535 triangles.
 	/// </summary>
 	public bool PreProcessAndCheck(bool verbose) {
 		foreach (ObjectData o in objects) {
@@ -97,16 +97,13 @@ public class GeometryBuffer {
 		}
 		bool ok = true;
 		foreach (ObjectData o in objects) {
-			HashSet<(int, int, int)> corners = new HashSet<(int, int, int)>();
+			HashSet<FaceIndices> corners = new HashSet<FaceIndices>();
 			foreach (GroupData g in o.groups) {
 				foreach (FaceIndices f in g.faces) {
-					corners.Add(Key(f));
+					corners.Add(f);
 				}
 			}
 			int tris = FaceCount(o) / 3;
-			if (verbose) {
-				Debug.Log(o.name + ": " + corners.Count + " vertices, " + tris + " triangles, " + o.groups.Count + " materials");
-			}
 			if (corners.Count > 65535 || tris > 65535) {
 				ok = false;
 			}
@@ -131,17 +128,17 @@ public class GeometryBuffer {
 
 	/// <summary>
 	/// Object i becomes the mesh of gs[i], which is named after it: each distinct corner is one
-	/// vertex, each material group one submesh with mats[group name] as its material. Normals
-	/// missing from the model are made from the faces.
+	/// vertex, each material group one submesh with mats[group name] as its material. A corner
+	/// without a normal of its own in the model gets one made from its faces.
 	/// </summary>
 	public void PopulateMeshes(GameObject[] gs, Dictionary<string, Material> mats) {
-		bool hasUV = uvs.Count > 0, hasN = normals.Count > 0;
+		bool hasUV = uvs.Count > 0;
 		for (int i = 0; i < gs.Length && i < objects.Count; i++) {
 			ObjectData o = objects[i];
 			if (o.name != DefaultName) {
 				gs[i].name = o.name;
 			}
-			Dictionary<(int, int, int), int> corner = new Dictionary<(int, int, int), int>();
+			Dictionary<FaceIndices, int> corner = new Dictionary<FaceIndices, int>();
 			List<Vector3> v = new List<Vector3>();
 			List<Vector3> n = new List<Vector3>();
 			List<Vector2> uv = new List<Vector2>();
@@ -155,27 +152,25 @@ public class GeometryBuffer {
 				for (int c = 0; c < gd.faces.Count; c++) {
 					FaceIndices f = gd.faces[c];
 					int k;
-					if (!corner.TryGetValue(Key(f), out k)) {
+					if (!corner.TryGetValue(f, out k)) {
 						k = v.Count;
-						corner.Add(Key(f), k);
+						corner.Add(f, k);
 						v.Add(f.vi >= 0 && f.vi < vertices.Count ? vertices[f.vi] : Vector3.zero);
 						uv.Add(hasUV && f.vu >= 0 && f.vu < uvs.Count ? uvs[f.vu] : new Vector2(0f, 0f));
-						n.Add(hasN && f.vn >= 0 && f.vn < normals.Count ? normals[f.vn] : Vector3.zero);
+						n.Add(Vector3.zero);
 					}
 					subs[g][c] = k;
 				}
-				if (!hasN) {
-					for (int c = 0; c + 2 < subs[g].Length; c += 3) {
-						int a = subs[g][c], b = subs[g][c + 1], d = subs[g][c + 2];
-						Vector3 fn = Vector3.Cross(v[b] - v[a], v[d] - v[a]);
-						n[a] = n[a] + fn; n[b] = n[b] + fn; n[d] = n[d] + fn;
-					}
+				for (int c = 0; c + 2 < subs[g].Length; c += 3) {
+					int a = subs[g][c], b = subs[g][c + 1], d = subs[g][c + 2];
+					Vector3 fn = Vector3.Cross(v[b] - v[a], v[d] - v[a]);
+					n[a] = n[a] + fn; n[b] = n[b] + fn; n[d] = n[d] + fn;
 				}
 			}
-			if (!hasN) {
-				for (int c = 0; c < n.Count; c++) {
-					n[c] = n[c].magnitude > 0f ? n[c] / n[c].magnitude : Vector3.up;
-				}
+			// A corner with a normal of its own keeps it; the others take their faces' summed normal.
+			foreach (KeyValuePair<FaceIndices, int> c in corner) {
+				Vector3 s = n[c.Value];
+				n[c.Value] = c.Key.vn >= 0 && c.Key.vn < normals.Count ? normals[c.Key.vn] : (s.magnitude > 0f ? s / s.magnitude : Vector3.up);
 			}
 			Mesh mesh = new Mesh();
 			mesh.name = o.name;
@@ -201,10 +196,5 @@ public class GeometryBuffer {
 			c += g.faces.Count;
 		}
 		return c;
-	}
-
-	// One vertex per distinct position/uv/normal index triple.
-	private (int, int, int) Key(FaceIndices f) {
-		return (f.vi, f.vu, f.vn);
 	}
 }
