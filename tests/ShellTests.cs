@@ -137,7 +137,8 @@ public class ShellTests
     [Fact]
     public void UndoAndRedoFromToolbarKeysAndEditMenu()
     {
-        string output = Run(Planner.NewDataFolder(), NewProject, DrawCanvasBox, new[] { "scene",
+        // The greyed Undo first (nothing to undo): the box drawn next is still placed.
+        string output = Run(Planner.NewDataFolder(), NewProject, new[] { "click Undo", "frames 3" }, DrawCanvasBox, new[] { "scene",
             "click Undo", "frames 3", "scene", "click Redo", "frames 3", "scene" }, CtrlZ, CtrlY,
             Menu("edit", "Undo"), new[] { "frames 1", "scene", "click Redo", "frames 3", "scene" });
         const string box = "  \"Canvas_Box_Prefab\" active";

@@ -486,6 +486,12 @@ public class DrawObject : MonoBehaviour
 
             DrawWalker = false;
 
+            // A cancel asked for while nothing is drawn (a greyed button) is dropped, not kept for the next tool.
+            if(!Toolset.Drawing)
+            {
+                Toolset.CancelDraw = false;
+            }
+
             // The prefab preview is removed as soon as drawing stops by any route.
             if(!Toolset.Drawing && tempgo.Length > 0)
             {
