@@ -112,13 +112,17 @@ public class MaterialTests
     [Fact]
     public void UndoTakesBackTheLastEditTheFirstOneIncluded()
     {
-        string output = Run(Planner.NewDataFolder(), PutOnCanvas, OpenEditor, S(
+        int name = Number(Run(Planner.NewDataFolder(), PutOnCanvas, OpenEditor), "Material Editor:", "TextField style textfield");
+        // A rename (ended by Return and a click outside), a shader and a colour, each taken back in turn.
+        string output = Run(Planner.NewDataFolder(), PutOnCanvas, OpenEditor, S("field " + name + " Velvet", "key Return", "frames 3",
+            "mouse 300 600", "frames 2", "press", "release", "frames 3", "mouse 800 200", "frames 2",
             "click Diffuse", "frames 3", "click Specular", "frames 5"), RedThroughPicker(802, 381), S("scene",
-            "click Undo", "frames 5", "scene", "click Undo", "frames 5", "scene"));
+            "click Undo", "frames 5", "scene", "click Undo", "frames 5", "scene", "click Undo", "frames 5", "scene"));
         List<string> canvas = CanvasMaterials(output);
         Assert.Equal(new[] {
-            "material \"user_DefaultTexture\" shader \"Specular\" color (1,0.5,0.5,1)",
-            "material \"user_DefaultTexture\" shader \"Specular\" color (0.5,0.5,0.5,1)",
+            "material \"user_Velvet\" shader \"Specular\" color (1,0.5,0.5,1)",
+            "material \"user_Velvet\" shader \"Specular\" color (0.5,0.5,0.5,1)",
+            "material \"user_Velvet\" shader \"Diffuse\" color (0.5,0.5,0.5,1)",
             "material \"user_DefaultTexture\" shader \"Diffuse\" color (0.5,0.5,0.5,1)" }, canvas);
     }
 

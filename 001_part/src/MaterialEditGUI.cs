@@ -603,16 +603,15 @@ public class MaterialEditGUI : MonoBehaviour {
 			if (checkname != materialworkingname && checkname != string.Empty && checkname.IndexOfAny(@" \ / : * ? "" < > | ' ( ) { } + % $ £ ^ @ ~ | ! #".ToCharArray()) == -1)
 			{
 				materialworkingname = checkname;
-				AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].name = FileIO.userMTprefix+checkname;
 			}
 			// An undo entry is recorded only when no text field is being edited and outside
 			// Repaint. Typing therefore produces one entry per finished edit, not one per
 			// keystroke.
 			if (!editing && Event.current.type != EventType.Repaint)
 			{
-				if (AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].name != FileIO.userMTprefix+checkname)
+				if (AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].name != FileIO.userMTprefix+materialworkingname)
 				{
-					AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].name = FileIO.userMTprefix+checkname;
+					AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].name = FileIO.userMTprefix+materialworkingname;
 					undoit = true;
 				}
 			}
