@@ -93,10 +93,12 @@ public class ShellTests
     public void ColourPickerCancelPutsTheColourBack()
     {
         string output = Run(Planner.NewDataFolder(), NewProject, Menu("edit", "Preferences"), BackgroundSwatch, Press(540, 230),
-            new[] { "scene" }, Press(553, 488), new[] { "scene", "screen" });   // the picker's own Cancel
+            new[] { "scene" }, Press(553, 488), new[] { "scene", "screen" },   // the picker's own Cancel
+            BackgroundSwatch, Press(540, 230), new[] { "click Apply", "frames 2" }, BackgroundSwatch, Press(553, 488), new[] { "scene", "screen" });
         List<string> scenes = Scenes(output);
         Assert.NotEqual(DefaultBackground, MainCameraBackground(scenes[0]));
         Assert.Equal(DefaultBackground, MainCameraBackground(scenes[1]));
+        Assert.Equal(MainCameraBackground(scenes[0]), MainCameraBackground(scenes[2]));   // Cancel after an Apply keeps the applied colour
         Assert.Contains("Preferences:", output.Substring(output.LastIndexOf("ambient light")));   // the preferences stay open
     }
 

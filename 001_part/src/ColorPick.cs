@@ -201,6 +201,7 @@ public class ColorPick : MonoBehaviour
             if (GUIInit == true && isActive == false)
             {
                 windowID = AssignWindow ();
+                OrigColor = MainColor;
                 ColorPickerGO = new GameObject ("ColorPickGUI");
                 cpickerGUI = ColorPickerGO.AddComponent ("ColorPickerGUI") as ColorPickerGUI;
                 cpickerGUI.CP = this;
