@@ -48,7 +48,7 @@ public class ShellTests
     public void PreferencesApplyColoursLiveAndOkKeepsThemForTheNextStart()
     {
         string data = Planner.NewDataFolder();
-        string output = Run(data, NewProject, Menu("edit", "Preferences"), new[] { "screen" },
+        string output = Run(data, NewProject, Menu("edit", "Preferences"), new[] { "screen", "slide 47 5", "frames 2" },
             BackgroundSwatch, Press(540, 230), new[] { "scene", "click Apply", "frames 2" },
             AmbientSwatch, Press(480, 250), new[] { "click Apply", "frames 2" },
             Press(628, 295), Press(646, 348), Press(646, 377), new[] { "screen", "scene", "click OK", "frames 2" });
@@ -65,11 +65,12 @@ public class ShellTests
         Assert.Contains("TBOSS\t1", prefs);
         Assert.Contains("ShowStartMenu\t0", prefs);
 
-        string next = Planner.Run(data, "frames 3", "screen", "scene");
+        string next = Run(data, new[] { "frames 3", "screen", "scene", "click MyShow", "frames 10" }, Menu("edit", "Preferences"), new[] { "screen" });
         Assert.DoesNotContain("Start Application", next);      // no start guide: the project list comes up at once
         Assert.Contains("Create New", next);
         Assert.Equal(live, MainCameraBackground(Scenes(next)[0]));
         Assert.Equal(ambient, Ambient(Scenes(next)[0]));
+        Assert.Contains("Label \"Quality : Fantastic\"", next);   // the quality level chosen before
     }
 
     [Fact]

@@ -33,9 +33,14 @@ namespace UnityEngine
 
     public enum QualityLevel { Fastest = 0, Fast = 1, Simple = 2, Good = 3, Beautiful = 4, Fantastic = 5 }
 
+    // The player keeps the chosen level in its preferences file for the next start.
     public static partial class QualitySettings
     {
-        public static QualityLevel currentLevel { get; set; } = QualityLevel.Good;
+        public static QualityLevel currentLevel
+        {
+            get => (QualityLevel)PlayerPrefs.GetInt("QualityLevel", (int)QualityLevel.Good);
+            set => PlayerPrefs.SetInt("QualityLevel", (int)value);
+        }
     }
 
     public partial class AnimationClip : Object { }
