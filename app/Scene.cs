@@ -192,19 +192,16 @@ public static class Scene
         return t;
     }
 
-    // A flight of steps is the stepped block Raked_Seating builds, under its own name; it seats
-    // the seat mesh of the seating block only on treads deeper than a row.
+    // A flight of steps is the stepped block Raked_Seating builds, under its own name; with no seat
+    // mesh it carries no seats or aisles.
     static GameObject StepsPrefab()
     {
-        Raked_Seating seating = DrawingPrefabs[1].GetComponent<Raked_Seating>();
-        Material[] mats = { Shared("Steps_Treads", new Color(0.3f, 0.2f, 0.1f)), Shared("Steps_Block", new Color(0.25f, 0.15f, 0.1f)),
-            seating.PrefabMaterials[2], seating.PrefabMaterials[3], seating.PrefabMaterials[4] };
+        Material[] mats = { Shared("Steps_Treads", new Color(0.3f, 0.2f, 0.1f)), Shared("Steps_Block", new Color(0.25f, 0.15f, 0.1f)) };
         GameObject t = MeshPrefab("Steps", mats);
         Raked_Seating r = t.AddComponent<Raked_Seating>();
         r.PrefabName = "Steps";
         r.SettingsSkin = Skin("Settings_Skin");
         r.PrefabMaterials = mats;
-        r.Seat = seating.Seat;
         r.Steps = 5; r.SeatHeight = 0.97f; r.SeatWidth = 0.54f; r.SeatDepth = 0.67f; r.LegRoom = 0.33f;
         r.Leftsize = 0; r.Middlesize = 1; r.Rightsize = 0;
         return t;

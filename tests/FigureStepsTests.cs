@@ -43,8 +43,15 @@ public class FigureStepsTests
         Assert.Contains("Width : 3.523", box);
         Assert.Contains("Depth : 2.129", box);
 
-        string reopened = Planner.Run(data, "click Start Application", "frames 1", "click MyShow", "frames 5", "dblclick 350 310", "frames 3", "screen", "scene");
+        string reopened = Planner.Run(data, "click Start Application", "frames 1", "click MyShow", "frames 5", "dblclick 350 310", "frames 3", "screen", "scene",
+            "mouse 1000 350", "frames 2", "field 68 2", "frames 2", "key Return", "frames 3", "scene", "screen");
         Assert.DoesNotContain("not finding", reopened);
+        // Two steps: treads deeper than a row of seats, and still no seats and no seat or aisle values.
+        int deep = reopened.LastIndexOf("\n\"Prefabs\"");   // the last scene
+        Assert.Contains("mesh \"Steps_Mesh\" vertices 44 triangles [4,18]\n", Object(reopened.Substring(deep), "\"Steps_Prefab\""));
+        Assert.Contains("No of Steps: 2", Screens(reopened).Last());
+        Assert.DoesNotContain("Seat Width", Screens(reopened).Last());
+        reopened = reopened.Substring(0, deep);
         string steps = Object(reopened, "\"Steps_Prefab\"");
         Assert.Contains("Raked_Seating", steps);
         Assert.Contains("mesh \"Steps_Mesh\" vertices 104 triangles [10,42]", steps);   // five treads and the rest of the flight

@@ -538,9 +538,9 @@ public class Raked_Seating : MonoBehaviour
 		float incrdepth = depth/Steps;
 		float incrheight = height/Steps;
 
-		// Seats are placed only if one step is deeper than a seat plus its leg room and the block
-		// is wider than one seat. Otherwise only the steps are built.
-		if(incrdepth > SeatDepth+LegRoom && width > SeatWidth)
+		// Seats are placed only if there is a seat mesh (Steps have none), one step is deeper than a
+		// seat plus its leg room and the block is wider than one seat. Otherwise only the steps are built.
+		if(Seat != null && incrdepth > SeatDepth+LegRoom && width > SeatWidth)
 		{
 			seatvertices = Seat.vertices;
         	scale = new Vector3( SeatWidth, SeatHeight, SeatDepth );
@@ -1001,6 +1001,9 @@ public class Raked_Seating : MonoBehaviour
         	}
             GUILayout.EndHorizontal();
 
+            // Steps carry no seat mesh, so they have no seat or aisle values.
+            if(Seat != null)
+            {
             GUILayout.BeginHorizontal();
             GUILayout.Label("Seat Width: " + Mathf.Round(SeatWidth * 1000.0f) / 1000.0f, "LabelText");
             GUILayout.FlexibleSpace();
@@ -1091,6 +1094,7 @@ public class Raked_Seating : MonoBehaviour
         		GUILayout.Label(setright,GUI.skin.GetStyle("TextField"));
         	}
             GUILayout.EndHorizontal();
+            }
 
             GUILayout.BeginHorizontal();
             GUILayout.Label("Material To Stretch ", "LabelText");
