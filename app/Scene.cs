@@ -173,7 +173,8 @@ public static class Scene
         Raked_Seating r = t.AddComponent<Raked_Seating>();
         r.SettingsSkin = Skin("Settings_Skin");
         r.PrefabMaterials = mats;
-        r.Seat = Box("Seat_Mesh", new Vector3(1, 1, 1), new Vector3(0, 0.5f, 0), 3);
+        // The seat stands in the unit cube (0,0,0)-(1,1,1): Raked_Seating places it by its left, front corner.
+        r.Seat = Box("Seat_Mesh", new Vector3(1, 1, 1), new Vector3(0.5f, 0.5f, 0.5f), 3);
         // The values InitData gives a new block, so Awake builds a sound (empty) block too.
         r.Steps = 5; r.SeatHeight = 0.97f; r.SeatWidth = 0.54f; r.SeatDepth = 0.67f; r.LegRoom = 0.33f;
         r.Leftsize = 0; r.Middlesize = 1; r.Rightsize = 0;

@@ -133,6 +133,9 @@ public class DrawingTests
         // Steps (treads, block) then the three seat parts: 5 rows of 9 seats, a 1 m middle aisle.
         Assert.Contains("mesh \"Raked_Seating_Mesh\" vertices 1184 triangles [10,42,180,180,180]", made);
         Assert.Contains("No of Steps: 5", Screen(output, 1));
+        // Its seats stay inside the block: the drawn size is the block's Width and Depth.
+        Assert.Contains("Width: 6.03", Screen(output, 1));
+        Assert.Contains("W : 6.03m , H : 2.446m , D : 7.022m", Screen(output, 1));
         // 4 steps: 4 rows of 9.
         Assert.Contains("mesh \"Raked_Seating_Mesh\" vertices 948 triangles [8,34,144,144,144]", Scene(output, 2));
         // A 2 m middle aisle: 7 seats a row.
