@@ -159,6 +159,10 @@ public class ProjectTests
     {
         string data = Planner.NewDataFolder();
         List<string> s = Create("Box Show");
+        // a venue outline first: four corners, a double click, the height
+        s.AddRange(new[] { "click Venue Tools", "frames 2", "click Draw Venue Outline", "frames 2", "mouse 437 384", "press", "release", "frames 30",
+            "mouse 587 384", "press", "release", "frames 30", "mouse 574 322", "press", "release", "frames 30", "mouse 450 322", "press", "release",
+            "frames 30", "dblclick 450 322", "frames 5", "drag 450 250 10", "press", "release", "frames 5" });
         s.AddRange(new[] { "click Set Tools", "frames 2", "click Draw Canvas Box", "frames 2", "mouse 450 420", "frames 2", "press", "frames 2",
             "drag 580 380 10", "release", "frames 2", "drag 580 300 10", "press", "frames 2", "release", "frames 5" });
         s.AddRange(Menu("file", "Save Project"));
@@ -169,6 +173,7 @@ public class ProjectTests
         Assert.Contains("\"Canvas_Box_Prefab\" active tag Untagged layer 0 pos (0.17,0,-2.777)", before);
         Assert.Contains("mesh \"Canvas_Box_Mesh\" vertices 24 triangles [12]", before);
         Assert.Contains("material \"Canvas_Box_Cloth\" shader \"Diffuse\"", before);
+        Assert.Contains("mesh \"\" vertices 24 triangles [2]", before);   // the venue's one Ceiling
 
         string opened = Planner.Run(data, "click Start Application", "frames 1", "click Box Show", "frames 5", "scene");
         Assert.Equal(before, ProjectTree(opened));

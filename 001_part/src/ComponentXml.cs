@@ -162,13 +162,6 @@ public partial class ComponentXml : MonoBehaviour
             else
             {
                 XmlToFields(ReadableFields(xml, CT), comp);
-                if (isPrefab)
-                {
-                    // A prefab copy was set up from the prefab's own values when it was made; it
-                    // sets itself up again from the values just read.
-                    MethodInfo awake = CT.GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                    if (awake != null) awake.Invoke(comp, null);
-                }
             }
         }
         catch (Exception e)

@@ -161,10 +161,14 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
                     }
                 }
                 // Materials must exist before components are rebuilt, and the hierarchy must exist
-                // before GetObjectData looks up objects by their saved IDs.
+                // before GetObjectData looks up objects by their saved IDs. The project and the
+                // prefab copies (TraverseScene) stay inactive meanwhile, so each script's one Awake
+                // comes after its saved values are in and sets it up from them.
                 GetMaterialData();
+                gameObject.active = false;
                 GetSceneGraph();
                 GetObjectData();
+                gameObject.active = true;
                 FileIO.Loaded(true);
             } else {
                 FileIO.Loaded(false);
@@ -357,7 +361,9 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
                 }
             }
             if (canuse) {
+                existingPrefab.active = false;
                 GO = UnityEngine.Object.Instantiate((UnityEngine.Object)existingPrefab, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
+                existingPrefab.active = true;
             } else {
                 UnityEngine.Debug.Log("ProjectLoad not finding inbuilt prefab : " + Xelem["GOName"].InnerText);
                 GO = new UnityEngine.GameObject(Xelem["GOName"].InnerText);
