@@ -138,15 +138,29 @@ public class LightTests
 			for (int x = 0; x < 128; x++)
 				checker.SetPixel(x, y, new Color(1, 1, 1, (x / 16 + y / 16) % 2 == 0 ? 1 : 0));
 		File.WriteAllBytes(Path.Combine(images, "Checker.png"), checker.EncodeToPNG());
+		// A gobo loaded before the checker, named after it: a quarter of it clear.
+		Texture2D stripes = new Texture2D(8, 8, TextureFormat.ARGB32, false);
+		for (int y = 0; y < 8; y++)
+			for (int x = 0; x < 8; x++)
+				stripes.SetPixel(x, y, new Color(1, 1, 1, x < 2 ? 1 : 0));
+		File.WriteAllBytes(Path.Combine(images, "Stripes.png"), stripes.EncodeToPNG());
 		var script = Place("Profile Spot", "scene", "click #69", "frames 3", "click Load Image", "frames 3", "click FILEIO_folder_ps_img", "frames 2", "click /", "frames 2").ToList();
 		foreach (string dir in images.Split('/').Where(d => d.Length > 0))
 			script.AddRange(new[] { "click " + dir, "frames 2" });
-		script.AddRange(new[] { "click Checker.png", "frames 5", "click user_Checker_Gobo", "frames 2", "click OK", "frames 5", "screen", "scene" });
+		script.AddRange(new[] { "click Stripes.png", "frames 5", "click Load Image", "frames 3", "click Checker.png", "frames 5",
+			"click user_Checker_Gobo", "frames 2", "click OK", "frames 5", "screen", "scene" });
+		// a second spot takes the stripes, then the project is saved
+		script.AddRange(new[] { "click Add Profile Spot", "frames 2", "mouse 400 450", "frames 2", "dblclick 400 450", "frames 5", "click #69", "frames 3",
+			"click user_Stripes_Gobo", "frames 2", "click OK", "frames 5", "key LeftControl+S", "frames 5" });
 		string output = Planner.Run(data, script.ToArray());
 		Assert.EndsWith("cookie \"Protected_LensBlur\" alpha 0.969", FirstLight(output));
 		Assert.Contains("Label \"user_Checker_Gobo\"", LastSettings(output, "Profile Spot Settings"));
 		// Half the checker is clear, so about half the light passes.
 		Assert.EndsWith("cookie \"Protected_LensBlur\" alpha 0.485", Lights(output).Last());
+		// Reopened, each spot keeps its own gobo.
+		string[] reopened = Lights(Planner.Run(data, "click Start Application", "frames 1", "click MyShow", "frames 5", "scene"));
+		Assert.EndsWith("alpha 0.485", reopened[0]);
+		Assert.EndsWith("alpha 0.242", reopened[1]);
 	}
 
 	[Fact]

@@ -280,7 +280,9 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
         string slash = System.IO.Path.DirectorySeparatorChar.ToString();
         if (System.IO.Directory.Exists(basepath + slash + FileIO.projecttexturefolder)) {
             System.IO.DirectoryInfo dirS = new System.IO.DirectoryInfo(basepath + slash + FileIO.projecttexturefolder);
-            foreach (System.IO.FileInfo fi in dirS.GetFiles("*.png")) {
+            // Oldest first: FileIO adds each loaded gobo at the end of AssetManager.Gobos, and a
+            // Profile Spot keeps its gobo as an index into that list.
+            foreach (System.IO.FileInfo fi in System.Linq.Enumerable.OrderBy(dirS.GetFiles("*.png"), f => f.LastWriteTimeUtc)) {
                 TexturePaths.Add("file://" + basepath + slash + FileIO.projecttexturefolder + slash + fi.Name);
             }
         }
