@@ -120,18 +120,7 @@ public partial class ComponentXml : MonoBehaviour
                 return pxml;
             }
             if (!(c is MonoBehaviour)) return string.Empty;
-            string fxml = FieldsToXml(c);
-            try
-            {
-                // A field value that is no valid XML would spoil the whole project file.
-                new XmlDocument().LoadXml(fxml);
-            }
-            catch (XmlException)
-            {
-                Debug.Log("ComponentXml: the values of " + T.FullName + " on " + c.gameObject.name + " can't be written");
-                return string.Empty;
-            }
-            return fxml;
+            return FieldsToXml(c);
         }
 
         if (xml == null || tag == null || BuildGO == null) return string.Empty;
@@ -142,32 +131,19 @@ public partial class ComponentXml : MonoBehaviour
             return tag;
         }
         Type CT = ComponentType(tag);
-        if (CT == null || !typeof(Component).IsAssignableFrom(CT) || CT.IsAbstract)
-        {
-            Debug.Log("ComponentXml: no component type " + tag);
-            return string.Empty;
-        }
         string[] props = ComponentProperties(CT);
         if (props != null && props.Length == 0) return string.Empty;
         Component comp = BuildGO.GetComponent(CT);
         if (comp == null) comp = BuildGO.AddComponent(CT);
         if (comp == null) return string.Empty;
-        try
+        if (props != null)
         {
-            if (props != null)
-            {
-                XmlToProperties(xml, comp, props, null);
-                if (comp is Animation) XSetAnimationClips(xml, comp);
-            }
-            else
-            {
-                XmlToFields(ReadableFields(xml, CT), comp);
-            }
+            XmlToProperties(xml, comp, props, null);
+            if (comp is Animation) XSetAnimationClips(xml, comp);
         }
-        catch (Exception e)
+        else
         {
-            Exception inner = (e is TargetInvocationException && e.InnerException != null) ? e.InnerException : e;
-            Debug.Log("ComponentXml: the values of " + tag + " on " + BuildGO.name + " were not all restored: " + inner.Message);
+            XmlToFields(ReadableFields(xml, CT), comp);
         }
         return tag;
     }
