@@ -177,14 +177,7 @@ public static class FileIO
 		{
 			lines.Add(p.projectfolder);
 		}
-		try
-		{
-			File.WriteAllLines(ProjectListFile, lines.ToArray());
-		}
-		catch (Exception e)
-		{
-			Debug.Log("The project list could not be written: " + e.Message);
-		}
+		File.WriteAllLines(ProjectListFile, lines.ToArray());
 	}
 
 	static string ReadProjectName(string folder)
@@ -211,7 +204,6 @@ public static class FileIO
 	/// </summary>
 	public static void ProjectRegister()
 	{
-		PreInit();
 		if (string.IsNullOrEmpty(CurProjectFolder)) return;
 		string folder = Path.GetFullPath(CurProjectFolder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 
@@ -244,14 +236,7 @@ public static class FileIO
 		string shipped = Path.Combine(AppContext.BaseDirectory, "Library");
 		if (!Directory.Exists(shipped)) return;
 		if (Directory.Exists(lib) && ReadLibraryVersion(lib) >= ReadLibraryVersion(shipped)) return;
-		try
-		{
-			CopyFolder(shipped, lib);
-		}
-		catch (Exception e)
-		{
-			Debug.Log("The library could not be installed: " + e.Message);
-		}
+		CopyFolder(shipped, lib);
 	}
 
 	static void CopyFolder(string from, string to)
@@ -345,7 +330,6 @@ public static class FileIO
 
 	static void OpenGUI(int mode, string title, string ext)
 	{
-		PreInit();
 		CloseGUI();
 		GUIno = mode;
 		FBTitle = title;
@@ -380,7 +364,6 @@ public static class FileIO
 
 	public static void ProjectsMenu()
 	{
-		PreInit();
 		ReadProjectList();
 		RequestType = REQ_PROJECT;
 		OpenGUI(1, "Open Project", string.Empty);
@@ -397,7 +380,6 @@ public static class FileIO
 
 	public static void LoadFromLibrary(LoadCallback callback)
 	{
-		PreInit();
 		Callback = callback;
 		RequestType = REQ_LIBRARY;
 		if (currentlibpath != string.Empty && (LibDI == null || !LibDI.Exists || !LibDI.FullName.StartsWith(currentlibpath)))
@@ -445,7 +427,6 @@ public static class FileIO
 	/// </summary>
 	public static void LoadHandle()
 	{
-		PreInit();
 		string p = path;
 		path = string.Empty;
 		if (string.IsNullOrEmpty(p) || !File.Exists(p))
@@ -699,7 +680,6 @@ public static class FileIO
 	/// </summary>
 	public static void SaveHandle()
 	{
-		PreInit();
 		string p = path;
 		path = string.Empty;
 		if (string.IsNullOrEmpty(p))
@@ -733,7 +713,6 @@ public static class FileIO
 	/// </summary>
 	public static void ProjectSave()
 	{
-		PreInit();
 		if (!isProject || string.IsNullOrEmpty(CurProjectFolder))
 		{
 			Debug.Log("No project is open to save");
@@ -804,17 +783,10 @@ public static class FileIO
 	/// </summary>
 	public static void ProjectCreate(string name, string folder)
 	{
-		try
-		{
-			Directory.CreateDirectory(folder);
-			Directory.CreateDirectory(Path.Combine(folder, projectmeshfolder));
-			Directory.CreateDirectory(Path.Combine(folder, projecttexturefolder));
-			WriteProjectSkeleton(Path.Combine(folder, projectdatafile), name);
-		}
-		catch (Exception e)
-		{
-			Debug.Log("The project could not be created in " + folder + ": " + e.Message);
-		}
+		Directory.CreateDirectory(folder);
+		Directory.CreateDirectory(Path.Combine(folder, projectmeshfolder));
+		Directory.CreateDirectory(Path.Combine(folder, projecttexturefolder));
+		WriteProjectSkeleton(Path.Combine(folder, projectdatafile), name);
 	}
 
 	static void WriteProjectSkeleton(string file, string name)
@@ -856,14 +828,7 @@ public static class FileIO
 			string from = Path.Combine(CurProjectFolder, sub);
 			if (Directory.Exists(from))
 			{
-				try
-				{
-					CopyFolder(from, Path.Combine(folder, sub));
-				}
-				catch (Exception e)
-				{
-					Debug.Log("Project data could not be copied: " + e.Message);
-				}
+				CopyFolder(from, Path.Combine(folder, sub));
 			}
 		}
 	}
@@ -1214,14 +1179,7 @@ public static class FileIO
 			// file:///C:/x gives /C:/x
 			if (s.Length > 2 && s[0] == '/' && s[2] == ':') s = s.Substring(1);
 		}
-		try
-		{
-			s = Uri.UnescapeDataString(s);
-		}
-		catch (Exception)
-		{
-		}
-		return s;
+		return Uri.UnescapeDataString(s);
 	}
 
 	// Asset names are file names in the project, so characters no file name may hold become "_".
