@@ -161,10 +161,14 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
                     }
                 }
                 // Materials must exist before components are rebuilt, and the hierarchy must exist
-                // before GetObjectData looks up objects by their saved IDs.
+                // before GetObjectData looks up objects by their saved IDs. The project and the
+                // prefab copies (TraverseScene) stay inactive meanwhile, so each script's one Awake
+                // comes after its saved values are in and sets it up from them.
                 GetMaterialData();
+                gameObject.active = false;
                 GetSceneGraph();
                 GetObjectData();
+                gameObject.active = true;
                 FileIO.Loaded(true);
             } else {
                 FileIO.Loaded(false);
@@ -276,7 +280,9 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
         string slash = System.IO.Path.DirectorySeparatorChar.ToString();
         if (System.IO.Directory.Exists(basepath + slash + FileIO.projecttexturefolder)) {
             System.IO.DirectoryInfo dirS = new System.IO.DirectoryInfo(basepath + slash + FileIO.projecttexturefolder);
-            foreach (System.IO.FileInfo fi in dirS.GetFiles("*.png")) {
+            // Oldest first: FileIO adds each loaded gobo at the end of AssetManager.Gobos, and a
+            // Profile Spot keeps its gobo as an index into that list.
+            foreach (System.IO.FileInfo fi in System.Linq.Enumerable.OrderBy(dirS.GetFiles("*.png"), f => f.LastWriteTimeUtc)) {
                 TexturePaths.Add("file://" + basepath + slash + FileIO.projecttexturefolder + slash + fi.Name);
             }
         }
@@ -357,7 +363,9 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
                 }
             }
             if (canuse) {
+                existingPrefab.active = false;
                 GO = UnityEngine.Object.Instantiate((UnityEngine.Object)existingPrefab, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
+                existingPrefab.active = true;
             } else {
                 UnityEngine.Debug.Log("ProjectLoad not finding inbuilt prefab : " + Xelem["GOName"].InnerText);
                 GO = new UnityEngine.GameObject(Xelem["GOName"].InnerText);
