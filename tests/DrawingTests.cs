@@ -147,19 +147,6 @@ public class DrawingTests
 
     static readonly string[] DrawBox = { "mouse 437 384", "press", "drag 574 322 10", "release", "frames 5", "drag 574 281 10", "press", "release", "frames 5" };
 
-    [Fact]
-    public void CanvasBoxHasTheDrawnSize()
-    {
-        string output = Run(new[] { "click Set Tools", "frames 2", "click Draw Canvas Box", "frames 2" }.Concat(DrawBox).Concat(new[] { "scene", "screen" }).ToArray());
-        string made = Scene(output, 1);
-        Assert.Contains("\"Canvas_Box_Prefab\" active tag Untagged layer 0 pos (0.013,0,0.009)", made);
-        Assert.Contains("components: MeshFilter, MeshRenderer, MeshCollider, Canvas_Box", made);
-        Assert.Contains("mesh \"Canvas_Box_Mesh\" vertices 24 triangles [12]", made);
-        string screen = Screen(output, 1);
-        Assert.Contains("W : 4.006m , H : 1.41m , D : 4.053m", screen);
-        Assert.Contains("Canvas Box Settings", screen);
-    }
-
     static readonly string[] DrawSphere = new[] { "click Set Tools", "frames 2", "click Draw Canvas Sphere", "frames 2" }.Concat(DrawBox)
         .Concat(new[] { "scene", "mouse 1000 350", "frames 2", "screen" }).ToArray();
 

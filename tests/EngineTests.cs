@@ -15,6 +15,8 @@ public class EngineTests
         Assert.Equal(100f, LABColor.Distance(white, black), 1);
         LABColor red = LABColor.FromColor(new Color(1, 0, 0));
         Assert.True(red.a > 60f && red.l > 45f && red.l < 60f, red.ToString());
+        Color c = new Color(0.2f, 0.6f, 0.9f), back = LABColor.FromColor(c).ToColor();   // to LAB and back as itself
+        Assert.True(System.Math.Abs(back.r - c.r) < 0.002f && System.Math.Abs(back.g - c.g) < 0.002f && System.Math.Abs(back.b - c.b) < 0.002f, c + " came back as " + back);
     }
 
     static float Area(Vector3 a, Vector3 b, Vector3 c)

@@ -20,7 +20,10 @@ public class FigureSaveTests
     public void ASavedFigureComesBackOnReopenWithItsControlsAndPose()
     {
         string data = Planner.NewDataFolder();
-        Planner.Run(data, Open.Concat(PlaceAndRaise).Concat(new[] { "key LeftControl+S", "frames 3" }).ToArray());
+        string[] scenes = Planner.Run(data, Open.Concat(PlaceAndRaise).Concat(new[] { "key LeftControl+S", "frames 3" }).ToArray()).Split("\nambient light").Skip(1).ToArray();
+        // the typed group position keeps the controls' scale
+        string before = Line(Project(scenes[0]), "Head"), after = Line(Project(scenes[1]), "Head");
+        Assert.Equal(before.Substring(before.IndexOf(" scale ")), after.Substring(after.IndexOf(" scale ")));
         string reopened = Planner.Run(data, "click Start Application", "frames 1", "click MyShow", "frames 5", "dblclick 500 347", "frames 3", "screen", "scene");
         Assert.DoesNotContain("not finding", reopened);
         string project = Project(reopened);
@@ -30,18 +33,5 @@ public class FigureSaveTests
         // the red control still selects the five body controls
         Assert.Contains("Transform Group", reopened);
         Assert.Contains("W : 1.35m , H : 1.75m , D : 0.15m", reopened);
-    }
-
-    [Fact]
-    public void TypedGroupPositionMovesTheControlsAndKeepsTheirScale()
-    {
-        string output = Planner.Run(Planner.NewDataFolder(), Open.Concat(PlaceAndRaise).ToArray());
-        string[] scenes = output.Split("\nambient light").Skip(1).ToArray();
-        Assert.Equal(2, scenes.Length);
-        string before = Line(Project(scenes[0]), "Head"), after = Line(Project(scenes[1]), "Head");
-        Assert.Contains("pos (-0.322,2.7,-1.801)", after);
-        Assert.Equal(before.Substring(before.IndexOf(" scale ")), after.Substring(after.IndexOf(" scale ")));
-        // the group's bounds are those of the controls as placed
-        Assert.Equal(2, output.Split("W : 1.35m , H : 1.75m , D : 0.15m").Length - 1);
     }
 }

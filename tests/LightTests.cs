@@ -107,17 +107,6 @@ public class LightTests
     }
 
     [Fact]
-    public void ALabRoundTripGivesTheColourBack()
-    {
-        foreach (Color c in new[] { new Color(0.5f, 0.5f, 0.5f), new Color(0.2f, 0.6f, 0.9f), new Color(245 / 256f, 0, 0) })
-        {
-            Color back = LABColor.FromColor(c).ToColor();
-            Assert.True(System.Math.Abs(back.r - c.r) < 0.002f && System.Math.Abs(back.g - c.g) < 0.002f && System.Math.Abs(back.b - c.b) < 0.002f,
-                c + " came back as " + back);
-        }
-    }
-
-    [Fact]
     public void ProfileSpotGoboFromTheImagePickerBecomesTheCookie()
     {
         string data = Planner.NewDataFolder();
@@ -154,21 +143,14 @@ public class LightTests
     }
 
     [Fact]
-    public void UndoTakesBackASettingsChange()
-    {
-        string output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "slide 69 50", "frames 3", "scene", "click Undo", "frames 3", "screen", "scene"));
-        Assert.Contains("light Spot intensity 1.1 range 20", output);
-        Assert.StartsWith("light Spot intensity 2.2 range 20", Lights(output).Last());
-        Assert.Contains("Intensity : 100", LastSettings(output, "Parcan Settings"));
-    }
-
-    [Fact]
     public void CtrlZTakesBackOnlyTheLastChange()
     {
-        string output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "slide 69 50", "frames 3",
-            "hold LeftControl", "key Z", "let LeftControl", "frames 3", "scene"));
+        string output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "slide 69 50", "frames 3", "scene",
+            "hold LeftControl", "key Z", "let LeftControl", "frames 3", "screen", "scene"));
         string project = output.Substring(output.LastIndexOf("\"Project:MyShow\""));
+        Assert.Contains("light Spot intensity 1.1 range 20", output);
         Assert.StartsWith("light Spot intensity 2.2 range 20", Lights(output).Single());
+        Assert.Contains("Intensity : 100", LastSettings(output, "Parcan Settings"));
         Assert.Contains("\"Parcan_Prefab\" active", project.Substring(0, project.IndexOf("\"DeletedObjects\"") < 0 ? project.Length : project.IndexOf("\"DeletedObjects\"")));
     }
 

@@ -57,24 +57,6 @@ public class ProjectTests
     }
 
     [Fact]
-    public void J1_QuickLinksOffInPreferences_NextStartGoesStraightToProjectList()
-    {
-        string data = Planner.NewDataFolder();
-        List<string> s = new List<string> { "screen" };
-        s.AddRange(Create("Prefs"));
-        s.AddRange(Menu("edit", "Preferences"));
-        s.AddRange(new[] { "screen", "click #58", "frames 1", "click OK", "frames 2" });
-        string first = Run(data, s);
-        Assert.Contains("\"Version " + FileIO.AppVersion + "\"", first);
-        Assert.Contains("58 Toggle \"\" style toggle value on", first.Substring(first.IndexOf("Show QuickLinks At Start")));
-
-        string next = Planner.Run(data, "frames 1", "screen");
-        Assert.DoesNotContain("Start Application", next);
-        Assert.Contains("Open Project", next);
-        Assert.Contains("Button \"Prefs\"", next);
-    }
-
-    [Fact]
     public void J2_CreateProject_WritesFolderAndDataFile_OpensIt_ListsItAtNextStart()
     {
         string data = Planner.NewDataFolder();

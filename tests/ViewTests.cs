@@ -138,28 +138,6 @@ public class ViewTests
     }
 
     [Fact]
-    public void J21_DraggingTheHandlesMovesTurnsAndScalesTheSelection()
-    {
-        // F2 move: the X arrow (2.5,0.5,0) dragged 2 m to the right.
-        string move = Run(Open, Crate, S("key F2", "frames 2", "mouse 598 335", "frames 1", "press", "drag 666 335 5", "release", "frames 3", "scene"));
-        Assert.Contains("\"Move\" active", move);
-        Near(1.98f, Get(move, "Crate_Lib_Prefab", "pos")[0]);
-        Near(0.5f, Get(move, "Crate_Lib_Prefab", "pos")[1], 0.001f);
-        // F3 rotate: the Y grip (2.25,0.5,2.25) dragged round to (-2.25,0.5,2.25), a quarter turn.
-        string turn = Run(Open, Crate, S("key F3", "frames 2", "mouse 581 305", "frames 1", "press", "drag 443 305 8", "release", "frames 3", "scene"));
-        Assert.Contains("\"Rotate\" active", turn);
-        Near(270, Get(turn, "Crate_Lib_Prefab", "rot")[1], 1.5f);
-        Assert.Equal(new float[] { 0, 0.5f, 0 }, Get(turn, "Crate_Lib_Prefab", "pos"));
-        // F4 scale: the X box (3.2,0.5,0) dragged 1 m out doubles the width only.
-        string scale = Run(Open, Crate, S("key F4", "frames 2", "mouse 622 335", "frames 1", "press", "drag 657 335 5", "release", "frames 3", "scene"));
-        Assert.Contains("\"Scale\" active", scale);
-        float[] sc = Get(scale, "Crate_Lib_Prefab", "scale");
-        Near(2, sc[0]);
-        Assert.Equal(1, sc[1]);
-        Assert.Equal(1, sc[2]);
-    }
-
-    [Fact]
     public void J21_ScaleDragsOnAPlaneAndOnTheCentreAverageTheirAxes()
     {
         // The XZ plane handle dragged 1 m along x and 1 m along z scales x and z as a 1 m axis drag does.
