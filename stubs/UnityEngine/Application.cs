@@ -147,7 +147,6 @@ namespace UnityEngine
 
         internal bool isDone => true;
         public string error { get; private set; }
-        public byte[] bytes => m_Bytes ?? new byte[0];
 
         public string text
         {

@@ -5,8 +5,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
     public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
     public partial class RectOffset
@@ -63,16 +61,12 @@ namespace UnityEngine
         internal Texture image;
         public string tooltip { get; set; } = "";
 
-        public GUIContent() { }
         public GUIContent(string text) { this.text = text ?? ""; }
         public GUIContent(Texture image) { this.image = image; }
         public GUIContent(string text, Texture image) { this.text = text ?? ""; this.image = image; }
         public GUIContent(string text, string tooltip) { this.text = text ?? ""; this.tooltip = tooltip ?? ""; }
         public GUIContent(Texture image, string tooltip) { this.image = image; this.tooltip = tooltip ?? ""; }
         public GUIContent(string text, Texture image, string tooltip) { this.text = text ?? ""; this.image = image; this.tooltip = tooltip ?? ""; }
-
-        internal static GUIContent Temp(string t) => new GUIContent(t);
-        internal static GUIContent Temp(Texture i) => new GUIContent(i);
     }
 
     // A skin is a bag of named styles made on demand: GetStyle never returns null.
@@ -100,7 +94,6 @@ namespace UnityEngine
         internal GUIStyle button => GetStyle("button");
         internal GUIStyle label => GetStyle("label");
         internal GUIStyle textField => GetStyle("textfield");
-        internal GUIStyle window => GetStyle("window");
         internal GUIStyle toggle => GetStyle("toggle");
         internal GUIStyle horizontalSlider => GetStyle("horizontalslider");
         internal GUIStyle horizontalSliderThumb => GetStyle("horizontalsliderthumb");

@@ -34,8 +34,6 @@ namespace UnityEngine
         internal ContactPoint[] m_Contacts;
         public ContactPoint[] contacts => m_Contacts;
         public Transform transform => m_Collider == null ? null : m_Collider.attachedRigidbody != null ? m_Collider.attachedRigidbody.transform : m_Collider.transform;
-        internal GameObject gameObject => transform != null ? transform.gameObject : null;
-        internal Collider collider => m_Collider;
     }
 
     public static partial class Physics

@@ -6,7 +6,7 @@ namespace UnityEngine
     public partial class Renderer : Component
     {
         Material[] m_Materials = new Material[0];
-        // Copies this renderer made through material/materials; they are not copied again.
+        // Copies this renderer made through materials; they are not copied again.
         List<Material> m_Instances = new List<Material>();
 
         public bool enabled { get; set; } = true;
@@ -22,12 +22,6 @@ namespace UnityEngine
         {
             get => (Material[])m_Materials.Clone();
             set => m_Materials = value == null ? new Material[0] : (Material[])value.Clone();
-        }
-
-        public Material material
-        {
-            get => m_Materials.Length > 0 ? Own(0) : null;
-            set => sharedMaterial = value;
         }
 
         public Material[] materials
