@@ -7,7 +7,7 @@ using Xunit;
 // hand-written files in tests/data, put where the import dialog opens (<data>/Projects/models).
 public class ImportTests
 {
-    static string DataDir([CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "data");
+    internal static string DataDir([CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "data");
 
     // A data folder holding the test models, and the script that creates and opens "MyShow" there
     // (the create dialog lists the models folder, so the name field is control 44).

@@ -35,24 +35,14 @@ public class ProjectTests
 
     static string Projects(string data) { return Path.Combine(data, "Projects"); }
 
-    const string Quad = "<?xml version=\"1.0\" encoding=\"utf-8\"?><COLLADA xmlns=\"http://www.collada.org/2005/11/COLLADASchema\" version=\"1.4.1\">"
-        + "<asset><unit name=\"meter\" meter=\"1\"/><up_axis>Y_UP</up_axis></asset>"
-        + "<library_effects><effect id=\"red-fx\"><profile_COMMON><technique sid=\"common\"><phong><diffuse><color>0.8 0.1 0.1 1</color></diffuse></phong></technique></profile_COMMON></effect></library_effects>"
-        + "<library_materials><material id=\"red\" name=\"red\"><instance_effect url=\"#red-fx\"/></material></library_materials>"
-        + "<library_geometries><geometry id=\"quad\" name=\"quad\"><mesh><source id=\"p\"><float_array id=\"pa\" count=\"12\">0 0 0 1 0 0 1 1 0 0 1 0</float_array>"
-        + "<technique_common><accessor source=\"#pa\" count=\"4\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/><param name=\"Z\" type=\"float\"/></accessor></technique_common></source>"
-        + "<vertices id=\"v\"><input semantic=\"POSITION\" source=\"#p\"/></vertices><triangles material=\"red\" count=\"2\"><input semantic=\"VERTEX\" source=\"#v\" offset=\"0\"/><p>0 1 2 0 2 3</p></triangles></mesh></geometry></library_geometries>"
-        + "<library_visual_scenes><visual_scene id=\"s\"><node id=\"panel\" name=\"panel\"><instance_geometry url=\"#quad\"><bind_material><technique_common><instance_material symbol=\"red\" target=\"#red\"/></technique_common></bind_material></instance_geometry></node></visual_scene></library_visual_scenes>"
-        + "<scene><instance_visual_scene url=\"#s\"/></scene></COLLADA>";
-
     // A project "Dae Show" holding an imported model (its mesh written into the project).
     static List<string> CreateWithImport(string data)
     {
         Directory.CreateDirectory(Projects(data));
-        File.WriteAllText(Path.Combine(Projects(data), "quad.dae"), Quad);
+        File.Copy(Path.Combine(ImportTests.DataDir(), "rail.dae"), Path.Combine(Projects(data), "rail.dae"));
         List<string> s = Create("Dae Show");
         s.AddRange(Menu("file", "Import 3d Model"));
-        s.AddRange(new[] { "click quad.dae", "frames 10" });
+        s.AddRange(new[] { "click rail.dae", "frames 10" });
         return s;
     }
 
