@@ -13,7 +13,10 @@ public static class Planner
         return d;
     }
 
-    public static string Run(string data, params string[] script)
+    public static string Run(string data, params string[] script) => RunIn(null, data, script);
+
+    // Runs under the given locale (e.g. "de_DE.UTF-8", which writes 0,25 for 0.25); null keeps this machine's.
+    public static string RunIn(string locale, string data, params string[] script)
     {
         string file = Path.Combine(data, "script-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllLines(file, script);
@@ -22,6 +25,7 @@ public static class Planner
         psi.ArgumentList.Add("--data");
         psi.ArgumentList.Add(data);
         psi.ArgumentList.Add(file);
+        if (locale != null) psi.Environment["LC_ALL"] = psi.Environment["LANG"] = locale;
         using (var p = Process.Start(psi))
         {
             var err = p.StandardError.ReadToEndAsync();
