@@ -8,6 +8,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Text;
 using System.IO;
+using System.Globalization;
 
 public partial class ComponentXml : MonoBehaviour
 {
@@ -238,8 +239,8 @@ public partial class ComponentXml : MonoBehaviour
                 "mainTexture","mainTextureOffset","mainTextureScale","*otherdata"};
         string xml = PropertiesToXml(M, s, null);
         
-        // Colours are written as "r:g:b:a" and vectors as "x:y", for example "1:0.5:0:1". The
-        // float text uses the current culture, so it must be read back under that same culture.
+        // Colours are written as "r:g:b:a" and vectors as "x:y", for example "1:0.5:0:1", with
+        // a point for the decimal mark whatever the current culture.
         string t = "<ExtraProperties>";
         if (M.HasProperty("_MainTex"))
         {
@@ -258,7 +259,7 @@ public partial class ComponentXml : MonoBehaviour
             if (M.HasProperty(p))
             {
                 Color t1 = M.GetColor(p);
-                t += "<" + p + ">" + t1.r + ":" + t1.g + ":" + t1.b + ":" + t1.a+"</"+p+">";
+                t += "<" + p + ">" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2}:{3}", t1.r, t1.g, t1.b, t1.a) + "</"+p+">";
             }
         }
 
@@ -267,7 +268,7 @@ public partial class ComponentXml : MonoBehaviour
         {
             if (M.HasProperty(p))
             {
-                t += "<" + p + ">" + M.GetFloat(p) + "</" + p + ">";
+                t += "<" + p + ">" + M.GetFloat(p).ToString(CultureInfo.InvariantCulture) + "</" + p + ">";
             }
         }
         string[] si = new string[] { "_BumpMap", "_Cube", "_Illum"};
@@ -288,8 +289,8 @@ public partial class ComponentXml : MonoBehaviour
                         int wrapmode = (int)test1.wrapMode;
                         t += "<WrapMode>" + wrapmode.ToString() + "</WrapMode>";
                     }
-                    t += "<Offset>" + M.GetTextureOffset(p).x +":" + M.GetTextureOffset(p).y + "</Offset>";
-                    t += "<Scale>" + M.GetTextureScale(p).x +":"+ M.GetTextureScale(p).y + "</Scale>";
+                    t += "<Offset>" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}", M.GetTextureOffset(p).x, M.GetTextureOffset(p).y) + "</Offset>";
+                    t += "<Scale>" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}", M.GetTextureScale(p).x, M.GetTextureScale(p).y) + "</Scale>";
                     t += "</"+p+">";
                 }
             }
@@ -337,9 +338,10 @@ public partial class ComponentXml : MonoBehaviour
                 {
                     if (ex[p] != null)
                     {
-                        string[] rgba = ex[p].InnerText.Split(":".ToCharArray());
-                        mat.SetColor(p, new Color(float.Parse(rgba[0]),
-                                    float.Parse(rgba[1]),float.Parse(rgba[2]),float.Parse(rgba[3])));
+                        // A comma is the decimal mark of files saved under a comma-decimal culture.
+                        string[] rgba = ex[p].InnerText.Replace(',', '.').Split(":".ToCharArray());
+                        mat.SetColor(p, new Color(float.Parse(rgba[0], CultureInfo.InvariantCulture),
+                                    float.Parse(rgba[1], CultureInfo.InvariantCulture),float.Parse(rgba[2], CultureInfo.InvariantCulture),float.Parse(rgba[3], CultureInfo.InvariantCulture)));
                     }
                 }
 
@@ -348,7 +350,7 @@ public partial class ComponentXml : MonoBehaviour
                 {
                     if (ex[p] != null)
                     {
-                        mat.SetFloat(p, float.Parse(ex[p].InnerText));
+                        mat.SetFloat(p, float.Parse(ex[p].InnerText.Replace(',', '.'), CultureInfo.InvariantCulture));
                     }
                 }
 
@@ -379,13 +381,13 @@ public partial class ComponentXml : MonoBehaviour
                                 
                                 // Offset and Scale are required once a texture matches; a missing
                                 // element throws here.
-                                string[] rgba = ex[p]["Offset"].InnerText.Split(":".ToCharArray());
-                                mat.SetTextureOffset(p, new Vector2(float.Parse(rgba[0]),
-                                    float.Parse(rgba[1])));
+                                string[] rgba = ex[p]["Offset"].InnerText.Replace(',', '.').Split(":".ToCharArray());
+                                mat.SetTextureOffset(p, new Vector2(float.Parse(rgba[0], CultureInfo.InvariantCulture),
+                                    float.Parse(rgba[1], CultureInfo.InvariantCulture)));
 
-                                rgba = ex[p]["Scale"].InnerText.Split(":".ToCharArray());
-                                mat.SetTextureScale(p, new Vector2(float.Parse(rgba[0]),
-                                        float.Parse(rgba[1])));
+                                rgba = ex[p]["Scale"].InnerText.Replace(',', '.').Split(":".ToCharArray());
+                                mat.SetTextureScale(p, new Vector2(float.Parse(rgba[0], CultureInfo.InvariantCulture),
+                                        float.Parse(rgba[1], CultureInfo.InvariantCulture)));
                             }
                         }
                     }
@@ -458,16 +460,13 @@ public partial class ComponentXml : MonoBehaviour
                 {
                     if (FieldType.Contains("["))
                     {
-                        // This indexes availableItems[0] without a length check, so an asset type
-                        // with no loaded instances throws here.
                         UnityEngine.Object[] availableItems =
                             Resources.FindObjectsOfTypeAll(FI.FieldType.GetElementType());
                         if (availableItems != null)
                         {
-                            // The array is sized by the number of XML children but filled only
-                            // with names that are found. Unmatched slots stay null at the end of
-                            // the array.
-                            Array assignationArray = Array.CreateInstance(availableItems[0].GetType(),myElement.ChildNodes.Count );
+                            // The array is sized by the number of XML children; a name that is not
+                            // found leaves its own slot null.
+                            Array assignationArray = Array.CreateInstance(FI.FieldType.GetElementType(),myElement.ChildNodes.Count );
                             
                             XmlNodeList xmlNL = myElement.ChildNodes;
 
@@ -478,9 +477,9 @@ public partial class ComponentXml : MonoBehaviour
                             {
                                 for (i = 0; i < availableItems.Length; i++)
                                 {
-                                    if (xmlNL[indexer].InnerText != string.Empty && UnescapeXML(xmlNL[indexer].InnerText) == availableItems[i].name)
+                                    if (xmlNL[indexer].InnerText != string.Empty && xmlNL[indexer].InnerText == availableItems[i].name)
                                     {
-                                        assignationArray.SetValue(availableItems[i], count);
+                                        assignationArray.SetValue(availableItems[i], indexer);
                                         count++;
                                         break;
                                     }
@@ -505,7 +504,7 @@ public partial class ComponentXml : MonoBehaviour
                         UnityEngine.Object[] items = Resources.FindObjectsOfTypeAll(FI.FieldType);
                         foreach (UnityEngine.Object item in items)
                         {//unity3d edge default shader contains an empty one
-                            if (assetname != string.Empty && item.name == UnescapeXML(assetname))
+                            if (assetname != string.Empty && item.name == assetname)
                             {
                                 FI.SetValue(TargObj, item);
                             }
@@ -516,7 +515,7 @@ public partial class ComponentXml : MonoBehaviour
                 {
                     XmlNodeList xmlNL = myElement.ChildNodes;
 
-                    if (xmlNL != null)
+                    if (xmlNL.Count > 0)
                     {
                         // The element type comes from the first child's tag, a CLR full name such
                         // as System.Int32, and Type.GetType resolves it against core types.
@@ -526,7 +525,7 @@ public partial class ComponentXml : MonoBehaviour
                         foreach (XmlNode XMLN in xmlNL)
                         {
                             object convTo = Convert.ChangeType(
-                                                        UnescapeXML(XMLN.InnerText),
+                                                        XMLN.InnerText,
                                                         Type.GetType(XMLN.Name));
                             assignationArray.SetValue( convTo , indexer);
                             indexer++;
@@ -546,7 +545,7 @@ public partial class ComponentXml : MonoBehaviour
                 {
                     // The value type is taken from the inner tag name, so it must be a type
                     // Type.GetType can resolve without an assembly name.
-                    object convTo2 = Convert.ChangeType(UnescapeXML(myElement.InnerText), 
+                    object convTo2 = Convert.ChangeType(myElement.InnerText, 
                                               Type.GetType(myElement.FirstChild.Name));
                     FI.SetValue(TargObj, convTo2 );
                 }
@@ -715,7 +714,7 @@ public partial class ComponentXml : MonoBehaviour
                             Resources.FindObjectsOfTypeAll(PI.PropertyType.GetElementType());
                         if (availableItems != null)
                         {
-                            Array assignationArray = Array.CreateInstance(availableItems[0].GetType(),myElement.ChildNodes.Count );
+                            Array assignationArray = Array.CreateInstance(PI.PropertyType.GetElementType(),myElement.ChildNodes.Count );
                             
                             XmlNodeList xmlNL = myElement.ChildNodes;
 
@@ -725,13 +724,13 @@ public partial class ComponentXml : MonoBehaviour
                             {
                                 for (i = 0; i < availableItems.Length; i++)
                                 {
-                                    if (XMLNode.InnerText != string.Empty && UnescapeXML(XMLNode.InnerText) == availableItems[i].name)
+                                    if (XMLNode.InnerText != string.Empty && XMLNode.InnerText == availableItems[i].name)
                                     {
                                         assignationArray.SetValue(availableItems[i], count);
-                                        count++;
                                         break;
                                     }
                                 }
+                                count++;
                                 if (count == myElement.ChildNodes.Count)
                                 {
                                     break;
@@ -751,7 +750,7 @@ public partial class ComponentXml : MonoBehaviour
                         UnityEngine.Object[] items = Resources.FindObjectsOfTypeAll(PI.PropertyType);
                         foreach (UnityEngine.Object item in items)
                         {
-                            if (assetname != string.Empty && item.name == UnescapeXML(assetname))
+                            if (assetname != string.Empty && item.name == assetname)
                             {
                                 PI.SetValue(TargObj, item, null);
                             }
@@ -762,7 +761,7 @@ public partial class ComponentXml : MonoBehaviour
                 else if (PropType.Contains("["))
                 {
                     XmlNodeList xmlNL = myElement.ChildNodes;
-                    if (xmlNL != null)
+                    if (xmlNL.Count > 0)
                     {
                         Array assignationArray = Array.CreateInstance(System.Type.GetType(xmlNL[0].Name), myElement.ChildNodes.Count);
                         int indexer = 0;
@@ -770,7 +769,7 @@ public partial class ComponentXml : MonoBehaviour
                         foreach (XmlNode XMLN in xmlNL)
                         {
                             object convTo = Convert.ChangeType(
-                                                        UnescapeXML(XMLN.InnerText),
+                                                        XMLN.InnerText,
                                                         Type.GetType(XMLN.Name));
                             assignationArray.SetValue(convTo, indexer);
                             indexer++;
@@ -787,7 +786,7 @@ public partial class ComponentXml : MonoBehaviour
                 }
                 else
                 {
-                    object convTo2 = Convert.ChangeType(UnescapeXML(myElement.InnerText), 
+                    object convTo2 = Convert.ChangeType(myElement.InnerText, 
                                               Type.GetType(myElement.FirstChild.Name));
                     PI.SetValue(TargObj, convTo2, null);
                 }
@@ -975,7 +974,7 @@ public partial class ComponentXml : MonoBehaviour
         // names against the loaded AnimationClip assets.
         foreach (AnimationState state in TargObj.animation)
         {
-            ClipsString += "<UnityEngine.AnimationClip>" + state.name + "</UnityEngine.AnimationClip>";
+            ClipsString += "<UnityEngine.AnimationClip>" + EscapeXML(state.name) + "</UnityEngine.AnimationClip>";
         }
         ClipsString += "</Clips>";
         // "*Clips" is the placeholder that PropertiesToXml copies through when it appears in the
