@@ -85,8 +85,10 @@ public class CameraOrbit : MonoBehaviour
         currentRotation = transform.rotation;
         desiredRotation = transform.rotation;
 
-        xDeg = Vector3.Angle(Vector3.right, transform.right);
-        yDeg = Vector3.Angle(Vector3.up, transform.up);
+        // The angles are unsigned, so the yaw takes its sign from the right axis and the pitch
+        // (positive looking down) from the forward axis.
+        xDeg = Vector3.Angle(Vector3.right, transform.right) * -Mathf.Sign(transform.right.z);
+        yDeg = Vector3.Angle(Vector3.up, transform.up) * -Mathf.Sign(transform.forward.y);
         // Pan speed scales linearly with distance. With the defaults at distance 5: 0.48 * (4.9 /
         // 49.9) + 0.02 ≈ 0.067. This requires maxDistance != minDistance.
         panSpeed = (((maxPanSpeed - minPanSpeed) * ((currentDistance - minDistance) / (maxDistance - minDistance))) + minPanSpeed);

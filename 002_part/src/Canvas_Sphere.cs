@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class Canvas_Sphere:MonoBehaviour {
 	class UndoHistory {
@@ -145,10 +146,9 @@ public class Canvas_Sphere:MonoBehaviour {
 					uvs.Add(new Vector2(u,vA));
 				}
 				uvs.Add(new Vector2(u,vB));
-				// Quads start from the second vertex pair. The indices link the previous column to
-				// the current one and also join the last column of one ring to the first of the
-				// next, which gives degenerate or stray triangles at ring boundaries.
-				if(count >= 4) {
+				// Quads start from the second vertex pair of each ring. The indices link the
+				// previous column to the current one.
+				if(node > 0) {
 					int[] ids;
 					if(Invert) {
 						// Invert reverses the winding order so faces point inward, matching the
@@ -182,9 +182,9 @@ public class Canvas_Sphere:MonoBehaviour {
 		// the scale would be applied twice.
 		for(int i=0;i<vertices.Count;i++) {
 			vertices[i] = Vector3.Scale(vertices[i],hwh);
-			// Normals are scaled by the same factors and then renormalised. This is an
-			// approximation for non-uniform scale, not the inverse-transpose.
-			normals[i] = Vector3.Scale(normals[i],hwh).normalized;
+			// Normals take the inverse scale, written as the product of the other two axes so a
+			// flat axis needs no division, and are then renormalised.
+			normals[i] = Vector3.Scale(normals[i],new Vector3(hwh.y*hwh.z,hwh.x*hwh.z,hwh.x*hwh.y)).normalized;
 		}
 		
 		mesh = GetComponent<MeshFilter>().mesh;
@@ -222,11 +222,11 @@ public class Canvas_Sphere:MonoBehaviour {
 		}
 	}
 	void GetSettings(){
-		setwidth = (Mathf.Round(width*1000)/1000).ToString();
-		setheight = (Mathf.Round(height*1000)/1000).ToString();
-		setdepth = (Mathf.Round(depth*1000)/1000).ToString();
+		setwidth = (Mathf.Round(width*1000)/1000).ToString(CultureInfo.InvariantCulture);
+		setheight = (Mathf.Round(height*1000)/1000).ToString(CultureInfo.InvariantCulture);
+		setdepth = (Mathf.Round(depth*1000)/1000).ToString(CultureInfo.InvariantCulture);
 		setsegments = Segments.ToString();
-		hemistring = (Mathf.Round(Hemisphere*1000)/1000).ToString();
+		hemistring = (Mathf.Round(Hemisphere*1000)/1000).ToString(CultureInfo.InvariantCulture);
 		sw = width;
 		sh = height;
 		sd = depth;
@@ -393,9 +393,9 @@ public class Canvas_Sphere:MonoBehaviour {
 					// Accepting folds the absolute scale into the pending size strings and keeps
 					// only the sign on the transform. The size fields are applied later through
 					// the usual parse path.
-					setwidth = (sw*Mathf.Abs(transform.localScale.x)).ToString();
-					setheight = (sh*Mathf.Abs(transform.localScale.y)).ToString();
-					setdepth = (sd*Mathf.Abs(transform.localScale.z)).ToString();
+					setwidth = (sw*Mathf.Abs(transform.localScale.x)).ToString(CultureInfo.InvariantCulture);
+					setheight = (sh*Mathf.Abs(transform.localScale.y)).ToString(CultureInfo.InvariantCulture);
+					setdepth = (sd*Mathf.Abs(transform.localScale.z)).ToString(CultureInfo.InvariantCulture);
 					transform.localScale = new Vector3(Mathf.Sign(transform.localScale.x),Mathf.Sign(transform.localScale.y),Mathf.Sign(transform.localScale.z));
 					Toolset.SelectionRefresh = true;
 				}
@@ -433,32 +433,33 @@ public class Canvas_Sphere:MonoBehaviour {
 			// once per commit rather than on each keystroke.
 			if(!editing && Event.current.type != EventType.Repaint) {
 				bool apply = false;
+				float parsedValue;
 				if(osetwidth != setwidth) {
-					// Everything but digits and dots is removed. More than one dot still reaches
-					// float.Parse, and that call throws.
+					// Everything but digits and dots is removed. A result with more than one dot
+					// does not parse and leaves the old value.
 					setwidth = System.Text.RegularExpressions.Regex.Replace(setwidth,"[^0-9.]","");
-					if(setwidth != "") {
-						sw = float.Parse(setwidth);
+					if(setwidth != "" && float.TryParse(setwidth, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue)) {
+						sw = parsedValue;
 						sw = Mathf.Clamp(sw,0.1f,50);
-						osetwidth = (Mathf.Round(sw*1000)/1000).ToString();
+						osetwidth = (Mathf.Round(sw*1000)/1000).ToString(CultureInfo.InvariantCulture);
 						setwidth = osetwidth;
 						apply = true;
 					}
 				} if(osetheight != setheight) {
 					setheight = System.Text.RegularExpressions.Regex.Replace(setheight,"[^0-9.]","");
-					if(setheight != "") {
-						sh = float.Parse(setheight);
+					if(setheight != "" && float.TryParse(setheight, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue)) {
+						sh = parsedValue;
 						sh = Mathf.Clamp(sh,0.1f,50);
-						osetheight = (Mathf.Round(sh*1000)/1000).ToString();
+						osetheight = (Mathf.Round(sh*1000)/1000).ToString(CultureInfo.InvariantCulture);
 						setheight = osetheight;
 						apply = true;
 					}
 				} if(osetdepth != setdepth) {
 					setdepth = System.Text.RegularExpressions.Regex.Replace(setdepth,"[^0-9.]","");
-					if(setdepth != "") {
-						sd = float.Parse(setdepth);
+					if(setdepth != "" && float.TryParse(setdepth, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue)) {
+						sd = parsedValue;
 						sd = Mathf.Clamp(sd,0.1f,50);
-						osetdepth = (Mathf.Round(sd*1000)/1000).ToString();
+						osetdepth = (Mathf.Round(sd*1000)/1000).ToString(CultureInfo.InvariantCulture);
 						setdepth = osetdepth;
 						apply = true;
 					}
@@ -478,13 +479,13 @@ public class Canvas_Sphere:MonoBehaviour {
 					}
 				} if(ohemistring != hemistring) {
 					hemistring = System.Text.RegularExpressions.Regex.Replace(hemistring,"[^0-9.]","");
-					if(hemistring != "") {
-						Hemisphere = float.Parse(hemistring);
+					if(hemistring != "" && float.TryParse(hemistring, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue)) {
+						Hemisphere = parsedValue;
 						// Hemisphere is rounded to two decimals, then clamped to 0.01..1. For
 						// example 0.456 becomes 0.46.
 						Hemisphere = Mathf.Round(Hemisphere*100)/100;
 						Hemisphere = Mathf.Clamp(Hemisphere,0.01f,1);
-						ohemistring = Hemisphere.ToString();
+						ohemistring = Hemisphere.ToString(CultureInfo.InvariantCulture);
 						hemistring = ohemistring;
 						apply = true;
 					}

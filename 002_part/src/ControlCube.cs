@@ -119,7 +119,16 @@ public class ControlCube : MonoBehaviour
                         }
                     }
                 }
-                else { Toolset.ControlCube = false; }
+                else
+                {
+                    Toolset.ControlCube = false;
+                    // Leaving the viewport also gives the highlighted face its colour back.
+                    if (LastGO != null)
+                    {
+                        LastGO.renderer.materials[0].color = LastCol;
+                        LastGO = null;
+                    }
+                }
             }
         }
         else

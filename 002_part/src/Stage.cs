@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class Stage : MonoBehaviour {
 	public float height, width, depth;
@@ -423,9 +424,9 @@ public class Stage : MonoBehaviour {
 		/// </summary>
 		void GetSettings()
 		{
-			setwidth = ((Mathf.Round(width*1000))/1000).ToString();
-			setheight = ((Mathf.Round(height*1000))/1000).ToString();
-			setdepth = ((Mathf.Round(depth*1000))/1000).ToString();
+			setwidth = ((Mathf.Round(width*1000))/1000).ToString(CultureInfo.InvariantCulture);
+			setheight = ((Mathf.Round(height*1000))/1000).ToString(CultureInfo.InvariantCulture);
+			setdepth = ((Mathf.Round(depth*1000))/1000).ToString(CultureInfo.InvariantCulture);
 			
 			sw = Mathf.Round(width*1000)/1000;
 			sh = Mathf.Round(height*1000)/1000;
@@ -698,9 +699,9 @@ public class Stage : MonoBehaviour {
 									// Moves the scale magnitude into the sizes and keeps only the
 									// sign on the transform; the new text is applied later by the
 									// parsing step.
-									setwidth = ((sw) * Mathf.Abs(transform.localScale.x)).ToString();
-									setheight = ((sh) * Mathf.Abs(transform.localScale.y)).ToString();
-									setdepth = ((sd) * Mathf.Abs(transform.localScale.z)).ToString();
+									setwidth = ((sw) * Mathf.Abs(transform.localScale.x)).ToString(CultureInfo.InvariantCulture);
+									setheight = ((sh) * Mathf.Abs(transform.localScale.y)).ToString(CultureInfo.InvariantCulture);
+									setdepth = ((sd) * Mathf.Abs(transform.localScale.z)).ToString(CultureInfo.InvariantCulture);
 									transform.localScale = new Vector3(Mathf.Sign(transform.localScale.x),Mathf.Sign(transform.localScale.y),Mathf.Sign(transform.localScale.z));
 									Toolset.SelectionRefresh = true;
 								}
@@ -762,18 +763,19 @@ public class Stage : MonoBehaviour {
 						if(!editing && Event.current.type != EventType.Repaint)
 						{
 							bool setalterations = false;
+							float parsedValue;
 							if(osetwidth != setwidth)
 							{
-								// Only digits and dots are kept; input with several dots can still
-								// reach float.Parse.
+								// Only digits and dots are kept; input with several dots does not
+								// parse and leaves the old value.
 								setwidth = System.Text.RegularExpressions.Regex.Replace(setwidth,"[^0-9.]","");
-								if(setwidth != "")
+								if(setwidth != "" && float.TryParse(setwidth, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue))
 								{
-									sw = float.Parse(setwidth);
+									sw = parsedValue;
 									// Each size is kept within 0.1..50, then the fields show the
 									// rounded value.
 									sw = Mathf.Clamp(sw,.1f,50);
-									osetwidth = ((Mathf.Round(sw*1000))/1000).ToString();
+									osetwidth = ((Mathf.Round(sw*1000))/1000).ToString(CultureInfo.InvariantCulture);
 									setwidth = osetwidth;
 									setalterations = true;
 								}
@@ -781,11 +783,11 @@ public class Stage : MonoBehaviour {
 							if(osetheight != setheight)
 							{
 								setheight = System.Text.RegularExpressions.Regex.Replace(setheight,"[^0-9.]","");
-								if(setheight != "")
+								if(setheight != "" && float.TryParse(setheight, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue))
 								{
-									sh = float.Parse(setheight);
+									sh = parsedValue;
 									sh = Mathf.Clamp(sh,.1f,50);
-									osetheight = ((Mathf.Round(sh*1000))/1000).ToString();
+									osetheight = ((Mathf.Round(sh*1000))/1000).ToString(CultureInfo.InvariantCulture);
 									setheight = osetheight;
 									setalterations = true;
 								}
@@ -793,11 +795,11 @@ public class Stage : MonoBehaviour {
 							if(osetdepth != setdepth)
 							{
 								setdepth = System.Text.RegularExpressions.Regex.Replace(setdepth,"[^0-9.]","");
-								if(setdepth != "")
+								if(setdepth != "" && float.TryParse(setdepth, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue))
 								{
-									sd = float.Parse(setdepth);
+									sd = parsedValue;
 									sd = Mathf.Clamp(sd,.1f,50);
-									osetdepth = ((Mathf.Round(sd*1000))/1000).ToString();
+									osetdepth = ((Mathf.Round(sd*1000))/1000).ToString(CultureInfo.InvariantCulture);
 									setdepth = osetdepth;
 									setalterations = true;
 								}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 public class Venue_Outline : MonoBehaviour {
 	
@@ -439,9 +440,9 @@ public class Venue_Outline : MonoBehaviour {
 		
 		// Values are shown rounded to three decimals, so 2.34567 becomes 2.346. The o* copies
 		// record what was shown, so any later difference means the user typed something.
-		setwidth = (Mathf.Round(width*1000)/1000).ToString();
-		setheight = (Mathf.Round(height*1000)/1000).ToString();
-		setdepth = (Mathf.Round(depth*1000)/1000).ToString();
+		setwidth = (Mathf.Round(width*1000)/1000).ToString(CultureInfo.InvariantCulture);
+		setheight = (Mathf.Round(height*1000)/1000).ToString(CultureInfo.InvariantCulture);
+		setdepth = (Mathf.Round(depth*1000)/1000).ToString(CultureInfo.InvariantCulture);
 		
 		sw = Mathf.Round(width*1000)/1000;
 		sh = Mathf.Round(height*1000)/1000;
@@ -660,9 +661,9 @@ public class Venue_Outline : MonoBehaviour {
 					// This only rewrites the text fields. Because they now differ from the o*
 					// copies, the next pass with no edit in progress applies the new size and
 					// records undo. Keeping the sign of the scale preserves any mirroring.
-					setwidth = (sw*Mathf.Abs(transform.localScale.x)).ToString();
-					setheight = (sh*Mathf.Abs(transform.localScale.y)).ToString();
-					setdepth = (sd*Mathf.Abs(transform.localScale.z)).ToString();
+					setwidth = (sw*Mathf.Abs(transform.localScale.x)).ToString(CultureInfo.InvariantCulture);
+					setheight = (sh*Mathf.Abs(transform.localScale.y)).ToString(CultureInfo.InvariantCulture);
+					setdepth = (sd*Mathf.Abs(transform.localScale.z)).ToString(CultureInfo.InvariantCulture);
 					
 					transform.localScale = new Vector3(Mathf.Sign(transform.localScale.x),Mathf.Sign(transform.localScale.y),Mathf.Sign(transform.localScale.z));
 					Toolset.SelectionRefresh=true;
@@ -714,15 +715,17 @@ public class Venue_Outline : MonoBehaviour {
 			
 			if(!editing){
 				bool DoUpdate = false;
+				float parsedValue;
 				
 				if(osetwidth!=setwidth){
 					// Everything except digits and dots is removed, so a minus sign is dropped. An
-					// empty result leaves the old value in place.
+					// empty result, or one that does not parse such as "1..2", leaves the old value
+					// in place.
 					setwidth=Regex.Replace(setwidth, "[^0-9.]", string.Empty);
-					if(setwidth!=string.Empty){
-						sw = float.Parse(setwidth);
+					if(setwidth!=string.Empty && float.TryParse(setwidth, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue)){
+						sw = parsedValue;
 						sw = Mathf.Clamp(sw, 0.1f,50f);
-						osetwidth = (Mathf.Round(sw*1000)/1000).ToString();
+						osetwidth = (Mathf.Round(sw*1000)/1000).ToString(CultureInfo.InvariantCulture);
 						setwidth = osetwidth;
 						DoUpdate=true;
 					}
@@ -730,10 +733,10 @@ public class Venue_Outline : MonoBehaviour {
 				
 				if(osetheight!=setheight){
 					setheight=Regex.Replace(setheight, "[^0-9.]", string.Empty);
-					if(setheight!=string.Empty){
-						sh = float.Parse(setheight);
+					if(setheight!=string.Empty && float.TryParse(setheight, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue)){
+						sh = parsedValue;
 						sh = Mathf.Clamp(sh, 0.1f,50f);
-						osetheight = (Mathf.Round(sh*1000)/1000).ToString();
+						osetheight = (Mathf.Round(sh*1000)/1000).ToString(CultureInfo.InvariantCulture);
 						setheight = osetheight;
 						DoUpdate=true;
 					}
@@ -741,10 +744,10 @@ public class Venue_Outline : MonoBehaviour {
 				
 				if(osetdepth!=setdepth){
 					setdepth=Regex.Replace(setdepth, "[^0-9.]", string.Empty);
-					if(setdepth!=string.Empty){
-						sd = float.Parse(setdepth);
+					if(setdepth!=string.Empty && float.TryParse(setdepth, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue)){
+						sd = parsedValue;
 						sd = Mathf.Clamp(sd, 0.1f,50f);
-						osetdepth = (Mathf.Round(sd*1000)/1000).ToString();
+						osetdepth = (Mathf.Round(sd*1000)/1000).ToString(CultureInfo.InvariantCulture);
 						setdepth = osetdepth;
 						DoUpdate=true;
 					}
