@@ -158,11 +158,11 @@ public class DrawingTests
         string made = Scene(output, 1);
         Assert.Contains("\"Canvas_Sphere_Prefab\" active tag Untagged layer 0 pos (0.013,0.705,0.009)", made);
         Assert.Contains("components: MeshFilter, MeshRenderer, MeshCollider, Canvas_Sphere", made);
-        // 14 segments: 15 rings of 15 vertex pairs.
-        Assert.Contains("mesh \"Canvas_Sphere_Mesh\" vertices 450 triangles [448]", made);
-        Assert.Contains("mesh \"Canvas_Sphere_Mesh\" vertices 162 triangles [160]", Scene(output, 2));
+        // 14 segments: 15 rings of 15 vertex pairs, 14 quads a ring.
+        Assert.Contains("mesh \"Canvas_Sphere_Mesh\" vertices 450 triangles [420]", made);
+        Assert.Contains("mesh \"Canvas_Sphere_Mesh\" vertices 162 triangles [144]", Scene(output, 2));
         // Half a sphere: 5 of the 9 rings, and half the height.
-        Assert.Contains("mesh \"Canvas_Sphere_Mesh\" vertices 90 triangles [88]", Scene(output, 3));
+        Assert.Contains("mesh \"Canvas_Sphere_Mesh\" vertices 90 triangles [80]", Scene(output, 3));
         Assert.Contains("W : 4.006m , H : 0.705m , D : 4.053m", Screen(output, 0));
     }
 
@@ -200,5 +200,40 @@ public class DrawingTests
         string last = Screen(output, 0);
         Assert.Contains("Button \"Triangular Truss\" style ListDropButton", last);
         Assert.Contains("W : 4.171m , H : 0.265m , D : 2.185m", last);
+    }
+
+    // The venue of VenueOutlineHasFloorWallsAndCeilingAndRebuildsWithHeight, 4.031 wide and 2.418 high.
+    static readonly string[] DrawVenue = new[] { "click Venue Tools", "frames 2", "click Draw Venue Outline", "frames 2" }
+        .Concat(Click(437, 384)).Concat(Click(587, 384)).Concat(Click(574, 322)).Concat(Click(450, 322))
+        .Concat(new[] { "dblclick 450 322", "frames 5", "drag 450 250 10", "press", "release", "frames 5" }).ToArray();
+
+    [Fact]
+    public void SizeFieldsKeepTheOldValueForTextThatIsNoNumber()
+    {
+        // Stage, venue and sphere: a width of "1..2" changes nothing, a width of 3 after it applies.
+        foreach ((string[] draw, int field) in new[] { (DrawL, 70), (DrawVenue, 70), (DrawSphere, 67) })
+        {
+            string output = Run(draw.Concat(new[] { "mouse 1000 350", "frames 2", $"field {field} 1..2", "frames 2", "key Return", "frames 3", "screen",
+                $"field {field} 3", "frames 2", "key Return", "frames 3", "screen" }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("W : 4.0", Screen(output, output.Split("gui SPACE_GUI").Length - 2));
+            Assert.Contains("W : 3m", Screen(output, 0));
+        }
+    }
+
+    [Fact]
+    public void SizeFieldsUnderACommaLocaleReadTheDotsTheyShow()
+    {
+        string Local(string[] draw, params string[] lines) => Planner.RunIn("de_DE.UTF-8", Planner.NewDataFolder(), Open.Concat(draw).Concat(lines).ToArray());
+        // Venue: a typed height, then the x scale of 2 accepted into the width.
+        string venue = Local(DrawVenue, "mouse 1000 350", "frames 2", "field 68 2.5", "frames 2", "key Return", "frames 3", "screen",
+            "mouse 900 150", "frames 2", "field 51 2", "frames 2", "key Return", "frames 5", "mouse 1000 350", "frames 2", "click Accept Scale", "frames 5", "screen");
+        Assert.Contains("W : 4,031m , H : 2,5m", Screen(venue, 1));
+        Assert.Contains("TextField style TextField value \"4.031\"", Screen(venue, 1));
+        Assert.Contains("W : 8,062m , H : 2,5m", Screen(venue, 2));
+        string stage = Local(DrawL, "mouse 1000 350", "frames 2", "field 68 0.5", "frames 2", "key Return", "frames 3", "screen");
+        Assert.Contains("H : 0,5m", Screen(stage, 1));
+        string sphere = Local(DrawSphere, "field 73 0.5", "frames 2", "key Return", "frames 3", "screen");
+        Assert.Contains("Hemisphere: 0,5", Screen(sphere, 0));
     }
 }
