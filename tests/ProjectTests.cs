@@ -225,4 +225,52 @@ public class ProjectTests
         Assert.Contains("The file already exists do you wish to overwrite?", output);
         Assert.Equal("keep", File.ReadAllText(old));
     }
+
+    [Fact]
+    public void J4_ObjectNamedWithAnAmpersand_IsSavedAndComesBack()
+    {
+        string data = Planner.NewDataFolder();
+        Directory.CreateDirectory(Projects(data));
+        File.Copy(Path.Combine(ImportTests.DataDir(), "rail.dae"), Path.Combine(Projects(data), "R&D.dae"));
+        List<string> s = Create("Dae Show");
+        s.AddRange(Menu("file", "Import 3d Model"));
+        s.AddRange(new[] { "click R&D.dae", "frames 10", "key LeftControl+S", "frames 5", "scene" });
+        string saved = Run(data, s);
+        Assert.Contains("Project saved", saved);
+        Assert.Contains("\"R&D\" active", ProjectTree(saved));
+        string opened = Planner.Run(data, "click Start Application", "frames 1", "click Dae Show", "frames 5", "scene");
+        Assert.Equal(ProjectTree(saved), ProjectTree(opened));
+    }
+
+    [Fact]
+    public void J4_ProjectFileThatCannotBeWritten_IsNotReportedSaved()
+    {
+        string data = Planner.NewDataFolder();
+        Run(data, Create("Locked"));
+        string file = Path.Combine(Projects(data), "locked_stage", FileIO.projectdatafile);
+        // read-only; root writes read-only files, so there the file is made immutable
+        bool root = System.Environment.UserName == "root";
+        if (root) System.Diagnostics.Process.Start("chattr", "+i " + file).WaitForExit();
+        else File.SetUnixFileMode(file, UnixFileMode.UserRead);
+        string output;
+        try { output = Planner.Run(data, "click Start Application", "frames 1", "click Locked", "frames 5", "key LeftControl+S", "frames 5"); }
+        finally { if (root) System.Diagnostics.Process.Start("chattr", "-i " + file).WaitForExit(); }
+        Assert.Contains("The save did not complete", output);
+        Assert.DoesNotContain("Project saved", output);
+    }
+
+    [Theory]
+    [InlineData("de_DE.UTF-8", "C.UTF-8")]
+    [InlineData("C.UTF-8", "de_DE.UTF-8")]
+    public void J3_ColoursSavedUnderOneLocale_ReadTheSameUnderAnother(string saving, string opening)
+    {
+        string data = Planner.NewDataFolder();
+        List<string> s = Create("Colours");
+        s.AddRange(new[] { "key LeftControl+S", "frames 5" });
+        Planner.RunIn(saving, data, s.ToArray());
+        string opened = Planner.RunIn(opening, data, "click Start Application", "frames 1", "click Colours", "frames 5", "scene");
+        Assert.Contains("Project loaded: Colours", opened);
+        Assert.Matches("\"Main Camera\"[^\n]*\n[^\n]*\n  camera background \\(0.031,0.047,0.082,0.019\\)", opened);
+        Assert.StartsWith("ambient light (0.031,0.031,0.063,1)", opened.Substring(opened.IndexOf("ambient light ")));
+    }
 }

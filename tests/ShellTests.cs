@@ -201,4 +201,17 @@ public class ShellTests
         Assert.Matches(light + "\n", scenes[1]);
         Assert.Contains("House Lights (On) ^ Turns off default lights", scenes[1]);
     }
+
+    [Fact]
+    public void TheOnlyActionSoFarCanBeUndone()
+    {
+        // A new material is the first and only action: Undo is offered and takes it away again.
+        string output = Run(Planner.NewDataFolder(), NewProject, new[] { "click Material Selector", "frames 5", "screen",
+            "click New", "frames 5", "screen", "click Undo", "frames 5", "screen" });
+        string[] screens = output.Split("window 3 ").Skip(1).ToArray();
+        int[] materials = screens.Select(s => Regex.Matches(s.Split("\nwindow ").First(w => w.StartsWith("150 ")), @"\n\s+\d+ Button (image )?""""").Count).ToArray();
+        Assert.Equal(materials[0] + 1, materials[1]);
+        Assert.Contains("style Undo at", screens[1]);
+        Assert.Equal(materials[0], materials[2]);
+    }
 }

@@ -384,14 +384,15 @@ public class FileGUI : MonoBehaviour
 				{
 					if( GUILayout.Button( new GUIContent(d.Name,Icn_File_Project), "BrowserItem" ) ) 
 					{	
-						FileIO.dI = d;				
+						// A folder that can't be listed is not entered, as with the drives.
+						try { d.GetDirectories(); FileIO.dI = d; } catch (Exception) { }
 					}
 				}
 				else
 				{
 					if( GUILayout.Button( new GUIContent(d.Name,Icn_SmallFolder), "BrowserItem" ) ) 
 					{	
-						FileIO.dI = d;				
+						try { d.GetDirectories(); FileIO.dI = d; } catch (Exception) { }
 					}
 				}			
 						
@@ -610,7 +611,7 @@ public class FileGUI : MonoBehaviour
 				{
 					if( GUILayout.Button( new GUIContent(d.Name,Icn_SmallFolder), "BrowserItem" ) ) 
 					{	
-						FileIO.dI = d;				
+						try { d.GetDirectories(); FileIO.dI = d; } catch (Exception) { }
 					}
 				}			
 
@@ -801,7 +802,7 @@ public class FileGUI : MonoBehaviour
 				{
 					if( GUILayout.Button( new GUIContent(d.Name,Icn_SmallFolder), "BrowserItem" ) ) 
 					{	
-						FileIO.dI = d;				
+						try { d.GetDirectories(); FileIO.dI = d; } catch (Exception) { }
 					}
 				}			
 				
@@ -1104,7 +1105,7 @@ public class FileGUI : MonoBehaviour
 				{
 					if( GUILayout.Button( new GUIContent(d.Name,Icn_SmallFolder), "BrowserItem" ) ) 
 					{	
-						FileIO.dI = d;				
+						try { d.GetDirectories(); FileIO.dI = d; } catch (Exception) { }
 					}
 				}			
 						
@@ -1162,9 +1163,10 @@ public class FileGUI : MonoBehaviour
 		if (GUI.Button(new Rect(DialogueWidth-200,305,80,40),"Save","BrowserRoundButton")) 
 		{
 			
-			//convert typed in name
-			string newname=newprojectname.ToLower();
-			newname=newname.Replace(" ","_");
+			//convert typed in name, but keep the name of an existing file picked from the list
+			bool picked=Path.GetFileName(newprojectname)==newprojectname && File.Exists(FileIO.dI.FullName+sep+newprojectname+FileIO.FileExt.Replace("*",string.Empty));
+			string newname=picked ? newprojectname : newprojectname.ToLower();
+			newname=picked ? newname : newname.Replace(" ","_");
 			err=string.Empty;
 
 			if (newname!=string.Empty)
@@ -1173,7 +1175,7 @@ public class FileGUI : MonoBehaviour
 				newname=newname+FileIO.FileExt.Replace("*",string.Empty);
 				
 				//check it has valid characters				
-			if (newname.IndexOfAny(" \\ / : * ? \" < > | ' & #".ToCharArray())>=0)
+			if (!picked && newname.IndexOfAny(" \\ / : * ? \" < > | ' & #".ToCharArray())>=0)
 			{
 				
 				err="Please remove these \\ / : * ? \" < > | ' & # symbols from file name!";
@@ -1311,7 +1313,7 @@ public class FileGUI : MonoBehaviour
 				{
 					if( GUILayout.Button( new GUIContent(d.Name,Icn_SmallFolder), "BrowserItem" ) ) 
 					{	
-						FileIO.dI = d;				
+						try { d.GetDirectories(); FileIO.dI = d; } catch (Exception) { }
 					}
 				}			
 

@@ -43,6 +43,7 @@ public class ProjectClose : UnityEngine.MonoBehaviour {
         projectgo = FileIO.ProjectGO;
         xdoc = new System.Xml.XmlDocument();
         xdocElement = xdoc.CreateElement("Checklist");
+        xdoc.AppendChild(xdocElement);
         GetSceneGraph();
         // Must run after GetSceneGraph, because it reads _goList, which that pass fills.
         GetObjectData();
@@ -75,8 +76,8 @@ public class ProjectClose : UnityEngine.MonoBehaviour {
         }
 
         System.Xml.XmlDocumentFragment chd = xdoc.CreateDocumentFragment();
-        // The fragment is built from raw concatenated strings. A name or tag containing XML markup
-        // will make this InnerXml assignment throw.
+        // The fragment is built from concatenated strings; names and tags are escaped in
+        // TraverseScene.
         chd.InnerXml = SceneHeirarchy.ToString();
 
         System.Xml.XmlElement childobjects = xdoc.CreateElement("Scene_Heirarchy");
@@ -95,13 +96,13 @@ public class ProjectClose : UnityEngine.MonoBehaviour {
         newGo.Name = Cgo.name;
         newGo.Id = Cgo.GetInstanceID();
 
-        SceneHeirarchy.Append("<GOName>" + newGo.Name + "</GOName>");
+        SceneHeirarchy.Append("<GOName>" + ComponentXml.EscapeXML(newGo.Name) + "</GOName>");
         // Instance IDs link hierarchy entries to Object_Data entries within this one file only.
         // They are not stable across sessions.
         SceneHeirarchy.Append("<GOID>" + newGo.Id + "</GOID>");
         SceneHeirarchy.Append("<Active>" + Cgo.active + "</Active>");
         SceneHeirarchy.Append("<Layer>" + Cgo.layer + "</Layer>");
-        SceneHeirarchy.Append("<GOTag>" + Cgo.tag + "</GOTag>");
+        SceneHeirarchy.Append("<GOTag>" + ComponentXml.EscapeXML(Cgo.tag) + "</GOTag>");
 
         _goList.Add(newGo);
         // Objects whose name contains the prefab marker are stored without their children. Loading

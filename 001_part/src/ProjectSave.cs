@@ -107,11 +107,9 @@ public class ProjectSave : MonoBehaviour
 			RemoveUnusedTextures();
 			GetLibAssetData();
 			
-			WriteXml();
-			
 			// Runs only when the project file could be read; the error branch reports false
-			// instead.
-			FileIO.Saved(true);
+			// instead. A file that could not be written reports false too.
+			FileIO.Saved(WriteXml());
 		}
 		
 		Time.timeScale = runtime;
@@ -218,7 +216,7 @@ public class ProjectSave : MonoBehaviour
 		
 		System.Xml.XmlDocumentFragment objectfragment = xdoc.CreateDocumentFragment();
 		// The built string is parsed as XML here, so every start tag appended in TraverseScene
-		// needs its end tag.
+		// needs its end tag, and the names and tags in it are escaped.
 		objectfragment.InnerXml = SceneHeirarchy.ToString();
 		
 		// replace old scene heirarchy or create new
@@ -254,11 +252,11 @@ public class ProjectSave : MonoBehaviour
 		// names can repeat in the scene. Instance IDs only hold for the current session.
 		go.Id = Cgo.GetInstanceID();
 		
-		SceneHeirarchy.Append("<GOName>" + go.Name + "</GOName>");
+		SceneHeirarchy.Append("<GOName>" + ComponentXml.EscapeXML(go.Name) + "</GOName>");
 		SceneHeirarchy.Append("<GOID>" + go.Id + "</GOID>");	
 		SceneHeirarchy.Append("<Active>" + Cgo.active + "</Active>");
 		SceneHeirarchy.Append("<Layer>" + Cgo.layer + "</Layer>");
-		SceneHeirarchy.Append("<GOTag>" + Cgo.tag + "</GOTag>");
+		SceneHeirarchy.Append("<GOTag>" + ComponentXml.EscapeXML(Cgo.tag) + "</GOTag>");
 		
 		_goList.Add(go);
 		
@@ -474,7 +472,7 @@ public class ProjectSave : MonoBehaviour
 		foreach(string str in AssetManager.UsedAssetBundles)
 		{
 			sb.Append("<AssetName>");
-			sb.Append(str);
+			sb.Append(ComponentXml.EscapeXML(str));
 			sb.Append("</AssetName>");
 		}
 		
@@ -498,7 +496,7 @@ public class ProjectSave : MonoBehaviour
 	
 	// WRITE OUT THE XML TO A FILE!
 	
-	private void WriteXml()
+	private bool WriteXml()
 	{
 		try
 		{
@@ -513,7 +511,9 @@ public class ProjectSave : MonoBehaviour
 		catch
 		{
 			Debug.Log("error writing project");
+			return false;
 		}
+		return true;
 	}
 	
 	/// <summary>

@@ -192,7 +192,7 @@ public class Toolset : MonoBehaviour {
 		HGOSS = (PlayerPrefs.GetInt("HGOSS",1)==1) ? true:false;
 		TBOSS = (PlayerPrefs.GetInt("TBOSS",0)==1) ? true:false;
 		ShowStartMenu = (PlayerPrefs.GetInt("ShowStartMenu",1)==1) ? true:false;
-		SSAO = (PlayerPrefs.GetInt("SSAO",1)==1) ? true:false;
+		SSAO = (PlayerPrefs.GetInt("SSAO",0)==1) ? true:false;
 		DoubleClickSpd = PlayerPrefs.GetFloat("DoubleClickSpd", 0.35F);
 	}
 	/// <summary>

@@ -41,7 +41,7 @@ public class UndoClass : MonoBehaviour {
 		}
 	}
 	public static bool isUndo {
-		get {return UndoList.Count>1;}
+		get {return UndoList.Count>0;}
 	}
 	public static bool isRedo {
 		get {return RedoList.Count>0;}

@@ -30,13 +30,14 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
     void Start() {
         dialogue.Message("Loading Project...", 200f, 40f, true);
         if (PrjPath != string.Empty) {
-            if (!PrjPath.Contains("http://")) {
+            if (!PrjPath.Contains("http://") && !PrjPath.Contains("https://")) {
                 basepath = System.IO.Path.GetDirectoryName(PrjPath);
                 wwwPath = "file://" + PrjPath;
             } else {
                 // For URLs, the base path is everything before the last slash. A URL with no slash
                 // gives an empty base.
                 basepath = PrjPath.IndexOf("/") == -1 ? string.Empty : PrjPath.Substring(0, PrjPath.LastIndexOf("/"));
+                wwwPath = PrjPath;
             }
             StartCoroutine(Load(wwwPath));
         } else {
@@ -103,8 +104,9 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
                             TmpText1 = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.Mipmapping);
                             TmpText2 = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.Mipmapping);
                         }
-                        // This replaces the reference to the texture created above, so that object
-                        // is never used. The Destroy call below frees the WWW texture instead.
+                        // The texture created above is never used, so it is freed before its
+                        // reference is replaced. The Destroy call below frees the WWW texture.
+                        UnityEngine.Object.Destroy(TmpText1);
                         TmpText1 = texloader.texture;
                         UnityEngine.Color[] tmp = TmpText1.GetPixels(0);
                         TmpText2.SetPixels(tmp, 0);
@@ -224,16 +226,19 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
             }
         }
         if (((System.Xml.XmlElement)xdocElement["Project_Info"])["BGColor"] != null) {
-            string[] colbg = ((System.Xml.XmlElement)xdocElement["Project_Info"])["BGColor"].InnerText.Split(":".ToCharArray());
+            string[] colbg = ((System.Xml.XmlElement)xdocElement["Project_Info"])["BGColor"].InnerText.Replace(',', '.').Split(":".ToCharArray());
 
-            // float.Parse here uses the current culture, unlike the version parse above. Colors
-            // are stored as four values separated by colons.
-            Toolset.BGColor = new UnityEngine.Color(float.Parse(colbg[0]), float.Parse(colbg[1]), float.Parse(colbg[2]), float.Parse(colbg[3]));
+            // Colors are stored as four values separated by colons, written with the decimal
+            // separator of the saving machine's culture; a comma is read as the decimal point, so
+            // the values read the same under every locale.
+            System.Globalization.CultureInfo ic = System.Globalization.CultureInfo.InvariantCulture;
+            Toolset.BGColor = new UnityEngine.Color(float.Parse(colbg[0], ic), float.Parse(colbg[1], ic), float.Parse(colbg[2], ic), float.Parse(colbg[3], ic));
         }
         if (((System.Xml.XmlElement)xdocElement["Project_Info"])["ACColor"] != null) {
-            string[] colac = ((System.Xml.XmlElement)xdocElement["Project_Info"])["ACColor"].InnerText.Split(":".ToCharArray());
+            string[] colac = ((System.Xml.XmlElement)xdocElement["Project_Info"])["ACColor"].InnerText.Replace(',', '.').Split(":".ToCharArray());
 
-            Toolset.AmbientColor = new UnityEngine.Color(float.Parse(colac[0]), float.Parse(colac[1]), float.Parse(colac[2]), float.Parse(colac[3]));
+            System.Globalization.CultureInfo ic = System.Globalization.CultureInfo.InvariantCulture;
+            Toolset.AmbientColor = new UnityEngine.Color(float.Parse(colac[0], ic), float.Parse(colac[1], ic), float.Parse(colac[2], ic), float.Parse(colac[3], ic));
         }
         // Preferences are applied even when the version check rejects the project.
         Toolset.ApplyPrefs();
