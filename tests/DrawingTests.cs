@@ -235,5 +235,8 @@ public class DrawingTests
         Assert.Contains("H : 0,5m", Screen(stage, 1));
         string sphere = Local(DrawSphere, "field 73 0.5", "frames 2", "key Return", "frames 3", "screen");
         Assert.Contains("Hemisphere: 0,5", Screen(sphere, 0));
+        string box = Local(new[] { "click Set Tools", "frames 2", "click Draw Canvas Box", "frames 2" }.Concat(DrawBox).ToArray(),
+            "mouse 1000 350", "frames 2", "field 65 0.5", "frames 2", "key Return", "frames 3", "screen");
+        Assert.Contains("Height : 0,5", Screen(box, 0));
     }
 }

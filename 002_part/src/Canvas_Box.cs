@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Linq;
+using System.Globalization;
 
 public class Canvas_Box : MonoBehaviour {
 	
@@ -322,9 +323,9 @@ public class Canvas_Box : MonoBehaviour {
 	
 	void GetSettings () {
 		// Shown values are rounded to three decimals. sw, sh and sd keep the unrounded sizes.
-		setwidth = (Mathf.Round(width * 1000) / 1000).ToString();
-		setheight = (Mathf.Round(height * 1000) / 1000).ToString();
-		setdepth = (Mathf.Round(depth * 1000) / 1000).ToString();
+		setwidth = (Mathf.Round(width * 1000) / 1000).ToString(CultureInfo.InvariantCulture);
+		setheight = (Mathf.Round(height * 1000) / 1000).ToString(CultureInfo.InvariantCulture);
+		setdepth = (Mathf.Round(depth * 1000) / 1000).ToString(CultureInfo.InvariantCulture);
 		
 		sw = width;
 		sh = height;
@@ -533,9 +534,9 @@ public class Canvas_Box : MonoBehaviour {
 					// sign on the transform. The new text differs from the o-copies, so the parse
 					// step below applies it and records undo. Example: sw 2 with scale 1.5 gives a
 					// width of 3.
-					setwidth = (sw * Mathf.Abs(transform.localScale.x)).ToString();
-					setheight = (sh * Mathf.Abs(transform.localScale.y)).ToString();
-					setdepth = (sd * Mathf.Abs(transform.localScale.z)).ToString();
+					setwidth = (sw * Mathf.Abs(transform.localScale.x)).ToString(CultureInfo.InvariantCulture);
+					setheight = (sh * Mathf.Abs(transform.localScale.y)).ToString(CultureInfo.InvariantCulture);
+					setdepth = (sd * Mathf.Abs(transform.localScale.z)).ToString(CultureInfo.InvariantCulture);
 					transform.localScale = new Vector3(Mathf.Sign(transform.localScale.x),Mathf.Sign(transform.localScale.y),Mathf.Sign(transform.localScale.z));
 					
 					Toolset.SelectionRefresh = true;
@@ -592,12 +593,12 @@ public class Canvas_Box : MonoBehaviour {
 					// Everything but digits and dots is stripped, so a minus sign cannot be typed.
 					// An empty result or one that fails to parse, such as "1.2.3", is ignored.
 					setwidth = Regex.Replace(setwidth,"[^0-9.]",string.Empty);
-					if (setwidth != string.Empty && float.TryParse(setwidth, out parsedValue)) {
+					if (setwidth != string.Empty && float.TryParse(setwidth, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue)) {
 						sw = parsedValue;
 						// Typed sizes are clamped to 0.1..50, inside the 0..100 range that
 						// SettingsApply accepts.
 						sw = Mathf.Clamp(sw,0.1f,50);
-						osetwidth = (Mathf.Round(sw * 1000) / 1000).ToString();
+						osetwidth = (Mathf.Round(sw * 1000) / 1000).ToString(CultureInfo.InvariantCulture);
 						setwidth = osetwidth;
 						foundSetting = true;
 					}
@@ -605,10 +606,10 @@ public class Canvas_Box : MonoBehaviour {
 				
 				if (osetheight != setheight) {
 					setheight = Regex.Replace(setheight,"[^0-9.]",string.Empty);
-					if (setheight != string.Empty && float.TryParse(setheight, out parsedValue)) {
+					if (setheight != string.Empty && float.TryParse(setheight, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue)) {
 						sh = parsedValue;
 						sh = Mathf.Clamp(sh,0.1f,50);
-						osetheight = (Mathf.Round(sh * 1000) / 1000).ToString();
+						osetheight = (Mathf.Round(sh * 1000) / 1000).ToString(CultureInfo.InvariantCulture);
 						setheight = osetheight;
 						foundSetting = true;
 					}
@@ -616,10 +617,10 @@ public class Canvas_Box : MonoBehaviour {
 				
 				if (osetdepth != setdepth) {
 					setdepth = Regex.Replace(setdepth,"[^0-9.]",string.Empty);
-					if (setdepth != string.Empty && float.TryParse(setdepth, out parsedValue)) {
+					if (setdepth != string.Empty && float.TryParse(setdepth, NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue)) {
 						sd = parsedValue;
 						sd = Mathf.Clamp(sd,0.1f,50);
-						osetdepth = (Mathf.Round(sd * 1000) / 1000).ToString();
+						osetdepth = (Mathf.Round(sd * 1000) / 1000).ToString(CultureInfo.InvariantCulture);
 						setdepth = osetdepth;
 						foundSetting = true;
 					}
