@@ -98,12 +98,12 @@ public class LightTests
             "field 87 250", "field 90 5", "field 93 5", "frames 3", "click Apply", "frames 3", "screen", "scene"));
         Assert.Equal("light Spot intensity 2.2 range 20 spotAngle 13 color (1,1,1,1) shadows Soft", FirstLight(output));
         Assert.Contains("\"182 - Light Red\"", LastSettings(output, "Parcan Settings"));
-        Assert.Equal("light Spot intensity 2.2 range 20 spotAngle 13 color (0.957,0,0,1) shadows Soft", Lights(output).Last());
+        Assert.Equal("light Spot intensity 2.2 range 20 spotAngle 13 color (0.961,0,0,1) shadows Soft", Lights(output).Last());
 
         output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "click #66", "frames 3",
             "field 87 250", "field 90 5", "field 93 5", "frames 3", "click Overide Filter", "frames 3", "screen", "scene"));
         Assert.Contains("\"Overidden - Custom Filter\"", LastSettings(output, "Parcan Settings"));
-        Assert.Equal("light Spot intensity 2.2 range 20 spotAngle 13 color (0.977,0.02,0.02,1) shadows Soft", Lights(output).Last());
+        Assert.Equal("light Spot intensity 2.2 range 20 spotAngle 13 color (0.98,0.02,0.02,1) shadows Soft", Lights(output).Last());
     }
 
     [Fact]

@@ -173,4 +173,38 @@ public class MaterialTests
         Assert.Equal(1f, c.b, 2);
         Assert.Matches(@"<_BumpMap>\s*<UnityEngine.Texture2D>user_brick_BumpMap</UnityEngine.Texture2D>", ProjectFile(data));
     }
+
+    [Fact]
+    public void ClampWorksOnATextureNoLongerInTheTextureList()
+    {
+        string data = Planner.NewDataFolder();
+        PutImage(data);
+        string[] bumped = S("click Diffuse", "frames 3", "click Bumped Diffuse", "frames 5", "mouse 800 200", "frames 2", "screen");
+        string probe = Run(Planner.NewDataFolder(), PutOnCanvas, OpenEditor, bumped);
+        int main = Number(probe, "MainTex : ", "Button \"\" at"), bump = Number(probe, "BumpMap : ", "Button \"\" at");
+        // A normal map made from the image goes into both slots; remaking it from the bump slot
+        // replaces it in the texture list, so the main slot keeps one the list no longer holds.
+        string output = Run(data, PutOnCanvas, OpenEditor, bumped, S(
+            "click #" + bump, "frames 3", "click Load Image", "frames 3", "click brick.png", "frames 5", "click user_brick", "frames 3", "click OK", "frames 5",
+            "click Apply Bump/Normal Image", "frames 5", "mouse 800 200", "frames 2",
+            "click #" + main, "frames 3", "click user_brick_BumpMap", "frames 3", "click OK", "frames 5", "mouse 800 200", "frames 2",
+            "click #" + bump, "frames 3", "click OK", "frames 5", "click Change", "frames 3", "click Apply Bump/Normal Image", "frames 5",
+            "click Bumped Diffuse", "frames 3", "click Bumped Specular", "frames 5", "mouse 800 200", "frames 2",
+            "click Clamp", "frames 5", "screen"));
+        Assert.DoesNotContain("Exception", output);
+        string editor = output.Substring(output.LastIndexOf("Material Editor:"));
+        Assert.Matches("MainTex : \"[^\n]*\n[^\n]*\n[^\n]*Button \"Repeat\"", editor);
+    }
+
+    [Fact]
+    public void DeletingTheNewestMaterialLeavesTheSelectorWorking()
+    {
+        // In a new project the new material's thumbnail lies under the Delete button.
+        string output = Planner.Run(Planner.NewDataFolder(), "click Start Application", "frames 1", "click Create New", "frames 1", "field 43 MyShow",
+            "click Create", "frames 5", "click Material Selector", "frames 5", "click New", "frames 5", "click Delete", "frames 5", "screen");
+        Assert.DoesNotContain("Exception", output);
+        string selector = output.Substring(output.LastIndexOf("Material Selector:"));
+        Assert.Contains("[Select Material To Edit]", selector);
+        Assert.Contains("Button \"Delete\"", selector);
+    }
 }

@@ -201,4 +201,14 @@ public class ShellTests
         Assert.Matches(light + "\n", scenes[1]);
         Assert.Contains("House Lights (On) ^ Turns off default lights", scenes[1]);
     }
+
+    [Fact]
+    public void ColourPickerTakesATyped255AsFullIntensity()
+    {
+        // Text field 74 is the picker's red channel.
+        string output = Run(Planner.NewDataFolder(), NewProject, Menu("edit", "Preferences"), BackgroundSwatch,
+            new[] { "field 74 255", "frames 3", "screen", "click Apply", "frames 2", "scene" });
+        Assert.Contains("HorizontalSlider style RSlider value 1 [0..1]", output);
+        Assert.StartsWith("(1,", MainCameraBackground(Scenes(output).Last()));
+    }
 }

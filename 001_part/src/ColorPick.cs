@@ -321,9 +321,8 @@ public class ColorPick : MonoBehaviour
     private static void init()
     {
         int iter;
-        // Dividing by 256 rather than 255 means a channel value of 255 becomes 255/256 ≈ 0.996, so
-        // pure white is stored slightly below 1.
-        float scale = 1 / 256.0f;
+        // Channels run 0 to 255, so 255 becomes 1.
+        float scale = 1 / 255.0f;
         string[] split = filterinfo.Split(",".ToCharArray());
         for (iter = 0; iter < split.Length; iter += 5)
         {

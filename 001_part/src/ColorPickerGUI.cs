@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 public class ColorPickerGUI : MonoBehaviour {
 	public ColorPick.Colorpicker CP;
 	public int ColorPickNo;
-	float colscalar = 1/256.0f;
+	float colscalar = 1/255.0f;
 	Texture2D colorRamp,colorGrid,colorCurrent,colorOriginal,colorFilter,colorCurrentA,colorOriginalA,RedSlide,GreenSlide,BlueSlide,AlphaSlide;
 	string er,eg,eb,ea,oer,oeg,oeb,oea;
 	float hue;
@@ -398,12 +398,12 @@ public class ColorPickerGUI : MonoBehaviour {
 		if (er!=oer)
 		{
 			// Non-digits are stripped, and an empty field leaves the channel unchanged. Values
-			// scale by 1/256, so "128" gives 0.5.
+			// scale by 1/255, so "255" gives 1.
 			er = Regex.Replace(er, @"[^0-9]", "");
 			if (er!="")
 			{
 				i = int.Parse(er);
-				i = Mathf.Clamp(i,0,256);
+				i = Mathf.Clamp(i,0,255);
 				if (CurrentColor.r!=colscalar*i)
 				{
 					CurrentColor.r=colscalar*i;
@@ -421,7 +421,7 @@ public class ColorPickerGUI : MonoBehaviour {
 			if (eg!="")
 			{
 				i = int.Parse(eg);
-				i = Mathf.Clamp(i,0,256);
+				i = Mathf.Clamp(i,0,255);
 				if (CurrentColor.g!=colscalar*i)
 				{
 					CurrentColor.g=colscalar*i;
@@ -439,7 +439,7 @@ public class ColorPickerGUI : MonoBehaviour {
 			if (eb!="")
 			{
 				i = int.Parse(eb);
-				i = Mathf.Clamp(i,0,256);
+				i = Mathf.Clamp(i,0,255);
 				if (CurrentColor.b!=colscalar*i)
 				{
 					CurrentColor.b=colscalar*i;
@@ -459,7 +459,7 @@ public class ColorPickerGUI : MonoBehaviour {
 				if (ea!="")
 				{
 					i = int.Parse(ea);
-					i = Mathf.Clamp(i,0,256);
+					i = Mathf.Clamp(i,0,255);
 					if (CurrentColor.a!=colscalar*i)
 					{
 						CurrentColor.a=colscalar*i;

@@ -177,6 +177,7 @@ public class ImagePickGUI : MonoBehaviour {
 			BumpStrength = GUILayout.HorizontalSlider(BumpStrength,0,10);
 			// Regenerates only when the value moves, because NormalMap walks every pixel.
 			if (BumpStrength != oldBumpStrength) {
+				Destroy(TempBump);
 				TempBump = NormalMap(IS.Images[originalimage],BumpStrength,bumpinvert);
 				oldBumpStrength = BumpStrength;
 			}
@@ -189,6 +190,7 @@ public class ImagePickGUI : MonoBehaviour {
 			bumpinvert = GUILayout.Toggle(bumpinvert,"");
 			if (bumpinvert != oldbumpinvert) {
 				oldbumpinvert = bumpinvert;
+				Destroy(TempBump);
 				TempBump = NormalMap(IS.Images[originalimage],BumpStrength,bumpinvert);
 			}
 			GUILayout.FlexibleSpace();

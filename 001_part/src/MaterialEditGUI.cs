@@ -687,24 +687,21 @@ public class MaterialEditGUI : MonoBehaviour {
 			{
 				if (GUILayout.Button("Clamp","SmallButton")  && tex.texture != null && STshow == false)
 				{
-					AssetManager.UserTexture[tex.selected].wrapMode = TextureWrapMode.Clamp;
+					tex.texture.wrapMode = TextureWrapMode.Clamp;
 				}
 			}
 			else
 			{
 				if (GUILayout.Button("Repeat","SmallButton") && tex.texture != null && STshow == false)
 				{
-					AssetManager.UserTexture[tex.selected].wrapMode = TextureWrapMode.Repeat;
+					tex.texture.wrapMode = TextureWrapMode.Repeat;
 				}
 			}
 			if (tex.texture != null)
 			{
-				if (tex.selected != -1)
+				if (tex.wrap != tex.texture.wrapMode)
 				{
-					if (tex.wrap != AssetManager.UserTexture[tex.selected].wrapMode)
-					{
-						undoit = true;
-					}
+					undoit = true;
 				}
 			}
 			GUILayout.Space(10);
@@ -1044,10 +1041,11 @@ public class MaterialEditGUI : MonoBehaviour {
 					}
 				}
 				// During Repaint, ActiveMaterial follows the thumbnail under the mouse. It is
-				// reset to -1 after the loop if none is hovered.
+				// reset to -1 after the loop if none is hovered. The thumbnail of a material just
+				// removed stays until the rebuild, and is not counted.
 				if (Event.current.type == EventType.Repaint)
 				{
-					if (GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition))
+					if (GUILayoutUtility.GetLastRect().Contains(Event.current.mousePosition) && i < AssetManager.UserMaterial.Count)
 					{
 						MaterialEditor.ActiveMaterial = i;
 						Override = true;
