@@ -201,4 +201,42 @@ public class DrawingTests
         Assert.Contains("Button \"Triangular Truss\" style ListDropButton", last);
         Assert.Contains("W : 4.171m , H : 0.265m , D : 2.185m", last);
     }
+
+    // A bar dragged from (-2,0,0) through the given pixels and finished by a double click, its settings window under the pointer.
+    static string[] DrawBar(params string[] ends)
+    {
+        var lines = new List<string> { "click Lighting Tools", "frames 2", "click Draw Lighting Bar", "frames 2", "mouse 444 350" };
+        foreach (string end in ends)
+            lines.AddRange(new[] { "press", "drag " + end + " 10", "release", "frames 30" });
+        lines.AddRange(new[] { "mouse 300 500", "frames 1", "press", "frames 1", "release", "frames 1", "press", "frames 1", "release", "frames 5",
+            "mouse 1000 350", "frames 2" });
+        return lines.ToArray();
+    }
+
+    [Fact]
+    public void LightingBarAlongOneAxisTakesADepthAndATypeChange()
+    {
+        // One line along x: its depth is 0 and stays so (a typed depth has nothing to stretch); the truss is built.
+        string output = Run(DrawBar("580 350").Concat(new[] { "field 71 3", "frames 2", "key Return", "frames 3", "click Standard Bar", "frames 2",
+            "click #74:1", "frames 30", "mouse 300 200", "press", "release", "frames 3", "scene", "mouse 1000 350", "frames 2", "screen" }).ToArray());
+        Assert.Contains("mesh \"Lighting_Bar_Mesh\" vertices 142 triangles [108,8]", Scene(output, 0));
+        Assert.Contains("W : 4.013m , H : 0.265m , D : 0.298m", Screen(output, 0));
+        Assert.Contains("Label \"Depth : 0\"", Screen(output, 0));
+    }
+
+    [Fact]
+    public void LightingBarTypedSizesAreReadWithADecimalPoint()
+    {
+        // A width that is no number is left unapplied; the depth typed beside it is applied.
+        string[] typed = DrawBar("580 350", "574 322").Concat(new[] { "field 69 2..5", "field 71 3", "frames 2", "key Return", "frames 3",
+            "mouse 1000 350", "frames 2", "screen" }).ToArray();
+        string output = Run(typed);
+        Assert.DoesNotContain("FormatException", output);
+        Assert.Contains("Label \"Depth : 3\"", Screen(output, 0));
+        // Under a comma-decimal locale 2.5 is still two and a half.
+        output = Planner.RunIn("de_DE.UTF-8", Planner.NewDataFolder(), Open.Concat(DrawBar("580 350", "574 322"))
+            .Concat(new[] { "field 69 2.5", "frames 2", "key Return", "frames 3", "mouse 1000 350", "frames 2", "screen" }).ToArray());
+        Assert.Contains("Label \"Width : 2,5\"", Screen(output, 0));
+        Assert.Contains("W : 2,519m , H : 0,04m , D : 2,055m", Screen(output, 0));
+    }
 }

@@ -175,4 +175,48 @@ public class LightTests
         Assert.Contains("Button \"CP62 Medium Flood\"", settings);
         Assert.StartsWith("light Spot intensity 3.4 range 25 spotAngle 24", LightAt(output, "pos (-2.485"));
     }
+
+    [Fact]
+    public void SelectingAFloodLeavesTheBeamNewFloodsStartOn()
+    {
+        // Flood A on 1000 W; B starts on it and goes back to 500 W; A is selected; C, placed next, starts on 500 W.
+        string output = Planner.Run(Planner.NewDataFolder(), Place("Flood", "click 500 W", "click 1000 W", "frames 2",
+            "click Add Flood", "frames 2", "mouse 400 450", "frames 2", "dblclick 400 450", "frames 5", "click 1000 W", "click 500 W", "frames 2",
+            "mouse 512 440", "frames 2", "dblclick 512 440", "frames 5", "click Add Flood", "frames 2", "mouse 620 450", "frames 2",
+            "dblclick 620 450", "frames 5", "screen", "scene"));
+        Assert.Contains("Button \"500 W\"", LastSettings(output, "Flood Settings"));
+        Assert.StartsWith("light Spot intensity 0.8 range 10", LightAt(output, "pos (0,-"));
+        Assert.StartsWith("light Spot intensity 0.4 range 10", LightAt(output, "pos (2.396"));
+    }
+
+    [Fact]
+    public void NewLightsStartOnABeamOfTheirWattage()
+    {
+        // Parcan: Birdie 50 W and its fourth beam, then Par64 500 W, then Ctrl+Z: the next one starts on Birdie 50 W, 60 deg.
+        string output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "click Par64 500 W", "click Birdie 50 W", "frames 2",
+            "click 12 deg 50w EXT", "click 60 deg 50w FNV", "frames 2", "mouse 900 330", "press", "release", "frames 2",
+            "click Birdie 50 W", "click Par64 500 W", "frames 2", "mouse 900 330", "press", "release", "frames 2",
+            "hold LeftControl", "key Z", "let LeftControl", "frames 3",
+            "click Add Parcan", "frames 2", "mouse 400 450", "frames 2", "dblclick 400 450", "frames 5", "screen", "scene"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("Button \"60 deg 50w FNV\"", LastSettings(output, "Parcan Settings"));
+        Assert.StartsWith("light Spot intensity 0.5 range 5.5 spotAngle 60", LightAt(output, "pos (-2.485"));
+
+        // Parcan A on Birdie 50 W; B starts on it and goes to Par64 500 W; A takes its fourth beam: C starts on Birdie 50 W, 60 deg.
+        output = Planner.Run(Planner.NewDataFolder(), Place("Parcan", "click Par64 500 W", "click Birdie 50 W", "frames 2",
+            "click Add Parcan", "frames 2", "mouse 400 450", "frames 2", "dblclick 400 450", "frames 5", "click Birdie 50 W", "click Par64 500 W", "frames 2",
+            "mouse 512 440", "frames 2", "dblclick 512 440", "frames 5", "click 12 deg 50w EXT", "click 60 deg 50w FNV", "frames 2",
+            "click Add Parcan", "frames 2", "mouse 620 450", "frames 2", "dblclick 620 450", "frames 5", "screen", "scene"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.StartsWith("light Spot intensity 0.5 range 5.5 spotAngle 60", LightAt(output, "pos (2.396"));
+
+        // Profile Spot: the same with 1200 W and its third beam.
+        output = Planner.Run(Planner.NewDataFolder(), Place("Profile Spot", "click 650 W", "click 1200 W", "frames 2",
+            "click Add Profile Spot", "frames 2", "mouse 400 450", "frames 2", "dblclick 400 450", "frames 5", "click 1200 W", "click 650 W", "frames 2",
+            "mouse 512 440", "frames 2", "dblclick 512 440", "frames 5", "click 11-26 deg", "click 26-44 deg", "frames 2",
+            "click Add Profile Spot", "frames 2", "mouse 620 450", "frames 2", "dblclick 620 450", "frames 5", "screen", "scene"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("Button \"26-44 deg\"", LastSettings(output, "Profile Spot Settings"));
+        Assert.StartsWith("light Spot intensity 1.35 range 25 spotAngle 35", LightAt(output, "pos (2.396"));
+    }
 }

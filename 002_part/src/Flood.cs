@@ -66,9 +66,9 @@ public class Flood : MonoBehaviour {
 		LightEnabled=true;
 		
     	p1=Toolset.DrawP1;
-    	// Raises the fixture so the mesh bottom rests on the draw point. If bounds.min.y is -0.3,
-    	// p1.y goes up by 0.3.
-    	p1.y+=(0-GetComponent<MeshFilter>().mesh.bounds.min.y);
+    	// Raises the fixture so the bottom of the remembered beam type's mesh rests on the draw
+    	// point. If bounds.min.y is -0.3, p1.y goes up by 0.3.
+    	p1.y+=(0-lanterns[Toolset.LastFloodBeamType].bounds.min.y);
     	transform.position=p1;
         Intensity=100;
 		oldIntensity=Intensity;
@@ -338,8 +338,7 @@ void ShowEdit() {
 			// Syncs oldIntensity so the restored value is not seen as a slider edit.
 			oldIntensity=Intensity;
 			beamtype=restoreundo.beamtype;
-   			// Syncs the shared beam type so the panel does not treat the restore as a new beam
-   			// change.
+   			// Syncs the shared beam type, so new floods start on the restored one.
    			Toolset.LastFloodBeamType=beamtype;
 			topintensity=restoreundo.topintensity;
 			lightcolor=restoreundo.lightcolor;

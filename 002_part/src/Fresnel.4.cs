@@ -26,7 +26,7 @@ public partial class Fresnel : MonoBehaviour {
 		beamangle = restoreundo.beamangle;
 		oldbeamangle = beamangle;
 		beamtype = restoreundo.beamtype;
-		// Syncing this stops the GUI treating the restored beam type as a new list choice.
+		// Syncing this makes new lamps start on the restored beam type.
 		Toolset.LastFresnelBeamType = beamtype;
 		currentminang = restoreundo.currentminang;
 		currentmaxang = restoreundo.currentmaxang;

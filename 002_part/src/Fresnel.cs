@@ -82,8 +82,9 @@ public partial class Fresnel : MonoBehaviour {
 		light.enabled = true;
 		LightEnabled = true;
 		p1 = Toolset.DrawP1;
-    	// Lifts the lamp so its mesh's lowest point sits on the clicked spot instead of its pivot.
-    	p1.y -= GetComponent<MeshFilter>().mesh.bounds.min.y;
+    	// Lifts the lamp so the lowest point of the remembered beam type's mesh sits on the clicked
+    	// spot instead of its pivot.
+    	p1.y -= lanterns[Toolset.LastFresnelBeamType].bounds.min.y;
     	transform.position = p1;
 		Intensity = 100F;
 		oldIntensity = Intensity;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Linq;
+using System.Globalization;
 
 public class Lighting_Bar : MonoBehaviour {
 	class Lines{
@@ -760,7 +761,7 @@ public class Lighting_Bar : MonoBehaviour {
 					normals.Add ((verts [i].point-PolyLines[p].StartP).normalized);
 					vertices.Add (vertsend[i].point);
 					normals.Add ((vertsend [i].point-PolyLines[p].EndP).normalized);
-					uvs.Add (new Vector2 (0.0f+verts[i].uvoff,i*(0.0f/verts.Length)));
+					uvs.Add (new Vector2 (0.0f+verts[i].uvoff,i*(1.0f/verts.Length)));
 					uvs.Add (new Vector2 (dist+vertsend[i].uvoff,i*(1.0f/verts.Length)));
 					count += 2;
 					if (count >= 4) {
@@ -861,9 +862,9 @@ public class Lighting_Bar : MonoBehaviour {
 	}
 	void GetSettings()
 	{
-		setwidth=width.ToString();
-		setdepth=depth.ToString();
-		settruss=TrussSize.ToString();
+		setwidth=width.ToString(CultureInfo.InvariantCulture);
+		setdepth=depth.ToString(CultureInfo.InvariantCulture);
+		settruss=TrussSize.ToString(CultureInfo.InvariantCulture);
 		sw=width;
 		sh=height;
 		sd=depth;
@@ -903,8 +904,9 @@ public class Lighting_Bar : MonoBehaviour {
 		CreateSection_Circle(0.02f,11);
 		CreateSection_TriTruss(TrussSize,0.02f,11);
 		CreateSection_QuadTruss(TrussSize,0.02f,11);
-		// The new width and depth must both lie strictly between 0 and 100, or nothing is rebuilt.
-		if(sw>0.0f && sw<100.0f && sd>0.0f && sd<100.0f)
+		// The new width and depth must both lie between 0 and 100, or nothing is rebuilt. A bar
+		// drawn along one axis has a width or depth of 0, which cannot be stretched and stays 0.
+		if(sw>=0.0f && sw<100.0f && sd>=0.0f && sd<100.0f)
 		{
 			vertices.Clear();
 			normals.Clear();
@@ -916,13 +918,13 @@ public class Lighting_Bar : MonoBehaviour {
 				// Each point is scaled by new half-size over old half-size about the centre. For
 				// example, width 2 changing to 4 moves x = 1 to x = 2. Height is taken from sh,
 				// but y is not rescaled.
-				PolyLines[i].StartP=new Vector3((PolyLines[i].StartP.x/(width/2.0f))*(sw/2.0f),PolyLines[i].StartP.y,(PolyLines[i].StartP.z/(depth/2.0f))*(sd/2.0f));
-				PolyLines[i].EndP=new Vector3((PolyLines[i].EndP.x/(width/2.0f))*(sw/2.0f),PolyLines[i].EndP.y,(PolyLines[i].EndP.z/(depth/2.0f))*(sd/2.0f));
+				PolyLines[i].StartP=new Vector3(width>0.0f ? (PolyLines[i].StartP.x/(width/2.0f))*(sw/2.0f) : PolyLines[i].StartP.x,PolyLines[i].StartP.y,depth>0.0f ? (PolyLines[i].StartP.z/(depth/2.0f))*(sd/2.0f) : PolyLines[i].StartP.z);
+				PolyLines[i].EndP=new Vector3(width>0.0f ? (PolyLines[i].EndP.x/(width/2.0f))*(sw/2.0f) : PolyLines[i].EndP.x,PolyLines[i].EndP.y,depth>0.0f ? (PolyLines[i].EndP.z/(depth/2.0f))*(sd/2.0f) : PolyLines[i].EndP.z);
 				PLStartP[i]=PolyLines[i].StartP;
 				PLEndP[i]=PolyLines[i].EndP;
 			}
-			width=sw;
-			depth=sd;
+			width=width>0.0f ? sw : 0.0f;
+			depth=depth>0.0f ? sd : 0.0f;
 			SetStructure ();
 			Calculate ();
 			Toolset.SelectionChanged=true;
@@ -1025,8 +1027,8 @@ public class Lighting_Bar : MonoBehaviour {
 					// The current scale is folded into the width and depth strings, and the scale
 					// is reset to ±1 so any mirroring is kept. The next non-editing pass sees the
 					// changed strings and rebuilds the mesh at that size.
-					setwidth=(sw*Mathf.Abs(transform.localScale.x)).ToString();
-					setdepth=(sd*Mathf.Abs(transform.localScale.z)).ToString();
+					setwidth=(sw*Mathf.Abs(transform.localScale.x)).ToString(CultureInfo.InvariantCulture);
+					setdepth=(sd*Mathf.Abs(transform.localScale.z)).ToString(CultureInfo.InvariantCulture);
 					transform.localScale=new Vector3(Mathf.Sign(transform.localScale.x),Mathf.Sign(transform.localScale.y),Mathf.Sign(transform.localScale.z));
 					Toolset.SelectionRefresh=true;
 				}
@@ -1076,6 +1078,7 @@ public class Lighting_Bar : MonoBehaviour {
 			if(!editing && Event.current.type!=EventType.Repaint)
 			{
 				bool change=false;
+				float parsed;
 				if(LastBarType!=BarType)
 				{
 					change=true;
@@ -1083,15 +1086,16 @@ public class Lighting_Bar : MonoBehaviour {
 				//Apply
 				if(osetwidth!=setwidth)
 				{
-					// Everything except digits and dots is removed. The clamped value is rounded
+					// Everything except digits and dots is removed, and a text that is still no
+					// number (such as "1..2") is not applied. The clamped value is rounded
 					// to 3 decimals and stored in osetwidth as well, so the next pass sees no
 					// change and does not apply it again.
 					setwidth=System.Text.RegularExpressions.Regex.Replace(setwidth, @"[^0-9.]", string.Empty);
-					if(setwidth!=string.Empty)
+					if(setwidth!=string.Empty && float.TryParse(setwidth, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
 					{
-						sw=float.Parse(setwidth);
+						sw=parsed;
 						sw=Mathf.Clamp(sw,0.1f,50.0f);
-						osetwidth=(Mathf.Round(sw*1000)/1000).ToString();
+						osetwidth=(Mathf.Round(sw*1000)/1000).ToString(CultureInfo.InvariantCulture);
 						setwidth=osetwidth;
 						change=true;
 					}
@@ -1099,11 +1103,11 @@ public class Lighting_Bar : MonoBehaviour {
 				if(osetdepth!=setdepth)
 				{
 					setdepth=System.Text.RegularExpressions.Regex.Replace(setdepth, @"[^0-9.]", string.Empty);
-					if(setdepth!=string.Empty)
+					if(setdepth!=string.Empty && float.TryParse(setdepth, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
 					{
-						sd=float.Parse(setdepth);
+						sd=parsed;
 						sd=Mathf.Clamp(sd,0.1f,50.0f);
-						osetdepth=(Mathf.Round(sd*1000)/1000).ToString();
+						osetdepth=(Mathf.Round(sd*1000)/1000).ToString(CultureInfo.InvariantCulture);
 						setdepth=osetdepth;
 						change=true;
 					}
@@ -1111,13 +1115,13 @@ public class Lighting_Bar : MonoBehaviour {
 				if(osettruss!=settruss)
 				{
 					settruss=System.Text.RegularExpressions.Regex.Replace(settruss, @"[^0-9.]", string.Empty);
-					if(settruss!=string.Empty)
+					if(settruss!=string.Empty && float.TryParse(settruss, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
 					{
-						TrussSize=float.Parse(settruss);
+						TrussSize=parsed;
 						// The truss size is clamped to 0.05..2 and also stored in Toolset, so the
 						// next truss drawn starts with this size.
 						TrussSize=Mathf.Clamp(TrussSize,0.05f,2.0f);
-						osettruss=(Mathf.Round(TrussSize*1000)/1000).ToString();
+						osettruss=(Mathf.Round(TrussSize*1000)/1000).ToString(CultureInfo.InvariantCulture);
 						settruss=osettruss;
 						Toolset.LastTrussSize=TrussSize;
 						change=true;

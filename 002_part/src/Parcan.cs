@@ -87,9 +87,9 @@ public class Parcan : MonoBehaviour {
 		light.enabled = true;
 		LightEnabled = true;
 		p1 = Toolset.DrawP1;
-		// Lifting by the mesh's lowest bound puts the lamp's base on the drawn point rather than
-		// its pivot.
-		p1.y = p1.y - GetComponent<MeshFilter>().mesh.bounds.min.y;
+		// Lifting by the lowest bound of the remembered wattage's mesh puts the lamp's base on the
+		// drawn point rather than its pivot.
+		p1.y = p1.y - lanterns[Toolset.LastParcanWattage].bounds.min.y;
 		transform.position = p1;
 		Intensity = 100f;
 		oldIntensity = Intensity;
@@ -313,6 +313,7 @@ public class Parcan : MonoBehaviour {
 			              			  Toolset.parcanlightspec[wattage].BeamTypes.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
 				if(lastbeam != beamtype) {
 					Toolset.LastParcanBeamType = beamtype;
+					Toolset.LastParcanWattage = wattage;
 
 					changesmade = true;
 				}
@@ -359,8 +360,8 @@ public class Parcan : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Last-used beam type is also restored, so the next comparison in the settings window does not
-	/// see a spurious change.
+	/// Last-used wattage and beam type are also restored, as a pair, so a new lamp starts on the
+	/// restored ones and never on a beam type its wattage lacks.
 	/// </summary>
 	private UndoHistory SetUndoValues(UndoHistory restoreundo) {
 		Intensity = restoreundo.Intensity;
@@ -368,6 +369,7 @@ public class Parcan : MonoBehaviour {
 		beamtype = restoreundo.beamtype;
 		Toolset.LastParcanBeamType = beamtype;
 		wattage = restoreundo.wattage;
+		Toolset.LastParcanWattage = wattage;
 		owattage = restoreundo.owattage;
 		topintensity = restoreundo.topintensity;
 		lightcolor = restoreundo.lightcolor;

@@ -112,9 +112,9 @@ public class Profile_Spot : MonoBehaviour {
 		light.enabled=true;
 		LightEnabled=true;
 		p1=Toolset.DrawP1;
-		// Raises the fixture by the mesh's lowest bounds point so its base rests on the drawn
-		// point, not its pivot.
-		p1.y += 0- (GetComponent<MeshFilter>().mesh.bounds.min.y);
+		// Raises the fixture by the lowest bounds point of the remembered wattage's mesh so its
+		// base rests on the drawn point, not its pivot.
+		p1.y += 0- (lanterns[Toolset.LastWattage].bounds.min.y);
 		transform.position=p1;
 		Intensity=100;
 		focus=1;
@@ -380,6 +380,7 @@ void SetLightSettings() {
 			
 			if (obeamtype!=beamtype) {
 					Toolset.LastProfileBeamType=beamtype;
+					Toolset.LastWattage=wattage;
 					beamangle= Mathf.Clamp(beamangle,Toolset.profilelightspec[wattage].MinAngle[beamtype],Toolset.profilelightspec[wattage].MaxAngle[beamtype]);
 					currentminang=Toolset.profilelightspec[wattage].MinAngle[beamtype];
 					currentmaxang=Toolset.profilelightspec[wattage].MaxAngle[beamtype];
