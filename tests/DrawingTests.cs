@@ -201,4 +201,33 @@ public class DrawingTests
         Assert.Contains("Button \"Triangular Truss\" style ListDropButton", last);
         Assert.Contains("W : 4.171m , H : 0.265m , D : 2.185m", last);
     }
+
+    [Fact]
+    public void TypedSizesReadTheirDecimalPointUnderACommaLocale()
+    {
+        // Under a comma-decimal locale the panels show and read their numbers with a point: 5.5 is
+        // five and a half, not 55 (clamped to 50), and 0.25 is not 25 (clamped to 20).
+        string raked = Planner.RunIn("de_DE.UTF-8", Planner.NewDataFolder(), Open.Concat(new[] { "click Venue Tools", "frames 2",
+            "click Draw Raked Seating", "frames 2", "mouse 392 403", "press", "drag 597 299 10", "release", "frames 5", "drag 599 259 10",
+            "press", "release", "frames 5", "mouse 1000 350", "frames 2", "screen", "field 72 5.5", "frames 2", "key Return", "frames 3",
+            "scene", "screen" }).ToArray());
+        Assert.Contains("TextField style TextField value \"6.03\"", Screen(raked, 1));
+        Assert.Contains("mesh \"Raked_Seating_Mesh\" vertices 1064 triangles [10,42,160,160,160]", Scene(raked, 0));
+        Assert.Contains("W : 5,5m , H : 2,446m , D : 7,022m", Screen(raked, 2));
+        string grid = Planner.RunIn("de_DE.UTF-8", Planner.NewDataFolder(), Open.Concat(new[] { "click Venue Tools", "frames 2",
+            "click Draw Stage", "frames 2", "mouse 900 200", "frames 2", "field 50 0.25", "frames 2", "key Return", "frames 3",
+            "mouse 300 500", "frames 2", "press 1", "release 1", "frames 5", "click Draw Stage", "frames 2", "mouse 900 200", "frames 2",
+            "screen" }).ToArray());
+        Assert.Contains("50 TextField style textfield value \"0.25\"", grid);
+    }
+
+    [Fact]
+    public void StageDrawnWithSnapTakesTheSnappedHeight()
+    {
+        // Snap to the 0.5 grid: the corners and the dragged height (~0.99) land on it.
+        string output = Run(DrawL.Take(4).Concat(new[] { "click #24", "frames 2" }).Concat(DrawL.Skip(4))
+            .Concat(new[] { "mouse 990 350", "frames 2", "screen" }).ToArray());
+        Assert.Contains("Snap Settings : Enabled", output);
+        Assert.Contains("W : 4m , H : 1m , D : 4m", Screen(output, 0));
+    }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -119,8 +120,8 @@ public class DrawObject : MonoBehaviour
         // compare against the O-prefixed copies.
         if(Toolset.SnapGSizeS == string.Empty) 
         {
-            Toolset.SnapGSizeS = Toolset.SnapGSize.ToString();
-            Toolset.OSnapASizeS = Toolset.SnapASizeS;
+            Toolset.SnapGSizeS = Toolset.SnapGSize.ToString(CultureInfo.InvariantCulture);
+            Toolset.OSnapGSizeS = Toolset.SnapGSizeS;
         }
 
         if(Toolset.SnapASizeS == string.Empty) 
@@ -199,15 +200,15 @@ public class DrawObject : MonoBehaviour
         {
             if(!customedit) 
             {
-                sgpx = (Mathf.Round(Cursor.x*1000)/1000).ToString();
-                sgpy = (Mathf.Round(Cursor.y*1000)/1000).ToString();
-                sgpz = (Mathf.Round(Cursor.z*1000)/1000).ToString();
+                sgpx = (Mathf.Round(Cursor.x*1000)/1000).ToString(CultureInfo.InvariantCulture);
+                sgpy = (Mathf.Round(Cursor.y*1000)/1000).ToString(CultureInfo.InvariantCulture);
+                sgpz = (Mathf.Round(Cursor.z*1000)/1000).ToString(CultureInfo.InvariantCulture);
             }
             else
             {
-                sgpx = (Mathf.Round(customcursor.x*1000)/1000).ToString();
-                sgpy = (Mathf.Round(customcursor.y*1000)/1000).ToString();
-                sgpz = (Mathf.Round(customcursor.z*1000)/1000).ToString();
+                sgpx = (Mathf.Round(customcursor.x*1000)/1000).ToString(CultureInfo.InvariantCulture);
+                sgpy = (Mathf.Round(customcursor.y*1000)/1000).ToString(CultureInfo.InvariantCulture);
+                sgpz = (Mathf.Round(customcursor.z*1000)/1000).ToString(CultureInfo.InvariantCulture);
             }
 
             osgpx = sgpx;
@@ -367,18 +368,18 @@ public class DrawObject : MonoBehaviour
                 {
                     if(Toolset.SnapGSizeS != Toolset.OSnapGSizeS) 
                     {
-                        // Characters other than digits and dots are removed. An empty or lone-dot
-                        // result goes back to the last good value.
+                        // Characters other than digits and dots are removed. A result that is no
+                        // number (empty, a lone dot) goes back to the last good value.
                         Toolset.SnapGSizeS = Regex.Replace(Toolset.SnapGSizeS, "[^0-9.]", string.Empty);
 
-                        if(Toolset.SnapGSizeS != string.Empty && Toolset.SnapGSizeS != ".") 
+                        if(float.TryParse(Toolset.SnapGSizeS, NumberStyles.Float, CultureInfo.InvariantCulture, out float v)) 
                         {
-                            Toolset.SnapGSize = float.Parse(Toolset.SnapGSizeS);
+                            Toolset.SnapGSize = v;
                             // Grid spacing is clamped to 0.001-20 and rounded to 3 decimals.
                             // 0.12345 becomes 0.123.
                             Toolset.SnapGSize = Mathf.Clamp(Toolset.SnapGSize,0.001f,20f);
                             Toolset.SnapGSize = Mathf.Round(Toolset.SnapGSize * 1000)/1000;
-                            Toolset.SnapGSizeS = Toolset.SnapGSize.ToString();
+                            Toolset.SnapGSizeS = Toolset.SnapGSize.ToString(CultureInfo.InvariantCulture);
                             Toolset.OSnapGSizeS = Toolset.SnapGSizeS;
                         }
                         else
@@ -393,7 +394,7 @@ public class DrawObject : MonoBehaviour
 
                         if(Toolset.SnapGridSizeS != string.Empty) 
                         {
-                            Toolset.SnapGridSize = int.Parse(Toolset.SnapGridSizeS);
+                            Toolset.SnapGridSize = (int)Mathf.Min(long.Parse(Toolset.SnapGridSizeS),50);
                             // The grid line count is clamped to 1-50.
                             Toolset.SnapGridSize = Mathf.Clamp(Toolset.SnapGridSize,1,50);
                             Toolset.SnapGridSizeS = Toolset.SnapGridSize.ToString();
@@ -411,13 +412,13 @@ public class DrawObject : MonoBehaviour
                         // rounded to 3 decimals.
                         sgpx = Regex.Replace(sgpx, "[^0-9.-]", string.Empty);
 
-                        if(sgpx != string.Empty && sgpx != ".") 
+                        if(float.TryParse(sgpx, NumberStyles.Float, CultureInfo.InvariantCulture, out float v)) 
                         {
-                            customcursor.x = float.Parse(sgpx);
+                            customcursor.x = v;
                             customcursor.x = Mathf.Clamp(customcursor.x, -50f, 50f);
                             customcursor.x = Mathf.Round(customcursor.x * 1000f)/1000f;
 
-                            sgpx = customcursor.x.ToString();
+                            sgpx = customcursor.x.ToString(CultureInfo.InvariantCulture);
                             osgpx = sgpx;
                         }
                     }
@@ -426,13 +427,13 @@ public class DrawObject : MonoBehaviour
                     {
                          sgpy = Regex.Replace(sgpy, "[^0-9.-]", string.Empty);
 
-                        if(sgpy != string.Empty && sgpy != ".") 
+                        if(float.TryParse(sgpy, NumberStyles.Float, CultureInfo.InvariantCulture, out float v)) 
                         {
-                            customcursor.y = float.Parse(sgpy);
+                            customcursor.y = v;
                             customcursor.y = Mathf.Clamp(customcursor.y, -50f, 50f);
                             customcursor.y = Mathf.Round(customcursor.y * 1000f)/1000f;
 
-                            sgpy = customcursor.y.ToString();
+                            sgpy = customcursor.y.ToString(CultureInfo.InvariantCulture);
                             osgpy = sgpy;
                         }
                     }
@@ -441,13 +442,13 @@ public class DrawObject : MonoBehaviour
                     {
                         sgpz = Regex.Replace(sgpz, "[^0-9.-]", string.Empty);
 
-                        if(sgpz != string.Empty && sgpz != ".") 
+                        if(float.TryParse(sgpz, NumberStyles.Float, CultureInfo.InvariantCulture, out float v)) 
                         {
-                            customcursor.z = float.Parse(sgpz);
+                            customcursor.z = v;
                             customcursor.z = Mathf.Clamp(customcursor.z, -50f, 50f);
                             customcursor.z = Mathf.Round(customcursor.z * 1000f)/1000f;
 
-                            sgpz = customcursor.z.ToString();
+                            sgpz = customcursor.z.ToString(CultureInfo.InvariantCulture);
                             osgpz = sgpz;
                         }
                     }
@@ -578,6 +579,11 @@ public class DrawObject : MonoBehaviour
                                 GameObject go = tempgo[0];
                                 tempgo = new GameObject[0];
                                 Destroy(go);
+                            }
+
+                            if(tempinsertgo != null)
+                            {
+                                Destroy(tempinsertgo);
                             }
 
                             griddir = 0;
@@ -917,7 +923,8 @@ public class DrawObject : MonoBehaviour
 
                                     if(Mathf.Abs(yscale) > 50)
                                     {
-                                        customcursor.y = D1.y - (Mathf.Sign(yscale) * 50);
+                                        customcursor.y = D1.y + (Mathf.Sign(yscale) * 50);
+                                        yscale = customcursor.y - D1.y;
                                     }
 
                                     customcursor.x = D2.x;
@@ -981,7 +988,8 @@ public class DrawObject : MonoBehaviour
 
                                         if(Mathf.Abs(yscale) > 50)
                                         {
-                                            D3.y = D1.y - (Mathf.Sign(yscale) * 50);
+                                            D3.y = D1.y + (Mathf.Sign(yscale) * 50);
+                                            yscale = D3.y - D1.y;
                                         }
 
                                         if(Toolset.SnapOn)
@@ -1649,7 +1657,8 @@ public class DrawObject : MonoBehaviour
                                     {
                                         // Beyond 50 units, the typed height is replaced by this
                                         // value.
-                                        customcursor.y = (Mathf.Sign(yscale) * 50) - PolyPoints[0].y;
+                                        customcursor.y = PolyPoints[0].y + (Mathf.Sign(yscale) * 50);
+                                        yscale = customcursor.y - PolyPoints[0].y;
                                     }
 
                                     // The height cursor is fixed above the last placed point, so
@@ -1702,7 +1711,8 @@ public class DrawObject : MonoBehaviour
 
                                     if(Mathf.Abs(yscale) > 50)
                                     {
-                                        Cursor.y = (Mathf.Sign(yscale) * 50) - PolyPoints[0].y;
+                                        Cursor.y = PolyPoints[0].y + (Mathf.Sign(yscale) * 50);
+                                        yscale = Cursor.y - PolyPoints[0].y;
                                     }
 
                                     Cursor.x = PolyPoints[PolyPoints.Count-1].x;
@@ -1756,6 +1766,8 @@ public class DrawObject : MonoBehaviour
                                                 Cursor = nhits[h].point;
                                             }
                                         }
+
+                                        yscale = Cursor.y - PolyPoints[0].y;
                                     }
                                 }
 
@@ -2417,6 +2429,11 @@ public class DrawObject : MonoBehaviour
                                                 Destroy(prt);
                                                 Destroy(yoyo);
                                                 Destroy(temparsgo);
+
+                                                for(int i = 0; i < matnum; i++)
+                                                {
+                                                    Destroy(somgs[i]);
+                                                }
                                         }
                                         else
                                         {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 /// <summary>
 /// Builds a stepped seating block. The steps form one mesh, and the seats are merged into that mesh
@@ -755,17 +756,17 @@ public class Raked_Seating : MonoBehaviour
     /// </summary>
     void GetSettings ()
     {
-      	setwidth = ((Mathf.Round(width * 1000.0f) / 1000.0f)).ToString();
-		setheight = ((Mathf.Round(height * 1000.0f) / 1000.0f)).ToString();
-		setdepth = (((Mathf.Round(depth * 1000.0f) / 1000.0f))).ToString();
+      	setwidth = ((Mathf.Round(width * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
+		setheight = ((Mathf.Round(height * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
+		setdepth = (((Mathf.Round(depth * 1000.0f) / 1000.0f))).ToString(CultureInfo.InvariantCulture);
 		setsteps = Steps.ToString();
-	    setseatwidth = (Mathf.Round(SeatWidth * 1000.0f) / 1000.0f).ToString();
-		setseatheight = ((Mathf.Round(SeatHeight * 1000.0f) / 1000.0f)).ToString();
-		setseatdepth = (((Mathf.Round(SeatDepth * 1000.0f) / 1000.0f))).ToString();
-		setlegroom = (Mathf.Round(LegRoom * 1000.0f) / 1000.0f).ToString();
-		setleft = (Mathf.Round(Leftsize * 1000.0f) / 1000.0f).ToString();
-		setmiddle = (Mathf.Round(Middlesize * 1000.0f) / 1000.0f).ToString();
-		setright = (Mathf.Round(Rightsize * 1000.0f) / 1000.0f).ToString();
+	    setseatwidth = (Mathf.Round(SeatWidth * 1000.0f) / 1000.0f).ToString(CultureInfo.InvariantCulture);
+		setseatheight = ((Mathf.Round(SeatHeight * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
+		setseatdepth = (((Mathf.Round(SeatDepth * 1000.0f) / 1000.0f))).ToString(CultureInfo.InvariantCulture);
+		setlegroom = (Mathf.Round(LegRoom * 1000.0f) / 1000.0f).ToString(CultureInfo.InvariantCulture);
+		setleft = (Mathf.Round(Leftsize * 1000.0f) / 1000.0f).ToString(CultureInfo.InvariantCulture);
+		setmiddle = (Mathf.Round(Middlesize * 1000.0f) / 1000.0f).ToString(CultureInfo.InvariantCulture);
+		setright = (Mathf.Round(Rightsize * 1000.0f) / 1000.0f).ToString(CultureInfo.InvariantCulture);
 		
 		// sw, sh and sd hold the pending block size. SettingsApply rebuilds the points from these
 		// values.
@@ -1148,9 +1149,9 @@ public class Raked_Seating : MonoBehaviour
 	            {
 	                // Bakes the scale into the size texts and resets the scale to its sign, so
 	                // mirroring is kept. The new texts are applied in the parse pass below.
-	                setwidth = (sw * Mathf.Abs(transform.localScale.x)).ToString();
-	                setheight = (sh * Mathf.Abs(transform.localScale.y)).ToString();
-	                setdepth = (sd * Mathf.Abs(transform.localScale.z)).ToString();
+	                setwidth = (sw * Mathf.Abs(transform.localScale.x)).ToString(CultureInfo.InvariantCulture);
+	                setheight = (sh * Mathf.Abs(transform.localScale.y)).ToString(CultureInfo.InvariantCulture);
+	                setdepth = (sd * Mathf.Abs(transform.localScale.z)).ToString(CultureInfo.InvariantCulture);
 	                	transform.localScale = new Vector3(Mathf.Sign(transform.localScale.x), Mathf.Sign(transform.localScale.y),Mathf.Sign(transform.localScale.z));
 	                Toolset.SelectionRefresh = true;
 	            }
@@ -1208,7 +1209,7 @@ public class Raked_Seating : MonoBehaviour
 	                setsteps = Regex.Replace(setsteps,@"[^0-9]",string.Empty);
 	                if(setsteps != string.Empty)
 					{
-						Steps = int.Parse(setsteps);
+						Steps = (int)Mathf.Min(long.Parse(setsteps),50);
 		                Steps = Mathf.Clamp(Steps,1,50);
 		                if(Steps <= 0)
 		                {
@@ -1226,12 +1227,12 @@ public class Raked_Seating : MonoBehaviour
 	                // Block sizes are limited to 0.1..50, inside the 0..100 range that
 	                // SettingsApply accepts.
 	                setwidth = Regex.Replace(setwidth,@"[^0-9.]",string.Empty);
-	                if(setwidth != string.Empty)
+	                if(float.TryParse(setwidth, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
 					{
-						sw = float.Parse(setwidth);
+						sw = v;
 		                sw = Mathf.Clamp(sw,0.1f,50f);
 
-		                osetwidth = ((Mathf.Round(sw * 1000.0f) / 1000.0f)).ToString();
+		                osetwidth = ((Mathf.Round(sw * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
 		                setwidth = osetwidth;
 						settingsapply = true;
 		            }
@@ -1240,12 +1241,12 @@ public class Raked_Seating : MonoBehaviour
 	            if(osetheight != setheight)
 	            {
 	                setheight = Regex.Replace(setheight,@"[^0-9.]",string.Empty);
-	                if(setheight != string.Empty)
+	                if(float.TryParse(setheight, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
 					{
-						sh = float.Parse(setheight);
+						sh = v;
 		                sh = Mathf.Clamp(sh,0.1f,50f);
 
-		                osetheight = ((Mathf.Round(sh * 1000.0f) / 1000.0f)).ToString();
+		                osetheight = ((Mathf.Round(sh * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
 		                setheight = osetheight;
 						settingsapply = true;
 		            }
@@ -1254,12 +1255,12 @@ public class Raked_Seating : MonoBehaviour
 	            if(osetdepth != setdepth)
 	            {
 	                setdepth = Regex.Replace(setdepth,@"[^0-9.]",string.Empty);
-	                if(setdepth != string.Empty)
+	                if(float.TryParse(setdepth, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
 					{
-						sd = float.Parse(setdepth);
+						sd = v;
 		                sd = Mathf.Clamp(sd ,0.1f,50f);
 
-		                osetdepth = ((Mathf.Round(sd * 1000.0f) / 1000.0f)).ToString();
+		                osetdepth = ((Mathf.Round(sd * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
 		                setdepth = osetdepth;
 						settingsapply = true;
 		           	}
@@ -1268,12 +1269,12 @@ public class Raked_Seating : MonoBehaviour
 	            if(osetseatwidth != setseatwidth)
 	            {
 	                setseatwidth = Regex.Replace(setseatwidth,@"[^0-9.]",string.Empty);
-	                if(setseatwidth != string.Empty)
+	                if(float.TryParse(setseatwidth, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
 					{
-						SeatWidth = float.Parse(setseatwidth);
+						SeatWidth = v;
 		                SeatWidth = Mathf.Clamp(SeatWidth,.2f,1.2f);
 
-		                osetseatwidth = ((Mathf.Round(SeatWidth * 1000.0f) / 1000.0f)).ToString();
+		                osetseatwidth = ((Mathf.Round(SeatWidth * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
 		                setseatwidth = osetseatwidth;
 						settingsapply = true;
 		            }
@@ -1282,12 +1283,12 @@ public class Raked_Seating : MonoBehaviour
 	            if(osetseatheight != setseatheight)
 	            {
 	                setseatheight = Regex.Replace(setseatheight,@"[^0-9.]",string.Empty);
-	                if(setseatheight != string.Empty)
+	                if(float.TryParse(setseatheight, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
 					{
-						SeatHeight = float.Parse(setseatheight);
+						SeatHeight = v;
 		               	SeatHeight = Mathf.Clamp(SeatHeight ,0.4f,1.6f);
 
-		                osetseatheight = ((Mathf.Round(SeatHeight * 1000.0f) / 1000.0f)).ToString();
+		                osetseatheight = ((Mathf.Round(SeatHeight * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
 		                setseatheight = osetseatheight;
 						settingsapply = true;
 		           	}
@@ -1296,12 +1297,12 @@ public class Raked_Seating : MonoBehaviour
 	            if(osetseatdepth != setseatdepth)
 	            {
 	                setseatdepth = Regex.Replace(setseatdepth,@"[^0-9.]",string.Empty);
-	                if(setseatdepth != string.Empty)
+	                if(float.TryParse(setseatdepth, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
 					{
-						SeatDepth = float.Parse(setseatdepth);
+						SeatDepth = v;
 		                SeatDepth = Mathf.Clamp(SeatDepth,.3f,1.3f);
 
-		                osetseatdepth = ((Mathf.Round(SeatDepth * 1000.0f) / 1000.0f)).ToString();
+		                osetseatdepth = ((Mathf.Round(SeatDepth * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
 		                setseatdepth = osetseatdepth;
 						settingsapply = true;
 		           	}
@@ -1310,12 +1311,12 @@ public class Raked_Seating : MonoBehaviour
 	            if(osetlegroom != setlegroom)
 	            {
 	                setlegroom = Regex.Replace(setlegroom,@"[^0-9.]",string.Empty);
-	                if(setlegroom != string.Empty)
+	                if(float.TryParse(setlegroom, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
 					{
-						LegRoom = float.Parse(setlegroom);
+						LegRoom = v;
 		                LegRoom = Mathf.Clamp(LegRoom,.2f,2f);
 
-		                osetlegroom = ((Mathf.Round(LegRoom * 1000.0f) / 1000.0f)).ToString();
+		                osetlegroom = ((Mathf.Round(LegRoom * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
 		                setlegroom = osetlegroom;
 						settingsapply = true;
 		            }
@@ -1324,13 +1325,13 @@ public class Raked_Seating : MonoBehaviour
 	            if(osetleft != setleft)
 	            {
 	                setleft = Regex.Replace(setleft,@"[^0-9.]",string.Empty);
-	                if(setleft != string.Empty)
+	                if(float.TryParse(setleft, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
 					{
-						Leftsize = float.Parse(setleft);
+						Leftsize = v;
 		                // Each aisle may be at most a third of the pending block width.
 		                Leftsize = Mathf.Clamp(Leftsize, 0, sw/3f);
 
-		                osetleft = ((Mathf.Round(Leftsize * 1000.0f) / 1000.0f)).ToString();
+		                osetleft = ((Mathf.Round(Leftsize * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
 		                setleft = osetleft;
 						settingsapply = true;
 		           	}
@@ -1339,12 +1340,12 @@ public class Raked_Seating : MonoBehaviour
 	            if(osetmiddle != setmiddle)
 	            {
 	                setmiddle = Regex.Replace(setmiddle,@"[^0-9.]",string.Empty);
-	                if(setmiddle != string.Empty)
+	                if(float.TryParse(setmiddle, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
 					{
-						Middlesize = float.Parse(setmiddle);
+						Middlesize = v;
 		                Middlesize = Mathf.Clamp(Middlesize, 0, sw/3f);
 
-		                osetmiddle = ((Mathf.Round(Middlesize * 1000.0f) / 1000.0f)).ToString();
+		                osetmiddle = ((Mathf.Round(Middlesize * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
 		                setmiddle = osetmiddle;
 						settingsapply = true;
 		            }
@@ -1353,12 +1354,12 @@ public class Raked_Seating : MonoBehaviour
 	            if(osetright != setright)
 	            {
 	                setright = Regex.Replace(setright,@"[^0-9.]",string.Empty);
-	                if(setright != string.Empty)
+	                if(float.TryParse(setright, NumberStyles.Float, CultureInfo.InvariantCulture, out float v))
 					{
-						Rightsize = float.Parse(setright);
+						Rightsize = v;
 		                Rightsize = Mathf.Clamp(Rightsize, 0, sw/3);
 
-		                osetright = ((Mathf.Round(Rightsize * 1000.0f) / 1000.0f)).ToString();
+		                osetright = ((Mathf.Round(Rightsize * 1000.0f) / 1000.0f)).ToString(CultureInfo.InvariantCulture);
 		                setright = osetright;
 						settingsapply = true;
 		            }
