@@ -463,7 +463,15 @@ public class DeleteCopyPaste : MonoBehaviour {
 	}
 	
 	public void RecordUndo() {
-		// Recording a new step makes the redo list stale.
+		// Recording a new step makes the redo list stale. An undone create or paste holds the
+		// only reference to its objects parked in TheBin, so they are destroyed with the entry.
+		foreach (UndoHistory stale in redohistory) {
+			if (stale.action == 1) {
+				foreach (GameObject go in stale.Selections) {
+					Destroy(go);
+				}
+			}
+		}
 		redohistory.Clear();
 		// Drops the oldest history entries once the list has reached UndoClass.UndoLength. Only
 		// the first Count - UndoLength entries are examined; with UndoLength 10 and 12 entries,

@@ -227,13 +227,13 @@ public class ObjectSelector : MonoBehaviour {
 				
 				if(Toolset.SilentSelect && !Toolset.TransformDragging && !Toolset.Drawing){
 					
-					// Main controllers are swapped for their OtherControls; since the list is
-					// edited while indexed, an item moved into a removed slot is skipped for that
-					// pass.
+					// Main controllers are swapped for their OtherControls; the index steps back
+					// after a removal, so the item moved into the removed slot is checked too.
 					for(int i = 0; i < Toolset.SilentSelectObjects.Count; i++){
 						if(Toolset.SilentSelectObjects[i].tag == "FControllerMain"){
 							GameObject[] tmpGO = Toolset.SilentSelectObjects[i].GetComponent<FigureControllerPoints>().OtherControls;
 							Toolset.SilentSelectObjects.Remove(Toolset.SilentSelectObjects[i]);
+							i--;
 							
 							foreach(GameObject myObj in tmpGO){
 								if(!Toolset.SilentSelectObjects.Contains(myObj)){

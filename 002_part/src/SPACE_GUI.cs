@@ -1175,7 +1175,7 @@ public class SPACE_GUI : MonoBehaviour {
 		{
 			// A fixed 90 px tall strip across the bar keeps the menu open while the mouse is near
 			// it. Leaving the strip closes it.
-			Rect wRect = new Rect(0,0,xpos+TopCurrentWidths[0]+TopCurrentWidths[1]+TopCurrentWidths[2],90); //90 height makes window hide when mouse leaves the menu
+			Rect wRect = new Rect(0,0,Offleft+TopCurrentWidths[0]+TopCurrentWidths[1]+TopCurrentWidths[2],90); //90 height makes window hide when mouse leaves the menu
 			if (wRect.Contains(Event.current.mousePosition))
 			{
 				tilteven = true;
@@ -1996,7 +1996,8 @@ public class SPACE_GUI : MonoBehaviour {
 		buthi = GUI.skin.GetStyle("Snap").fixedHeight;
 		
 		// dotheother is true only while tools are busy with something other than drawing. Then the
-		// snap button is greyed and its shortcut is ignored.
+		// snap button is greyed and its shortcut is ignored. The shortcut toggles once per key press,
+		// in the Repaint pass alone: OnGUI runs several times a frame.
 		bool dotheother = true; //do we ignore the shortcuts?
 		if (!allinactive) 
 		{
@@ -2014,7 +2015,7 @@ public class SPACE_GUI : MonoBehaviour {
 		
 		if (!Toolset.SnapOn && dotheother==false) 
 		{
-			if (GUI.Button(new Rect(xpos, 0, butwidth, buthi),new GUIContent(string.Empty,"Snap (Off) ^ Forces cursor to snap to a grid (world or local) , corners of another object or collision with object ^ [Lctrl + ;] \n See Transform Window for settings"),"Snap") || Input.GetKey(KeyCode.LeftControl) &&  Input.GetKey(KeyCode.Semicolon))
+			if (GUI.Button(new Rect(xpos, 0, butwidth, buthi),new GUIContent(string.Empty,"Snap (Off) ^ Forces cursor to snap to a grid (world or local) , corners of another object or collision with object ^ [Lctrl + ;] \n See Transform Window for settings"),"Snap") || (Event.current.type == EventType.Repaint && Input.GetKey(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.Semicolon)))
 			{
 				Toolset.SnapOn = true;
 				Toolset.SnapStatus = "Enabled";
@@ -2022,7 +2023,7 @@ public class SPACE_GUI : MonoBehaviour {
 		} 
 		else if (Toolset.SnapOn && dotheother==false) 
 		{
-			if (GUI.Button(new Rect(xpos, 0, butwidth, buthi),new GUIContent(string.Empty,"Snap (On) ^ Forces cursor to snap to a grid (world or local) , corners of another object or collision with object ^ [Lctrl + ;] \n See Transform Window for settings"),"SnapOn")  || Input.GetKey(KeyCode.LeftControl) && Input.GetKey(KeyCode.Semicolon))
+			if (GUI.Button(new Rect(xpos, 0, butwidth, buthi),new GUIContent(string.Empty,"Snap (On) ^ Forces cursor to snap to a grid (world or local) , corners of another object or collision with object ^ [Lctrl + ;] \n See Transform Window for settings"),"SnapOn")  || (Event.current.type == EventType.Repaint && Input.GetKey(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.Semicolon)))
 			{
 				Toolset.SnapOn = false;
 				Toolset.SnapStatus = "Disabled";

@@ -367,14 +367,16 @@ public class TransformGizmo : MonoBehaviour {
 		// applied.
 		if (!editing && !haschanged) {
 			try {
+				// Text that does not parse is left out, as empty text is, so the other fields
+				// still apply.
+				float f;
+				int n;
 				if (Toolset.SnapGSizeS != Toolset.OSnapGSizeS) {
-					// Characters other than digits and '.' are stripped; a string left empty or
-					// just "." reverts to the last accepted text. Inputs with several dots still
-					// reach float.Parse, and the surrounding catch swallows the exception, leaving
-					// the value unchanged.
+					// Characters other than digits and '.' are stripped; a string left empty, just
+					// "." or with several dots reverts to the last accepted text.
 					Toolset.SnapGSizeS = Regex.Replace(Toolset.SnapGSizeS, "[^0-9.]", string.Empty);
-					if (Toolset.SnapGSizeS != string.Empty && Toolset.SnapGSizeS != ".") {
-						Toolset.SnapGSize = float.Parse(Toolset.SnapGSizeS);
+					if (Toolset.SnapGSizeS != string.Empty && Toolset.SnapGSizeS != "." && float.TryParse(Toolset.SnapGSizeS, out f)) {
+						Toolset.SnapGSize = f;
 						// Grid spacing is kept within 0.001 to 20 and rounded to three decimals,
 						// for example "0.12345" becomes 0.123.
 						Toolset.SnapGSize = Mathf.Clamp(Toolset.SnapGSize, 0.001f, 20f);
@@ -387,8 +389,8 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (Toolset.SnapASizeS != Toolset.OSnapASizeS) {
 					Toolset.SnapASizeS = Regex.Replace(Toolset.SnapASizeS, "[^0-9.]", string.Empty);
-					if (Toolset.SnapASizeS != string.Empty && Toolset.SnapASizeS != ".") {
-						Toolset.SnapASize = float.Parse(Toolset.SnapASizeS);
+					if (Toolset.SnapASizeS != string.Empty && Toolset.SnapASizeS != "." && float.TryParse(Toolset.SnapASizeS, out f)) {
+						Toolset.SnapASize = f;
 						// Snap angle is held between 0.01 and 90 degrees.
 						Toolset.SnapASize = Mathf.Clamp(Toolset.SnapASize, 0.01f, 90f);
 						Toolset.SnapASize = Mathf.Round(Toolset.SnapASize * 1000f) / 1000f;
@@ -401,8 +403,8 @@ public class TransformGizmo : MonoBehaviour {
 				if (Toolset.SnapGridSizeS != Toolset.OSnapGridSizeS) {
 					// Grid line count allows digits only, so it stays an integer between 1 and 50.
 					Toolset.SnapGridSizeS = Regex.Replace(Toolset.SnapGridSizeS, "[^0-9]", string.Empty);
-					if (Toolset.SnapGridSizeS != string.Empty) {
-						Toolset.SnapGridSize = int.Parse(Toolset.SnapGridSizeS);
+					if (Toolset.SnapGridSizeS != string.Empty && int.TryParse(Toolset.SnapGridSizeS, out n)) {
+						Toolset.SnapGridSize = n;
 						Toolset.SnapGridSize = Mathf.Clamp(Toolset.SnapGridSize, 1, 50);
 						Toolset.SnapGridSizeS = Toolset.SnapGridSize.ToString();
 						Toolset.OSnapGridSizeS = Toolset.SnapGridSizeS;
@@ -414,8 +416,8 @@ public class TransformGizmo : MonoBehaviour {
 					// Position and rotation fields also keep '-', so negative values survive;
 					// positions clamp to ±50 and angles to ±360.
 					gpxs = Regex.Replace(gpxs, "[^0-9.-]", string.Empty);
-					if (gpxs != string.Empty && gpxs != ".") {
-						gpx = float.Parse(gpxs);
+					if (gpxs != string.Empty && gpxs != "." && float.TryParse(gpxs, out f)) {
+						gpx = f;
 						gpx = Mathf.Clamp(gpx, -50f, 50f);
 						gpx = Mathf.Round(gpx * 1000f) / 1000f;
 						useupdate = true;
@@ -423,8 +425,8 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (gpys != ogpys) {
 					gpys = Regex.Replace(gpys, "[^0-9.-]", string.Empty);
-					if (gpys != string.Empty && gpys != ".") {
-						gpy = float.Parse(gpys);
+					if (gpys != string.Empty && gpys != "." && float.TryParse(gpys, out f)) {
+						gpy = f;
 						gpy = Mathf.Clamp(gpy, -50f, 50f);
 						gpy = Mathf.Round(gpy * 1000f) / 1000f;
 						useupdate = true;
@@ -432,8 +434,8 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (gpzs != ogpzs) {
 					gpzs = Regex.Replace(gpzs, "[^0-9.-]", string.Empty);
-					if (gpzs != string.Empty && gpzs != ".") {
-						gpz = float.Parse(gpzs);
+					if (gpzs != string.Empty && gpzs != "." && float.TryParse(gpzs, out f)) {
+						gpz = f;
 						gpz = Mathf.Clamp(gpz, -50f, 50f);
 						gpz = Mathf.Round(gpz * 1000f) / 1000f;
 						useupdate = true;
@@ -441,8 +443,8 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (grxs != ogrxs) {
 					grxs = Regex.Replace(grxs, "[^0-9.-]", string.Empty);
-					if (grxs != string.Empty && grxs != ".") {
-						grx = float.Parse(grxs);
+					if (grxs != string.Empty && grxs != "." && float.TryParse(grxs, out f)) {
+						grx = f;
 						grx = Mathf.Clamp(grx, -360f, 360f);
 						grx = Mathf.Round(grx * 1000f) / 1000f;
 						useupdate = true;
@@ -450,8 +452,8 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (grys != ogrys) {
 					grys = Regex.Replace(grys, "[^0-9.-]", string.Empty);
-					if (grys != string.Empty && grys != ".") {
-						gry = float.Parse(grys);
+					if (grys != string.Empty && grys != "." && float.TryParse(grys, out f)) {
+						gry = f;
 						gry = Mathf.Clamp(gry, -360f, 360f);
 						gry = Mathf.Round(gry * 1000f) / 1000f;
 						useupdate = true;
@@ -459,8 +461,8 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (grzs != ogrzs) {
 					grzs = Regex.Replace(grzs, "[^0-9.-]", string.Empty);
-					if (grzs != string.Empty && grzs != ".") {
-						grz = float.Parse(grzs);
+					if (grzs != string.Empty && grzs != "." && float.TryParse(grzs, out f)) {
+						grz = f;
 						grz = Mathf.Clamp(grz, -360f, 360f);							
 						grz = Mathf.Round(grz * 1000f) / 1000f;
 						useupdate = true;
@@ -468,8 +470,8 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (gsxs != ogsxs) {
 					gsxs = Regex.Replace(gsxs, "[^0-9.-]", string.Empty);
-					if (gsxs != string.Empty && gsxs != ".") {
-						gsx = float.Parse(gsxs);
+					if (gsxs != string.Empty && gsxs != "." && float.TryParse(gsxs, out f)) {
+						gsx = f;
 						// A scale of zero is replaced with 0.01 before clamping, because zero
 						// would collapse the object and divide by zero in the group ratio in
 						// TransUpdate.
@@ -486,8 +488,8 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (gsys != ogsys) {
 					gsys = Regex.Replace(gsys, "[^0-9.-]", string.Empty);
-					if (gsys != string.Empty && gsys != ".") {
-						gsy = float.Parse(gsys);
+					if (gsys != string.Empty && gsys != "." && float.TryParse(gsys, out f)) {
+						gsy = f;
 						if (gsy == 0f) {
 							gsy = 0.01f;
 						}
@@ -499,8 +501,8 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (gszs != ogszs) {
 					gszs = Regex.Replace(gszs, "[^0-9.-]", string.Empty);
-					if (gszs != string.Empty && gszs != ".") {
-						gsz = float.Parse(gszs);
+					if (gszs != string.Empty && gszs != "." && float.TryParse(gszs, out f)) {
+						gsz = f;
 						if (gsz == 0f) {
 							gsz = 0.01f;
 						}
@@ -543,9 +545,6 @@ public class TransformGizmo : MonoBehaviour {
 		// ratio of the new to the old group scale. Example: GroupScale.x 1, gsx 2, member x 0.5
 		// becomes 1.
 		if (isgroup && !Toolset.TransformWorld && waseditScaled) {
-			// Cleared here, before the check below, so within this branch that check always takes
-			// the RecordPrefabPositions path.
-			waseditScaled = false;
 			bool areporphans = false;
 			List<GameObject> Orphans = new List<GameObject>();
 			for (ii = 0; ii < Toolset.Selections.Count; ii++) {
@@ -572,6 +571,8 @@ public class TransformGizmo : MonoBehaviour {
 					o.gameObject.SendMessage("RecordPrefabPositions", SendMessageOptions.DontRequireReceiver);
 				}
 			}
+			// Cleared once the check above has read it.
+			waseditScaled = false;
 		} else {
 			// The scaler starts at the current scale so the children's world transforms are
 			// unchanged when they are parented; setting the new scale afterwards multiplies them
