@@ -201,4 +201,15 @@ public class ShellTests
         Assert.Matches(light + "\n", scenes[1]);
         Assert.Contains("House Lights (On) ^ Turns off default lights", scenes[1]);
     }
+
+    [Fact]
+    public void SnapShortcutTogglesOncePerPress()
+    {
+        // Ctrl+; twice, then Ctrl+; held down while the wheel turns.
+        string output = Run(Planner.NewDataFolder(), NewProject,
+            new[] { "hold LeftControl", "key Semicolon", "let LeftControl", "frames 2", "screen", "hold LeftControl", "key Semicolon", "let LeftControl", "frames 2", "screen" },
+            new[] { "hold LeftControl", "hold Semicolon", "frames 2", "wheel 0.1", "frames 2", "let Semicolon", "let LeftControl", "frames 2", "screen" });
+        string[] snap = Regex.Matches(output, "tooltip \"(Snap \\(O\\w+\\))").Select(m => m.Groups[1].Value).ToArray();
+        Assert.Equal(new[] { "Snap (On)", "Snap (Off)", "Snap (On)" }, snap);
+    }
 }

@@ -229,4 +229,27 @@ public class ViewTests
         Assert.InRange(walked[2] - at[2], 1, 2);
         Near(75, Get(scenes[2], "Walker(Clone)", "rot")[1], 0.01f);
     }
+
+    [Fact]
+    public void J20_GroupSelectSwapsEachFigureRedControlForItsControls()
+    {
+        // Two figures side by side; the rectangle holds both red controls and none of the others.
+        string[] figure(int x) => S("click Figure Tools", "frames 1", "click Draw Figure", "frames 1", "mouse " + x + " 380", "frames 3", "dblclick " + x + " 380", "frames 3");
+        string o = Run(Open, figure(450), figure(560), ClearByRightDoubleClick,
+            S("click Group Select", "frames 2", "mouse 440 341", "frames 1", "press", "drag 570 356 5", "release", "frames 5", "screen"));
+        // The ten body controls, the first figure's right hand to the second's left hand.
+        Assert.Contains("W : 4.304m , H : 1.75m , D : 0.15m", Screens(o).Last());
+    }
+
+    [Fact]
+    public void J21_TypedTextThatDoesNotParseLeavesTheOtherFieldsToApply()
+    {
+        string o = Run(Open, Crate, S("mouse 900 150", "frames 2", "field 43 1..5", "field 63 99999999999", "field 52 2", "frames 2", "key Return", "frames 5", "scene", "screen"));
+        Assert.Equal(new float[] { 1, 2, 1 }, Get(o, "Crate_Lib_Prefab", "scale"));
+        Assert.Contains("43 TextField style TextField value \"0\"", o);
+        Assert.Contains("63 TextField style TextField value \"10\"", o);
+        // A comma-decimal locale reads the typed point as a decimal point too.
+        string de = Planner.RunIn("de_DE.UTF-8", Planner.NewDataFolder(), Open.Concat(Crate).Concat(S("mouse 900 150", "frames 2", "field 52 1.5", "frames 2", "key Return", "frames 5", "scene")).ToArray());
+        Assert.Equal(new float[] { 1, 1.5f, 1 }, Get(de, "Crate_Lib_Prefab", "scale"));
+    }
 }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 public class TransformGizmo : MonoBehaviour {
 	public GameObject gizmo;
@@ -109,11 +110,11 @@ public class TransformGizmo : MonoBehaviour {
 		OldTransformType = Toolset.TransformWorld;
 		haschanged = true;
 		if (Toolset.SnapGSizeS == string.Empty) {
-			Toolset.SnapGSizeS = Toolset.SnapGSize.ToString();
+			Toolset.SnapGSizeS = Toolset.SnapGSize.ToString(CultureInfo.InvariantCulture);
 			Toolset.OSnapGSizeS = Toolset.SnapGSizeS;
 		}
 		if (Toolset.SnapASizeS == string.Empty) {
-			Toolset.SnapASizeS = Toolset.SnapASize.ToString();
+			Toolset.SnapASizeS = Toolset.SnapASize.ToString(CultureInfo.InvariantCulture);
 			Toolset.OSnapASizeS = Toolset.SnapASizeS;
 		}
 		if (Toolset.SnapGridSizeS == string.Empty) {
@@ -368,20 +369,21 @@ public class TransformGizmo : MonoBehaviour {
 		if (!editing && !haschanged) {
 			try {
 				// Text that does not parse is left out, as empty text is, so the other fields
-				// still apply.
+				// still apply. The fields read and write '.' as the decimal point in any locale,
+				// as the filters below keep no other.
 				float f;
 				int n;
 				if (Toolset.SnapGSizeS != Toolset.OSnapGSizeS) {
 					// Characters other than digits and '.' are stripped; a string left empty, just
 					// "." or with several dots reverts to the last accepted text.
 					Toolset.SnapGSizeS = Regex.Replace(Toolset.SnapGSizeS, "[^0-9.]", string.Empty);
-					if (Toolset.SnapGSizeS != string.Empty && Toolset.SnapGSizeS != "." && float.TryParse(Toolset.SnapGSizeS, out f)) {
+					if (Toolset.SnapGSizeS != string.Empty && Toolset.SnapGSizeS != "." && float.TryParse(Toolset.SnapGSizeS, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
 						Toolset.SnapGSize = f;
 						// Grid spacing is kept within 0.001 to 20 and rounded to three decimals,
 						// for example "0.12345" becomes 0.123.
 						Toolset.SnapGSize = Mathf.Clamp(Toolset.SnapGSize, 0.001f, 20f);
 						Toolset.SnapGSize = Mathf.Round(Toolset.SnapGSize * 1000f) / 1000f;
-						Toolset.SnapGSizeS = Toolset.SnapGSize.ToString();
+						Toolset.SnapGSizeS = Toolset.SnapGSize.ToString(CultureInfo.InvariantCulture);
 						Toolset.OSnapGSizeS = Toolset.SnapGSizeS;
 					} else {
 						Toolset.SnapGSizeS = Toolset.OSnapGSizeS;
@@ -389,12 +391,12 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (Toolset.SnapASizeS != Toolset.OSnapASizeS) {
 					Toolset.SnapASizeS = Regex.Replace(Toolset.SnapASizeS, "[^0-9.]", string.Empty);
-					if (Toolset.SnapASizeS != string.Empty && Toolset.SnapASizeS != "." && float.TryParse(Toolset.SnapASizeS, out f)) {
+					if (Toolset.SnapASizeS != string.Empty && Toolset.SnapASizeS != "." && float.TryParse(Toolset.SnapASizeS, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
 						Toolset.SnapASize = f;
 						// Snap angle is held between 0.01 and 90 degrees.
 						Toolset.SnapASize = Mathf.Clamp(Toolset.SnapASize, 0.01f, 90f);
 						Toolset.SnapASize = Mathf.Round(Toolset.SnapASize * 1000f) / 1000f;
-						Toolset.SnapASizeS = Toolset.SnapASize.ToString();
+						Toolset.SnapASizeS = Toolset.SnapASize.ToString(CultureInfo.InvariantCulture);
 						Toolset.OSnapASizeS = Toolset.SnapASizeS;
 					} else {
 						Toolset.SnapASizeS = Toolset.OSnapASizeS;
@@ -416,7 +418,7 @@ public class TransformGizmo : MonoBehaviour {
 					// Position and rotation fields also keep '-', so negative values survive;
 					// positions clamp to ±50 and angles to ±360.
 					gpxs = Regex.Replace(gpxs, "[^0-9.-]", string.Empty);
-					if (gpxs != string.Empty && gpxs != "." && float.TryParse(gpxs, out f)) {
+					if (gpxs != string.Empty && gpxs != "." && float.TryParse(gpxs, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
 						gpx = f;
 						gpx = Mathf.Clamp(gpx, -50f, 50f);
 						gpx = Mathf.Round(gpx * 1000f) / 1000f;
@@ -425,7 +427,7 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (gpys != ogpys) {
 					gpys = Regex.Replace(gpys, "[^0-9.-]", string.Empty);
-					if (gpys != string.Empty && gpys != "." && float.TryParse(gpys, out f)) {
+					if (gpys != string.Empty && gpys != "." && float.TryParse(gpys, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
 						gpy = f;
 						gpy = Mathf.Clamp(gpy, -50f, 50f);
 						gpy = Mathf.Round(gpy * 1000f) / 1000f;
@@ -434,7 +436,7 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (gpzs != ogpzs) {
 					gpzs = Regex.Replace(gpzs, "[^0-9.-]", string.Empty);
-					if (gpzs != string.Empty && gpzs != "." && float.TryParse(gpzs, out f)) {
+					if (gpzs != string.Empty && gpzs != "." && float.TryParse(gpzs, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
 						gpz = f;
 						gpz = Mathf.Clamp(gpz, -50f, 50f);
 						gpz = Mathf.Round(gpz * 1000f) / 1000f;
@@ -443,7 +445,7 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (grxs != ogrxs) {
 					grxs = Regex.Replace(grxs, "[^0-9.-]", string.Empty);
-					if (grxs != string.Empty && grxs != "." && float.TryParse(grxs, out f)) {
+					if (grxs != string.Empty && grxs != "." && float.TryParse(grxs, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
 						grx = f;
 						grx = Mathf.Clamp(grx, -360f, 360f);
 						grx = Mathf.Round(grx * 1000f) / 1000f;
@@ -452,7 +454,7 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (grys != ogrys) {
 					grys = Regex.Replace(grys, "[^0-9.-]", string.Empty);
-					if (grys != string.Empty && grys != "." && float.TryParse(grys, out f)) {
+					if (grys != string.Empty && grys != "." && float.TryParse(grys, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
 						gry = f;
 						gry = Mathf.Clamp(gry, -360f, 360f);
 						gry = Mathf.Round(gry * 1000f) / 1000f;
@@ -461,7 +463,7 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (grzs != ogrzs) {
 					grzs = Regex.Replace(grzs, "[^0-9.-]", string.Empty);
-					if (grzs != string.Empty && grzs != "." && float.TryParse(grzs, out f)) {
+					if (grzs != string.Empty && grzs != "." && float.TryParse(grzs, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
 						grz = f;
 						grz = Mathf.Clamp(grz, -360f, 360f);							
 						grz = Mathf.Round(grz * 1000f) / 1000f;
@@ -470,7 +472,7 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (gsxs != ogsxs) {
 					gsxs = Regex.Replace(gsxs, "[^0-9.-]", string.Empty);
-					if (gsxs != string.Empty && gsxs != "." && float.TryParse(gsxs, out f)) {
+					if (gsxs != string.Empty && gsxs != "." && float.TryParse(gsxs, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
 						gsx = f;
 						// A scale of zero is replaced with 0.01 before clamping, because zero
 						// would collapse the object and divide by zero in the group ratio in
@@ -488,7 +490,7 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (gsys != ogsys) {
 					gsys = Regex.Replace(gsys, "[^0-9.-]", string.Empty);
-					if (gsys != string.Empty && gsys != "." && float.TryParse(gsys, out f)) {
+					if (gsys != string.Empty && gsys != "." && float.TryParse(gsys, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
 						gsy = f;
 						if (gsy == 0f) {
 							gsy = 0.01f;
@@ -501,7 +503,7 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (gszs != ogszs) {
 					gszs = Regex.Replace(gszs, "[^0-9.-]", string.Empty);
-					if (gszs != string.Empty && gszs != "." && float.TryParse(gszs, out f)) {
+					if (gszs != string.Empty && gszs != "." && float.TryParse(gszs, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) {
 						gsz = f;
 						if (gsz == 0f) {
 							gsz = 0.01f;
@@ -626,15 +628,15 @@ public class TransformGizmo : MonoBehaviour {
 		// recorded state is the applied one and the fields then show the clamped, rounded values.
 		Toolset.SelectionRefresh = true;
 		RecordUndo();
-		gpxs = gpx.ToString();
-		gpys = gpy.ToString();
-		gpzs = gpz.ToString();
-		grxs = grx.ToString();
-		grys = gry.ToString();
-		grzs = grz.ToString();
-		gsxs = gsx.ToString();
-		gsys = gsy.ToString();
-		gszs = gsz.ToString();
+		gpxs = gpx.ToString(CultureInfo.InvariantCulture);
+		gpys = gpy.ToString(CultureInfo.InvariantCulture);
+		gpzs = gpz.ToString(CultureInfo.InvariantCulture);
+		grxs = grx.ToString(CultureInfo.InvariantCulture);
+		grys = gry.ToString(CultureInfo.InvariantCulture);
+		grzs = grz.ToString(CultureInfo.InvariantCulture);
+		gsxs = gsx.ToString(CultureInfo.InvariantCulture);
+		gsys = gsy.ToString(CultureInfo.InvariantCulture);
+		gszs = gsz.ToString(CultureInfo.InvariantCulture);
 		// The o* copies are the comparison baseline for Display; matching them to the new strings
 		// stops the same edit from being applied again on the next GUI pass.
 		ogpxs = gpxs;
@@ -727,15 +729,15 @@ public class TransformGizmo : MonoBehaviour {
 							ogsx = gsx; ogsy = gsy; ogsz = gsz;
 						}
 					}
-					gpxs = (Mathf.Round(gpx * 1000f) / 1000f).ToString();
-					gpys = (Mathf.Round(gpy * 1000f) / 1000f).ToString();
-					gpzs = (Mathf.Round(gpz * 1000f) / 1000f).ToString();
-					grxs = (Mathf.Round(grx * 1000f) / 1000f).ToString();
-					grys = (Mathf.Round(gry * 1000f) / 1000f).ToString();
-					grzs = (Mathf.Round(grz * 1000f) / 1000f).ToString();
-					gsxs = (Mathf.Round(gsx * 1000f) / 1000f).ToString();
-					gsys = (Mathf.Round(gsy * 1000f) / 1000f).ToString();
-					gszs = (Mathf.Round(gsz * 1000f) / 1000f).ToString();
+					gpxs = (Mathf.Round(gpx * 1000f) / 1000f).ToString(CultureInfo.InvariantCulture);
+					gpys = (Mathf.Round(gpy * 1000f) / 1000f).ToString(CultureInfo.InvariantCulture);
+					gpzs = (Mathf.Round(gpz * 1000f) / 1000f).ToString(CultureInfo.InvariantCulture);
+					grxs = (Mathf.Round(grx * 1000f) / 1000f).ToString(CultureInfo.InvariantCulture);
+					grys = (Mathf.Round(gry * 1000f) / 1000f).ToString(CultureInfo.InvariantCulture);
+					grzs = (Mathf.Round(grz * 1000f) / 1000f).ToString(CultureInfo.InvariantCulture);
+					gsxs = (Mathf.Round(gsx * 1000f) / 1000f).ToString(CultureInfo.InvariantCulture);
+					gsys = (Mathf.Round(gsy * 1000f) / 1000f).ToString(CultureInfo.InvariantCulture);
+					gszs = (Mathf.Round(gsz * 1000f) / 1000f).ToString(CultureInfo.InvariantCulture);
 					ogpxs = gpxs;
 					ogpys = gpys;
 					ogpzs = gpzs;
