@@ -224,4 +224,15 @@ public class ShellTests
         Assert.Contains("HorizontalSlider style RSlider value 1 [0..1]", output);
         Assert.StartsWith("(1,", MainCameraBackground(Scenes(output).Last()));
     }
+
+    [Fact]
+    public void SnapShortcutTogglesOncePerPress()
+    {
+        // Ctrl+; twice, then Ctrl+; held down while the wheel turns.
+        string output = Run(Planner.NewDataFolder(), NewProject,
+            new[] { "hold LeftControl", "key Semicolon", "let LeftControl", "frames 2", "screen", "hold LeftControl", "key Semicolon", "let LeftControl", "frames 2", "screen" },
+            new[] { "hold LeftControl", "hold Semicolon", "frames 2", "wheel 0.1", "frames 2", "let Semicolon", "let LeftControl", "frames 2", "screen" });
+        string[] snap = Regex.Matches(output, "tooltip \"(Snap \\(O\\w+\\))").Select(m => m.Groups[1].Value).ToArray();
+        Assert.Equal(new[] { "Snap (On)", "Snap (Off)", "Snap (On)" }, snap);
+    }
 }
