@@ -165,4 +165,41 @@ public class ImportTests
         Assert.Matches("\"CrateSpot\"[^\n]*\n\\s*\"Crate\"[^\n]*\n[^\n]*\n\\s*mesh \"Crate\" vertices 20", scene);
         Assert.Matches("\"BoxSpot\"[^\n]*\n\\s*\"Box\"[^\n]*\n[^\n]*\n\\s*mesh \"Box\" vertices 20", scene);
     }
+
+    // Alpha and specular textures that do not load (a missing PNG, a TGA) leave no texture: the
+    // import goes on and the materials keep their colours.
+    [Fact]
+    public void DaeTexturesThatDoNotLoadLeaveTheMaterialsUntextured()
+    {
+        string data = NewData(), models = Path.Combine(data, "Projects", "models");
+        File.WriteAllText(Path.Combine(models, "lost.dae"), File.ReadAllText(Path.Combine(models, "props.dae"))
+            .Replace("<library_effects>", "<library_images><image id=\"missing-sampler\"><init_from>gone.png</init_from></image><image id=\"tga\"><init_from>wood.tga</init_from></image></library_images><library_effects>")
+            .Replace("<diffuse><color>1 1 1 1</color></diffuse>", "<diffuse><color>1 1 1 1</color></diffuse><specular><texture texture=\"tga\" texcoord=\"UVMap\"/></specular>"));
+        string output = Planner.Run(data, Import("lost.dae"));
+        Assert.DoesNotContain("Exception", output);
+        string scene = LastProject(output);
+        Assert.Contains("material \"Platform_Material\" shader \"Transparent/Diffuse\" color (0.8,0.1,0.1,1)", scene);
+        Assert.Matches("mesh \"Crate\" vertices 20 triangles \\[12\\]\n\\s*material \"[^\"]*\" shader \"Specular\" color \\(1,1,1,1\\)", scene);
+    }
+
+    // A node made of two geometries of 32768 triangles on three corners each is one mesh of 65536
+    // triangles; saved, it comes back when the project is opened again.
+    [Fact]
+    public void DaeMeshOfMoreThan65535TrianglesComesBackAfterReopen()
+    {
+        string data = NewData();
+        File.WriteAllText(Path.Combine(data, "Projects", "models", "dense.dae"),
+            "<COLLADA xmlns=\"http://www.collada.org/2005/11/COLLADASchema\" version=\"1.4.1\"><library_geometries>" + Triangles("a", 32768) + Triangles("b", 32768) + Triangles("c", 1)
+            + "</library_geometries><library_visual_scenes><visual_scene id=\"s\"><node id=\"Floor\"><instance_geometry url=\"#a\"/><instance_geometry url=\"#b\"/></node>"
+            + "<node id=\"Mark\"><instance_geometry url=\"#c\"/></node></visual_scene></library_visual_scenes><scene><instance_visual_scene url=\"#s\"/></scene></COLLADA>");
+        string output = Planner.Run(data, Join(Import("dense.dae"), SaveAndReopen()));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("mesh \"Floor\" vertices 6 triangles [32768,32768]", LastProject(output));
+    }
+
+    static string Triangles(string id, int count) =>
+        "<geometry id=\"" + id + "\"><mesh><source id=\"" + id + "p\"><float_array id=\"" + id + "f\" count=\"9\">0 0 0 100 0 0 0 0 100</float_array><technique_common><accessor source=\"#" + id
+        + "f\" count=\"3\" stride=\"3\"><param name=\"X\" type=\"float\"/><param name=\"Y\" type=\"float\"/><param name=\"Z\" type=\"float\"/></accessor></technique_common></source><vertices id=\"" + id
+        + "v\"><input semantic=\"POSITION\" source=\"#" + id + "p\"/></vertices><triangles count=\"" + count + "\"><input semantic=\"VERTEX\" source=\"#" + id + "v\" offset=\"0\"/><p>"
+        + new System.Text.StringBuilder().Insert(0, "0 1 2 ", count) + "</p></triangles></mesh></geometry>";
 }

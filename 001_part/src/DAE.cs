@@ -1676,7 +1676,7 @@ public class DAE : MonoBehaviour
                 if (mat.emmisiveTexPath != null)
                 {
                     mat.ShaderName += "Self-Illumin/";
-                    if (TextureList.ContainsKey(mat.emmisiveTexPath))
+                    if (TextureList.ContainsKey(mat.emmisiveTexPath) && TMPTextures[TextureList[mat.emmisiveTexPath]] != null)
                     {
                         ntex = TMPTextures[TextureList[mat.emmisiveTexPath]];
                         texisillum = true;
@@ -1694,7 +1694,7 @@ public class DAE : MonoBehaviour
                 mat.ShaderName += "Transparent/";
                 if (mat.alphaTexPath != null)
                 {
-                    if (TextureList.ContainsKey(mat.alphaTexPath))
+                    if (TextureList.ContainsKey(mat.alphaTexPath) && TMPTextures[TextureList[mat.alphaTexPath]] != null)
                     {
                         ntex = TMPTextures[TextureList[mat.alphaTexPath]];
                         buildcombo = true;
@@ -1706,7 +1706,7 @@ public class DAE : MonoBehaviour
                 mat.ShaderName += "Transparent/";
                 if (mat.alphaTexPath != null)
                 {
-                    if (TextureList.ContainsKey(mat.alphaTexPath))
+                    if (TextureList.ContainsKey(mat.alphaTexPath) && TMPTextures[TextureList[mat.alphaTexPath]] != null)
                     {
                         ntex = TMPTextures[TextureList[mat.alphaTexPath]];
                         buildcombo = true;
@@ -1721,7 +1721,7 @@ public class DAE : MonoBehaviour
                 //has a specular map or shiny... more prority than emmisive
                 if (mat.specularTexPath != null && !buildcombo)
                 {
-                    if (TextureList.ContainsKey(mat.specularTexPath))
+                    if (TextureList.ContainsKey(mat.specularTexPath) && TMPTextures[TextureList[mat.specularTexPath]] != null)
                     {
                         ntex = TMPTextures[TextureList[mat.specularTexPath]];
                         buildcombo = true;

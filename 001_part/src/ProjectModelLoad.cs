@@ -53,9 +53,9 @@ public class ProjectModelLoad : MonoBehaviour {
             print("Invalid vertex count in the mesh data!");
             return null;
         }
-        // The sum of triangle counts is checked, not the index total. For example, 2 parts of
-        // 30000 triangles give 60000, which passes with 180000 indices.
-        if (triangleCount < 0 || triangleCount > 65535)
+        // Only a negative sum of triangle counts is refused: the 16-bit limit is on vertex
+        // indices, not on how many triangles use them.
+        if (triangleCount < 0)
         {
             print("Invalid triangle count in the mesh data!");
             return null;
