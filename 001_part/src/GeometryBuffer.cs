@@ -79,8 +79,7 @@ public class GeometryBuffer {
 
 	/// <summary>
 	/// Drops empty groups and objects (one object always stays) and checks every object against
-	/// the mesh limits the project's mesh files keep: false if one needs more than 65535 vertices
-	/// or 65535 triangles.
+	/// the mesh limits: false if one needs more than 65535 vertices or 65535 triangles.
 	/// </summary>
 	public bool PreProcessAndCheck(bool verbose) {
 		foreach (ObjectData o in objects) {

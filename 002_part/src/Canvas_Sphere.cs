@@ -466,7 +466,7 @@ public class Canvas_Sphere:MonoBehaviour {
 				} if(osetsegments != setsegments) {
 					setsegments = System.Text.RegularExpressions.Regex.Replace(setsegments,"[^0-9]","");
 					if(setsegments != "") {
-						Segments = int.Parse(setsegments);
+						Segments = (int)Mathf.Min(long.Parse(setsegments),40);
 						// After the clamp to 3..40 the check for values of zero or less can never
 						// fire.
 						Segments = Mathf.Clamp(Segments,3,40);
