@@ -306,4 +306,15 @@ public class DrawingTests
         Assert.Contains("Snap Settings : Enabled", output);
         Assert.Contains("W : 4m , H : 1m , D : 4m", Screen(output, 0));
     }
+
+    [Fact]
+    public void StageCornersTypedInTheDrawPanelAreAddedWithOK()
+    {
+        // Three corners typed as X/Z positions, each added with OK, then a double click closes the stage.
+        string output = Run(new[] { "click Venue Tools", "frames 2", "click Draw Stage", "frames 2", "mouse 900 200", "frames 2",
+            "field 43 -2", "field 45 -2", "frames 2", "click OK", "frames 5", "field 43 2", "frames 2", "click OK", "frames 5",
+            "field 45 2", "frames 2", "click OK", "frames 5", "dblclick 450 322", "frames 5", "drag 450 294 10", "press", "release", "frames 5", "scene" });
+        Assert.Contains("\"Stage_Prefab\" active tag Untagged layer 0 pos (0.667,0,0)", Scene(output, 0));
+        Assert.Contains("mesh \"Stage_Mesh\" vertices 18 triangles [1,7]", Scene(output, 0));
+    }
 }

@@ -171,7 +171,8 @@ public class DrawObject : MonoBehaviour
 
     void Display(int windowID)
     {
-        customadd = false;
+        // An OK click holds until Update takes it; only a new press in the window clears it.
+        if(Event.current.type == EventType.MouseDown) customadd = false;
 
         GUI.skin.box.fixedWidth = DialogueWidth;
         GUI.skin.box.fixedHeight = DialogueHeight;
@@ -272,7 +273,7 @@ public class DrawObject : MonoBehaviour
             {
                 customadd = true;
             }
-            else
+            else if(Event.current.type == EventType.MouseDown)
             {
                 customadd = false;
             }
