@@ -587,8 +587,8 @@ public class ObjectSelector : MonoBehaviour {
 		undohistory.Add(newundo);
 		
 		// The shared undo list is told this component has a step, so global undo can call back
-		// into it.
-		UndoClass.UndoRegister(this);
+		// into it. The first entry is only the state to go back to, and no step of its own.
+		if(undohistory.Count > 1) UndoClass.UndoRegister(this);
 	}
 	
 	public void RemoveUndo () {
