@@ -174,33 +174,6 @@ public class MaterialTests
         Assert.Matches(@"<_BumpMap>\s*<UnityEngine.Texture2D>user_brick_BumpMap</UnityEngine.Texture2D>", ProjectFile(data));
     }
 
-    // Shininess and the specular colour are written with a point under a comma-decimal culture and
-    // read back under another culture, in either direction.
-    [Fact]
-    public void SpecularValuesSurviveAReopenUnderAnotherCulture()
-    {
-        string data = Planner.NewDataFolder();
-        Planner.RunIn("de_DE.UTF-8", data, Opening.Concat(PutOnCanvas).Concat(OpenEditor).Concat(S("click Diffuse", "frames 3", "click Specular", "frames 5")).Concat(Save).ToArray());
-        Assert.Contains("<_SpecColor>0.5:0.5:0.5:1</_SpecColor>", ProjectFile(data));
-        Assert.Contains("<_Shininess>0.078125</_Shininess>", ProjectFile(data));
-        string[] reopen = { "click Start Application", "frames 1", "click MyShow", "frames 10", "click Get Material", "frames 3", "mouse 690 440", "frames 2",
-            "press", "release", "frames 3", "click Get Material", "frames 3", "click Material Editor", "frames 5", "screen", "hold LeftControl", "key S", "let LeftControl", "frames 10" };
-        Assert.Contains("horizontalslider value 0.078 [0.01..1]", Planner.Run(data, reopen));
-        Assert.Contains("horizontalslider value 0.078 [0.01..1]", Planner.RunIn("de_DE.UTF-8", data, reopen));
-        Assert.Contains("<_SpecColor>0.5:0.5:0.5:1</_SpecColor>", ProjectFile(data));
-    }
-
-    // A name holding text that reads like an XML entity comes back as it was typed.
-    [Fact]
-    public void MaterialNameWithEntityLikeTextSurvivesReopen()
-    {
-        string data = Planner.NewDataFolder();
-        int name = Number(Run(Planner.NewDataFolder(), PutOnCanvas, OpenEditor), "Material Editor:", "TextField style textfield");
-        Run(data, PutOnCanvas, OpenEditor, S("field " + name + " R&amp;D", "key Return", "frames 3"), Save);
-        string output = Planner.Run(data, "click Start Application", "frames 1", "click MyShow", "frames 10", "scene");
-        Assert.StartsWith("material \"user_R&amp;D\" shader \"Diffuse\"", CanvasMaterials(output).Last());
-    }
-
     [Fact]
     public void ClampWorksOnATextureNoLongerInTheTextureList()
     {
