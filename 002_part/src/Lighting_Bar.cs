@@ -913,13 +913,14 @@ public class Lighting_Bar : MonoBehaviour {
 			uvs.Clear();
 			alltriangles.Clear();
 			height=sh;
+			// Each point is scaled by new size over old size about the centre. For example, width 2
+			// changing to 4 moves x = 1 to x = 2. Height is taken from sh, but y is not rescaled.
+			// A zero size has nothing to scale: its points stay where they are.
+			Vector3 stretch=new Vector3(width>0.0f ? sw/width : 1.0f,1.0f,depth>0.0f ? sd/depth : 1.0f);
 			for(int i=0;i<PolyLines.Count;i++)
 			{
-				// Each point is scaled by new half-size over old half-size about the centre. For
-				// example, width 2 changing to 4 moves x = 1 to x = 2. Height is taken from sh,
-				// but y is not rescaled.
-				PolyLines[i].StartP=new Vector3(width>0.0f ? (PolyLines[i].StartP.x/(width/2.0f))*(sw/2.0f) : PolyLines[i].StartP.x,PolyLines[i].StartP.y,depth>0.0f ? (PolyLines[i].StartP.z/(depth/2.0f))*(sd/2.0f) : PolyLines[i].StartP.z);
-				PolyLines[i].EndP=new Vector3(width>0.0f ? (PolyLines[i].EndP.x/(width/2.0f))*(sw/2.0f) : PolyLines[i].EndP.x,PolyLines[i].EndP.y,depth>0.0f ? (PolyLines[i].EndP.z/(depth/2.0f))*(sd/2.0f) : PolyLines[i].EndP.z);
+				PolyLines[i].StartP=Vector3.Scale(PolyLines[i].StartP,stretch);
+				PolyLines[i].EndP=Vector3.Scale(PolyLines[i].EndP,stretch);
 				PLStartP[i]=PolyLines[i].StartP;
 				PLEndP[i]=PolyLines[i].EndP;
 			}
