@@ -225,19 +225,18 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
                 UnityEngine.Debug.Log("This project references no assets as library folder was missing when initially saved");
             }
         }
+        System.Globalization.CultureInfo ic = System.Globalization.CultureInfo.InvariantCulture;
         if (((System.Xml.XmlElement)xdocElement["Project_Info"])["BGColor"] != null) {
             string[] colbg = ((System.Xml.XmlElement)xdocElement["Project_Info"])["BGColor"].InnerText.Replace(',', '.').Split(":".ToCharArray());
 
             // Colors are stored as four values separated by colons, written with the decimal
             // separator of the saving machine's culture; a comma is read as the decimal point, so
             // the values read the same under every locale.
-            System.Globalization.CultureInfo ic = System.Globalization.CultureInfo.InvariantCulture;
             Toolset.BGColor = new UnityEngine.Color(float.Parse(colbg[0], ic), float.Parse(colbg[1], ic), float.Parse(colbg[2], ic), float.Parse(colbg[3], ic));
         }
         if (((System.Xml.XmlElement)xdocElement["Project_Info"])["ACColor"] != null) {
             string[] colac = ((System.Xml.XmlElement)xdocElement["Project_Info"])["ACColor"].InnerText.Replace(',', '.').Split(":".ToCharArray());
 
-            System.Globalization.CultureInfo ic = System.Globalization.CultureInfo.InvariantCulture;
             Toolset.AmbientColor = new UnityEngine.Color(float.Parse(colac[0], ic), float.Parse(colac[1], ic), float.Parse(colac[2], ic), float.Parse(colac[3], ic));
         }
         // Preferences are applied even when the version check rejects the project.
