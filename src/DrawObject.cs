@@ -76,7 +76,7 @@ public class DrawObject : MonoBehaviour
 	public GUISkin Skin;
     private float DialogueWidth;
     private float DialogueHeight = 170f;
-    private float dhOsize = 170f;
+    private float DialogueExpandedHeight = 170f;
 
     private int chc = 0;
     private bool editing = false;
@@ -136,7 +136,7 @@ public class DrawObject : MonoBehaviour
             Toolset.OSnapGridSizeS = Toolset.SnapGridSizeS;
         }
 
-        DialogueHeight = dhOsize;
+        DialogueHeight = DialogueExpandedHeight;
     }
 
     public void Reset()
@@ -227,7 +227,7 @@ public class DrawObject : MonoBehaviour
 
             if(GUILayout.Button(string.Empty, "Expand-None"))
             {
-                DialogueHeight = dhOsize;
+                DialogueHeight = DialogueExpandedHeight;
                 expandsidebar = true;
             }
 
