@@ -78,7 +78,7 @@ public class DrawObject : MonoBehaviour
     private float DialogueHeight = 170f;
     private float DialogueExpandedHeight = 170f;
 
-    private int chc = 0;
+    private int editingcontrol = 0;
     private bool editing = false;
     private bool customedit = false;
     private bool customadd = false;
@@ -343,7 +343,7 @@ public class DrawObject : MonoBehaviour
             if(!editing && GUIUtility.keyboardControl != 0)
             {
                 editing = true;
-                chc = GUIUtility.keyboardControl;
+                editingcontrol = GUIUtility.keyboardControl;
             }
 
             if(editing)
@@ -351,13 +351,13 @@ public class DrawObject : MonoBehaviour
                 if(Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
                 {
                     editing = false;
-                    chc = 0;
+                    editingcontrol = 0;
                 }
 
-                if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != chc)
+                if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != editingcontrol)
                 {
                     editing = false;
-                    chc = 0;
+                    editingcontrol = 0;
                 }
             }
 
