@@ -282,7 +282,7 @@ public class DrawObject : MonoBehaviour
 
             GUILayout.FlexibleSpace();
 
-            string gt = string.Empty;
+            string snaptypetext = string.Empty;
 
             // SnapType 0 is treated as 1. The button only toggles between 1 and 2.
             if(Toolset.SnapType == 0)
@@ -292,19 +292,19 @@ public class DrawObject : MonoBehaviour
 
             if(Toolset.SnapType == 1) 
             { 
-                gt = "To World"; 
+                snaptypetext = "To World"; 
             }
 
             if(Toolset.SnapType == 2) 
             { 
-                gt = "Object Points"; 
+                snaptypetext = "Object Points"; 
             }
 
             GUILayout.BeginHorizontal();
 
             GUILayout.Label("Snap Settings : " + Toolset.SnapStatus, "Labelnorm");
 
-            if(GUILayout.Button(gt))
+            if(GUILayout.Button(snaptypetext))
             {
                 if(Toolset.SnapType == 1) 
                 { 
