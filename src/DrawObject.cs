@@ -2337,18 +2337,18 @@ public class DrawObject : MonoBehaviour
                                             float rsf = 4f;
                                             Vector2 mp = Input.mousePosition;
 
-                                                GameObject temparsgo = new GameObject("CaptureMatObj");
+                                                GameObject capturego = new GameObject("CaptureMatObj");
                                                 // The copy is parented with an identity local
                                                 // transform, so it sits exactly over the hit object.
                                                 // It therefore uses the same world placement as the
                                                 // original.
-                                                temparsgo.transform.parent = thehit.transform;
-                                                temparsgo.transform.localPosition = Vector3.zero;
-                                                temparsgo.transform.localRotation = Quaternion.identity;
-                                                temparsgo.transform.localScale = Vector3.one;
+                                                capturego.transform.parent = thehit.transform;
+                                                capturego.transform.localPosition = Vector3.zero;
+                                                capturego.transform.localRotation = Quaternion.identity;
+                                                capturego.transform.localScale = Vector3.one;
 
-                                                MeshFilter tempmf = (MeshFilter)temparsgo.AddComponent(typeof(MeshFilter));
-                                                temparsgo.AddComponent(typeof(MeshRenderer));
+                                                MeshFilter tempmf = (MeshFilter)capturego.AddComponent(typeof(MeshFilter));
+                                                capturego.AddComponent(typeof(MeshRenderer));
                                                 tempmf.mesh = tmesh;
 
                                                 int matnum = tmesh.subMeshCount;
@@ -2358,7 +2358,7 @@ public class DrawObject : MonoBehaviour
                                                 // 0.25.
                                                 float matstep = 1f/(matnum+1);
 
-                                                Material[] somgs = new Material[matnum];
+                                                Material[] capturemats = new Material[matnum];
 
                                                 for(int i = 0; i < matnum; i++)
                                                 {
@@ -2366,20 +2366,20 @@ public class DrawObject : MonoBehaviour
                                                     // encodes its index. A shader that lit or shaded the
                                                     // colour would change the red value and break the
                                                     // decode.
-                                                    somgs[i] = new Material(Shader.Find("Flatshade"));
-                                                    somgs[i].color = new Color((i+1)*matstep,0f,0.5f,1f);
+                                                    capturemats[i] = new Material(Shader.Find("Flatshade"));
+                                                    capturemats[i].color = new Color((i+1)*matstep,0f,0.5f,1f);
                                                 }
 
-                                                temparsgo.renderer.materials = somgs;
+                                                capturego.renderer.materials = capturemats;
                                                 // Layer 11 is the only layer in the capture camera's
                                                 // culling mask (2048 = 1<<11). This makes the
                                                 // capture see only this colour-coded copy and not
                                                 // the scene.
-                                                temparsgo.layer = 11;
+                                                capturego.layer = 11;
 
-                                                GameObject yoyo = new GameObject("CaptureMatCam");
-                                                yoyo.transform.parent = transform;
-                                                Camera bcam = yoyo.AddComponent<Camera>();
+                                                GameObject capturecamgo = new GameObject("CaptureMatCam");
+                                                capturecamgo.transform.parent = transform;
+                                                Camera bcam = capturecamgo.AddComponent<Camera>();
                                                 // The capture camera copies the editor camera, so
                                                 // the pixel under the mouse lines up with the same
                                                 // point on the mesh.
@@ -2428,12 +2428,12 @@ public class DrawObject : MonoBehaviour
                                                 // survives it.
                                                 Destroy(t2d);
                                                 Destroy(prt);
-                                                Destroy(yoyo);
-                                                Destroy(temparsgo);
+                                                Destroy(capturecamgo);
+                                                Destroy(capturego);
 
                                                 for(int i = 0; i < matnum; i++)
                                                 {
-                                                    Destroy(somgs[i]);
+                                                    Destroy(capturemats[i]);
                                                 }
                                         }
                                         else
