@@ -2304,7 +2304,7 @@ public class DrawObject : MonoBehaviour
                                         MeshFilter mf = (MeshFilter)thehit.transform.GetComponent(typeof(MeshFilter));
                                         Mesh tmesh = mf.mesh;
 
-                                        bool cameradimension = false;
+                                        bool usecapture = false;
                                         if(thehit.transform.GetComponent(typeof(MeshCollider)) != null) 
                                         {
                                             MeshCollider mc = (MeshCollider)thehit.transform.GetComponent(typeof(MeshCollider));
@@ -2312,12 +2312,12 @@ public class DrawObject : MonoBehaviour
 
                                             if(scmesh != tmesh)
                                             {
-                                                cameradimension = true;
+                                                usecapture = true;
                                             }
                                         }
                                         else
                                         {
-                                            cameradimension = true;
+                                            usecapture = true;
                                         }
 
                                         int hitSubMeshNumber = 0;
@@ -2328,7 +2328,7 @@ public class DrawObject : MonoBehaviour
                                         // triangle index would then refer to a different mesh, so
                                         // the submesh under the mouse is found by rendering
                                         // submesh colours instead.
-                                        if(cameradimension) 
+                                        if(usecapture) 
                                         {
                                             // The capture renders at a quarter of the screen
                                             // resolution to keep the readback small. The mouse
