@@ -2449,18 +2449,18 @@ public class DrawObject : MonoBehaviour
                                                 matlen[i] = tmesh.GetTriangles(i).Length/3;
                                             }
 
-                                            int sr2 = 0;
+                                            int trisum = 0;
 
                                             // The loop runs a cumulative sum of triangle counts.
                                             // With counts 4 and 6, indices 0-3 fall in submesh 0
                                             // and indices 4-9 fall in submesh 1.
                                             for(int i = 0; i < matnum; i++) 
                                             {
-                                                sr2 = sr2+matlen[i];
+                                                trisum = trisum+matlen[i];
 
-                                                // sr2-1 is the last triangle index belonging to
+                                                // trisum-1 is the last triangle index belonging to
                                                 // submesh i.
-                                                if(thehit.triangleIndex <= sr2-1)
+                                                if(thehit.triangleIndex <= trisum-1)
                                                 {
                                                     hitSubMeshNumber = i;
                                                     break;
