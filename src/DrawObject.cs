@@ -1601,17 +1601,17 @@ public class DrawObject : MonoBehaviour
                                             // non-null result, a first entry other than -1, and a
                                             // length that is a multiple of 3. Otherwise no face
                                             // preview is drawn.
-                                            int[] tifps = MeshOp.TripolyTriangulate(PolyPoints.ToArray()); 
+                                            int[] triindices = MeshOp.TripolyTriangulate(PolyPoints.ToArray()); 
                                             
-                                            if(tifps != null) 
+                                            if(triindices != null) 
                                             {
-                                                if(tifps[0] != -1) 
+                                                if(triindices[0] != -1) 
                                                 {
                                                     // This is true only when the length divides evenly
                                                     // by 3, so every triple is one triangle.
-                                                    if(tifps.Length/3f-Mathf.Floor(tifps.Length/3) == 0)
+                                                    if(triindices.Length/3f-Mathf.Floor(triindices.Length/3) == 0)
                                                     {
-                                                        Tri.AddRange(tifps); 
+                                                        Tri.AddRange(triindices); 
                                                     }
                                                 }
                                             }
@@ -4085,15 +4085,15 @@ public class DrawObject : MonoBehaviour
                     // Point editing triangulates again each frame, so the face preview follows
                     // moved points.
                     Tri.Clear(); 
-                    int[] tritempps = MeshOp.TripolyTriangulate(PolyPoints.ToArray());
+                    int[] triindices = MeshOp.TripolyTriangulate(PolyPoints.ToArray());
                     
-                    if(tritempps != null) 
+                    if(triindices != null) 
                     {
-                        if(tritempps[0] != -1) 
+                        if(triindices[0] != -1) 
                         {
-                            if(tritempps.Length/3f-Mathf.Floor(tritempps.Length/3) == 0)
+                            if(triindices.Length/3f-Mathf.Floor(triindices.Length/3) == 0)
                             {
-                                Tri.AddRange(tritempps); 
+                                Tri.AddRange(triindices); 
                                 
                                 // FACES
                                 if(Tri.Count > 0) 
