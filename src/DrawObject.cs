@@ -2939,7 +2939,7 @@ public class DrawObject : MonoBehaviour
                                                 else
                                                 {
                                                     // ---- SNAPPING ----
-                                                    bool snapsnap = true;
+                                                    bool snaptoends = true;
 
                                                     if(Toolset.SnapOn)
                                                     {
@@ -2955,7 +2955,7 @@ public class DrawObject : MonoBehaviour
                                                                 Mathf.Round(norot.z / Toolset.SnapGSize) * Toolset.SnapGSize
                                                             );
 
-                                                            snapsnap = true;
+                                                            snaptoends = true;
                                                         }
                                                         else if(Toolset.SnapType == 2 && SelectedPolyPoint > 0)
                                                         {
@@ -2990,11 +2990,11 @@ public class DrawObject : MonoBehaviour
                                                             if(h >= 0) 
                                                             {
                                                                 Cursor = nhits[h].point;
-                                                                snapsnap = false;
+                                                                snaptoends = false;
                                                             }
                                                             else
                                                             {
-                                                                snapsnap = true;
+                                                                snaptoends = true;
                                                             }
                                                         }
                                                     }
@@ -3002,7 +3002,7 @@ public class DrawObject : MonoBehaviour
                                                     // Unless object snap found a hit, a moved end is
                                                     // pulled onto any other end within PointCol. This
                                                     // keeps joined segments joined.
-                                                    if(snapsnap) 
+                                                    if(snaptoends) 
                                                     {
                                                         Vector3 FinalPoint;
 
