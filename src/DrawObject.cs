@@ -3128,7 +3128,7 @@ public class DrawObject : MonoBehaviour
                                                 tempinsertgo.transform.position = Cursor;
 
                                                 bool didhit = false;
-                                                int ii = -1;
+                                                int hitline = -1;
                                                 Vector3 newp = Vector3.zero;
                                                 RaycastHit hit;
 
@@ -3143,20 +3143,20 @@ public class DrawObject : MonoBehaviour
                                                     ) 
                                                     {
                                                         didhit = true;
-                                                        ii = i;
+                                                        hitline = i;
                                                         newp = hit.point;
                                                     }
                                                 }
 
                                                 if(didhit) 
                                                 {
-                                                    Vector3 tempp0 = PolyLines[ii].StartP;
-                                                    Vector3 tempp1 = PolyLines[ii].EndP;
-                                                    int tempt0 = PolyLines[ii].Type;
+                                                    Vector3 tempp0 = PolyLines[hitline].StartP;
+                                                    Vector3 tempp1 = PolyLines[hitline].EndP;
+                                                    int tempt0 = PolyLines[hitline].Type;
                                                     // The split keeps the old Type. Both halves end at
                                                     // the split point, so each original end keeps one
                                                     // segment.
-                                                    PolyLines.RemoveAt(ii);
+                                                    PolyLines.RemoveAt(hitline);
 
                                                     Lines templine = new Lines();
                                                     templine.StartP = tempp0;
