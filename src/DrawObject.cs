@@ -2308,9 +2308,8 @@ public class DrawObject : MonoBehaviour
                                         if(thehit.transform.GetComponent(typeof(MeshCollider)) != null) 
                                         {
                                             MeshCollider mc = (MeshCollider)thehit.transform.GetComponent(typeof(MeshCollider));
-                                            Mesh scmesh = mc.sharedMesh;
 
-                                            if(scmesh != tmesh)
+                                            if(mc.sharedMesh != tmesh)
                                             {
                                                 usecapture = true;
                                             }
