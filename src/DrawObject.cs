@@ -1249,7 +1249,7 @@ public class DrawObject : MonoBehaviour
                                 {
                                     // The shared polygon point list is cleared only when a new
                                     // polygon starts. The local list is handed over to it on
-                                    // finish at 1424.
+                                    // finish (the double click).
                                     if(Toolset.PolyPoints.Count > 0) 
                                     {
                                         Toolset.PolyPoints.Clear();
@@ -1787,7 +1787,7 @@ public class DrawObject : MonoBehaviour
                                         Toolset.PolyCentre.y = Toolset.PolyCentre.y-(0-yscale);
 
                                         // Toolset.PolyPoints is the same list object as the local
-                                        // PolyPoints after 1424. The shift therefore also changes
+                                        // PolyPoints after the hand-over. The shift therefore also changes
                                         // the list drawn by the preview.
                                         for(int i = 0; i < Toolset.PolyPoints.Count; i++)
                                         {
@@ -1842,7 +1842,7 @@ public class DrawObject : MonoBehaviour
                                 ) as GameObject;
 
                                 // The figure prefab faces 180 degrees about y and gets a Previs
-                                // message. The final placement at 1810 applies the same rotation.
+                                // message. The final placement below applies the same rotation.
                                 if(DrawingPrefabs[Toolset.DrawPrefabNo].name == "Figure_Prefab") 
                                 {
                                     go.transform.eulerAngles = new Vector3(0, 180, 0);
@@ -2331,7 +2331,7 @@ public class DrawObject : MonoBehaviour
                                         {
                                             // The capture renders at a quarter of the screen
                                             // resolution to keep the readback small. The mouse
-                                            // position is divided by the same factor at 2163, so
+                                            // position is divided by the same factor below, so
                                             // both must change together.
                                             float rsf = 4f;
                                             Vector2 mp = Input.mousePosition;
@@ -3913,7 +3913,7 @@ public class DrawObject : MonoBehaviour
                             Graphics.DrawMesh(PlaceMeMesh, m, PlaceMeMaterial, 0, null, 0, null);
                         }
 
-                        // oldMethod is stored each frame, and the reset at 579 then fires only on
+                        // oldMethod is stored each frame, and the reset above then fires only on
                         // a real tool change.
                         oldMethod = Toolset.DrawMethod;
 
