@@ -545,19 +545,19 @@ public class DAE : MonoBehaviour
                 {
                     if (nodeel["translate"] != null)
                     {
-                        string tspls = RemoveWS(nodeel["translate"].InnerXml);
-                        string[] tsplitr = tspls.Split(" ".ToCharArray());
+                        string translatetxt = RemoveWS(nodeel["translate"].InnerXml);
+                        string[] translatesplit = translatetxt.Split(" ".ToCharArray());
 
-                        tpos = new Vector3(cf(tsplitr[0]), cf(tsplitr[1]), cf(tsplitr[2]));
+                        tpos = new Vector3(cf(translatesplit[0]), cf(translatesplit[1]), cf(translatesplit[2]));
                         tpos = UpPosConv(tpos);
                         hasspecs = true;
                     }
 
                     if (nodeel["scale"] != null)
                     {
-                        string tsscs = RemoveWS(nodeel["scale"].InnerXml);
-                        string[] tscols = tsscs.Split(" ".ToCharArray());
-                        tscl = new Vector3(cf(tscols[0]), cf(tscols[1]), cf(tscols[2]));
+                        string scaletxt = RemoveWS(nodeel["scale"].InnerXml);
+                        string[] scalesplit = scaletxt.Split(" ".ToCharArray());
+                        tscl = new Vector3(cf(scalesplit[0]), cf(scalesplit[1]), cf(scalesplit[2]));
                         tscl = UpScaleConv(tscl);
                         hasspecs = true;
                     }
@@ -572,11 +572,11 @@ public class DAE : MonoBehaviour
                             {
                                 //need to chain all rotations for multiple rotations
                                 //(axis.xyz + angle)
-                                string trdats = RemoveWS(rot.InnerXml);
-                                string[] trplitr = trdats.Split(" ".ToCharArray());
-                                Vector3 traxis = new Vector3(cf(trplitr[0]), cf(trplitr[1]), cf(trplitr[2]));
+                                string rotatetxt = RemoveWS(rot.InnerXml);
+                                string[] rotatesplit = rotatetxt.Split(" ".ToCharArray());
+                                Vector3 traxis = new Vector3(cf(rotatesplit[0]), cf(rotatesplit[1]), cf(rotatesplit[2]));
                                 traxis = UpRotDirConv(traxis);
-                                trot *= Quaternion.AngleAxis(cf(trplitr[3]), traxis);
+                                trot *= Quaternion.AngleAxis(cf(rotatesplit[3]), traxis);
                             }
                         }
                         hasspecs = true;
@@ -586,17 +586,17 @@ public class DAE : MonoBehaviour
                     if (nodeel["matrix"] != null && !hasspecs)
                     {
                         Matrix4x4 tmtx = new Matrix4x4();
-                        string sms = RemoveWS(nodeel["matrix"].InnerXml);
+                        string matrixtxt = RemoveWS(nodeel["matrix"].InnerXml);
 
-                        string[] sasplit = sms.Split(" ".ToCharArray());
+                        string[] matrixsplit = matrixtxt.Split(" ".ToCharArray());
 
-                        for (int i = 0; i < sasplit.Length; i++)
+                        for (int i = 0; i < matrixsplit.Length; i++)
                         {
                             // Matrix4x4's single-index setter fills column by column, while
                             // COLLADA writes the 16 values row by row, so filling and then
                             // transposing gives the matrix as written. Example: value index 3, the
                             // x translation, lands at row 0, column 3 after the transpose.
-                            tmtx[i] = cf(sasplit[i]);
+                            tmtx[i] = cf(matrixsplit[i]);
                         }
                         tmtx = tmtx.transpose;
 
