@@ -899,7 +899,7 @@ public class DAE : MonoBehaviour
                         if (fasplit.Length == ofarraycount)
                         {
                             Vector3 v;
-                            Vector3 localvert = new Vector3();
+                            Vector3 worldvert = new Vector3();
                             for (int n2 = 0; n2 < fasplit.Length; n2 += ostep)
                             {
                                 if (did.Semantic == "POSITION")
@@ -923,8 +923,8 @@ public class DAE : MonoBehaviour
                                         //make world vertices for dimensions
                                         foreach (SceneGeo nsg in thissg)
                                         {
-                                            localvert = nsg.Gm.MultiplyPoint3x4(v);
-                                            pushtooffsetscale(localvert);
+                                            worldvert = nsg.Gm.MultiplyPoint3x4(v);
+                                            pushtooffsetscale(worldvert);
                                         }
                                     }
                                     retval = true;
