@@ -2031,20 +2031,20 @@ public class DAE : MonoBehaviour
             // build transforms
             foreach (GameObject go in nobjs)
             {
-                bool hasparent = false;
+                bool isroot = false;
                 SceneTransform sbt = sceneTransforms.Find(delegate(SceneTransform item) { return item.NodeName == go.name; });
                 if (sbt != null)
                 {
                     if (sbt.ParentNode != null)
                     {
-                        hasparent = false;
+                        isroot = false;
                     }
                     else
                     {
-                        hasparent = true;
+                        isroot = true;
                     }
                     go.transform.localRotation = sbt.rot;
-                    if (hasparent)
+                    if (isroot)
                     {
                         // Only root nodes, whose ParentNode is null, take MainOffset; children get
                         // it through their parent. Positions are multiplied by MasterScale because
