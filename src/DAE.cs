@@ -2069,10 +2069,10 @@ public class DAE : MonoBehaviour
                 // Geo.name is compared with geometry ids. Each SceneGeo that uses this mesh either
                 // takes the original object under its node or, when flagged as an instance, gets a
                 // clone.
-                List<SceneGeo> mincount = sceneGeo.FindAll(delegate(SceneGeo item) { return item.GID == Geo.name; });
+                List<SceneGeo> geouses = sceneGeo.FindAll(delegate(SceneGeo item) { return item.GID == Geo.name; });
                 // if an object has been instanced multiple times, clone and its mesh and parent to scene 
                 // nobjs = nobjects (split objects w/o meshes)
-                foreach (SceneGeo matchedsg in mincount)
+                foreach (SceneGeo matchedsg in geouses)
                 {
                     if (matchedsg.isInstance)
                     {
