@@ -2087,17 +2087,17 @@ public class DAE : MonoBehaviour
                             }
                         }
                         newgeo.name = Geo.name;
-                        Material[] tmp = new Material[matchedsg.GMaterial.Count];
+                        Material[] instmats = new Material[matchedsg.GMaterial.Count];
                         for (int i = 0; i < matchedsg.GMaterial.Count; i++)
                         {
                             // The clone's materials come from this instance's bindings, in binding
                             // order, so smats must hold every bound target id. Renaming changes
                             // the shared Material objects.
-                            tmp[i] = smats[matchedsg.GMaterial[i].id];
-                            tmp[i].name = matchedsg.GMaterial[i].id;
+                            instmats[i] = smats[matchedsg.GMaterial[i].id];
+                            instmats[i].name = matchedsg.GMaterial[i].id;
                         }
 
-                        newgeo.renderer.materials = tmp;
+                        newgeo.renderer.materials = instmats;
 
                         nobjs.Add(newgeo);
                     }
