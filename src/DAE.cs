@@ -469,10 +469,10 @@ public class DAE : MonoBehaviour
                 string id = nodel.Attributes["url"].Value.Replace("#", "");
                 foreach (XmlNode nn in Libnodes.GetElementsByTagName("node"))
                 {
-                    XmlElement nodel2 = nn as XmlElement;
-                    if (nodel2.HasAttribute("id"))
+                    XmlElement libnodel = nn as XmlElement;
+                    if (libnodel.HasAttribute("id"))
                     {
-                        if (nodel2.Attributes["id"].Value == id)
+                        if (libnodel.Attributes["id"].Value == id)
                         {
                             XmlNode inl = nn.Clone();
                             nl[n].ParentNode.ReplaceChild(inl, nl[n]);
