@@ -415,11 +415,11 @@ public class DAE : MonoBehaviour
     }
     private bool GetSceneGeo()
     {
-        bool gsccondition = false;
+        bool hasvisualscenes = false;
         if ((XmlElement)(xdoc.GetElementsByTagName("library_visual_scenes")[0]) != null)
-            gsccondition = true;
+            hasvisualscenes = true;
 
-        if (gsccondition)
+        if (hasvisualscenes)
         {
             XmlElement scglib = (XmlElement)(xdoc.GetElementsByTagName("library_visual_scenes")[0]);
             XmlElement scg = (XmlElement)(scglib.GetElementsByTagName("visual_scene")[0]);
@@ -450,7 +450,7 @@ public class DAE : MonoBehaviour
             treatasoneobject = true;
         if (EnforceSingleObj)
             treatasoneobject = true;
-        return gsccondition;
+        return hasvisualscenes;
     }
 
     /// <summary>
