@@ -864,10 +864,10 @@ public class DAE : MonoBehaviour
         // With treatasoneobject, one pass runs per instance, and each pass bakes and pushes its
         // own copy. Otherwise a single pass pushes local data. thissg has at least one entry,
         // because ReadDAE only calls this for geometry found in the scene.
-        int i = 1;
+        int passcount = 1;
         if (treatasoneobject)
-            i = thissg.Count;
-        for (int n = 0; n < i; n++)
+            passcount = thissg.Count;
+        for (int n = 0; n < passcount; n++)
         {
             sgi = thissg[n];
 
@@ -1094,10 +1094,10 @@ public class DAE : MonoBehaviour
             }
         }
 
-        int i = 1;
+        int passcount = 1;
         if (treatasoneobject)
-            i = thissg.Count;
-        for (int n = 0; n < i; n++)
+            passcount = thissg.Count;
+        for (int n = 0; n < passcount; n++)
         {
             sgi = thissg[n];
             // When treatasoneobject is set, GetGeometryData pushed one full copy of the positions,
