@@ -606,8 +606,7 @@ public class DAE : MonoBehaviour
                         tscl = psr.scale;
                         tscl = UpScaleConv(tscl);
                         trot = psr.rot;
-                        Vector3 nemrot = UpRotDirConv(trot.eulerAngles);
-                        trot.eulerAngles = nemrot;
+                        trot.eulerAngles = UpRotDirConv(trot.eulerAngles);
                         hasspecs = true;
                     }
                 }
@@ -678,9 +677,8 @@ public class DAE : MonoBehaviour
                             }
 
                             //after the loop
-                            Matrix4x4 ary = fx;
                             sg.Totalrot = wrot;
-                            sg.Gm = ary;
+                            sg.Gm = fx;
 
                             sceneGeo.Add(sg);
                             nst.GeometryList.Add(sg);
@@ -855,9 +853,7 @@ public class DAE : MonoBehaviour
         {
             if (sg.GID == currentgname)
             {
-                SceneGeo csg = new SceneGeo();
-                csg = sg;
-                thissg.Add(csg);
+                thissg.Add(sg);
             }
         }
 
@@ -1088,9 +1084,7 @@ public class DAE : MonoBehaviour
 
             if (sg.GID == currentgname)
             {
-                SceneGeo csg = new SceneGeo();
-                csg = sg;
-                thissg.Add(csg);
+                thissg.Add(sg);
             }
         }
 
@@ -1751,8 +1745,7 @@ public class DAE : MonoBehaviour
                 if (mat.DiffTexture != null)
                 {
                     ntex = ScaleTexture(ntex, mat.DiffTexture.width, mat.DiffTexture.height);
-                    TextureFormat form = TextureFormat.ARGB32;
-                    primary = new Texture2D(mat.DiffTexture.width, mat.DiffTexture.height, form, FileIO.Mipmapping);
+                    primary = new Texture2D(mat.DiffTexture.width, mat.DiffTexture.height, TextureFormat.ARGB32, FileIO.Mipmapping);
                 }
                 else
                 {
@@ -1859,9 +1852,7 @@ public class DAE : MonoBehaviour
             {
                 // Copies the diffuse into a new texture of the same format, using the project's
                 // mipmap setting.
-                TextureFormat form = new TextureFormat();
-                form = mat.DiffTexture.format;
-                Texture2D primary = new Texture2D(mat.DiffTexture.width, mat.DiffTexture.height, form, FileIO.Mipmapping);
+                Texture2D primary = new Texture2D(mat.DiffTexture.width, mat.DiffTexture.height, mat.DiffTexture.format, FileIO.Mipmapping);
                 Color[] dstColors = mat.DiffTexture.GetPixels(0);
                 primary.SetPixels(dstColors, 0);
                 mat.DiffTexture = primary;
@@ -2454,8 +2445,7 @@ public class DAE : MonoBehaviour
     /// </summary>
     private Texture2D ScaleTexture(Texture2D source, int targetWidth, int targetHeight)
     {
-        TextureFormat form = source.format;
-        Texture2D result = new Texture2D(targetWidth, targetHeight, form, FileIO.Mipmapping);
+        Texture2D result = new Texture2D(targetWidth, targetHeight, source.format, FileIO.Mipmapping);
         Color[] rpixels = result.GetPixels(0);
         float incX = (1.0f / (float)source.width) * ((float)source.width / (float)targetWidth);
         float incY = (1.0f / (float)source.height) * ((float)source.height / (float)targetHeight);
