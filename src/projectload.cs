@@ -182,9 +182,9 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
 
     bool ReadProjectHeader() {
         bool canload = false;
-        ProjectName = ((System.Xml.XmlElement)xdocElement["Project_Info"])["Project_Name"].InnerXml;
+        ProjectName = xdocElement["Project_Info"]["Project_Name"].InnerXml;
         if (FileIO.Versioning) {
-            string xmlversion = ((System.Xml.XmlElement)xdocElement["Project_Info"])["AppVersion"].InnerXml;
+            string xmlversion = xdocElement["Project_Info"]["AppVersion"].InnerXml;
 
             // The version is parsed with en-US culture so that a decimal point reads the same
             // under every locale.
@@ -211,8 +211,8 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
         }
         //library version
         if (FileIO.useLibAssetBundles && FileIO.currentlibraryversion != 0f) {
-            if (((System.Xml.XmlElement)xdocElement["Project_Info"])["AssetLibVersion"] != null) {
-                string libxmlversion = ((System.Xml.XmlElement)xdocElement["Project_Info"])["AssetLibVersion"].InnerXml;
+            if (xdocElement["Project_Info"]["AssetLibVersion"] != null) {
+                string libxmlversion = xdocElement["Project_Info"]["AssetLibVersion"].InnerXml;
 
                 float libnewVersion = System.Convert.ToSingle(libxmlversion.Trim(), new System.Globalization.CultureInfo("en-US"));
 
@@ -226,16 +226,16 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
             }
         }
         System.Globalization.CultureInfo ic = System.Globalization.CultureInfo.InvariantCulture;
-        if (((System.Xml.XmlElement)xdocElement["Project_Info"])["BGColor"] != null) {
-            string[] colbg = ((System.Xml.XmlElement)xdocElement["Project_Info"])["BGColor"].InnerText.Replace(',', '.').Split(":".ToCharArray());
+        if (xdocElement["Project_Info"]["BGColor"] != null) {
+            string[] colbg = xdocElement["Project_Info"]["BGColor"].InnerText.Replace(',', '.').Split(":".ToCharArray());
 
             // Colors are stored as four values separated by colons, written with the decimal
             // separator of the saving machine's culture; a comma is read as the decimal point, so
             // the values read the same under every locale.
             Toolset.BGColor = new UnityEngine.Color(float.Parse(colbg[0], ic), float.Parse(colbg[1], ic), float.Parse(colbg[2], ic), float.Parse(colbg[3], ic));
         }
-        if (((System.Xml.XmlElement)xdocElement["Project_Info"])["ACColor"] != null) {
-            string[] colac = ((System.Xml.XmlElement)xdocElement["Project_Info"])["ACColor"].InnerText.Replace(',', '.').Split(":".ToCharArray());
+        if (xdocElement["Project_Info"]["ACColor"] != null) {
+            string[] colac = xdocElement["Project_Info"]["ACColor"].InnerText.Replace(',', '.').Split(":".ToCharArray());
 
             Toolset.AmbientColor = new UnityEngine.Color(float.Parse(colac[0], ic), float.Parse(colac[1], ic), float.Parse(colac[2], ic), float.Parse(colac[3], ic));
         }
@@ -301,7 +301,7 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
                 meshdict.Add(item.name);
             }
         }
-        System.Xml.XmlNodeList matlist = ((System.Xml.XmlElement)xdocElement["Material_Data"]).ChildNodes;
+        System.Xml.XmlNodeList matlist = xdocElement["Material_Data"].ChildNodes;
         foreach (System.Xml.XmlNode mat in matlist) {
             ComponentXml.XmlToMaterial(mat.OuterXml, meshdict);
         }
@@ -309,7 +309,7 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
 
     void GetLibAssetData() {
         AssetPaths = new System.Collections.Generic.List<string>();
-        System.Xml.XmlNodeList matlist = ((System.Xml.XmlElement)xdocElement["LibAsset_Data"]).ChildNodes;
+        System.Xml.XmlNodeList matlist = xdocElement["LibAsset_Data"].ChildNodes;
         foreach (System.Xml.XmlNode libnode in matlist) {
             foreach (FileIO.LibraryElements libelem in FileIO.LibElements) {
                 if (libelem.name == libnode.InnerText) {
@@ -340,7 +340,7 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
         _goList = new System.Collections.Generic.List<GoList>();
         LastParent = new System.Collections.Generic.Stack<UnityEngine.GameObject>();
 
-        System.Xml.XmlNodeList childnodes = ((System.Xml.XmlElement)xdocElement["Scene_Heirarchy"]).ChildNodes;
+        System.Xml.XmlNodeList childnodes = xdocElement["Scene_Heirarchy"].ChildNodes;
         // The project object is the root parent. The stack top is always the parent for the
         // element being built.
         LastParent.Push(this.gameObject);
@@ -416,7 +416,7 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
     }
 
     void GetObjectData() {
-        System.Xml.XmlNodeList childnodes = ((System.Xml.XmlElement)xdocElement["GameObject_Data"]).ChildNodes;
+        System.Xml.XmlNodeList childnodes = xdocElement["GameObject_Data"].ChildNodes;
         foreach (System.Xml.XmlNode child in childnodes) {
             int xGOID = System.Convert.ToInt32(child["GOID"].InnerText);
             GoList GoEnt = _goList.Find(delegate(GoList item) {
