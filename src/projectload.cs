@@ -88,41 +88,41 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
                     }
                     else
                     {
-                        UnityEngine.Texture2D TmpText1;
-                        UnityEngine.Texture2D TmpText2;
+                        UnityEngine.Texture2D srctex;
+                        UnityEngine.Texture2D copytex;
                         if (System.IO.Path.GetFileNameWithoutExtension(tpath).Contains("_BumpMap"))
                         {
                             // The texture loaded through WWW is copied into a fresh Texture2D so
                             // that the project's mipmap setting applies. Bump maps use their own
                             // mipmap flag and trilinear filtering.
-                            TmpText1 = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.MipmapBump);
-                            TmpText2 = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.MipmapBump);
-                            TmpText2.filterMode = UnityEngine.FilterMode.Trilinear;
+                            srctex = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.MipmapBump);
+                            copytex = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.MipmapBump);
+                            copytex.filterMode = UnityEngine.FilterMode.Trilinear;
                         }
                         else
                         {
-                            TmpText1 = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.Mipmapping);
-                            TmpText2 = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.Mipmapping);
+                            srctex = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.Mipmapping);
+                            copytex = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.Mipmapping);
                         }
                         // The texture created above is never used, so it is freed before its
                         // reference is replaced. The Destroy call below frees the WWW texture.
-                        UnityEngine.Object.Destroy(TmpText1);
-                        TmpText1 = texloader.texture;
-                        UnityEngine.Color[] tmp = TmpText1.GetPixels(0);
-                        TmpText2.SetPixels(tmp, 0);
+                        UnityEngine.Object.Destroy(srctex);
+                        srctex = texloader.texture;
+                        UnityEngine.Color[] tmp = srctex.GetPixels(0);
+                        copytex.SetPixels(tmp, 0);
                         // Apply(true) builds mipmaps before Compress. Compressing first would
                         // leave the mip levels empty.
-                        TmpText2.Apply(true);
-                        TmpText2.Compress(true);
-                        TmpText2.name = System.IO.Path.GetFileNameWithoutExtension(tpath);
+                        copytex.Apply(true);
+                        copytex.Compress(true);
+                        copytex.name = System.IO.Path.GetFileNameWithoutExtension(tpath);
                         // Textures whose name contains "_Gobo" go to a separate list and are never
                         // treated as user textures.
-                        if (TmpText2.name.Contains("_Gobo")) {
-                            AssetManager.Gobos.Add(TmpText2);
+                        if (copytex.name.Contains("_Gobo")) {
+                            AssetManager.Gobos.Add(copytex);
                         } else {
-                            AssetManager.UserTexture.Add(TmpText2);
+                            AssetManager.UserTexture.Add(copytex);
                         }
-                        UnityEngine.Object.Destroy(TmpText1);
+                        UnityEngine.Object.Destroy(srctex);
                     }
                 }
                 GetLibAssetData();
