@@ -108,8 +108,7 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
                         // reference is replaced. The Destroy call below frees the WWW texture.
                         UnityEngine.Object.Destroy(srctex);
                         srctex = texloader.texture;
-                        UnityEngine.Color[] tmp = srctex.GetPixels(0);
-                        copytex.SetPixels(tmp, 0);
+                        copytex.SetPixels(srctex.GetPixels(0), 0);
                         // Apply(true) builds mipmaps before Compress. Compressing first would
                         // leave the mip levels empty.
                         copytex.Apply(true);
