@@ -294,15 +294,15 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
     void GetMaterialData() {
         // Names of materials already loaded are passed in, so XmlToMaterial can use them to avoid
         // duplicates.
-        System.Collections.Generic.List<string> meshdict = new System.Collections.Generic.List<string>();
+        System.Collections.Generic.List<string> matnames = new System.Collections.Generic.List<string>();
         foreach (UnityEngine.Material item in AssetManager.UserMaterial) {
-            if (!meshdict.Contains(item.name)) {
-                meshdict.Add(item.name);
+            if (!matnames.Contains(item.name)) {
+                matnames.Add(item.name);
             }
         }
         System.Xml.XmlNodeList matlist = xdocElement["Material_Data"].ChildNodes;
         foreach (System.Xml.XmlNode mat in matlist) {
-            ComponentXml.XmlToMaterial(mat.OuterXml, meshdict);
+            ComponentXml.XmlToMaterial(mat.OuterXml, matnames);
         }
     }
 
