@@ -308,8 +308,8 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
 
     void GetLibAssetData() {
         AssetPaths = new System.Collections.Generic.List<string>();
-        System.Xml.XmlNodeList matlist = xdocElement["LibAsset_Data"].ChildNodes;
-        foreach (System.Xml.XmlNode libnode in matlist) {
+        System.Xml.XmlNodeList libnodes = xdocElement["LibAsset_Data"].ChildNodes;
+        foreach (System.Xml.XmlNode libnode in libnodes) {
             foreach (FileIO.LibraryElements libelem in FileIO.LibElements) {
                 if (libelem.name == libnode.InnerText) {
                     // A library element is queued only if its bundle is not already in
