@@ -228,9 +228,9 @@ public class ProjectSave : MonoBehaviour
 		}
 		else
 		{
-			XmlElement scrip = xdoc.CreateElement("Scene_Heirarchy");
-			scrip.AppendChild(objectfragment);
-			xdocElement.AppendChild(scrip);
+			XmlElement section = xdoc.CreateElement("Scene_Heirarchy");
+			section.AppendChild(objectfragment);
+			xdocElement.AppendChild(section);
 		}
 	}
 	
@@ -305,9 +305,9 @@ public class ProjectSave : MonoBehaviour
 		}
 		else
 		{
-			XmlElement scrip = xdoc.CreateElement("GameObject_Data");
-			scrip.AppendChild(objectfragment);
-			xdocElement.AppendChild(scrip);
+			XmlElement section = xdoc.CreateElement("GameObject_Data");
+			section.AppendChild(objectfragment);
+			xdocElement.AppendChild(section);
 		}
 		
 	}
@@ -424,9 +424,9 @@ public class ProjectSave : MonoBehaviour
 		}
 		else
 		{
-			XmlElement scrip = xdoc.CreateElement("Material_Data");
-			scrip.AppendChild(objectfragment);
-			xdocElement.AppendChild(scrip);
+			XmlElement section = xdoc.CreateElement("Material_Data");
+			section.AppendChild(objectfragment);
+			xdocElement.AppendChild(section);
 		}
 	}
 	
@@ -486,9 +486,9 @@ public class ProjectSave : MonoBehaviour
 		}
 		else
 		{
-			XmlElement scrip = xdoc.CreateElement("LibAsset_Data");
-			scrip.AppendChild(objectfragment);
-			xdocElement.AppendChild(scrip);
+			XmlElement section = xdoc.CreateElement("LibAsset_Data");
+			section.AppendChild(objectfragment);
+			xdocElement.AppendChild(section);
 		}
 		
 	}
