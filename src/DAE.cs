@@ -2000,17 +2000,17 @@ public class DAE : MonoBehaviour
             {
                 if (st.ChildNode.Count > 0)
                 {
-                    foreach (GameObject n in nobjs)
+                    foreach (GameObject parentgo in nobjs)
                     {
-                        if (n.name == st.NodeName)
+                        if (parentgo.name == st.NodeName)
                         {
                             foreach (string child in st.ChildNode)
                             {
-                                foreach (GameObject n2 in nobjs)
+                                foreach (GameObject childgo in nobjs)
                                 {
-                                    if (n2.name == child)
+                                    if (childgo.name == child)
                                     {
-                                        n2.transform.parent = n.transform;
+                                        childgo.transform.parent = parentgo.transform;
                                         break;
                                     }
                                 }
