@@ -415,11 +415,11 @@ public class DAE : MonoBehaviour
     }
     private bool GetSceneGeo()
     {
-        bool gsccondition = false;
+        bool hasvisualscenes = false;
         if ((XmlElement)(xdoc.GetElementsByTagName("library_visual_scenes")[0]) != null)
-            gsccondition = true;
+            hasvisualscenes = true;
 
-        if (gsccondition)
+        if (hasvisualscenes)
         {
             XmlElement scglib = (XmlElement)(xdoc.GetElementsByTagName("library_visual_scenes")[0]);
             XmlElement scg = (XmlElement)(scglib.GetElementsByTagName("visual_scene")[0]);
@@ -450,7 +450,7 @@ public class DAE : MonoBehaviour
             treatasoneobject = true;
         if (EnforceSingleObj)
             treatasoneobject = true;
-        return gsccondition;
+        return hasvisualscenes;
     }
 
     /// <summary>
@@ -469,10 +469,10 @@ public class DAE : MonoBehaviour
                 string id = nodel.Attributes["url"].Value.Replace("#", "");
                 foreach (XmlNode nn in Libnodes.GetElementsByTagName("node"))
                 {
-                    XmlElement nodel2 = nn as XmlElement;
-                    if (nodel2.HasAttribute("id"))
+                    XmlElement libnodel = nn as XmlElement;
+                    if (libnodel.HasAttribute("id"))
                     {
-                        if (nodel2.Attributes["id"].Value == id)
+                        if (libnodel.Attributes["id"].Value == id)
                         {
                             XmlNode inl = nn.Clone();
                             nl[n].ParentNode.ReplaceChild(inl, nl[n]);
@@ -545,19 +545,19 @@ public class DAE : MonoBehaviour
                 {
                     if (nodeel["translate"] != null)
                     {
-                        string tspls = RemoveWS(nodeel["translate"].InnerXml);
-                        string[] tsplitr = tspls.Split(" ".ToCharArray());
+                        string translatetxt = RemoveWS(nodeel["translate"].InnerXml);
+                        string[] translatesplit = translatetxt.Split(" ".ToCharArray());
 
-                        tpos = new Vector3(cf(tsplitr[0]), cf(tsplitr[1]), cf(tsplitr[2]));
+                        tpos = new Vector3(cf(translatesplit[0]), cf(translatesplit[1]), cf(translatesplit[2]));
                         tpos = UpPosConv(tpos);
                         hasspecs = true;
                     }
 
                     if (nodeel["scale"] != null)
                     {
-                        string tsscs = RemoveWS(nodeel["scale"].InnerXml);
-                        string[] tscols = tsscs.Split(" ".ToCharArray());
-                        tscl = new Vector3(cf(tscols[0]), cf(tscols[1]), cf(tscols[2]));
+                        string scaletxt = RemoveWS(nodeel["scale"].InnerXml);
+                        string[] scalesplit = scaletxt.Split(" ".ToCharArray());
+                        tscl = new Vector3(cf(scalesplit[0]), cf(scalesplit[1]), cf(scalesplit[2]));
                         tscl = UpScaleConv(tscl);
                         hasspecs = true;
                     }
@@ -572,11 +572,11 @@ public class DAE : MonoBehaviour
                             {
                                 //need to chain all rotations for multiple rotations
                                 //(axis.xyz + angle)
-                                string trdats = RemoveWS(rot.InnerXml);
-                                string[] trplitr = trdats.Split(" ".ToCharArray());
-                                Vector3 traxis = new Vector3(cf(trplitr[0]), cf(trplitr[1]), cf(trplitr[2]));
+                                string rotatetxt = RemoveWS(rot.InnerXml);
+                                string[] rotatesplit = rotatetxt.Split(" ".ToCharArray());
+                                Vector3 traxis = new Vector3(cf(rotatesplit[0]), cf(rotatesplit[1]), cf(rotatesplit[2]));
                                 traxis = UpRotDirConv(traxis);
-                                trot *= Quaternion.AngleAxis(cf(trplitr[3]), traxis);
+                                trot *= Quaternion.AngleAxis(cf(rotatesplit[3]), traxis);
                             }
                         }
                         hasspecs = true;
@@ -586,17 +586,17 @@ public class DAE : MonoBehaviour
                     if (nodeel["matrix"] != null && !hasspecs)
                     {
                         Matrix4x4 tmtx = new Matrix4x4();
-                        string sms = RemoveWS(nodeel["matrix"].InnerXml);
+                        string matrixtxt = RemoveWS(nodeel["matrix"].InnerXml);
 
-                        string[] sasplit = sms.Split(" ".ToCharArray());
+                        string[] matrixsplit = matrixtxt.Split(" ".ToCharArray());
 
-                        for (int i = 0; i < sasplit.Length; i++)
+                        for (int i = 0; i < matrixsplit.Length; i++)
                         {
                             // Matrix4x4's single-index setter fills column by column, while
                             // COLLADA writes the 16 values row by row, so filling and then
                             // transposing gives the matrix as written. Example: value index 3, the
                             // x translation, lands at row 0, column 3 after the transpose.
-                            tmtx[i] = cf(sasplit[i]);
+                            tmtx[i] = cf(matrixsplit[i]);
                         }
                         tmtx = tmtx.transpose;
 
@@ -606,8 +606,7 @@ public class DAE : MonoBehaviour
                         tscl = psr.scale;
                         tscl = UpScaleConv(tscl);
                         trot = psr.rot;
-                        Vector3 nemrot = UpRotDirConv(trot.eulerAngles);
-                        trot.eulerAngles = nemrot;
+                        trot.eulerAngles = UpRotDirConv(trot.eulerAngles);
                         hasspecs = true;
                     }
                 }
@@ -678,9 +677,8 @@ public class DAE : MonoBehaviour
                             }
 
                             //after the loop
-                            Matrix4x4 ary = fx;
                             sg.Totalrot = wrot;
-                            sg.Gm = ary;
+                            sg.Gm = fx;
 
                             sceneGeo.Add(sg);
                             nst.GeometryList.Add(sg);
@@ -855,19 +853,17 @@ public class DAE : MonoBehaviour
         {
             if (sg.GID == currentgname)
             {
-                SceneGeo csg = new SceneGeo();
-                csg = sg;
-                thissg.Add(csg);
+                thissg.Add(sg);
             }
         }
 
         // With treatasoneobject, one pass runs per instance, and each pass bakes and pushes its
         // own copy. Otherwise a single pass pushes local data. thissg has at least one entry,
         // because ReadDAE only calls this for geometry found in the scene.
-        int i = 1;
+        int passcount = 1;
         if (treatasoneobject)
-            i = thissg.Count;
-        for (int n = 0; n < i; n++)
+            passcount = thissg.Count;
+        for (int n = 0; n < passcount; n++)
         {
             sgi = thissg[n];
 
@@ -899,7 +895,7 @@ public class DAE : MonoBehaviour
                         if (fasplit.Length == ofarraycount)
                         {
                             Vector3 v;
-                            Vector3 localvert = new Vector3();
+                            Vector3 worldvert = new Vector3();
                             for (int n2 = 0; n2 < fasplit.Length; n2 += ostep)
                             {
                                 if (did.Semantic == "POSITION")
@@ -923,8 +919,8 @@ public class DAE : MonoBehaviour
                                         //make world vertices for dimensions
                                         foreach (SceneGeo nsg in thissg)
                                         {
-                                            localvert = nsg.Gm.MultiplyPoint3x4(v);
-                                            pushtooffsetscale(localvert);
+                                            worldvert = nsg.Gm.MultiplyPoint3x4(v);
+                                            pushtooffsetscale(worldvert);
                                         }
                                     }
                                     retval = true;
@@ -1088,16 +1084,14 @@ public class DAE : MonoBehaviour
 
             if (sg.GID == currentgname)
             {
-                SceneGeo csg = new SceneGeo();
-                csg = sg;
-                thissg.Add(csg);
+                thissg.Add(sg);
             }
         }
 
-        int i = 1;
+        int passcount = 1;
         if (treatasoneobject)
-            i = thissg.Count;
-        for (int n = 0; n < i; n++)
+            passcount = thissg.Count;
+        for (int n = 0; n < passcount; n++)
         {
             sgi = thissg[n];
             // When treatasoneobject is set, GetGeometryData pushed one full copy of the positions,
@@ -1751,8 +1745,7 @@ public class DAE : MonoBehaviour
                 if (mat.DiffTexture != null)
                 {
                     ntex = ScaleTexture(ntex, mat.DiffTexture.width, mat.DiffTexture.height);
-                    TextureFormat form = TextureFormat.ARGB32;
-                    primary = new Texture2D(mat.DiffTexture.width, mat.DiffTexture.height, form, FileIO.Mipmapping);
+                    primary = new Texture2D(mat.DiffTexture.width, mat.DiffTexture.height, TextureFormat.ARGB32, FileIO.Mipmapping);
                 }
                 else
                 {
@@ -1859,9 +1852,7 @@ public class DAE : MonoBehaviour
             {
                 // Copies the diffuse into a new texture of the same format, using the project's
                 // mipmap setting.
-                TextureFormat form = new TextureFormat();
-                form = mat.DiffTexture.format;
-                Texture2D primary = new Texture2D(mat.DiffTexture.width, mat.DiffTexture.height, form, FileIO.Mipmapping);
+                Texture2D primary = new Texture2D(mat.DiffTexture.width, mat.DiffTexture.height, mat.DiffTexture.format, FileIO.Mipmapping);
                 Color[] dstColors = mat.DiffTexture.GetPixels(0);
                 primary.SetPixels(dstColors, 0);
                 mat.DiffTexture = primary;
@@ -2009,17 +2000,17 @@ public class DAE : MonoBehaviour
             {
                 if (st.ChildNode.Count > 0)
                 {
-                    foreach (GameObject n in nobjs)
+                    foreach (GameObject parentgo in nobjs)
                     {
-                        if (n.name == st.NodeName)
+                        if (parentgo.name == st.NodeName)
                         {
                             foreach (string child in st.ChildNode)
                             {
-                                foreach (GameObject n2 in nobjs)
+                                foreach (GameObject childgo in nobjs)
                                 {
-                                    if (n2.name == child)
+                                    if (childgo.name == child)
                                     {
-                                        n2.transform.parent = n.transform;
+                                        childgo.transform.parent = parentgo.transform;
                                         break;
                                     }
                                 }
@@ -2031,20 +2022,20 @@ public class DAE : MonoBehaviour
             // build transforms
             foreach (GameObject go in nobjs)
             {
-                bool hasparent = false;
+                bool isroot = false;
                 SceneTransform sbt = sceneTransforms.Find(delegate(SceneTransform item) { return item.NodeName == go.name; });
                 if (sbt != null)
                 {
                     if (sbt.ParentNode != null)
                     {
-                        hasparent = false;
+                        isroot = false;
                     }
                     else
                     {
-                        hasparent = true;
+                        isroot = true;
                     }
                     go.transform.localRotation = sbt.rot;
-                    if (hasparent)
+                    if (isroot)
                     {
                         // Only root nodes, whose ParentNode is null, take MainOffset; children get
                         // it through their parent. Positions are multiplied by MasterScale because
@@ -2069,10 +2060,10 @@ public class DAE : MonoBehaviour
                 // Geo.name is compared with geometry ids. Each SceneGeo that uses this mesh either
                 // takes the original object under its node or, when flagged as an instance, gets a
                 // clone.
-                List<SceneGeo> mincount = sceneGeo.FindAll(delegate(SceneGeo item) { return item.GID == Geo.name; });
+                List<SceneGeo> geouses = sceneGeo.FindAll(delegate(SceneGeo item) { return item.GID == Geo.name; });
                 // if an object has been instanced multiple times, clone and its mesh and parent to scene 
                 // nobjs = nobjects (split objects w/o meshes)
-                foreach (SceneGeo matchedsg in mincount)
+                foreach (SceneGeo matchedsg in geouses)
                 {
                     if (matchedsg.isInstance)
                     {
@@ -2087,17 +2078,17 @@ public class DAE : MonoBehaviour
                             }
                         }
                         newgeo.name = Geo.name;
-                        Material[] tmp = new Material[matchedsg.GMaterial.Count];
+                        Material[] instmats = new Material[matchedsg.GMaterial.Count];
                         for (int i = 0; i < matchedsg.GMaterial.Count; i++)
                         {
                             // The clone's materials come from this instance's bindings, in binding
                             // order, so smats must hold every bound target id. Renaming changes
                             // the shared Material objects.
-                            tmp[i] = smats[matchedsg.GMaterial[i].id];
-                            tmp[i].name = matchedsg.GMaterial[i].id;
+                            instmats[i] = smats[matchedsg.GMaterial[i].id];
+                            instmats[i].name = matchedsg.GMaterial[i].id;
                         }
 
-                        newgeo.renderer.materials = tmp;
+                        newgeo.renderer.materials = instmats;
 
                         nobjs.Add(newgeo);
                     }
@@ -2454,15 +2445,14 @@ public class DAE : MonoBehaviour
     /// </summary>
     private Texture2D ScaleTexture(Texture2D source, int targetWidth, int targetHeight)
     {
-        TextureFormat form = source.format;
-        Texture2D result = new Texture2D(targetWidth, targetHeight, form, FileIO.Mipmapping);
+        Texture2D result = new Texture2D(targetWidth, targetHeight, source.format, FileIO.Mipmapping);
         Color[] rpixels = result.GetPixels(0);
         float incX = (1.0f / (float)source.width) * ((float)source.width / (float)targetWidth);
         float incY = (1.0f / (float)source.height) * ((float)source.height / (float)targetHeight);
         for (int px = 0; px < rpixels.Length; px++)
         {
             rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth),
-              incY * ((float)Mathf.Floor(px / targetWidth)));
+              incY * Mathf.Floor(px / targetWidth));
         }
         result.SetPixels(rpixels, 0);
         result.Apply();

@@ -88,41 +88,40 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
                     }
                     else
                     {
-                        UnityEngine.Texture2D TmpText1;
-                        UnityEngine.Texture2D TmpText2;
+                        UnityEngine.Texture2D srctex;
+                        UnityEngine.Texture2D copytex;
                         if (System.IO.Path.GetFileNameWithoutExtension(tpath).Contains("_BumpMap"))
                         {
                             // The texture loaded through WWW is copied into a fresh Texture2D so
                             // that the project's mipmap setting applies. Bump maps use their own
                             // mipmap flag and trilinear filtering.
-                            TmpText1 = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.MipmapBump);
-                            TmpText2 = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.MipmapBump);
-                            TmpText2.filterMode = UnityEngine.FilterMode.Trilinear;
+                            srctex = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.MipmapBump);
+                            copytex = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.MipmapBump);
+                            copytex.filterMode = UnityEngine.FilterMode.Trilinear;
                         }
                         else
                         {
-                            TmpText1 = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.Mipmapping);
-                            TmpText2 = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.Mipmapping);
+                            srctex = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.Mipmapping);
+                            copytex = new UnityEngine.Texture2D(texloader.texture.width, texloader.texture.height, texloader.texture.format, FileIO.Mipmapping);
                         }
                         // The texture created above is never used, so it is freed before its
                         // reference is replaced. The Destroy call below frees the WWW texture.
-                        UnityEngine.Object.Destroy(TmpText1);
-                        TmpText1 = texloader.texture;
-                        UnityEngine.Color[] tmp = TmpText1.GetPixels(0);
-                        TmpText2.SetPixels(tmp, 0);
+                        UnityEngine.Object.Destroy(srctex);
+                        srctex = texloader.texture;
+                        copytex.SetPixels(srctex.GetPixels(0), 0);
                         // Apply(true) builds mipmaps before Compress. Compressing first would
                         // leave the mip levels empty.
-                        TmpText2.Apply(true);
-                        TmpText2.Compress(true);
-                        TmpText2.name = System.IO.Path.GetFileNameWithoutExtension(tpath);
+                        copytex.Apply(true);
+                        copytex.Compress(true);
+                        copytex.name = System.IO.Path.GetFileNameWithoutExtension(tpath);
                         // Textures whose name contains "_Gobo" go to a separate list and are never
                         // treated as user textures.
-                        if (TmpText2.name.Contains("_Gobo")) {
-                            AssetManager.Gobos.Add(TmpText2);
+                        if (copytex.name.Contains("_Gobo")) {
+                            AssetManager.Gobos.Add(copytex);
                         } else {
-                            AssetManager.UserTexture.Add(TmpText2);
+                            AssetManager.UserTexture.Add(copytex);
                         }
-                        UnityEngine.Object.Destroy(TmpText1);
+                        UnityEngine.Object.Destroy(srctex);
                     }
                 }
                 GetLibAssetData();
@@ -182,9 +181,9 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
 
     bool ReadProjectHeader() {
         bool canload = false;
-        ProjectName = ((System.Xml.XmlElement)xdocElement["Project_Info"])["Project_Name"].InnerXml;
+        ProjectName = xdocElement["Project_Info"]["Project_Name"].InnerXml;
         if (FileIO.Versioning) {
-            string xmlversion = ((System.Xml.XmlElement)xdocElement["Project_Info"])["AppVersion"].InnerXml;
+            string xmlversion = xdocElement["Project_Info"]["AppVersion"].InnerXml;
 
             // The version is parsed with en-US culture so that a decimal point reads the same
             // under every locale.
@@ -211,8 +210,8 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
         }
         //library version
         if (FileIO.useLibAssetBundles && FileIO.currentlibraryversion != 0f) {
-            if (((System.Xml.XmlElement)xdocElement["Project_Info"])["AssetLibVersion"] != null) {
-                string libxmlversion = ((System.Xml.XmlElement)xdocElement["Project_Info"])["AssetLibVersion"].InnerXml;
+            if (xdocElement["Project_Info"]["AssetLibVersion"] != null) {
+                string libxmlversion = xdocElement["Project_Info"]["AssetLibVersion"].InnerXml;
 
                 float libnewVersion = System.Convert.ToSingle(libxmlversion.Trim(), new System.Globalization.CultureInfo("en-US"));
 
@@ -226,16 +225,16 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
             }
         }
         System.Globalization.CultureInfo ic = System.Globalization.CultureInfo.InvariantCulture;
-        if (((System.Xml.XmlElement)xdocElement["Project_Info"])["BGColor"] != null) {
-            string[] colbg = ((System.Xml.XmlElement)xdocElement["Project_Info"])["BGColor"].InnerText.Replace(',', '.').Split(":".ToCharArray());
+        if (xdocElement["Project_Info"]["BGColor"] != null) {
+            string[] colbg = xdocElement["Project_Info"]["BGColor"].InnerText.Replace(',', '.').Split(":".ToCharArray());
 
             // Colors are stored as four values separated by colons, written with the decimal
             // separator of the saving machine's culture; a comma is read as the decimal point, so
             // the values read the same under every locale.
             Toolset.BGColor = new UnityEngine.Color(float.Parse(colbg[0], ic), float.Parse(colbg[1], ic), float.Parse(colbg[2], ic), float.Parse(colbg[3], ic));
         }
-        if (((System.Xml.XmlElement)xdocElement["Project_Info"])["ACColor"] != null) {
-            string[] colac = ((System.Xml.XmlElement)xdocElement["Project_Info"])["ACColor"].InnerText.Replace(',', '.').Split(":".ToCharArray());
+        if (xdocElement["Project_Info"]["ACColor"] != null) {
+            string[] colac = xdocElement["Project_Info"]["ACColor"].InnerText.Replace(',', '.').Split(":".ToCharArray());
 
             Toolset.AmbientColor = new UnityEngine.Color(float.Parse(colac[0], ic), float.Parse(colac[1], ic), float.Parse(colac[2], ic), float.Parse(colac[3], ic));
         }
@@ -295,22 +294,22 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
     void GetMaterialData() {
         // Names of materials already loaded are passed in, so XmlToMaterial can use them to avoid
         // duplicates.
-        System.Collections.Generic.List<string> meshdict = new System.Collections.Generic.List<string>();
+        System.Collections.Generic.List<string> matnames = new System.Collections.Generic.List<string>();
         foreach (UnityEngine.Material item in AssetManager.UserMaterial) {
-            if (!meshdict.Contains(item.name)) {
-                meshdict.Add(item.name);
+            if (!matnames.Contains(item.name)) {
+                matnames.Add(item.name);
             }
         }
-        System.Xml.XmlNodeList matlist = ((System.Xml.XmlElement)xdocElement["Material_Data"]).ChildNodes;
+        System.Xml.XmlNodeList matlist = xdocElement["Material_Data"].ChildNodes;
         foreach (System.Xml.XmlNode mat in matlist) {
-            ComponentXml.XmlToMaterial(mat.OuterXml, meshdict);
+            ComponentXml.XmlToMaterial(mat.OuterXml, matnames);
         }
     }
 
     void GetLibAssetData() {
         AssetPaths = new System.Collections.Generic.List<string>();
-        System.Xml.XmlNodeList matlist = ((System.Xml.XmlElement)xdocElement["LibAsset_Data"]).ChildNodes;
-        foreach (System.Xml.XmlNode libnode in matlist) {
+        System.Xml.XmlNodeList libnodes = xdocElement["LibAsset_Data"].ChildNodes;
+        foreach (System.Xml.XmlNode libnode in libnodes) {
             foreach (FileIO.LibraryElements libelem in FileIO.LibElements) {
                 if (libelem.name == libnode.InnerText) {
                     // A library element is queued only if its bundle is not already in
@@ -340,7 +339,7 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
         _goList = new System.Collections.Generic.List<GoList>();
         LastParent = new System.Collections.Generic.Stack<UnityEngine.GameObject>();
 
-        System.Xml.XmlNodeList childnodes = ((System.Xml.XmlElement)xdocElement["Scene_Heirarchy"]).ChildNodes;
+        System.Xml.XmlNodeList childnodes = xdocElement["Scene_Heirarchy"].ChildNodes;
         // The project object is the root parent. The stack top is always the parent for the
         // element being built.
         LastParent.Push(this.gameObject);
@@ -416,7 +415,7 @@ public class ProjectLoad : UnityEngine.MonoBehaviour {
     }
 
     void GetObjectData() {
-        System.Xml.XmlNodeList childnodes = ((System.Xml.XmlElement)xdocElement["GameObject_Data"]).ChildNodes;
+        System.Xml.XmlNodeList childnodes = xdocElement["GameObject_Data"].ChildNodes;
         foreach (System.Xml.XmlNode child in childnodes) {
             int xGOID = System.Convert.ToInt32(child["GOID"].InnerText);
             GoList GoEnt = _goList.Find(delegate(GoList item) {
