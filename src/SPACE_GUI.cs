@@ -1047,7 +1047,7 @@ public class SPACE_GUI : MonoBehaviour {
 		GUI.skin = ProjectSkin;
 
 		int i;
-		bool tilteven = false;
+		bool overmenu = false;
 		Rect tmprect;
 		float xpos = Offleft;
 		
@@ -1069,11 +1069,11 @@ public class SPACE_GUI : MonoBehaviour {
 					ShowingMenu = i;
 				}
 				
-				// tilteven records that the mouse is over some part of the menu, so the menu stays
+				// overmenu records that the mouse is over some part of the menu, so the menu stays
 				// open for this pass.
 				if (AMenu.Contains(Event.current.mousePosition)) 
 				{
-					tilteven = true;
+					overmenu = true;
 				}
 				
 				if (ShowingMenu > -1)
@@ -1099,7 +1099,7 @@ public class SPACE_GUI : MonoBehaviour {
 						tmprect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
 						if (aRect.Contains(Event.current.mousePosition)) 
 						{
-							tilteven = true;
+							overmenu = true;
 						}
 						
 						FGUI.Box(aRect,new GUIContent(string.Empty,TopContent[i].tooltip)); 
@@ -1129,7 +1129,7 @@ public class SPACE_GUI : MonoBehaviour {
 						tmprect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
 						if (tmprect.Contains(Event.current.mousePosition)) 
 						{
-							tilteven = true;
+							overmenu = true;
 						}
 					}				
 					
@@ -1147,7 +1147,7 @@ public class SPACE_GUI : MonoBehaviour {
 					tmprect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
 					if (tmprect.Contains(Event.current.mousePosition)) 
 					{
-						tilteven = true;
+						overmenu = true;
 					}
 					
 				}	
@@ -1178,14 +1178,14 @@ public class SPACE_GUI : MonoBehaviour {
 			Rect wRect = new Rect(0,0,Offleft+TopCurrentWidths[0]+TopCurrentWidths[1]+TopCurrentWidths[2],90); //90 height makes window hide when mouse leaves the menu
 			if (wRect.Contains(Event.current.mousePosition))
 			{
-				tilteven = true;
+				overmenu = true;
 			}
 		}
 
 		// The closing check runs only on Repaint, when hover state and GUI.tooltip are settled.
 		// Both main button tooltips contain "Main Menu", so hovering the button never closes the
 		// menu.
-		if (Event.current.type == EventType.Repaint && GUI.tooltip.Contains("Main Menu") == false && !tilteven) {
+		if (Event.current.type == EventType.Repaint && GUI.tooltip.Contains("Main Menu") == false && !overmenu) {
 			ProjectMenuUp = false;
 			ShowingMenu = -1;
 		}
