@@ -1211,19 +1211,19 @@ public class SPACE_GUI : MonoBehaviour {
 				// Everything before "!" is a grouping prefix and is dropped. For example, "Project
 				// Menu !Save Project ^ Saves ... ^ [LCtrl/LApple + S]" keeps "Save Project ^ Saves
 				// ... ^ [LCtrl/LApple + S]".
-				string[] likes = Toolset.LastToolTip.Trim().Split("!".ToCharArray());
-				Toolset.LastToolTip = likes[1];
+				string[] tipparts = Toolset.LastToolTip.Trim().Split("!".ToCharArray());
+				Toolset.LastToolTip = tipparts[1];
 			}
 			
 			if (Toolset.LastToolTip.Contains("^")) {
 				// Splitting on "^" gives the title, the command help and, if present, the key
 				// help. The example above yields "Save Project", "Saves ..." and "[LCtrl/LApple +
 				// S]".
-				string[] likes = Toolset.LastToolTip.Trim().Split("^".ToCharArray());
-				Toolset.LastToolTip = likes[0];
-				Toolset.cmdHelp = likes[1];
-				if (likes.Length > 2) {
-					Toolset.keyHelp = likes[2];
+				string[] tipparts = Toolset.LastToolTip.Trim().Split("^".ToCharArray());
+				Toolset.LastToolTip = tipparts[0];
+				Toolset.cmdHelp = tipparts[1];
+				if (tipparts.Length > 2) {
+					Toolset.keyHelp = tipparts[2];
 				} else {
 					Toolset.keyHelp = string.Empty;
 				}
