@@ -1995,25 +1995,25 @@ public class SPACE_GUI : MonoBehaviour {
 		butwidth = GUI.skin.GetStyle("Snap").fixedWidth;
 		buthi = GUI.skin.GetStyle("Snap").fixedHeight;
 		
-		// dotheother is true only while tools are busy with something other than drawing. Then the
+		// ignoreshortcuts is true only while tools are busy with something other than drawing. Then the
 		// snap button is greyed and its shortcut is ignored. The shortcut toggles once per key press,
 		// in the Repaint pass alone: OnGUI runs several times a frame.
-		bool dotheother = true; //do we ignore the shortcuts?
+		bool ignoreshortcuts = true; //do we ignore the shortcuts?
 		if (!allinactive) 
 		{
-			dotheother = false;
+			ignoreshortcuts = false;
 		} 
 		else 
 		{
 			if (Toolset.Drawing){
-				dotheother = false;
+				ignoreshortcuts = false;
 			} else {
-				dotheother = true;
+				ignoreshortcuts = true;
 			}		
 		}
 		
 		
-		if (!Toolset.SnapOn && dotheother==false) 
+		if (!Toolset.SnapOn && ignoreshortcuts==false) 
 		{
 			if (GUI.Button(new Rect(xpos, 0, butwidth, buthi),new GUIContent(string.Empty,"Snap (Off) ^ Forces cursor to snap to a grid (world or local) , corners of another object or collision with object ^ [Lctrl + ;] \n See Transform Window for settings"),"Snap") || (Event.current.type == EventType.Repaint && Input.GetKey(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.Semicolon)))
 			{
@@ -2021,7 +2021,7 @@ public class SPACE_GUI : MonoBehaviour {
 				Toolset.SnapStatus = "Enabled";
 			}
 		} 
-		else if (Toolset.SnapOn && dotheother==false) 
+		else if (Toolset.SnapOn && ignoreshortcuts==false) 
 		{
 			if (GUI.Button(new Rect(xpos, 0, butwidth, buthi),new GUIContent(string.Empty,"Snap (On) ^ Forces cursor to snap to a grid (world or local) , corners of another object or collision with object ^ [Lctrl + ;] \n See Transform Window for settings"),"SnapOn")  || (Event.current.type == EventType.Repaint && Input.GetKey(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.Semicolon)))
 			{
