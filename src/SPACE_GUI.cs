@@ -1341,7 +1341,7 @@ public class SPACE_GUI : MonoBehaviour {
 	/// </summary>
 	bool DrawSectionTools (int toolindx)
 	{
-		bool rBool = false;
+		bool toolpicked = false;
 		int i;
 		int xcount = 0;
 		
@@ -1363,7 +1363,7 @@ public class SPACE_GUI : MonoBehaviour {
 				if (GUI.Button(new Rect(xpos, ypos, SectionToolIcnWidth , SectionToolIcnWidth), SubTools[toolindx].Content[i], SubTools[toolindx].Style[i] + "-Off"))
 				{
 					SectionTool = i;
-					rBool = true;
+					toolpicked = true;
 				}
 			}
 			else 
@@ -1399,7 +1399,7 @@ public class SPACE_GUI : MonoBehaviour {
 			}
 		}
 		
-		return rBool;
+		return toolpicked;
 		
 	}
 	
