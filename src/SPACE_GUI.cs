@@ -1048,7 +1048,7 @@ public class SPACE_GUI : MonoBehaviour {
 
 		int i;
 		bool overmenu = false;
-		Rect tmprect;
+		Rect itemsrect;
 		float xpos = Offleft;
 		
 		// Nothing is drawn while the bar is fully hidden above the screen.
@@ -1091,24 +1091,24 @@ public class SPACE_GUI : MonoBehaviour {
 								TopCurrentWidths[i] = TopBarWidths[i];
 							}
 						}
-						// aRect covers the title and the dropped list together, with a 2 px gap.
+						// menuarea covers the title and the dropped list together, with a 2 px gap.
 						// The whole area counts as hovered, so moving down from the title does not
 						// close the menu.
-						Rect aRect = new Rect(xpos , TopBar.y, TopCurrentWidths[i], TopBarHeights[i] + TopBar.height + 2);
+						Rect menuarea = new Rect(xpos , TopBar.y, TopCurrentWidths[i], TopBarHeights[i] + TopBar.height + 2);
 						
-						tmprect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
-						if (aRect.Contains(Event.current.mousePosition)) 
+						itemsrect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
+						if (menuarea.Contains(Event.current.mousePosition)) 
 						{
 							overmenu = true;
 						}
 						
-						FGUI.Box(aRect,new GUIContent(string.Empty,TopContent[i].tooltip)); 
-						FGUI.Box(tmprect,new GUIContent(string.Empty,TopContent[i].tooltip),"PanelWindow"); 
+						FGUI.Box(menuarea,new GUIContent(string.Empty,TopContent[i].tooltip)); 
+						FGUI.Box(itemsrect,new GUIContent(string.Empty,TopContent[i].tooltip),"PanelWindow"); 
 						
 						int selected = -1;
 						// The selection is reset to -1 every pass, so each item acts as a one-shot
 						// button rather than a persistent choice.
-						selected = GUI.SelectionGrid(tmprect, selected, menulist[i], 1);
+						selected = GUI.SelectionGrid(itemsrect, selected, menulist[i], 1);
 						
 						MenuAction(i,selected);
 						
@@ -1126,8 +1126,8 @@ public class SPACE_GUI : MonoBehaviour {
 							}
 						}
 						
-						tmprect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
-						if (tmprect.Contains(Event.current.mousePosition)) 
+						itemsrect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
+						if (itemsrect.Contains(Event.current.mousePosition)) 
 						{
 							overmenu = true;
 						}
@@ -1144,8 +1144,8 @@ public class SPACE_GUI : MonoBehaviour {
 						TopCurrentWidths[i] = TopStartWidths[i];
 					}
 					
-					tmprect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
-					if (tmprect.Contains(Event.current.mousePosition)) 
+					itemsrect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
+					if (itemsrect.Contains(Event.current.mousePosition)) 
 					{
 						overmenu = true;
 					}
@@ -1175,8 +1175,8 @@ public class SPACE_GUI : MonoBehaviour {
 		{
 			// A fixed 90 px tall strip across the bar keeps the menu open while the mouse is near
 			// it. Leaving the strip closes it.
-			Rect wRect = new Rect(0,0,Offleft+TopCurrentWidths[0]+TopCurrentWidths[1]+TopCurrentWidths[2],90); //90 height makes window hide when mouse leaves the menu
-			if (wRect.Contains(Event.current.mousePosition))
+			Rect keepopenstrip = new Rect(0,0,Offleft+TopCurrentWidths[0]+TopCurrentWidths[1]+TopCurrentWidths[2],90); //90 height makes window hide when mouse leaves the menu
+			if (keepopenstrip.Contains(Event.current.mousePosition))
 			{
 				overmenu = true;
 			}
