@@ -563,17 +563,17 @@ public class SPACE_GUI : MonoBehaviour {
 			float widthsize = 0;
 			float heightsize = 0;
 			
-			Vector2 theVector = ProjectSkin.GetStyle("Button").CalcSize(TopContent[MenuCount]);
-			maxheight = theVector.y  > maxheight ? theVector.y : maxheight;	
+			Vector2 buttonsize = ProjectSkin.GetStyle("Button").CalcSize(TopContent[MenuCount]);
+			maxheight = buttonsize.y  > maxheight ? buttonsize.y : maxheight;	
 			
-			TopStartWidths[MenuCount] = theVector.x;
-			TopCurrentWidths[MenuCount] = theVector.x;
+			TopStartWidths[MenuCount] = buttonsize.x;
+			TopCurrentWidths[MenuCount] = buttonsize.x;
 			for (int ItemCount = 0; ItemCount < (menulist[MenuCount].Length); ItemCount++)
 			{
-				theVector = ProjectSkin.GetStyle("Button").CalcSize(menulist[MenuCount][ItemCount]);		
+				buttonsize = ProjectSkin.GetStyle("Button").CalcSize(menulist[MenuCount][ItemCount]);		
 				
-				widthsize = theVector.x > widthsize ? theVector.x : widthsize;
-				heightsize += theVector.y;
+				widthsize = buttonsize.x > widthsize ? buttonsize.x : widthsize;
+				heightsize += buttonsize.y;
 			}
 			TopBarWidths[MenuCount] = widthsize;
 			TopBarWidth += widthsize;
