@@ -202,7 +202,7 @@ public class SPACE_GUI : MonoBehaviour {
 		GUILayout.BeginHorizontal();
 		GUILayout.Label("Quality : " + QualitySettings.currentLevel);
 		GUILayout.FlexibleSpace();
-		curlevel = GUILayout.HorizontalSlider((float)curlevel, 0,5);
+		curlevel = GUILayout.HorizontalSlider(curlevel, 0,5);
 		if (Mathf.RoundToInt(curlevel) != (int)QualitySettings.currentLevel){
 			QualitySettings.currentLevel = (QualityLevel)Mathf.RoundToInt(curlevel);
 		}
@@ -215,7 +215,7 @@ public class SPACE_GUI : MonoBehaviour {
 		GUILayout.BeginHorizontal();
 		GUILayout.Label("Double Click Speed : " + (Mathf.Round(Toolset.DoubleClickSpd *100)/100)); //Padding
 		GUILayout.FlexibleSpace();
-		Toolset.DoubleClickSpd = GUILayout.HorizontalSlider((float)Toolset.DoubleClickSpd, 0.1f, 0.9f);
+		Toolset.DoubleClickSpd = GUILayout.HorizontalSlider(Toolset.DoubleClickSpd, 0.1f, 0.9f);
 		GUILayout.EndHorizontal();
 		
 		GUILayout.BeginHorizontal();
