@@ -4,7 +4,7 @@ using UnityEngine;
 public class ControlCube : MonoBehaviour
 {
     private GameObject MainCamera;
-    private int CubeLayerNo;
+    private int CubeLayerMask;
     public int CubeRaycastLayer = 9;
     public GameObject Cube;
     private CameraOrbit Script;
@@ -21,7 +21,7 @@ public class ControlCube : MonoBehaviour
     {
         // Converts the layer index to a raycast bitmask (9 becomes 1 << 9 = 512). It is read only
         // here, so changing CubeRaycastLayer after Awake has no effect.
-        CubeLayerNo = 1 << CubeRaycastLayer;
+        CubeLayerMask = 1 << CubeRaycastLayer;
         MainCamera = Camera.main.gameObject;
         Script = MainCamera.GetComponent<CameraOrbit>();
         // The original viewport x is kept so the stereo offset is always derived from it. Doubling
@@ -57,7 +57,7 @@ public class ControlCube : MonoBehaviour
                     {
                         RaycastHit hit;
                         Ray ray = camera.ScreenPointToRay(Input.mousePosition);
-                        if (Physics.Raycast(ray, out hit, 10f, CubeLayerNo))
+                        if (Physics.Raycast(ray, out hit, 10f, CubeLayerMask))
                         {
                             // The face colour is swapped only when the hovered face changes.
                             // Otherwise LastCol would capture the highlight colour and the face
