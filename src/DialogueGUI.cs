@@ -9,7 +9,7 @@ public class DialogueGUI : MonoBehaviour
     public int selected = -1;
     float DialogueWidth;
     float DialogueHeight;
-    Rect DialogueBox;
+    Rect DialogueRect;
     GUISkin Skin;
 
     void Start()
@@ -20,7 +20,7 @@ public class DialogueGUI : MonoBehaviour
         DialogueHeight = DBClass.height;
         // Size and centre are read once in Start, so later changes to width or height do not move
         // the window.
-        DialogueBox = new Rect((FGUI.ScreenWidth / 2) - (DialogueWidth / 2), (FGUI.ScreenHeight / 2) - (DialogueHeight / 2), DialogueWidth, DialogueHeight);
+        DialogueRect = new Rect((FGUI.ScreenWidth / 2) - (DialogueWidth / 2), (FGUI.ScreenHeight / 2) - (DialogueHeight / 2), DialogueWidth, DialogueHeight);
     }
 
     void OnGUI()
@@ -28,7 +28,7 @@ public class DialogueGUI : MonoBehaviour
         GUI.skin = Skin;
         FGUI.SetUp();
         // The returned rect is kept for the next frame.
-        DialogueBox = FGUI.Window(DBClass.windowID, DialogueBox, Display, string.Empty);
+        DialogueRect = FGUI.Window(DBClass.windowID, DialogueRect, Display, string.Empty);
         if (DBClass.forcefront)
         {
             // This runs on every GUI pass, so the window stays above windows opened later.
