@@ -92,7 +92,7 @@ public class DialogueBox : MonoBehaviour
     //-----------Call From Main Update Loop: if (A.Choice("your text", "yes text", "no text", widthofbox, heightbox, foreground Y/n) == 1){}//Game logic here
     //////////////////USAGE EXAMPLE//////////////////////////////
 
-    public int Choice(string _message, string _accept, string _decline, float _width, float _height, bool _ff)
+    public int Choice(string _message, string _accept, string _decline, float _width, float _height, bool _forcefront)
     {
         // Call every frame. Returns -1 until a button is pressed, then 1 for accept or 0 for
         // decline; the window then removes itself and later calls keep returning that value.
@@ -100,7 +100,7 @@ public class DialogueBox : MonoBehaviour
         {//Construct
             width = _width;
             height = _height;
-            forcefront = _ff;
+            forcefront = _forcefront;
             method = 0; 
             message = _message;
             accept = _accept;
@@ -136,7 +136,7 @@ public class DialogueBox : MonoBehaviour
     //-----------When Needing To Destroy Call: B.Disappear();
     //////////////////USAGE EXAMPLE//////////////////////////////
 
-    public void Message(string _message, float _width, float _height, bool _ff)
+    public void Message(string _message, float _width, float _height, bool _forcefront)
     {
 
         // Builds the window only once. It never closes on its own, so Disappear must be called.
@@ -144,7 +144,7 @@ public class DialogueBox : MonoBehaviour
         {//construct
             width = _width;
             height = _height;
-            forcefront = _ff;
+            forcefront = _forcefront;
             method = 1;
             message = _message;
             windowID = AssignWindow();
