@@ -42,7 +42,7 @@ public class SPACE_GUI : MonoBehaviour {
 	
 	private float	sidebarwidth = 260;
 	private float	sidebarheight = 50;
-	private float	dhOsize = 150;
+	private float	sidebarexpandedheight = 150;
 	
 	private FileIO.LoadCallback mycallback;
 	
@@ -202,7 +202,7 @@ public class SPACE_GUI : MonoBehaviour {
 		GUILayout.BeginHorizontal();
 		GUILayout.Label("Quality : " + QualitySettings.currentLevel);
 		GUILayout.FlexibleSpace();
-		curlevel = GUILayout.HorizontalSlider((float)curlevel, 0,5);
+		curlevel = GUILayout.HorizontalSlider(curlevel, 0,5);
 		if (Mathf.RoundToInt(curlevel) != (int)QualitySettings.currentLevel){
 			QualitySettings.currentLevel = (QualityLevel)Mathf.RoundToInt(curlevel);
 		}
@@ -215,7 +215,7 @@ public class SPACE_GUI : MonoBehaviour {
 		GUILayout.BeginHorizontal();
 		GUILayout.Label("Double Click Speed : " + (Mathf.Round(Toolset.DoubleClickSpd *100)/100)); //Padding
 		GUILayout.FlexibleSpace();
-		Toolset.DoubleClickSpd = GUILayout.HorizontalSlider((float)Toolset.DoubleClickSpd, 0.1f, 0.9f);
+		Toolset.DoubleClickSpd = GUILayout.HorizontalSlider(Toolset.DoubleClickSpd, 0.1f, 0.9f);
 		GUILayout.EndHorizontal();
 		
 		GUILayout.BeginHorizontal();
@@ -563,17 +563,17 @@ public class SPACE_GUI : MonoBehaviour {
 			float widthsize = 0;
 			float heightsize = 0;
 			
-			Vector2 theVector = ProjectSkin.GetStyle("Button").CalcSize(TopContent[MenuCount]);
-			maxheight = theVector.y  > maxheight ? theVector.y : maxheight;	
+			Vector2 buttonsize = ProjectSkin.GetStyle("Button").CalcSize(TopContent[MenuCount]);
+			maxheight = buttonsize.y  > maxheight ? buttonsize.y : maxheight;	
 			
-			TopStartWidths[MenuCount] = theVector.x;
-			TopCurrentWidths[MenuCount] = theVector.x;
+			TopStartWidths[MenuCount] = buttonsize.x;
+			TopCurrentWidths[MenuCount] = buttonsize.x;
 			for (int ItemCount = 0; ItemCount < (menulist[MenuCount].Length); ItemCount++)
 			{
-				theVector = ProjectSkin.GetStyle("Button").CalcSize(menulist[MenuCount][ItemCount]);		
+				buttonsize = ProjectSkin.GetStyle("Button").CalcSize(menulist[MenuCount][ItemCount]);		
 				
-				widthsize = theVector.x > widthsize ? theVector.x : widthsize;
-				heightsize += theVector.y;
+				widthsize = buttonsize.x > widthsize ? buttonsize.x : widthsize;
+				heightsize += buttonsize.y;
 			}
 			TopBarWidths[MenuCount] = widthsize;
 			TopBarWidth += widthsize;
@@ -874,7 +874,7 @@ public class SPACE_GUI : MonoBehaviour {
 		if (!Toolset.walking) {			
 			GUI.skin = ToolTipSkin;			
 			// The help sidebar is pinned to the top right corner. Its height switches between 50
-			// and dhOsize when it is expanded.
+			// and sidebarexpandedheight when it is expanded.
 			Toolset.ToolTipRect = new Rect((FGUI.ScreenWidth-sidebarwidth),0,sidebarwidth,sidebarheight);
 			FGUI.Window(10, Toolset.ToolTipRect , ToolTipBox, string.Empty); 
 		}	
@@ -1047,8 +1047,8 @@ public class SPACE_GUI : MonoBehaviour {
 		GUI.skin = ProjectSkin;
 
 		int i;
-		bool tilteven = false;
-		Rect tmprect;
+		bool overmenu = false;
+		Rect itemsrect;
 		float xpos = Offleft;
 		
 		// Nothing is drawn while the bar is fully hidden above the screen.
@@ -1069,11 +1069,11 @@ public class SPACE_GUI : MonoBehaviour {
 					ShowingMenu = i;
 				}
 				
-				// tilteven records that the mouse is over some part of the menu, so the menu stays
+				// overmenu records that the mouse is over some part of the menu, so the menu stays
 				// open for this pass.
 				if (AMenu.Contains(Event.current.mousePosition)) 
 				{
-					tilteven = true;
+					overmenu = true;
 				}
 				
 				if (ShowingMenu > -1)
@@ -1091,24 +1091,24 @@ public class SPACE_GUI : MonoBehaviour {
 								TopCurrentWidths[i] = TopBarWidths[i];
 							}
 						}
-						// aRect covers the title and the dropped list together, with a 2 px gap.
+						// menuarea covers the title and the dropped list together, with a 2 px gap.
 						// The whole area counts as hovered, so moving down from the title does not
 						// close the menu.
-						Rect aRect = new Rect(xpos , TopBar.y, TopCurrentWidths[i], TopBarHeights[i] + TopBar.height + 2);
+						Rect menuarea = new Rect(xpos , TopBar.y, TopCurrentWidths[i], TopBarHeights[i] + TopBar.height + 2);
 						
-						tmprect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
-						if (aRect.Contains(Event.current.mousePosition)) 
+						itemsrect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
+						if (menuarea.Contains(Event.current.mousePosition)) 
 						{
-							tilteven = true;
+							overmenu = true;
 						}
 						
-						FGUI.Box(aRect,new GUIContent(string.Empty,TopContent[i].tooltip)); 
-						FGUI.Box(tmprect,new GUIContent(string.Empty,TopContent[i].tooltip),"PanelWindow"); 
+						FGUI.Box(menuarea,new GUIContent(string.Empty,TopContent[i].tooltip)); 
+						FGUI.Box(itemsrect,new GUIContent(string.Empty,TopContent[i].tooltip),"PanelWindow"); 
 						
 						int selected = -1;
 						// The selection is reset to -1 every pass, so each item acts as a one-shot
 						// button rather than a persistent choice.
-						selected = GUI.SelectionGrid(tmprect, selected, menulist[i], 1);
+						selected = GUI.SelectionGrid(itemsrect, selected, menulist[i], 1);
 						
 						MenuAction(i,selected);
 						
@@ -1126,10 +1126,10 @@ public class SPACE_GUI : MonoBehaviour {
 							}
 						}
 						
-						tmprect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
-						if (tmprect.Contains(Event.current.mousePosition)) 
+						itemsrect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
+						if (itemsrect.Contains(Event.current.mousePosition)) 
 						{
-							tilteven = true;
+							overmenu = true;
 						}
 					}				
 					
@@ -1144,10 +1144,10 @@ public class SPACE_GUI : MonoBehaviour {
 						TopCurrentWidths[i] = TopStartWidths[i];
 					}
 					
-					tmprect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
-					if (tmprect.Contains(Event.current.mousePosition)) 
+					itemsrect = new Rect(xpos, TopBar.height + 2, TopCurrentWidths[i], TopBarHeights[i]);
+					if (itemsrect.Contains(Event.current.mousePosition)) 
 					{
-						tilteven = true;
+						overmenu = true;
 					}
 					
 				}	
@@ -1175,17 +1175,17 @@ public class SPACE_GUI : MonoBehaviour {
 		{
 			// A fixed 90 px tall strip across the bar keeps the menu open while the mouse is near
 			// it. Leaving the strip closes it.
-			Rect wRect = new Rect(0,0,Offleft+TopCurrentWidths[0]+TopCurrentWidths[1]+TopCurrentWidths[2],90); //90 height makes window hide when mouse leaves the menu
-			if (wRect.Contains(Event.current.mousePosition))
+			Rect keepopenstrip = new Rect(0,0,Offleft+TopCurrentWidths[0]+TopCurrentWidths[1]+TopCurrentWidths[2],90); //90 height makes window hide when mouse leaves the menu
+			if (keepopenstrip.Contains(Event.current.mousePosition))
 			{
-				tilteven = true;
+				overmenu = true;
 			}
 		}
 
 		// The closing check runs only on Repaint, when hover state and GUI.tooltip are settled.
 		// Both main button tooltips contain "Main Menu", so hovering the button never closes the
 		// menu.
-		if (Event.current.type == EventType.Repaint && GUI.tooltip.Contains("Main Menu") == false && !tilteven) {
+		if (Event.current.type == EventType.Repaint && GUI.tooltip.Contains("Main Menu") == false && !overmenu) {
 			ProjectMenuUp = false;
 			ShowingMenu = -1;
 		}
@@ -1211,19 +1211,19 @@ public class SPACE_GUI : MonoBehaviour {
 				// Everything before "!" is a grouping prefix and is dropped. For example, "Project
 				// Menu !Save Project ^ Saves ... ^ [LCtrl/LApple + S]" keeps "Save Project ^ Saves
 				// ... ^ [LCtrl/LApple + S]".
-				string[] likes = Toolset.LastToolTip.Trim().Split("!".ToCharArray());
-				Toolset.LastToolTip = likes[1];
+				string[] tipparts = Toolset.LastToolTip.Trim().Split("!".ToCharArray());
+				Toolset.LastToolTip = tipparts[1];
 			}
 			
 			if (Toolset.LastToolTip.Contains("^")) {
 				// Splitting on "^" gives the title, the command help and, if present, the key
 				// help. The example above yields "Save Project", "Saves ..." and "[LCtrl/LApple +
 				// S]".
-				string[] likes = Toolset.LastToolTip.Trim().Split("^".ToCharArray());
-				Toolset.LastToolTip = likes[0];
-				Toolset.cmdHelp = likes[1];
-				if (likes.Length > 2) {
-					Toolset.keyHelp = likes[2];
+				string[] tipparts = Toolset.LastToolTip.Trim().Split("^".ToCharArray());
+				Toolset.LastToolTip = tipparts[0];
+				Toolset.cmdHelp = tipparts[1];
+				if (tipparts.Length > 2) {
+					Toolset.keyHelp = tipparts[2];
 				} else {
 					Toolset.keyHelp = string.Empty;
 				}
@@ -1243,7 +1243,7 @@ public class SPACE_GUI : MonoBehaviour {
 			if (Toolset.LastToolTip != null | Toolset.CameraMove) {
 				GUILayout.BeginHorizontal();
 				if (GUILayout.Button(string.Empty,"Expand-None")) {
-					sidebarheight = dhOsize;
+					sidebarheight = sidebarexpandedheight;
 					expandsidebar = true;
 				}
 				
@@ -1258,7 +1258,7 @@ public class SPACE_GUI : MonoBehaviour {
 			} else {
 				GUILayout.BeginHorizontal();
 				if (GUILayout.Button(string.Empty,"Expand-None")) {
-					sidebarheight = dhOsize;
+					sidebarheight = sidebarexpandedheight;
 					expandsidebar = true;
 				}
 				
@@ -1341,7 +1341,7 @@ public class SPACE_GUI : MonoBehaviour {
 	/// </summary>
 	bool DrawSectionTools (int toolindx)
 	{
-		bool rBool = false;
+		bool toolpicked = false;
 		int i;
 		int xcount = 0;
 		
@@ -1363,7 +1363,7 @@ public class SPACE_GUI : MonoBehaviour {
 				if (GUI.Button(new Rect(xpos, ypos, SectionToolIcnWidth , SectionToolIcnWidth), SubTools[toolindx].Content[i], SubTools[toolindx].Style[i] + "-Off"))
 				{
 					SectionTool = i;
-					rBool = true;
+					toolpicked = true;
 				}
 			}
 			else 
@@ -1399,7 +1399,7 @@ public class SPACE_GUI : MonoBehaviour {
 			}
 		}
 		
-		return rBool;
+		return toolpicked;
 		
 	}
 	
@@ -1995,25 +1995,25 @@ public class SPACE_GUI : MonoBehaviour {
 		butwidth = GUI.skin.GetStyle("Snap").fixedWidth;
 		buthi = GUI.skin.GetStyle("Snap").fixedHeight;
 		
-		// dotheother is true only while tools are busy with something other than drawing. Then the
+		// ignoreshortcuts is true only while tools are busy with something other than drawing. Then the
 		// snap button is greyed and its shortcut is ignored. The shortcut toggles once per key press,
 		// in the Repaint pass alone: OnGUI runs several times a frame.
-		bool dotheother = true; //do we ignore the shortcuts?
+		bool ignoreshortcuts = true; //do we ignore the shortcuts?
 		if (!allinactive) 
 		{
-			dotheother = false;
+			ignoreshortcuts = false;
 		} 
 		else 
 		{
 			if (Toolset.Drawing){
-				dotheother = false;
+				ignoreshortcuts = false;
 			} else {
-				dotheother = true;
+				ignoreshortcuts = true;
 			}		
 		}
 		
 		
-		if (!Toolset.SnapOn && dotheother==false) 
+		if (!Toolset.SnapOn && ignoreshortcuts==false) 
 		{
 			if (GUI.Button(new Rect(xpos, 0, butwidth, buthi),new GUIContent(string.Empty,"Snap (Off) ^ Forces cursor to snap to a grid (world or local) , corners of another object or collision with object ^ [Lctrl + ;] \n See Transform Window for settings"),"Snap") || (Event.current.type == EventType.Repaint && Input.GetKey(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.Semicolon)))
 			{
@@ -2021,7 +2021,7 @@ public class SPACE_GUI : MonoBehaviour {
 				Toolset.SnapStatus = "Enabled";
 			}
 		} 
-		else if (Toolset.SnapOn && dotheother==false) 
+		else if (Toolset.SnapOn && ignoreshortcuts==false) 
 		{
 			if (GUI.Button(new Rect(xpos, 0, butwidth, buthi),new GUIContent(string.Empty,"Snap (On) ^ Forces cursor to snap to a grid (world or local) , corners of another object or collision with object ^ [Lctrl + ;] \n See Transform Window for settings"),"SnapOn")  || (Event.current.type == EventType.Repaint && Input.GetKey(KeyCode.LeftControl) && Input.GetKeyDown(KeyCode.Semicolon)))
 			{
