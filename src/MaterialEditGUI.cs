@@ -33,7 +33,7 @@ public class MaterialEditGUI : MonoBehaviour {
 	
 	private static bool editing = false;
 	private static Texture2D LastMaterial;
-	private static int chc = 0;
+	private static int editcontrol = 0;
 	private static int oldGT, oldST;
 	
 	private static Vector2 thumbscrollPosition;
@@ -904,27 +904,27 @@ public class MaterialEditGUI : MonoBehaviour {
 		if (!editing && GUIUtility.keyboardControl != 0 && OverPanel)
 		{
 			editing = true;
-			chc = GUIUtility.keyboardControl;
+			editcontrol = GUIUtility.keyboardControl;
 		}
 		else if (editing == true)
 		{
 			if (Input.GetKeyUp(KeyCode.Return) ||  Input.GetKeyUp(KeyCode.KeypadEnter))
 			{
 				editing = false;
-				chc = 0;
+				editcontrol = 0;
 			}
 			if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1))
 			{
 				if (!OverPanel)
 				{
 					editing = false;
-					chc = 0;
+					editcontrol = 0;
 				}
 			}
-			if (GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != chc)
+			if (GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != editcontrol)
 			{
 				editing = false;
-				chc = 0;
+				editcontrol = 0;
 			}
 		}
 		// Records the snapshot taken when the material was last shown, the state before the change.
