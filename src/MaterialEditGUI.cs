@@ -48,7 +48,7 @@ public class MaterialEditGUI : MonoBehaviour {
 	private static  Texture2D separatortexture;
 	
 	private static ComboBox GeometryType = new ComboBox();
-	private static ComboBox GeometryType2 = new ComboBox();
+	private static ComboBox InspectGeometryType = new ComboBox();
 	private static ComboBox ShaderType = new ComboBox();
 	
 	private static Rect GT = new Rect();
@@ -874,7 +874,7 @@ public class MaterialEditGUI : MonoBehaviour {
 		GUILayout.EndHorizontal();
 		GUILayout.EndVertical();
 		GUILayout.EndArea();
-		GeometryType2.List(IGT, ref IGTshow, ref MaterialEditor.GeometryType, PrimitiveGeo[MaterialEditor.GeometryType].name, PrimitiveGC.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
+		InspectGeometryType.List(IGT, ref IGTshow, ref MaterialEditor.GeometryType, PrimitiveGeo[MaterialEditor.GeometryType].name, PrimitiveGC.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
 		// Changing the preview shape re-renders all thumbnails if the selector is open, then the
 		// inspector's own preview.
 		if (oldGT != MaterialEditor.GeometryType)
