@@ -961,9 +961,9 @@ public class MaterialEditGUI : MonoBehaviour {
 	{
 		GUI.skin.box.fixedWidth = DialogueWidth;
 		GUI.skin.box.fixedHeight = DialogueHeight;
-		Vector2 MDialogueArea = GUI.skin.GetStyle("Box").CalcSize(new GUIContent(""));
-			Rect MDialog = new Rect(0,0, MDialogueArea.x, MDialogueArea.y);
-	    if (MDialog.Contains(Event.current.mousePosition))
+		Vector2 DialogueArea = GUI.skin.GetStyle("Box").CalcSize(new GUIContent(""));
+			Rect Dialog = new Rect(0,0, DialogueArea.x, DialogueArea.y);
+	    if (Dialog.Contains(Event.current.mousePosition))
 		{
 			Toolset.OverPanel = true;
 		}
