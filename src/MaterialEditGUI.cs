@@ -1297,16 +1297,16 @@ public class MaterialEditGUI : MonoBehaviour {
 			}
 		}
 		//increment if repeated
-		string TEST = sname;
+		string testname = sname;
 		int testno = 1;
 		bool Found = true;
 		while (Found == true)
 		{
 			// Names are checked both with and without the user prefix, so a prefixed and an
 			// unprefixed material never share a base name.
-			if (matnames.Contains(TEST) || matnames.Contains(FileIO.userMTprefix+TEST))
+			if (matnames.Contains(testname) || matnames.Contains(FileIO.userMTprefix+testname))
 			{
-				TEST = sname+"_"+testno;
+				testname = sname+"_"+testno;
 				testno++;
 			}
 			else
@@ -1314,7 +1314,7 @@ public class MaterialEditGUI : MonoBehaviour {
 				Found = false;
 			}
 		}
-		return TEST;
+		return testname;
 	}
 	
 	/// <summary>
