@@ -443,8 +443,7 @@ public class MaterialEditGUI : MonoBehaviour {
 					// is restored after the readback.
 					if (AssetManager.UserMaterial[i].shader.name.Contains("Transparent/"))
 					{
-						Shader replacement = Shader.Find(AssetManager.UserMaterial[i].shader.name.Replace("Transparent/",""));
-						AssetManager.UserMaterial[i].shader = replacement;
+						AssetManager.UserMaterial[i].shader = Shader.Find(AssetManager.UserMaterial[i].shader.name.Replace("Transparent/",""));
 						shaderswitch = true;
 					}
 					Graphics.DrawMesh(m, mtx, AssetManager.UserMaterial[i], MaterialEditor.RenderLayer, camera, 0, null);
@@ -490,8 +489,7 @@ public class MaterialEditGUI : MonoBehaviour {
 			bool shaderswitch = false;
 			if (AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader.name.Contains("Transparent/"))
 			{
-				Shader replacement = Shader.Find(AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader.name.Replace("Transparent/",""));
-				AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader = replacement;
+				AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader = Shader.Find(AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader.name.Replace("Transparent/",""));
 				shaderswitch = true;
 			}
 			Matrix4x4 mtx = Matrix4x4.TRS(new Vector3(0.0f,MaterialEditor.outofscene,MaterialEditor.GeometryDistance), PrimitiveGeo[MaterialEditor.GeometryType].rot, PrimitiveGeo[MaterialEditor.GeometryType].scale);
@@ -978,8 +976,7 @@ public class MaterialEditGUI : MonoBehaviour {
 		{
 			if (MaterialEditor.ActiveMaterial != -1)
 			{
-				Material activeMat = AssetManager.UserMaterial[MaterialEditor.ActiveMaterial];
-				MaterialEditor.ActiveName = activeMat.name;
+				MaterialEditor.ActiveName = AssetManager.UserMaterial[MaterialEditor.ActiveMaterial].name;
 			}
 			else
 			{
