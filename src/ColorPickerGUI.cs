@@ -221,8 +221,7 @@ public class ColorPickerGUI : MonoBehaviour {
 		{
 			for (int j=0;j<colorGrid.width;j++)
 			{
-				Color C = HSBColor.ToColor(new HSBColor(hue,(1.0f/colorGrid.width)*j,(1.0f/colorGrid.height)*i));
-				colorGrid.SetPixel(j,i,C);
+				colorGrid.SetPixel(j,i,HSBColor.ToColor(new HSBColor(hue,(1.0f/colorGrid.width)*j,(1.0f/colorGrid.height)*i)));
 			}
 		}
 		colorGrid.Apply();
