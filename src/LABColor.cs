@@ -126,9 +126,7 @@ public struct LABColor {
 		g = g < 0f ? 0f : g;
 		b = b < 0f ? 0f : b;
 		
-		Color outColor = new Color(r, g, b);
-		
-		return outColor;
+		return new Color(r, g, b);
 	}
 
 	public Color ToColor(){
@@ -144,8 +142,7 @@ public struct LABColor {
 		if(obj == null || this.GetType() != obj.GetType()) {
 			return false;
 		} 
-		LABColor item = (LABColor)obj;
-		return this == item;		
+		return this == (LABColor)obj;		
 	}
 	//Hashing
 	public override int GetHashCode() {
