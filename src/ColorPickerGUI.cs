@@ -303,9 +303,9 @@ public class ColorPickerGUI : MonoBehaviour {
 		GUI.skin.GetStyle("blankbox").fixedWidth = DialogueWidth;
 		GUI.skin.GetStyle("blankbox").fixedHeight = DialogueHeight;
 		int i;
-		Vector2 S = GUI.skin.GetStyle("blankbox").CalcSize(new GUIContent(""));
+		Vector2 panelsize = GUI.skin.GetStyle("blankbox").CalcSize(new GUIContent(""));
 		
-		if (new Rect(0,0,S.x,S.y).Contains(Event.current.mousePosition))
+		if (new Rect(0,0,panelsize.x,panelsize.y).Contains(Event.current.mousePosition))
 		{
 			Toolset.OverPanel = true;
 			
