@@ -221,8 +221,7 @@ public class ColorPickerGUI : MonoBehaviour {
 		{
 			for (int j=0;j<colorGrid.width;j++)
 			{
-				Color C = HSBColor.ToColor(new HSBColor(hue,(1.0f/colorGrid.width)*j,(1.0f/colorGrid.height)*i));
-				colorGrid.SetPixel(j,i,C);
+				colorGrid.SetPixel(j,i,HSBColor.ToColor(new HSBColor(hue,(1.0f/colorGrid.width)*j,(1.0f/colorGrid.height)*i)));
 			}
 		}
 		colorGrid.Apply();
@@ -304,9 +303,9 @@ public class ColorPickerGUI : MonoBehaviour {
 		GUI.skin.GetStyle("blankbox").fixedWidth = DialogueWidth;
 		GUI.skin.GetStyle("blankbox").fixedHeight = DialogueHeight;
 		int i;
-		Vector2 S = GUI.skin.GetStyle("blankbox").CalcSize(new GUIContent(""));
+		Vector2 panelsize = GUI.skin.GetStyle("blankbox").CalcSize(new GUIContent(""));
 		
-		if (new Rect(0,0,S.x,S.y).Contains(Event.current.mousePosition))
+		if (new Rect(0,0,panelsize.x,panelsize.y).Contains(Event.current.mousePosition))
 		{
 			Toolset.OverPanel = true;
 			

@@ -33,7 +33,7 @@ public class MaterialEditGUI : MonoBehaviour {
 	
 	private static bool editing = false;
 	private static Texture2D LastMaterial;
-	private static int chc = 0;
+	private static int editcontrol = 0;
 	private static int oldGT, oldST;
 	
 	private static Vector2 thumbscrollPosition;
@@ -48,7 +48,7 @@ public class MaterialEditGUI : MonoBehaviour {
 	private static  Texture2D separatortexture;
 	
 	private static ComboBox GeometryType = new ComboBox();
-	private static ComboBox GeometryType2 = new ComboBox();
+	private static ComboBox InspectGeometryType = new ComboBox();
 	private static ComboBox ShaderType = new ComboBox();
 	
 	private static Rect GT = new Rect();
@@ -443,8 +443,7 @@ public class MaterialEditGUI : MonoBehaviour {
 					// is restored after the readback.
 					if (AssetManager.UserMaterial[i].shader.name.Contains("Transparent/"))
 					{
-						Shader replacement = Shader.Find(AssetManager.UserMaterial[i].shader.name.Replace("Transparent/",""));
-						AssetManager.UserMaterial[i].shader = replacement;
+						AssetManager.UserMaterial[i].shader = Shader.Find(AssetManager.UserMaterial[i].shader.name.Replace("Transparent/",""));
 						shaderswitch = true;
 					}
 					Graphics.DrawMesh(m, mtx, AssetManager.UserMaterial[i], MaterialEditor.RenderLayer, camera, 0, null);
@@ -490,8 +489,7 @@ public class MaterialEditGUI : MonoBehaviour {
 			bool shaderswitch = false;
 			if (AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader.name.Contains("Transparent/"))
 			{
-				Shader replacement = Shader.Find(AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader.name.Replace("Transparent/",""));
-				AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader = replacement;
+				AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader = Shader.Find(AssetManager.UserMaterial[MaterialEditor.SelectedMaterial].shader.name.Replace("Transparent/",""));
 				shaderswitch = true;
 			}
 			Matrix4x4 mtx = Matrix4x4.TRS(new Vector3(0.0f,MaterialEditor.outofscene,MaterialEditor.GeometryDistance), PrimitiveGeo[MaterialEditor.GeometryType].rot, PrimitiveGeo[MaterialEditor.GeometryType].scale);
@@ -874,7 +872,7 @@ public class MaterialEditGUI : MonoBehaviour {
 		GUILayout.EndHorizontal();
 		GUILayout.EndVertical();
 		GUILayout.EndArea();
-		GeometryType2.List(IGT, ref IGTshow, ref MaterialEditor.GeometryType, PrimitiveGeo[MaterialEditor.GeometryType].name, PrimitiveGC.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
+		InspectGeometryType.List(IGT, ref IGTshow, ref MaterialEditor.GeometryType, PrimitiveGeo[MaterialEditor.GeometryType].name, PrimitiveGC.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
 		// Changing the preview shape re-renders all thumbnails if the selector is open, then the
 		// inspector's own preview.
 		if (oldGT != MaterialEditor.GeometryType)
@@ -904,27 +902,27 @@ public class MaterialEditGUI : MonoBehaviour {
 		if (!editing && GUIUtility.keyboardControl != 0 && OverPanel)
 		{
 			editing = true;
-			chc = GUIUtility.keyboardControl;
+			editcontrol = GUIUtility.keyboardControl;
 		}
 		else if (editing == true)
 		{
 			if (Input.GetKeyUp(KeyCode.Return) ||  Input.GetKeyUp(KeyCode.KeypadEnter))
 			{
 				editing = false;
-				chc = 0;
+				editcontrol = 0;
 			}
 			if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1))
 			{
 				if (!OverPanel)
 				{
 					editing = false;
-					chc = 0;
+					editcontrol = 0;
 				}
 			}
-			if (GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != chc)
+			if (GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != editcontrol)
 			{
 				editing = false;
-				chc = 0;
+				editcontrol = 0;
 			}
 		}
 		// Records the snapshot taken when the material was last shown, the state before the change.
@@ -961,9 +959,9 @@ public class MaterialEditGUI : MonoBehaviour {
 	{
 		GUI.skin.box.fixedWidth = DialogueWidth;
 		GUI.skin.box.fixedHeight = DialogueHeight;
-		Vector2 MDialogueArea = GUI.skin.GetStyle("Box").CalcSize(new GUIContent(""));
-			Rect MDialog = new Rect(0,0, MDialogueArea.x, MDialogueArea.y);
-	    if (MDialog.Contains(Event.current.mousePosition))
+		Vector2 DialogueArea = GUI.skin.GetStyle("Box").CalcSize(new GUIContent(""));
+			Rect Dialog = new Rect(0,0, DialogueArea.x, DialogueArea.y);
+	    if (Dialog.Contains(Event.current.mousePosition))
 		{
 			Toolset.OverPanel = true;
 		}
@@ -978,8 +976,7 @@ public class MaterialEditGUI : MonoBehaviour {
 		{
 			if (MaterialEditor.ActiveMaterial != -1)
 			{
-				Material activeMat = AssetManager.UserMaterial[MaterialEditor.ActiveMaterial];
-				MaterialEditor.ActiveName = activeMat.name;
+				MaterialEditor.ActiveName = AssetManager.UserMaterial[MaterialEditor.ActiveMaterial].name;
 			}
 			else
 			{
@@ -1297,16 +1294,16 @@ public class MaterialEditGUI : MonoBehaviour {
 			}
 		}
 		//increment if repeated
-		string TEST = sname;
+		string testname = sname;
 		int testno = 1;
 		bool Found = true;
 		while (Found == true)
 		{
 			// Names are checked both with and without the user prefix, so a prefixed and an
 			// unprefixed material never share a base name.
-			if (matnames.Contains(TEST) || matnames.Contains(FileIO.userMTprefix+TEST))
+			if (matnames.Contains(testname) || matnames.Contains(FileIO.userMTprefix+testname))
 			{
-				TEST = sname+"_"+testno;
+				testname = sname+"_"+testno;
 				testno++;
 			}
 			else
@@ -1314,7 +1311,7 @@ public class MaterialEditGUI : MonoBehaviour {
 				Found = false;
 			}
 		}
-		return TEST;
+		return testname;
 	}
 	
 	/// <summary>
