@@ -18,7 +18,7 @@ public class Stage : MonoBehaviour {
 	//settings
 	private bool  ShowSettings;
 	float sw,sh,sd;
-	float SettingsWidth, SettingsHeight, dhOsize = 175;
+	float SettingsWidth, SettingsHeight, expandedheight = 175;
 	string setwidth, setheight,setdepth,osetwidth,osetheight,osetdepth;
 	bool editing;
 	int chc;
@@ -404,7 +404,7 @@ public class Stage : MonoBehaviour {
 			GUI.skin = SettingsSkin;
 			if(Toolset.expandsidebar)
 			{
-				SettingsHeight = dhOsize;
+				SettingsHeight = expandedheight;
 			}
 			else
 			{

@@ -10,7 +10,7 @@ public class TransformGizmo : MonoBehaviour {
 	GameObject dragchild;
 	GameObject scaler;
 	public GUISkin Skin;
-	float dhOsize = 265;
+	float expandedheight = 265;
 	bool expandsidebar = true;
 	float DialogueWidth;
 	float DialogueHeight;
@@ -81,7 +81,7 @@ public class TransformGizmo : MonoBehaviour {
 	
 	void Awake() {
 		AssetManager.Resetter.Add(this);
-		DialogueHeight = dhOsize;
+		DialogueHeight = expandedheight;
 	}
 	public void Reset() {
 		Toolset.SelectionExists = false;
@@ -179,7 +179,7 @@ public class TransformGizmo : MonoBehaviour {
 		if (!expandsidebar) {
 			GUILayout.BeginHorizontal();
 			if (GUILayout.Button(string.Empty, "Expand-None")) {
-				DialogueHeight = dhOsize;
+				DialogueHeight = expandedheight;
 				expandsidebar = true;
 			}
 			GUILayout.Label(gltext);

@@ -35,7 +35,7 @@ public class Venue_Outline : MonoBehaviour {
 	private float sd;
 	private float SettingsWidth;
 	private float SettingsHeight;
-	private float dhOsize = 175;
+	private float expandedheight = 175;
 	private string setwidth;
 	private string setheight;
 	private string setdepth;
@@ -423,7 +423,7 @@ public class Venue_Outline : MonoBehaviour {
 			FGUI.SetUp();
 			GUI.skin = SettingsSkin;
 			if(Toolset.expandsidebar){
-				SettingsHeight = dhOsize;
+				SettingsHeight = expandedheight;
 			}else{
 				SettingsHeight = 50;
 			}
