@@ -21,7 +21,7 @@ public class Stage : MonoBehaviour {
 	float SettingsWidth, SettingsHeight, expandedheight = 175;
 	string setwidth, setheight,setdepth,osetwidth,osetheight,osetdepth;
 	bool editing;
-	int chc;
+	int editcontrol;
 	string PName;
 	private string PrefabName = "Stage";
 	
@@ -734,27 +734,27 @@ public class Stage : MonoBehaviour {
 						if(!editing && GUIUtility.keyboardControl != 0 && inrect)
 						{
 							editing = true;
-							chc = GUIUtility.keyboardControl;
+							editcontrol = GUIUtility.keyboardControl;
 						}
 						else if(editing)
 						{
 							if(Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter))
 							{
 								editing = false;
-								chc = 0;
+								editcontrol = 0;
 							}
 							if(Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1))
 							{
 								if(!inrect)
 								{
 									editing = false;
-									chc = 0;
+									editcontrol = 0;
 								}
 							}
-							if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != chc)
+							if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != editcontrol)
 							{
 								editing = false;
-								chc = 0;
+								editcontrol = 0;
 							}
 						}
 						

@@ -20,7 +20,7 @@ public class TransformGizmo : MonoBehaviour {
 	string ogrxs; string ogrys; string ogrzs;
 	float gsx; float gsy; float gsz; float ogsx; float ogsy; float ogsz; string gsxs; string gsys; string gszs;
 	string ogsxs; string ogsys; string ogszs;
-	int chc = 0;
+	int editcontrol = 0;
 	bool editing = false;
 	float DistToTarg;
 	float OldDistToTarg;
@@ -343,24 +343,24 @@ public class TransformGizmo : MonoBehaviour {
 		// edit.
 		if (!editing && (GUIUtility.keyboardControl != 0) && (keyenabled)) {
 			editing = true;
-			chc = GUIUtility.keyboardControl;
+			editcontrol = GUIUtility.keyboardControl;
 		} else if (editing) {
 			if ((Input.GetKeyDown(KeyCode.Return)) || (Input.GetKeyDown(KeyCode.KeypadEnter))) {
 				editing = false;
 				GUIUtility.keyboardControl = 0;
-				chc = 0;
+				editcontrol = 0;
 			}
 			if ((Input.GetMouseButtonDown(0)) || (Input.GetMouseButtonDown(1))) {
 				if (!keyenabled) {
 					editing = false;
 					GUIUtility.keyboardControl = 0;
-					chc = 0;
+					editcontrol = 0;
 				}
 			}
-			if ((GUIUtility.keyboardControl == 0) || (GUIUtility.keyboardControl != chc)) {
+			if ((GUIUtility.keyboardControl == 0) || (GUIUtility.keyboardControl != editcontrol)) {
 				editing = false;
 				GUIUtility.keyboardControl = 0;
-				chc = 0;
+				editcontrol = 0;
 			}
 		}
 		// Typed values are parsed only after editing has ended (Enter, a click outside the panel

@@ -43,7 +43,7 @@ public class Venue_Outline : MonoBehaviour {
 	private string osetheight;
 	private string osetdepth;
 	private bool editing;
-	private int chc;
+	private int editcontrol;
 	
 	private string PName;
 	
@@ -694,22 +694,22 @@ public class Venue_Outline : MonoBehaviour {
 			if(!editing){
 				if( GUIUtility.keyboardControl!=0 && PanelMouseOver){
 					editing=true;
-					chc = GUIUtility.keyboardControl;
+					editcontrol = GUIUtility.keyboardControl;
 				}
 			}else{
 				if(Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter)){
 					editing=false;
-					chc=0;
+					editcontrol=0;
 				}
 				if(Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1)){
 					if(!PanelMouseOver){
 						editing=false;
-						chc=0;
+						editcontrol=0;
 					}
 				}
-				if(GUIUtility.keyboardControl==0 || GUIUtility.keyboardControl!=chc){
+				if(GUIUtility.keyboardControl==0 || GUIUtility.keyboardControl!=editcontrol){
 					editing=false;
-					chc=0;
+					editcontrol=0;
 				}
 			}
 			
