@@ -655,38 +655,38 @@ public class Stage : MonoBehaviour {
 
 							GUILayout.EndHorizontal();
 							
-							bool posscale;
-							bool negscale;
-							bool scaleedit;
+							bool xscaled;
+							bool yscaled;
+							bool zscaled;
 							// Any axis scale other than ±1 shows the scale buttons.
 							if(transform.localScale.x != 1 && transform.localScale.x != -1)
 							{
-								posscale = true;
+								xscaled = true;
 							}
 							else
 							{
-								posscale = false;
+								xscaled = false;
 							}
 							
 							if(transform.localScale.y != 1 && transform.localScale.y != -1)
 							{
-								negscale = true;
+								yscaled = true;
 							}
 							else
 							{
-								negscale = false;
+								yscaled = false;
 							}
 							
 							if(transform.localScale.z != 1 && transform.localScale.z != -1)
 							{
-								scaleedit = true;
+								zscaled = true;
 							}
 							else
 							{
-								scaleedit = false;
+								zscaled = false;
 							}
 							
-							if(posscale || negscale || scaleedit)
+							if(xscaled || yscaled || zscaled)
 							{
 								GUILayout.BeginHorizontal();
 								if(GUILayout.Button("Edit Points"))
