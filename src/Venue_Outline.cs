@@ -647,11 +647,11 @@ public class Venue_Outline : MonoBehaviour {
 			
 			// Only a scale of exactly 1 or -1 counts as unscaled. Any other value offers to fold
 			// the scale into the dimensions or to discard it.
-			bool ScaleWarn = (transform.localScale.x!=1 && transform.localScale.x!=-1)?true:false;
+			bool ScaleWarnx = (transform.localScale.x!=1 && transform.localScale.x!=-1)?true:false;
 			bool ScaleWarny = (transform.localScale.y!=1 && transform.localScale.y!=-1)?true:false;
 			bool ScaleWarnz = (transform.localScale.z!=1 && transform.localScale.z!=-1)?true:false;
 			
-			if(ScaleWarn || ScaleWarny || ScaleWarnz){
+			if(ScaleWarnx || ScaleWarny || ScaleWarnz){
 				GUILayout.BeginHorizontal();
 				if(GUILayout.Button("Edit Points")){
 					EditMe();
