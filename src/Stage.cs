@@ -826,7 +826,7 @@ public class Stage : MonoBehaviour {
 			newundo.sh = sh;
 			newundo.sd = sd;
 			newundo.StretchTexture = StretchTexture;
-			newundo.xScale = transform.localScale;
+			newundo.localscale = transform.localScale;
 			newundo.PolyPoints = (Vector3[])PolyPoints.Clone();
 			newundo.shift = editshift;
 			editshift = Vector3.zero;
@@ -843,7 +843,7 @@ public class Stage : MonoBehaviour {
 			sd = restoreundo.sd;
 			sh = restoreundo.sh;
 			StretchTexture = restoreundo.StretchTexture;
-			transform.localScale = restoreundo.xScale;
+			transform.localScale = restoreundo.localscale;
 			PolyPoints = (Vector3[])restoreundo.PolyPoints.Clone();
 			width = sw;
 			depth = sd;
@@ -857,7 +857,7 @@ public class Stage : MonoBehaviour {
 		{
 			public float sw,sh,sd;
 			public bool StretchTexture;
-			public Vector3 xScale;
+			public Vector3 localscale;
 			public Vector3[] PolyPoints;
 			public Vector3 shift;
 		}

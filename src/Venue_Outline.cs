@@ -65,7 +65,7 @@ public class Venue_Outline : MonoBehaviour {
 		public float sh;
 		public float sd;
 		public bool StretchTexture;
-		public Vector3 xScale;
+		public Vector3 localscale;
 		public Vector3[] PolyPoints;
 		public Vector3 shift;
 	}
@@ -774,7 +774,7 @@ public class Venue_Outline : MonoBehaviour {
 		newundo.sh = sh;
 		newundo.sd = sd;
 		newundo.StretchTexture = StretchTexture;
-		newundo.xScale = transform.localScale;
+		newundo.localscale = transform.localScale;
 		newundo.PolyPoints = (Vector3[])PolyPoints.Clone();
 		newundo.shift = editshift;
 		editshift = Vector3.zero;
@@ -785,7 +785,7 @@ public class Venue_Outline : MonoBehaviour {
 		sd = restoreundo.sd;
 		sh = restoreundo.sh;
 		StretchTexture = restoreundo.StretchTexture;
-		transform.localScale = restoreundo.xScale;
+		transform.localScale = restoreundo.localscale;
 		PolyPoints = (Vector3[])restoreundo.PolyPoints.Clone();
 		width = sw;
 		depth = sd;
