@@ -885,9 +885,9 @@ public class Stage : MonoBehaviour {
 		{
 			if(undohistory.Count >= UndoClass.UndoLength)
 			{
-				int rused = undohistory.Count - UndoClass.UndoLength;
+				int removecount = undohistory.Count - UndoClass.UndoLength;
 
-				for(int i=0; i < rused; i++)
+				for(int i=0; i < removecount; i++)
 				{
 					undohistory.RemoveAt(0);
 				}
