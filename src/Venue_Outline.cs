@@ -636,8 +636,8 @@ public class Venue_Outline : MonoBehaviour {
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("Material To Stretch ","LabelText");
 			GUILayout.FlexibleSpace();
-			bool STO = GUILayout.Toggle(StretchTexture,string.Empty);
-			if(STO!=StretchTexture){
+			bool StretchToggle = GUILayout.Toggle(StretchTexture,string.Empty);
+			if(StretchToggle!=StretchTexture){
 				StretchTexture = !StretchTexture;
 				SettingsApply();
 				RecordUndo();
