@@ -72,7 +72,7 @@ public class TransformGizmo : MonoBehaviour {
 		public List<Vector3> OrigScl = new List<Vector3>();
 	}
 	bool Undone;
-	bool reproachundo;
+	bool refreshafterundo;
 	int ColLayerMask = 1 << 8;
 	ColliderInfo CI;
 	Rigidbody RB;
@@ -689,8 +689,8 @@ public class TransformGizmo : MonoBehaviour {
 					gizmoinstance.transform.position = oPos;
 					gizmoinstance.transform.rotation = oRot;
 				}
-				if ((haschanged) || (Toolset.SelectionChanged) || (reproachundo)) {
-					reproachundo = false;
+				if ((haschanged) || (Toolset.SelectionChanged) || (refreshafterundo)) {
+					refreshafterundo = false;
 					gpx = gizmoinstance.transform.position.x;
 					gpy = gizmoinstance.transform.position.y;
 					gpz = gizmoinstance.transform.position.z;
@@ -752,7 +752,7 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (Undone) {
 					Undone = false;
-					reproachundo = true;
+					refreshafterundo = true;
 				}
 				// Keeps the gizmo at a constant on-screen size: at distance 11 with ratio 5.5 the
 				// scale is 2.
@@ -1484,7 +1484,7 @@ public class TransformGizmo : MonoBehaviour {
 			// the exact object references captured at record time.
 			redohistory.Add(undohistory[undohistory.Count-1]);
 			undohistory.RemoveAt(undohistory.Count-1);
-			// Undone makes Update set reproachundo on the next frame, which forces the text fields
+			// Undone makes Update set refreshafterundo on the next frame, which forces the text fields
 			// to be refreshed from the restored gizmo a frame later, after the selection refresh
 			// has moved the gizmo.
 			Undone = true;
