@@ -265,7 +265,7 @@ public class TransformGizmo : MonoBehaviour {
 			GUILayout.BeginHorizontal();
 			GUILayout.Label(tSelections, "LabelAcross");
 			GUILayout.EndHorizontal();
-			string stextt = string.Empty;
+			string snaptext = string.Empty;
 			// In local mode the "World" snap type (1) is not offered and falls back to 0; the
 			// button toggles between 0 and 2. In world mode it cycles 0, 1, 2.
 			if (!Toolset.TransformWorld) {
@@ -273,14 +273,14 @@ public class TransformGizmo : MonoBehaviour {
 					Toolset.SnapType = 0;
 				}
 				if (Toolset.SnapType == 0) {
-					stextt = "Local";
+					snaptext = "Local";
 				}
 				if (Toolset.SnapType == 2) {
-					stextt = "Collision";
+					snaptext = "Collision";
 				}
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Snap Settings : " + Toolset.SnapStatus);
-				if(GUILayout.Button(stextt)) {
+				if(GUILayout.Button(snaptext)) {
 					if (Toolset.SnapType == 0) {
 						Toolset.SnapType = 2;
 					} else {
@@ -290,17 +290,17 @@ public class TransformGizmo : MonoBehaviour {
 				GUILayout.EndHorizontal();
 			} else {
 				if (Toolset.SnapType == 0) {
-					stextt = "World+Offset";
+					snaptext = "World+Offset";
 				}
 				if (Toolset.SnapType == 1) {
-					stextt = "World";
+					snaptext = "World";
 				}
 				if (Toolset.SnapType == 2) {
-					stextt = "Collision";
+					snaptext = "Collision";
 				}
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Snap Settings : " + Toolset.SnapStatus);
-				if(GUILayout.Button(stextt)) {
+				if(GUILayout.Button(snaptext)) {
 					Toolset.SnapType++;
 					if (Toolset.SnapType > 2) {
 						Toolset.SnapType = 0;
