@@ -164,16 +164,16 @@ public class TransformGizmo : MonoBehaviour {
 		} else {
 			gltext += "Local";
 		}
-		string tSelections = string.Empty;
+		string dimtext = string.Empty;
 		if (isgroup) {
 			// A group shows the stored selection scale as its bounding dimensions; a single object
 			// shows mesh bounds times the typed local scale, rounded to millimetres.
-			tSelections = "W : " + (Mathf.Round(Toolset.SelectionScale.x * 1000f) / 1000f).ToString() + "m , H : " + (Mathf.Round(Toolset.SelectionScale.y * 1000f) / 1000f).ToString() + "m , D : " + (Mathf.Round(Toolset.SelectionScale.z * 1000f) / 1000f).ToString() + "m";
+			dimtext = "W : " + (Mathf.Round(Toolset.SelectionScale.x * 1000f) / 1000f).ToString() + "m , H : " + (Mathf.Round(Toolset.SelectionScale.y * 1000f) / 1000f).ToString() + "m , D : " + (Mathf.Round(Toolset.SelectionScale.z * 1000f) / 1000f).ToString() + "m";
 		} else if (Toolset.Selections[0].GetComponent<MeshFilter>() != null) {
 			Mesh SelMesh = Toolset.Selections[0].GetComponent<MeshFilter>().mesh;
-			tSelections = "W : " + (Mathf.Round((SelMesh.bounds.size.x * gsx) * 1000f) / 1000f).ToString() + "m , H : " + (Mathf.Round((SelMesh.bounds.size.y * gsy) * 1000f) / 1000f).ToString() + "m , D : " + (Mathf.Round((SelMesh.bounds.size.z * gsz) * 1000f) / 1000f).ToString() + "m";
+			dimtext = "W : " + (Mathf.Round((SelMesh.bounds.size.x * gsx) * 1000f) / 1000f).ToString() + "m , H : " + (Mathf.Round((SelMesh.bounds.size.y * gsy) * 1000f) / 1000f).ToString() + "m , D : " + (Mathf.Round((SelMesh.bounds.size.z * gsz) * 1000f) / 1000f).ToString() + "m";
 		} else {
-			tSelections = "Inaccessible";
+			dimtext = "Inaccessible";
 		}
 		bool keyenabled = false;
 		if (!expandsidebar) {
@@ -263,7 +263,7 @@ public class TransformGizmo : MonoBehaviour {
 			GUILayout.Label(boxtext);
 			GUILayout.EndHorizontal();
 			GUILayout.BeginHorizontal();
-			GUILayout.Label(tSelections, "LabelAcross");
+			GUILayout.Label(dimtext, "LabelAcross");
 			GUILayout.EndHorizontal();
 			string snaptext = string.Empty;
 			// In local mode the "World" snap type (1) is not offered and falls back to 0; the
