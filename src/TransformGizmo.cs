@@ -1244,8 +1244,7 @@ public class TransformGizmo : MonoBehaviour {
 						dragdummy.transform.position = DragOrig;
 						dragchild.transform.position = DragPos;
 						if (SingleDir) {
-							Vector3 DragChildPos = dragchild.transform.localPosition;							
-							dragchild.transform.localPosition = Vector3.Scale(DragChildPos, dir);
+							dragchild.transform.localPosition = Vector3.Scale(dragchild.transform.localPosition, dir);
 							curSclOffset = dragchild.transform.localPosition;
 						} else {
 							// A centre drag has all three axes and averages the three components;
