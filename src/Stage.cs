@@ -18,10 +18,10 @@ public class Stage : MonoBehaviour {
 	//settings
 	private bool  ShowSettings;
 	float sw,sh,sd;
-	float SettingsWidth, SettingsHeight, dhOsize = 175;
+	float SettingsWidth, SettingsHeight, expandedheight = 175;
 	string setwidth, setheight,setdepth,osetwidth,osetheight,osetdepth;
 	bool editing;
-	int chc;
+	int editcontrol;
 	string PName;
 	private string PrefabName = "Stage";
 	
@@ -404,7 +404,7 @@ public class Stage : MonoBehaviour {
 			GUI.skin = SettingsSkin;
 			if(Toolset.expandsidebar)
 			{
-				SettingsHeight = dhOsize;
+				SettingsHeight = expandedheight;
 			}
 			else
 			{
@@ -655,38 +655,38 @@ public class Stage : MonoBehaviour {
 
 							GUILayout.EndHorizontal();
 							
-							bool posscale;
-							bool negscale;
-							bool scaleedit;
+							bool xscaled;
+							bool yscaled;
+							bool zscaled;
 							// Any axis scale other than ±1 shows the scale buttons.
 							if(transform.localScale.x != 1 && transform.localScale.x != -1)
 							{
-								posscale = true;
+								xscaled = true;
 							}
 							else
 							{
-								posscale = false;
+								xscaled = false;
 							}
 							
 							if(transform.localScale.y != 1 && transform.localScale.y != -1)
 							{
-								negscale = true;
+								yscaled = true;
 							}
 							else
 							{
-								negscale = false;
+								yscaled = false;
 							}
 							
 							if(transform.localScale.z != 1 && transform.localScale.z != -1)
 							{
-								scaleedit = true;
+								zscaled = true;
 							}
 							else
 							{
-								scaleedit = false;
+								zscaled = false;
 							}
 							
-							if(posscale || negscale || scaleedit)
+							if(xscaled || yscaled || zscaled)
 							{
 								GUILayout.BeginHorizontal();
 								if(GUILayout.Button("Edit Points"))
@@ -734,27 +734,27 @@ public class Stage : MonoBehaviour {
 						if(!editing && GUIUtility.keyboardControl != 0 && inrect)
 						{
 							editing = true;
-							chc = GUIUtility.keyboardControl;
+							editcontrol = GUIUtility.keyboardControl;
 						}
 						else if(editing)
 						{
 							if(Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter))
 							{
 								editing = false;
-								chc = 0;
+								editcontrol = 0;
 							}
 							if(Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1))
 							{
 								if(!inrect)
 								{
 									editing = false;
-									chc = 0;
+									editcontrol = 0;
 								}
 							}
-							if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != chc)
+							if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != editcontrol)
 							{
 								editing = false;
-								chc = 0;
+								editcontrol = 0;
 							}
 						}
 						
@@ -826,7 +826,7 @@ public class Stage : MonoBehaviour {
 			newundo.sh = sh;
 			newundo.sd = sd;
 			newundo.StretchTexture = StretchTexture;
-			newundo.xScale = transform.localScale;
+			newundo.localscale = transform.localScale;
 			newundo.PolyPoints = (Vector3[])PolyPoints.Clone();
 			newundo.shift = editshift;
 			editshift = Vector3.zero;
@@ -843,7 +843,7 @@ public class Stage : MonoBehaviour {
 			sd = restoreundo.sd;
 			sh = restoreundo.sh;
 			StretchTexture = restoreundo.StretchTexture;
-			transform.localScale = restoreundo.xScale;
+			transform.localScale = restoreundo.localscale;
 			PolyPoints = (Vector3[])restoreundo.PolyPoints.Clone();
 			width = sw;
 			depth = sd;
@@ -857,7 +857,7 @@ public class Stage : MonoBehaviour {
 		{
 			public float sw,sh,sd;
 			public bool StretchTexture;
-			public Vector3 xScale;
+			public Vector3 localscale;
 			public Vector3[] PolyPoints;
 			public Vector3 shift;
 		}
@@ -885,9 +885,9 @@ public class Stage : MonoBehaviour {
 		{
 			if(undohistory.Count >= UndoClass.UndoLength)
 			{
-				int rused = undohistory.Count - UndoClass.UndoLength;
+				int removecount = undohistory.Count - UndoClass.UndoLength;
 
-				for(int i=0; i < rused; i++)
+				for(int i=0; i < removecount; i++)
 				{
 					undohistory.RemoveAt(0);
 				}

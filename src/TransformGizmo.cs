@@ -10,7 +10,7 @@ public class TransformGizmo : MonoBehaviour {
 	GameObject dragchild;
 	GameObject scaler;
 	public GUISkin Skin;
-	float dhOsize = 265;
+	float expandedheight = 265;
 	bool expandsidebar = true;
 	float DialogueWidth;
 	float DialogueHeight;
@@ -20,7 +20,7 @@ public class TransformGizmo : MonoBehaviour {
 	string ogrxs; string ogrys; string ogrzs;
 	float gsx; float gsy; float gsz; float ogsx; float ogsy; float ogsz; string gsxs; string gsys; string gszs;
 	string ogsxs; string ogsys; string ogszs;
-	int chc = 0;
+	int editcontrol = 0;
 	bool editing = false;
 	float DistToTarg;
 	float OldDistToTarg;
@@ -72,7 +72,7 @@ public class TransformGizmo : MonoBehaviour {
 		public List<Vector3> OrigScl = new List<Vector3>();
 	}
 	bool Undone;
-	bool reproachundo;
+	bool refreshafterundo;
 	int ColLayerMask = 1 << 8;
 	ColliderInfo CI;
 	Rigidbody RB;
@@ -81,7 +81,7 @@ public class TransformGizmo : MonoBehaviour {
 	
 	void Awake() {
 		AssetManager.Resetter.Add(this);
-		DialogueHeight = dhOsize;
+		DialogueHeight = expandedheight;
 	}
 	public void Reset() {
 		Toolset.SelectionExists = false;
@@ -164,22 +164,22 @@ public class TransformGizmo : MonoBehaviour {
 		} else {
 			gltext += "Local";
 		}
-		string tSelections = string.Empty;
+		string dimtext = string.Empty;
 		if (isgroup) {
 			// A group shows the stored selection scale as its bounding dimensions; a single object
 			// shows mesh bounds times the typed local scale, rounded to millimetres.
-			tSelections = "W : " + (Mathf.Round(Toolset.SelectionScale.x * 1000f) / 1000f).ToString() + "m , H : " + (Mathf.Round(Toolset.SelectionScale.y * 1000f) / 1000f).ToString() + "m , D : " + (Mathf.Round(Toolset.SelectionScale.z * 1000f) / 1000f).ToString() + "m";
+			dimtext = "W : " + (Mathf.Round(Toolset.SelectionScale.x * 1000f) / 1000f).ToString() + "m , H : " + (Mathf.Round(Toolset.SelectionScale.y * 1000f) / 1000f).ToString() + "m , D : " + (Mathf.Round(Toolset.SelectionScale.z * 1000f) / 1000f).ToString() + "m";
 		} else if (Toolset.Selections[0].GetComponent<MeshFilter>() != null) {
 			Mesh SelMesh = Toolset.Selections[0].GetComponent<MeshFilter>().mesh;
-			tSelections = "W : " + (Mathf.Round((SelMesh.bounds.size.x * gsx) * 1000f) / 1000f).ToString() + "m , H : " + (Mathf.Round((SelMesh.bounds.size.y * gsy) * 1000f) / 1000f).ToString() + "m , D : " + (Mathf.Round((SelMesh.bounds.size.z * gsz) * 1000f) / 1000f).ToString() + "m";
+			dimtext = "W : " + (Mathf.Round((SelMesh.bounds.size.x * gsx) * 1000f) / 1000f).ToString() + "m , H : " + (Mathf.Round((SelMesh.bounds.size.y * gsy) * 1000f) / 1000f).ToString() + "m , D : " + (Mathf.Round((SelMesh.bounds.size.z * gsz) * 1000f) / 1000f).ToString() + "m";
 		} else {
-			tSelections = "Inaccessible";
+			dimtext = "Inaccessible";
 		}
 		bool keyenabled = false;
 		if (!expandsidebar) {
 			GUILayout.BeginHorizontal();
 			if (GUILayout.Button(string.Empty, "Expand-None")) {
-				DialogueHeight = dhOsize;
+				DialogueHeight = expandedheight;
 				expandsidebar = true;
 			}
 			GUILayout.Label(gltext);
@@ -263,9 +263,9 @@ public class TransformGizmo : MonoBehaviour {
 			GUILayout.Label(boxtext);
 			GUILayout.EndHorizontal();
 			GUILayout.BeginHorizontal();
-			GUILayout.Label(tSelections, "LabelAcross");
+			GUILayout.Label(dimtext, "LabelAcross");
 			GUILayout.EndHorizontal();
-			string stextt = string.Empty;
+			string snaptext = string.Empty;
 			// In local mode the "World" snap type (1) is not offered and falls back to 0; the
 			// button toggles between 0 and 2. In world mode it cycles 0, 1, 2.
 			if (!Toolset.TransformWorld) {
@@ -273,14 +273,14 @@ public class TransformGizmo : MonoBehaviour {
 					Toolset.SnapType = 0;
 				}
 				if (Toolset.SnapType == 0) {
-					stextt = "Local";
+					snaptext = "Local";
 				}
 				if (Toolset.SnapType == 2) {
-					stextt = "Collision";
+					snaptext = "Collision";
 				}
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Snap Settings : " + Toolset.SnapStatus);
-				if(GUILayout.Button(stextt)) {
+				if(GUILayout.Button(snaptext)) {
 					if (Toolset.SnapType == 0) {
 						Toolset.SnapType = 2;
 					} else {
@@ -290,17 +290,17 @@ public class TransformGizmo : MonoBehaviour {
 				GUILayout.EndHorizontal();
 			} else {
 				if (Toolset.SnapType == 0) {
-					stextt = "World+Offset";
+					snaptext = "World+Offset";
 				}
 				if (Toolset.SnapType == 1) {
-					stextt = "World";
+					snaptext = "World";
 				}
 				if (Toolset.SnapType == 2) {
-					stextt = "Collision";
+					snaptext = "Collision";
 				}
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Snap Settings : " + Toolset.SnapStatus);
-				if(GUILayout.Button(stextt)) {
+				if(GUILayout.Button(snaptext)) {
 					Toolset.SnapType++;
 					if (Toolset.SnapType > 2) {
 						Toolset.SnapType = 0;
@@ -343,24 +343,24 @@ public class TransformGizmo : MonoBehaviour {
 		// edit.
 		if (!editing && (GUIUtility.keyboardControl != 0) && (keyenabled)) {
 			editing = true;
-			chc = GUIUtility.keyboardControl;
+			editcontrol = GUIUtility.keyboardControl;
 		} else if (editing) {
 			if ((Input.GetKeyDown(KeyCode.Return)) || (Input.GetKeyDown(KeyCode.KeypadEnter))) {
 				editing = false;
 				GUIUtility.keyboardControl = 0;
-				chc = 0;
+				editcontrol = 0;
 			}
 			if ((Input.GetMouseButtonDown(0)) || (Input.GetMouseButtonDown(1))) {
 				if (!keyenabled) {
 					editing = false;
 					GUIUtility.keyboardControl = 0;
-					chc = 0;
+					editcontrol = 0;
 				}
 			}
-			if ((GUIUtility.keyboardControl == 0) || (GUIUtility.keyboardControl != chc)) {
+			if ((GUIUtility.keyboardControl == 0) || (GUIUtility.keyboardControl != editcontrol)) {
 				editing = false;
 				GUIUtility.keyboardControl = 0;
-				chc = 0;
+				editcontrol = 0;
 			}
 		}
 		// Typed values are parsed only after editing has ended (Enter, a click outside the panel
@@ -689,8 +689,8 @@ public class TransformGizmo : MonoBehaviour {
 					gizmoinstance.transform.position = oPos;
 					gizmoinstance.transform.rotation = oRot;
 				}
-				if ((haschanged) || (Toolset.SelectionChanged) || (reproachundo)) {
-					reproachundo = false;
+				if ((haschanged) || (Toolset.SelectionChanged) || (refreshafterundo)) {
+					refreshafterundo = false;
 					gpx = gizmoinstance.transform.position.x;
 					gpy = gizmoinstance.transform.position.y;
 					gpz = gizmoinstance.transform.position.z;
@@ -752,7 +752,7 @@ public class TransformGizmo : MonoBehaviour {
 				}
 				if (Undone) {
 					Undone = false;
-					reproachundo = true;
+					refreshafterundo = true;
 				}
 				// Keeps the gizmo at a constant on-screen size: at distance 11 with ratio 5.5 the
 				// scale is 2.
@@ -1244,8 +1244,7 @@ public class TransformGizmo : MonoBehaviour {
 						dragdummy.transform.position = DragOrig;
 						dragchild.transform.position = DragPos;
 						if (SingleDir) {
-							Vector3 DragChildPos = dragchild.transform.localPosition;							
-							dragchild.transform.localPosition = Vector3.Scale(DragChildPos, dir);
+							dragchild.transform.localPosition = Vector3.Scale(dragchild.transform.localPosition, dir);
 							curSclOffset = dragchild.transform.localPosition;
 						} else {
 							// A centre drag has all three axes and averages the three components;
@@ -1484,7 +1483,7 @@ public class TransformGizmo : MonoBehaviour {
 			// the exact object references captured at record time.
 			redohistory.Add(undohistory[undohistory.Count-1]);
 			undohistory.RemoveAt(undohistory.Count-1);
-			// Undone makes Update set reproachundo on the next frame, which forces the text fields
+			// Undone makes Update set refreshafterundo on the next frame, which forces the text fields
 			// to be refreshed from the restored gizmo a frame later, after the selection refresh
 			// has moved the gizmo.
 			Undone = true;

@@ -35,7 +35,7 @@ public class Venue_Outline : MonoBehaviour {
 	private float sd;
 	private float SettingsWidth;
 	private float SettingsHeight;
-	private float dhOsize = 175;
+	private float expandedheight = 175;
 	private string setwidth;
 	private string setheight;
 	private string setdepth;
@@ -43,7 +43,7 @@ public class Venue_Outline : MonoBehaviour {
 	private string osetheight;
 	private string osetdepth;
 	private bool editing;
-	private int chc;
+	private int editcontrol;
 	
 	private string PName;
 	
@@ -65,7 +65,7 @@ public class Venue_Outline : MonoBehaviour {
 		public float sh;
 		public float sd;
 		public bool StretchTexture;
-		public Vector3 xScale;
+		public Vector3 localscale;
 		public Vector3[] PolyPoints;
 		public Vector3 shift;
 	}
@@ -423,7 +423,7 @@ public class Venue_Outline : MonoBehaviour {
 			FGUI.SetUp();
 			GUI.skin = SettingsSkin;
 			if(Toolset.expandsidebar){
-				SettingsHeight = dhOsize;
+				SettingsHeight = expandedheight;
 			}else{
 				SettingsHeight = 50;
 			}
@@ -636,8 +636,8 @@ public class Venue_Outline : MonoBehaviour {
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("Material To Stretch ","LabelText");
 			GUILayout.FlexibleSpace();
-			bool STO = GUILayout.Toggle(StretchTexture,string.Empty);
-			if(STO!=StretchTexture){
+			bool StretchToggle = GUILayout.Toggle(StretchTexture,string.Empty);
+			if(StretchToggle!=StretchTexture){
 				StretchTexture = !StretchTexture;
 				SettingsApply();
 				RecordUndo();
@@ -647,11 +647,11 @@ public class Venue_Outline : MonoBehaviour {
 			
 			// Only a scale of exactly 1 or -1 counts as unscaled. Any other value offers to fold
 			// the scale into the dimensions or to discard it.
-			bool ScaleWarn = (transform.localScale.x!=1 && transform.localScale.x!=-1)?true:false;
+			bool ScaleWarnx = (transform.localScale.x!=1 && transform.localScale.x!=-1)?true:false;
 			bool ScaleWarny = (transform.localScale.y!=1 && transform.localScale.y!=-1)?true:false;
 			bool ScaleWarnz = (transform.localScale.z!=1 && transform.localScale.z!=-1)?true:false;
 			
-			if(ScaleWarn || ScaleWarny || ScaleWarnz){
+			if(ScaleWarnx || ScaleWarny || ScaleWarnz){
 				GUILayout.BeginHorizontal();
 				if(GUILayout.Button("Edit Points")){
 					EditMe();
@@ -694,22 +694,22 @@ public class Venue_Outline : MonoBehaviour {
 			if(!editing){
 				if( GUIUtility.keyboardControl!=0 && PanelMouseOver){
 					editing=true;
-					chc = GUIUtility.keyboardControl;
+					editcontrol = GUIUtility.keyboardControl;
 				}
 			}else{
 				if(Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter)){
 					editing=false;
-					chc=0;
+					editcontrol=0;
 				}
 				if(Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1)){
 					if(!PanelMouseOver){
 						editing=false;
-						chc=0;
+						editcontrol=0;
 					}
 				}
-				if(GUIUtility.keyboardControl==0 || GUIUtility.keyboardControl!=chc){
+				if(GUIUtility.keyboardControl==0 || GUIUtility.keyboardControl!=editcontrol){
 					editing=false;
-					chc=0;
+					editcontrol=0;
 				}
 			}
 			
@@ -774,7 +774,7 @@ public class Venue_Outline : MonoBehaviour {
 		newundo.sh = sh;
 		newundo.sd = sd;
 		newundo.StretchTexture = StretchTexture;
-		newundo.xScale = transform.localScale;
+		newundo.localscale = transform.localScale;
 		newundo.PolyPoints = (Vector3[])PolyPoints.Clone();
 		newundo.shift = editshift;
 		editshift = Vector3.zero;
@@ -785,7 +785,7 @@ public class Venue_Outline : MonoBehaviour {
 		sd = restoreundo.sd;
 		sh = restoreundo.sh;
 		StretchTexture = restoreundo.StretchTexture;
-		transform.localScale = restoreundo.xScale;
+		transform.localScale = restoreundo.localscale;
 		PolyPoints = (Vector3[])restoreundo.PolyPoints.Clone();
 		width = sw;
 		depth = sd;
