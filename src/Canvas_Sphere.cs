@@ -19,7 +19,7 @@ public class Canvas_Sphere:MonoBehaviour {
 	public GUISkin SettingsSkin;
 	bool ShowSettings = false;
 	float sw, sh, sd,SettingsWidth,SettingsHeight,
-		dhOsize = 190;
+		expandedheight = 190;
 	string setwidth, setheight, setdepth, setsegments, osetwidth, osetheight, osetdepth, osetsegments, hemistring, ohemistring;
 	public Material[] PrefabMaterials;
 	List<int[]> alltriangles = new List<int[]>();
@@ -242,7 +242,7 @@ public class Canvas_Sphere:MonoBehaviour {
 			FGUI.SetUp();
 			GUI.skin = SettingsSkin;
 			if(Toolset.expandsidebar) {
-				SettingsHeight = dhOsize;
+				SettingsHeight = expandedheight;
 			} else {
 				SettingsHeight = 50;
 			}

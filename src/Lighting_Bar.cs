@@ -154,7 +154,7 @@ public class Lighting_Bar : MonoBehaviour {
 	bool showingBarChoice=false;
 	public int BarType=0;
 	scaleoffset so;
-	float dhOsize=190.0f;
+	float expandedheight=190.0f;
 	bool ShowSettings=false;
 	public float width;
 	public float height;
@@ -881,7 +881,7 @@ public class Lighting_Bar : MonoBehaviour {
 
 			if(Toolset.expandsidebar)
 			{
-				SettingsHeight=dhOsize;
+				SettingsHeight=expandedheight;
 			}
 			else
 			{

@@ -53,7 +53,7 @@ public class Raked_Seating : MonoBehaviour
     /// Panel height used when the sidebar is expanded. When it is collapsed, only a 50-pixel header
     /// row is shown.
     /// </summary>
-    private float dhOsize = 350.0f;
+    private float expandedheight = 350.0f;
     public string PrefabName = "Raked_Seating";
 
     private bool ShowSettings;
@@ -796,7 +796,7 @@ public class Raked_Seating : MonoBehaviour
             
             if(Toolset.expandsidebar)
             {
-                SettingsHeight = dhOsize;
+                SettingsHeight = expandedheight;
             }
             else
             {
