@@ -24,7 +24,7 @@ public class Canvas_Sphere:MonoBehaviour {
 	public Material[] PrefabMaterials;
 	List<int[]> alltriangles = new List<int[]>();
 	bool editing = false;
-	int chc;
+	int editcontrol;
 	float width, height, depth;
 	string PrefabName = "Canvas_Sphere";
 	string PName;
@@ -412,21 +412,21 @@ public class Canvas_Sphere:MonoBehaviour {
 			// on a click outside, or when focus moves elsewhere.
 			if(!editing && GUIUtility.keyboardControl!=0 && overbox) {
 				editing = true;
-				chc = GUIUtility.keyboardControl;
+				editcontrol = GUIUtility.keyboardControl;
 			} else if(editing) {
 				if(Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter)) {
 					editing = false;
-					chc = 0;
+					editcontrol = 0;
 				}
 				if(Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1)) {
 					if(!overbox) {
 						editing = false;
-						chc = 0;
+						editcontrol = 0;
 					}
 				}					
-				if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl!=chc) {
+				if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl!=editcontrol) {
 					editing = false;
-					chc = 0;
+					editcontrol = 0;
 				}
 			}
 			// Parsing waits until editing ends and skips Repaint events, so a change is applied

@@ -172,7 +172,7 @@ public class Lighting_Bar : MonoBehaviour {
 	string settruss;
 	string osettruss;
 	bool editing=false;
-	int chc=0;
+	int editcontrol=0;
 	string PrefabName="Lighting_Bar";
 	string PName;
 	private Mesh mesh;
@@ -1048,7 +1048,7 @@ public class Lighting_Bar : MonoBehaviour {
 			if(!editing && GUIUtility.keyboardControl!=0 && hover)
 			{
 				editing=true;
-				chc=GUIUtility.keyboardControl;
+				editcontrol=GUIUtility.keyboardControl;
 			}
 			else
 			{
@@ -1057,21 +1057,21 @@ public class Lighting_Bar : MonoBehaviour {
 					if(Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter))
 					{
 						editing=false;
-						chc=0;
+						editcontrol=0;
 					}
 					if(Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1))
 					{
 						if(!hover)
 						{
 							editing=false;
-							chc=0;
+							editcontrol=0;
 						}
 					}
 					// Editing ends when keyboard focus leaves the control that started it.
-					if(GUIUtility.keyboardControl==0 || GUIUtility.keyboardControl!=chc)
+					if(GUIUtility.keyboardControl==0 || GUIUtility.keyboardControl!=editcontrol)
 					{
 						editing=false;
-						chc=0;
+						editcontrol=0;
 					}
 				}
 			}

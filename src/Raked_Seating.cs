@@ -86,7 +86,7 @@ public class Raked_Seating : MonoBehaviour
     private string osetright;
     private string osetmiddle;
 	private bool editing;
-	private int chc;
+	private int editcontrol;
 
 	private float width;
 	private float height;
@@ -1173,27 +1173,27 @@ public class Raked_Seating : MonoBehaviour
 			if(!editing && GUIUtility.keyboardControl != 0 && overObjectRect)
 			{
 				editing = true;
-				chc = GUIUtility.keyboardControl;
+				editcontrol = GUIUtility.keyboardControl;
 			}
 			else if(editing)
 			{
 				if(Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter))
 				{
 					editing = false;
-					chc = 0;
+					editcontrol = 0;
 				}
 				if(Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1))
 				{
 					if(!overObjectRect)
 					{
 						editing = false;
-						chc = 0;
+						editcontrol = 0;
 					}
 				}
-				if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != chc)
+				if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != editcontrol)
 				{
 					editing = false;
-					chc = 0;
+					editcontrol = 0;
 				}
 			}
 
