@@ -9,7 +9,7 @@ public class Canvas_Sphere:MonoBehaviour {
 		public int Segments;
 		public float Hemisphere;
 		public bool Invert;
-		public Vector3 xScale;
+		public Vector3 localscale;
 	}
 	
 	public int Segments = 14; 
@@ -507,7 +507,7 @@ public class Canvas_Sphere:MonoBehaviour {
 		newundo.Segments = Segments;
 		newundo.Hemisphere = Hemisphere;
 		newundo.Invert = Invert;
-		newundo.xScale = transform.localScale;
+		newundo.localscale = transform.localScale;
 		return newundo;
 	}
 	UndoHistory SetUndoValues(UndoHistory restoreundo){
@@ -517,7 +517,7 @@ public class Canvas_Sphere:MonoBehaviour {
 		Segments = restoreundo.Segments;
 		Hemisphere = restoreundo.Hemisphere;
 		Invert = restoreundo.Invert;
-		transform.localScale = restoreundo.xScale;
+		transform.localScale = restoreundo.localscale;
 		// Restoring calls SettingsApply with the restored sizes, which rebuilds the mesh, and then
 		// GetSettings to sync the text fields.
 		SettingsApply();

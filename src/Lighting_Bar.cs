@@ -1142,7 +1142,7 @@ public class Lighting_Bar : MonoBehaviour {
 		public float sw;
 		public float sd;
 		public float TrussSize;
-		public Vector3 xScale;
+		public Vector3 localscale;
 	}
 	UndoHistory GetUndoValues(UndoHistory newundo)
 	{
@@ -1150,7 +1150,7 @@ public class Lighting_Bar : MonoBehaviour {
 		newundo.sw=sw;
 		newundo.sd=sd;
 		newundo.TrussSize=TrussSize;
-		newundo.xScale=transform.localScale;
+		newundo.localscale=transform.localScale;
 		return newundo;
 	}
 	UndoHistory SetUndoValues(UndoHistory restoreundo)
@@ -1159,7 +1159,7 @@ public class Lighting_Bar : MonoBehaviour {
 		sd=restoreundo.sd;
 		TrussSize=restoreundo.TrussSize;
 		BarType=restoreundo.BarType;
-		transform.localScale=restoreundo.xScale;
+		transform.localScale=restoreundo.localscale;
 		// SettingsApply rebuilds the mesh from the restored values, and GetSettings then refreshes
 		// the text fields so they do not trigger a second apply.
 		SettingsApply();

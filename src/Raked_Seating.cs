@@ -27,7 +27,7 @@ public class Raked_Seating : MonoBehaviour
         public float Middlesize;
         public float Rightsize;
 		public bool StretchTexture;
-		public Vector3 xScale;
+		public Vector3 localscale;
 	}
 
     public Vector3 p1;
@@ -1389,7 +1389,7 @@ public class Raked_Seating : MonoBehaviour
         newundo.Middlesize = Middlesize;
         newundo.Rightsize = Rightsize;
 		newundo.StretchTexture = StretchTexture;
-		newundo.xScale = transform.localScale;
+		newundo.localscale = transform.localScale;
 		return newundo;
 	}
 	
@@ -1411,7 +1411,7 @@ public class Raked_Seating : MonoBehaviour
         Middlesize = restoreundo.Middlesize;
         Rightsize = restoreundo.Rightsize;
 		StretchTexture = restoreundo.StretchTexture;
-		transform.localScale = restoreundo.xScale;
+		transform.localScale = restoreundo.localscale;
 		SettingsApply();
 		GetSettings();
 		return restoreundo;
