@@ -565,12 +565,12 @@ public class Raked_Seating : MonoBehaviour
 			// Example: depth 10, Steps 5, SeatDepth 0.67 and LegRoom 0.33 give incrdepth 2, so
 			// there are 2 rows per step.
 			int rows = Mathf.FloorToInt(incrdepth/(SeatDepth+LegRoom));
-			float hwidth = Middlesize + Leftsize + Rightsize;
+			float aislewidth = Middlesize + Leftsize + Rightsize;
 			// Seats per row fill the width left after the three aisles. Example: width 10 and
 			// aisles 0+1+0 give floor(9/0.54)=16 seats. The 0.36 left over is split as
 			// midchair=0.18 on each side.
-			int width1 = Mathf.FloorToInt((width - hwidth)/SeatWidth);	
-			float midchair = ((width-hwidth) - SeatWidth*width1)/2f;
+			int width1 = Mathf.FloorToInt((width - aislewidth)/SeatWidth);	
+			float midchair = ((width-aislewidth) - SeatWidth*width1)/2f;
 			SeatPos.Clear();
 			float pos;
 			float depth1;
