@@ -569,28 +569,28 @@ public class Raked_Seating : MonoBehaviour
 			// Seats per row fill the width left after the three aisles. Example: width 10 and
 			// aisles 0+1+0 give floor(9/0.54)=16 seats. The 0.36 left over is split as
 			// midchair=0.18 on each side.
-			int width1 = Mathf.FloorToInt((width - aislewidth)/SeatWidth);	
-			float midchair = ((width-aislewidth) - SeatWidth*width1)/2f;
+			int seatsperrow = Mathf.FloorToInt((width - aislewidth)/SeatWidth);	
+			float midchair = ((width-aislewidth) - SeatWidth*seatsperrow)/2f;
 			SeatPos.Clear();
 			float pos;
-			float depth1;
-			float width2;
+			float steptop;
+			float rowz;
 			int cnt = 0;
 
 			for(i = 0; i < Steps; i ++)
 			{
 				pos = max - i*incrdepth;
 				// Seat height is the top of step i. The seat sits on the tread, not on the floor.
-				depth1 = (i+1)*incrheight;
+				steptop = (i+1)*incrheight;
 
 				for(int r = 0; r < rows; r ++)
 				{
 					// Row z position: the first row sits one seat-plus-legroom behind the step's
 					// front edge, and each further row moves back by that same pitch.
-					width2 = pos - (LegRoom + SeatDepth) * r - (SeatDepth + LegRoom); 				
-					for(int rs = 0; rs < width1; rs ++)
+					rowz = pos - (LegRoom + SeatDepth) * r - (SeatDepth + LegRoom); 				
+					for(int rs = 0; rs < seatsperrow; rs ++)
 					{	
-						topchair = new Vector3(min + midchair + Leftsize + rs*SeatWidth, depth1, width2);
+						topchair = new Vector3(min + midchair + Leftsize + rs*SeatWidth, steptop, rowz);
 						
 						// Seats whose right edge would cross into the middle aisle, centred on
 						// x=0, move right by the aisle width. This opens a gap of Middlesize.
