@@ -568,9 +568,9 @@ public class Raked_Seating : MonoBehaviour
 			float aislewidth = Middlesize + Leftsize + Rightsize;
 			// Seats per row fill the width left after the three aisles. Example: width 10 and
 			// aisles 0+1+0 give floor(9/0.54)=16 seats. The 0.36 left over is split as
-			// midchair=0.18 on each side.
+			// sidegap=0.18 on each side.
 			int seatsperrow = Mathf.FloorToInt((width - aislewidth)/SeatWidth);	
-			float midchair = ((width-aislewidth) - SeatWidth*seatsperrow)/2f;
+			float sidegap = ((width-aislewidth) - SeatWidth*seatsperrow)/2f;
 			SeatPos.Clear();
 			float pos;
 			float steptop;
@@ -590,7 +590,7 @@ public class Raked_Seating : MonoBehaviour
 					rowz = pos - (LegRoom + SeatDepth) * r - (SeatDepth + LegRoom); 				
 					for(int rs = 0; rs < seatsperrow; rs ++)
 					{	
-						topchair = new Vector3(min + midchair + Leftsize + rs*SeatWidth, steptop, rowz);
+						topchair = new Vector3(min + sidegap + Leftsize + rs*SeatWidth, steptop, rowz);
 						
 						// Seats whose right edge would cross into the middle aisle, centred on
 						// x=0, move right by the aisle width. This opens a gap of Middlesize.
