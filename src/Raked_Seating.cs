@@ -623,7 +623,7 @@ public class Raked_Seating : MonoBehaviour
 	        
             // Seat vertices follow the step vertices, so seat triangle indices are offset by this
             // count.
-            int cntoldchair = vertices.Length;
+            int stepvertcount = vertices.Length;
 	        totseatvertices.AddRange(vertices);
 	        totseatuv.AddRange(uvs);
 	        // Normals and tangents are read back from the mesh so that the tangents computed by
@@ -635,7 +635,7 @@ public class Raked_Seating : MonoBehaviour
 
             // Caps merged vertices near 64000 to stay under the 65535 limit of a 16-bit index
             // buffer. Seats that do not fit are drawn in Update.
-            drawableamount = Mathf.FloorToInt((64000 - cntoldchair)/(seatvertices.Length));
+            drawableamount = Mathf.FloorToInt((64000 - stepvertcount)/(seatvertices.Length));
 
             int seatcnt;
             
@@ -677,7 +677,7 @@ public class Raked_Seating : MonoBehaviour
                 {
                     // Seat.vertices.Length equals seatvertices.Length, so each seat's indices
                     // start right after the previous seat's vertices.
-                    int offset = i * Seat.vertices.Length + cntoldchair;
+                    int offset = i * Seat.vertices.Length + stepvertcount;
                     
                     // GetTriangles returns a new array, so adding the offset here does not change
                     // the Seat mesh.
