@@ -681,12 +681,12 @@ public class Raked_Seating : MonoBehaviour
                     
                     // GetTriangles returns a new array, so adding the offset here does not change
                     // the Seat mesh.
-                    int[] doo = Seat.GetTriangles(z);
-                    for(int q = 0; q < doo.Length; q ++)
+                    int[] seattris = Seat.GetTriangles(z);
+                    for(int q = 0; q < seattris.Length; q ++)
                     {
-                        doo[q] += offset;
+                        seattris[q] += offset;
                     }
-                    tempTris.AddRange(doo);
+                    tempTris.AddRange(seattris);
                 }
                 
                 // Adds one mesh submesh per seat submesh, after the two step submesheses. Renderer
@@ -1100,8 +1100,8 @@ public class Raked_Seating : MonoBehaviour
             GUILayout.BeginHorizontal();
             GUILayout.Label("Material To Stretch ", "LabelText");
             GUILayout.FlexibleSpace();
-			bool doo = GUILayout.Toggle(StretchTexture, string.Empty);
-			if(doo != StretchTexture)
+			bool stretch = GUILayout.Toggle(StretchTexture, string.Empty);
+			if(stretch != StretchTexture)
 			{
 				StretchTexture = !StretchTexture;
 		        SettingsApply();
