@@ -842,57 +842,57 @@ public class Raked_Seating : MonoBehaviour
     /// </summary>
     void SettingsApply ()
     {
-        Vector3 q = Vector3.zero;
-        Vector3 r = Vector3.zero;
+        Vector3 newp1 = Vector3.zero;
+        Vector3 newp2 = Vector3.zero;
 
 		if(sw > 0 && sw < 100 && sd > 0 && sd < 100 && sh > 0 && sh < 100)
 		{
 		    if(p1.x > p2.x)
 			{
-				r.x = -sw/2f;
-				q.x = sw/2f;
+				newp2.x = -sw/2f;
+				newp1.x = sw/2f;
 			}
 			else
 			{
-				q.x = -sw/2f;
-				r.x = sw/2f;
+				newp1.x = -sw/2f;
+				newp2.x = sw/2f;
 			}
 			
-			Vector3 s;
+			Vector3 newp3;
 			
-			s.x = r.x;
+			newp3.x = newp2.x;
 			
 			// The point that was lower stays at y=0, and the other goes to sh. p2 always shares
 			// p1's height.
 			if(p1.y > p3.y)
 			{
-				s.y = 0;
-				q.y = sh;
+				newp3.y = 0;
+				newp1.y = sh;
 			}
 			else
 			{
-				q.y = 0;
-				s.y = sh;
+				newp1.y = 0;
+				newp3.y = sh;
 			}
 			
-			r.y = q.y;
+			newp2.y = newp1.y;
 			
 			if(p1.z > p2.z)
 			{
-				r.z = -sd/2f;
-				q.z = sd/2f;
+				newp2.z = -sd/2f;
+				newp1.z = sd/2f;
 			}
 			else
 			{
-				q.z = -sd/2f;
-				r.z = sd/2f;
+				newp1.z = -sd/2f;
+				newp2.z = sd/2f;
 			}
 			
-			s.z = r.z;
+			newp3.z = newp2.z;
 			
-	        p1 = q;
-	        p2 = r;
-			p3 = s;
+	        p1 = newp1;
+	        p2 = newp2;
+			p3 = newp3;
 	        SetStructure();
 	        Calculate();
 	        
