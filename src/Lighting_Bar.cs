@@ -585,16 +585,16 @@ public class Lighting_Bar : MonoBehaviour {
 				// With several bars meeting at one point, the angles are sorted. The left cut
 				// comes from one extreme and the right cut from the other, swapped between start
 				// and end, so the bar is trimmed against its outermost neighbours.
-				int Avr=0;
-				int Amp=Anglist.Count-1;
+				int firstindex=0;
+				int lastindex=Anglist.Count-1;
 				int index;
 				int aindex;
-				index=Avr;
-				aindex=Amp;
+				index=firstindex;
+				aindex=lastindex;
 				if(EndPoint==true)
 				{
-					index=Amp;
-					aindex=Avr;
+					index=lastindex;
+					aindex=firstindex;
 				}
 				float Lsignval=0.0f;
 				rangs=GetLeftRightAngles(Anglist[index].Value);
