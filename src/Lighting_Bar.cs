@@ -596,11 +596,11 @@ public class Lighting_Bar : MonoBehaviour {
 					index=lastindex;
 					aindex=firstindex;
 				}
-				float Lsignval=0.0f;
+				float leftangle=0.0f;
 				rangs=GetLeftRightAngles(Anglist[index].Value);
-				Lsignval=rangs[0];
+				leftangle=rangs[0];
 				rangs=GetLeftRightAngles(Anglist[aindex].Value);
-				rangs[0]=Lsignval;
+				rangs[0]=leftangle;
 				if(EndPoint)
 				{
 					PolyLines[indx].elAng=rangs[0];
