@@ -490,7 +490,7 @@ public class Lighting_Bar : MonoBehaviour {
 			{
 				float tangle=0.0f;
 				float tangle2=0.0f;
-				bool rv=false;
+				bool joined=false;
 				if(EndPoint)
 				{
 					// Vector3 == in Unity is approximate, so endpoints only need to be within a
@@ -504,7 +504,7 @@ public class Lighting_Bar : MonoBehaviour {
 						tangle=tangle<180.0f ? -(180.0f-tangle) : tangle-180.0f;
 						tangle2=Quaternion.FromToRotation(PolyLines[i].EndP-PolyLines[i].StartP,PolyLines[indx].StartP-PolyLines[indx].EndP).eulerAngles.y;
 						tangle2=tangle2<180.0f ? -(180.0f-tangle2) : tangle2-180.0f;
-						rv=true;
+						joined=true;
 						// AngleType records which ends meet: 0 is this end to the other's start, 1
 						// is end to end, 2 is start to end, and 3 is start to start.
 						// GetSectionCoords uses it to decide the right-hand sign.
@@ -516,7 +516,7 @@ public class Lighting_Bar : MonoBehaviour {
 						tangle=tangle<180.0f ? -(180.0f-tangle) : tangle-180.0f;
 						tangle2=Quaternion.FromToRotation(PolyLines[i].StartP-PolyLines[i].EndP,PolyLines[indx].StartP-PolyLines[indx].EndP).eulerAngles.y;
 						tangle2=tangle2<180.0f ? -(180.0f-tangle2) : tangle2-180.0f;
-						rv=true;
+						joined=true;
 						AngleType.Add(1);
 					}
 				}
@@ -528,7 +528,7 @@ public class Lighting_Bar : MonoBehaviour {
 						tangle=tangle<180.0f ? -(180.0f-tangle) : tangle-180.0f;
 						tangle2=Quaternion.FromToRotation(PolyLines[i].StartP-PolyLines[i].EndP,PolyLines[indx].EndP-PolyLines[indx].StartP).eulerAngles.y;
 						tangle2=tangle2<180.0f ? -(180.0f-tangle2) : tangle2-180.0f;
-						rv=true;
+						joined=true;
 						AngleType.Add(2);
 					}
 					if(PolyLines[indx].StartP==PolyLines[i].StartP)
@@ -537,11 +537,11 @@ public class Lighting_Bar : MonoBehaviour {
 						tangle=tangle<180.0f ? -(180.0f-tangle) : tangle-180.0f;
 						tangle2=Quaternion.FromToRotation(PolyLines[i].EndP-PolyLines[i].StartP,PolyLines[indx].EndP-PolyLines[indx].StartP).eulerAngles.y;
 						tangle2=tangle2<180.0f ? -(180.0f-tangle2) : tangle2-180.0f;
-						rv=true;
+						joined=true;
 						AngleType.Add(3);
 					}
 				}
-				if(rv)
+				if(joined)
 				{
 					// When both bars see the turn with the same sign, the angle is zeroed and this
 					// end gets a square cut.
