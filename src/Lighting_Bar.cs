@@ -455,12 +455,12 @@ public class Lighting_Bar : MonoBehaviour {
 	{
 		// Lines running exactly along z use ±right as the up vector, and all others use ±forward.
 		// The up vector therefore never lies along the bar, which keeps LookRotation well defined.
-		Vector3 XX=(SP-EP).normalized;
-		if(XX.x==0.0f && Mathf.Abs(XX.z)==1.0f)
+		Vector3 linedir=(SP-EP).normalized;
+		if(linedir.x==0.0f && Mathf.Abs(linedir.z)==1.0f)
 		{
-			return (Mathf.Sign (XX.z)==1) ? (Vector3.right) : (Vector3.zero-Vector3.right);
+			return (Mathf.Sign (linedir.z)==1) ? (Vector3.right) : (Vector3.zero-Vector3.right);
 		}
-		return (Mathf.Sign (XX.x)==1) ? (Vector3.zero-Vector3.forward) : (Vector3.forward);
+		return (Mathf.Sign (linedir.x)==1) ? (Vector3.zero-Vector3.forward) : (Vector3.forward);
 	}
 	private float[] GetLeftRightAngles(float AngleValue)
 	{
