@@ -937,10 +937,10 @@ public class Lighting_Bar : MonoBehaviour {
 		bool hover=false;
 		GUI.skin.box.fixedWidth=SettingsWidth;
 		GUI.skin.box.fixedHeight=SettingsHeight;
-		Vector2 xxx=GUI.skin.GetStyle ("Box").CalcSize (new GUIContent(string.Empty));
+		Vector2 boxsize=GUI.skin.GetStyle ("Box").CalcSize (new GUIContent(string.Empty));
 		// The hover test uses the box size from the window origin. Text fields are only editable
 		// while the pointer is over the panel or an edit is in progress.
-		Rect tester=new Rect(0.0f,0.0f,xxx.x,xxx.y);
+		Rect tester=new Rect(0.0f,0.0f,boxsize.x,boxsize.y);
 		if(tester.Contains(Event.current.mousePosition))
 		{
 			hover=true;
