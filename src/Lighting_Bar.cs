@@ -467,16 +467,16 @@ public class Lighting_Bar : MonoBehaviour {
 		float[] rangs=new float[2];
 		// This reduces to |AngleValue| / 2, which bisects the corner. For example, -90 gives left
 		// -45 and right +45, and +90 gives left +45 and right -45.
-		float A=((180.0f-Mathf.Abs(AngleValue))/2.0f)+(Mathf.Abs(AngleValue)-90.0f);
+		float halfangle=((180.0f-Mathf.Abs(AngleValue))/2.0f)+(Mathf.Abs(AngleValue)-90.0f);
 		if(Mathf.Sign(AngleValue)==-1.0f)
 		{
-			rangs[0]=-A; // Left
-			rangs[1]=A; // Right
+			rangs[0]=-halfangle; // Left
+			rangs[1]=halfangle; // Right
 		}
 		else
 		{
-			rangs[0]=A; // Left
-			rangs[1]=-A; // Right
+			rangs[0]=halfangle; // Left
+			rangs[1]=-halfangle; // Right
 		}
 		return rangs;
 	}
