@@ -1183,8 +1183,8 @@ public class Lighting_Bar : MonoBehaviour {
 		// The oldest entries are dropped first to keep the history near UndoClass.UndoLength.
 		if(undohistory.Count>=UndoClass.UndoLength)
 		{
-			int rl=undohistory.Count-UndoClass.UndoLength;
-			for(int i=0;i<rl;i++)
+			int removecount=undohistory.Count-UndoClass.UndoLength;
+			for(int i=0;i<removecount;i++)
 			{
 				undohistory.RemoveAt(0);
 			}
