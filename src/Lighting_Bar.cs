@@ -346,10 +346,8 @@ public class Lighting_Bar : MonoBehaviour {
 	private Pdata[] GetSectionCoords(int indx,bool isend,Vector3 Pos,Quaternion Rot,Section S)
 	{
 		Pdata[] RA=new Pdata[S.Points.Count];
-		Vector3 p=Pos;
 		Vector3 s=new Vector3(1.0f,1.0f,1.0f);
-		Quaternion q=Rot;
-		Matrix4x4 matrix=Matrix4x4.TRS (p, q, s);
+		Matrix4x4 matrix=Matrix4x4.TRS (Pos, Rot, s);
 		bool applyangles=false;
 		if(isend)
 		{
