@@ -174,17 +174,17 @@ public class Canvas_Sphere:MonoBehaviour {
 		width = Mathf.Max(p1.x,p2.x)-Mathf.Min(p1.x,p2.x);
 		height = Mathf.Max(p1.y,p3.y)-Mathf.Min(p1.y,p3.y);
 		depth = Mathf.Max(p1.z,p2.z)-Mathf.Min(p1.z,p2.z);
-		Vector3 hwh = new Vector3(width/2,height/2,depth/2);
+		Vector3 halfsize = new Vector3(width/2,height/2,depth/2);
 		Vector3 newpos = transform.position;
 		transform.position = newpos;
 		
 		// This scales the vertex list in place. SetStructure must run before each Calculate, or
 		// the scale would be applied twice.
 		for(int i=0;i<vertices.Count;i++) {
-			vertices[i] = Vector3.Scale(vertices[i],hwh);
+			vertices[i] = Vector3.Scale(vertices[i],halfsize);
 			// Normals take the inverse scale, written as the product of the other two axes so a
 			// flat axis needs no division, and are then renormalised.
-			normals[i] = Vector3.Scale(normals[i],new Vector3(hwh.y*hwh.z,hwh.x*hwh.z,hwh.x*hwh.y)).normalized;
+			normals[i] = Vector3.Scale(normals[i],new Vector3(halfsize.y*halfsize.z,halfsize.x*halfsize.z,halfsize.x*halfsize.y)).normalized;
 		}
 		
 		mesh = GetComponent<MeshFilter>().mesh;
