@@ -99,15 +99,15 @@ public class Canvas_Sphere:MonoBehaviour {
 		float doublePi=pi * 2f;
 		// Rings below this index are skipped. Example: Segments 14 and Hemisphere 0.5 give 14 - 7
 		// = 7, so rings 7..14 are built and roughly the upper half remains.
-		int hemis = rings - Mathf.RoundToInt(rings*Hemisphere);
+		int firstring = rings - Mathf.RoundToInt(rings*Hemisphere);
 		int count=0;
-		for( int ring=hemis; ring<=rings; ++ring ) {
+		for( int ring=firstring; ring<=rings; ++ring ) {
 			float beta;
 			float xc0;
 			float yc0;
 			// The first built ring collapses its lower edge to the axis (radius times
 			// float.Epsilon), closing the cut with a flat cap whose normals point straight down.
-			if(ring-1<hemis) {
+			if(ring-1<firstring) {
 				beta = pi*(-0.5f + (float)(ring  )/rings) ;
 				xc0 = Mathf.Sin( beta )*radius;
 				yc0 =Mathf.Cos( beta )* float.Epsilon;
@@ -130,7 +130,7 @@ public class Canvas_Sphere:MonoBehaviour {
 				float zc2 = Mathf.Sin( fx ) * radius2;
 				vertices.Add(new Vector3(xc2*yc0, xc0, zc2*yc0));
 				vertices.Add(new Vector3(xc2*yc1, xc1, zc2*yc1));
-				if(ring-1<hemis) {
+				if(ring-1<firstring) {
 					normals.Add(Invert?Vector3.zero-new Vector3(0,-1,0):new Vector3(0,-1,0));
 					normals.Add(Invert?Vector3.zero-new Vector3(0,-1,0):new Vector3(0,-1,0));
 				} else {
@@ -140,7 +140,7 @@ public class Canvas_Sphere:MonoBehaviour {
 				float u = (float)node/nodes;
 				float vA = ((ring-1f)/rings);
 				float vB = (float)(ring)/rings;
-				if(ring-1<hemis) {
+				if(ring-1<firstring) {
 					uvs.Add(new Vector2(u,0));
 				} else {
 					uvs.Add(new Vector2(u,vA));
