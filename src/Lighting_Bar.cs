@@ -718,7 +718,7 @@ public class Lighting_Bar : MonoBehaviour {
 					}
 					offst=offst+sections[BarType].MultiPartCount;
 				}
-				int count2 = 0;
+				int webcount = 0;
 				for (int i=loopend;i<verts.Length;i++)
 				{
 					vertices.Add (verts[i].point);
@@ -737,8 +737,8 @@ public class Lighting_Bar : MonoBehaviour {
 						uvs.Add (new Vector2 (0.0f+verts[i].uvoff,0.0f));
 						uvs.Add (new Vector2 (dist+vertsend[i].uvoff,0.0f));
 					}
-					count2 += 2;
-					if (count2 >= 4) {
+					webcount += 2;
+					if (webcount >= 4) {
 						// Web faces go into a separate list so they become submesh 1 and can use
 						// their own material.
 						wrapptriangles.Add (vertices.Count - 1);
