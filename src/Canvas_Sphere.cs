@@ -9,7 +9,7 @@ public class Canvas_Sphere:MonoBehaviour {
 		public int Segments;
 		public float Hemisphere;
 		public bool Invert;
-		public Vector3 xScale;
+		public Vector3 localscale;
 	}
 	
 	public int Segments = 14; 
@@ -19,12 +19,12 @@ public class Canvas_Sphere:MonoBehaviour {
 	public GUISkin SettingsSkin;
 	bool ShowSettings = false;
 	float sw, sh, sd,SettingsWidth,SettingsHeight,
-		dhOsize = 190;
+		expandedheight = 190;
 	string setwidth, setheight, setdepth, setsegments, osetwidth, osetheight, osetdepth, osetsegments, hemistring, ohemistring;
 	public Material[] PrefabMaterials;
 	List<int[]> alltriangles = new List<int[]>();
 	bool editing = false;
-	int chc;
+	int editcontrol;
 	float width, height, depth;
 	string PrefabName = "Canvas_Sphere";
 	string PName;
@@ -99,15 +99,15 @@ public class Canvas_Sphere:MonoBehaviour {
 		float doublePi=pi * 2f;
 		// Rings below this index are skipped. Example: Segments 14 and Hemisphere 0.5 give 14 - 7
 		// = 7, so rings 7..14 are built and roughly the upper half remains.
-		int hemis = rings - Mathf.RoundToInt(rings*Hemisphere);
+		int firstring = rings - Mathf.RoundToInt(rings*Hemisphere);
 		int count=0;
-		for( int ring=hemis; ring<=rings; ++ring ) {
+		for( int ring=firstring; ring<=rings; ++ring ) {
 			float beta;
 			float xc0;
 			float yc0;
 			// The first built ring collapses its lower edge to the axis (radius times
 			// float.Epsilon), closing the cut with a flat cap whose normals point straight down.
-			if(ring-1<hemis) {
+			if(ring-1<firstring) {
 				beta = pi*(-0.5f + (float)(ring  )/rings) ;
 				xc0 = Mathf.Sin( beta )*radius;
 				yc0 =Mathf.Cos( beta )* float.Epsilon;
@@ -130,7 +130,7 @@ public class Canvas_Sphere:MonoBehaviour {
 				float zc2 = Mathf.Sin( fx ) * radius2;
 				vertices.Add(new Vector3(xc2*yc0, xc0, zc2*yc0));
 				vertices.Add(new Vector3(xc2*yc1, xc1, zc2*yc1));
-				if(ring-1<hemis) {
+				if(ring-1<firstring) {
 					normals.Add(Invert?Vector3.zero-new Vector3(0,-1,0):new Vector3(0,-1,0));
 					normals.Add(Invert?Vector3.zero-new Vector3(0,-1,0):new Vector3(0,-1,0));
 				} else {
@@ -140,7 +140,7 @@ public class Canvas_Sphere:MonoBehaviour {
 				float u = (float)node/nodes;
 				float vA = ((ring-1f)/rings);
 				float vB = (float)(ring)/rings;
-				if(ring-1<hemis) {
+				if(ring-1<firstring) {
 					uvs.Add(new Vector2(u,0));
 				} else {
 					uvs.Add(new Vector2(u,vA));
@@ -174,17 +174,17 @@ public class Canvas_Sphere:MonoBehaviour {
 		width = Mathf.Max(p1.x,p2.x)-Mathf.Min(p1.x,p2.x);
 		height = Mathf.Max(p1.y,p3.y)-Mathf.Min(p1.y,p3.y);
 		depth = Mathf.Max(p1.z,p2.z)-Mathf.Min(p1.z,p2.z);
-		Vector3 hwh = new Vector3(width/2,height/2,depth/2);
+		Vector3 halfsize = new Vector3(width/2,height/2,depth/2);
 		Vector3 newpos = transform.position;
 		transform.position = newpos;
 		
 		// This scales the vertex list in place. SetStructure must run before each Calculate, or
 		// the scale would be applied twice.
 		for(int i=0;i<vertices.Count;i++) {
-			vertices[i] = Vector3.Scale(vertices[i],hwh);
+			vertices[i] = Vector3.Scale(vertices[i],halfsize);
 			// Normals take the inverse scale, written as the product of the other two axes so a
 			// flat axis needs no division, and are then renormalised.
-			normals[i] = Vector3.Scale(normals[i],new Vector3(hwh.y*hwh.z,hwh.x*hwh.z,hwh.x*hwh.y)).normalized;
+			normals[i] = Vector3.Scale(normals[i],new Vector3(halfsize.y*halfsize.z,halfsize.x*halfsize.z,halfsize.x*halfsize.y)).normalized;
 		}
 		
 		mesh = GetComponent<MeshFilter>().mesh;
@@ -242,7 +242,7 @@ public class Canvas_Sphere:MonoBehaviour {
 			FGUI.SetUp();
 			GUI.skin = SettingsSkin;
 			if(Toolset.expandsidebar) {
-				SettingsHeight = dhOsize;
+				SettingsHeight = expandedheight;
 			} else {
 				SettingsHeight = 50;
 			}
@@ -412,21 +412,21 @@ public class Canvas_Sphere:MonoBehaviour {
 			// on a click outside, or when focus moves elsewhere.
 			if(!editing && GUIUtility.keyboardControl!=0 && overbox) {
 				editing = true;
-				chc = GUIUtility.keyboardControl;
+				editcontrol = GUIUtility.keyboardControl;
 			} else if(editing) {
 				if(Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter)) {
 					editing = false;
-					chc = 0;
+					editcontrol = 0;
 				}
 				if(Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1)) {
 					if(!overbox) {
 						editing = false;
-						chc = 0;
+						editcontrol = 0;
 					}
 				}					
-				if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl!=chc) {
+				if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl!=editcontrol) {
 					editing = false;
-					chc = 0;
+					editcontrol = 0;
 				}
 			}
 			// Parsing waits until editing ends and skips Repaint events, so a change is applied
@@ -507,7 +507,7 @@ public class Canvas_Sphere:MonoBehaviour {
 		newundo.Segments = Segments;
 		newundo.Hemisphere = Hemisphere;
 		newundo.Invert = Invert;
-		newundo.xScale = transform.localScale;
+		newundo.localscale = transform.localScale;
 		return newundo;
 	}
 	UndoHistory SetUndoValues(UndoHistory restoreundo){
@@ -517,7 +517,7 @@ public class Canvas_Sphere:MonoBehaviour {
 		Segments = restoreundo.Segments;
 		Hemisphere = restoreundo.Hemisphere;
 		Invert = restoreundo.Invert;
-		transform.localScale = restoreundo.xScale;
+		transform.localScale = restoreundo.localscale;
 		// Restoring calls SettingsApply with the restored sizes, which rebuilds the mesh, and then
 		// GetSettings to sync the text fields.
 		SettingsApply();

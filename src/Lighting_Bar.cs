@@ -154,7 +154,7 @@ public class Lighting_Bar : MonoBehaviour {
 	bool showingBarChoice=false;
 	public int BarType=0;
 	scaleoffset so;
-	float dhOsize=190.0f;
+	float expandedheight=190.0f;
 	bool ShowSettings=false;
 	public float width;
 	public float height;
@@ -172,7 +172,7 @@ public class Lighting_Bar : MonoBehaviour {
 	string settruss;
 	string osettruss;
 	bool editing=false;
-	int chc=0;
+	int editcontrol=0;
 	string PrefabName="Lighting_Bar";
 	string PName;
 	private Mesh mesh;
@@ -346,10 +346,8 @@ public class Lighting_Bar : MonoBehaviour {
 	private Pdata[] GetSectionCoords(int indx,bool isend,Vector3 Pos,Quaternion Rot,Section S)
 	{
 		Pdata[] RA=new Pdata[S.Points.Count];
-		Vector3 p=Pos;
 		Vector3 s=new Vector3(1.0f,1.0f,1.0f);
-		Quaternion q=Rot;
-		Matrix4x4 matrix=Matrix4x4.TRS (p, q, s);
+		Matrix4x4 matrix=Matrix4x4.TRS (Pos, Rot, s);
 		bool applyangles=false;
 		if(isend)
 		{
@@ -455,28 +453,28 @@ public class Lighting_Bar : MonoBehaviour {
 	{
 		// Lines running exactly along z use ±right as the up vector, and all others use ±forward.
 		// The up vector therefore never lies along the bar, which keeps LookRotation well defined.
-		Vector3 XX=(SP-EP).normalized;
-		if(XX.x==0.0f && Mathf.Abs(XX.z)==1.0f)
+		Vector3 linedir=(SP-EP).normalized;
+		if(linedir.x==0.0f && Mathf.Abs(linedir.z)==1.0f)
 		{
-			return (Mathf.Sign (XX.z)==1) ? (Vector3.right) : (Vector3.zero-Vector3.right);
+			return (Mathf.Sign (linedir.z)==1) ? (Vector3.right) : (Vector3.zero-Vector3.right);
 		}
-		return (Mathf.Sign (XX.x)==1) ? (Vector3.zero-Vector3.forward) : (Vector3.forward);
+		return (Mathf.Sign (linedir.x)==1) ? (Vector3.zero-Vector3.forward) : (Vector3.forward);
 	}
 	private float[] GetLeftRightAngles(float AngleValue)
 	{
 		float[] rangs=new float[2];
 		// This reduces to |AngleValue| / 2, which bisects the corner. For example, -90 gives left
 		// -45 and right +45, and +90 gives left +45 and right -45.
-		float A=((180.0f-Mathf.Abs(AngleValue))/2.0f)+(Mathf.Abs(AngleValue)-90.0f);
+		float halfangle=((180.0f-Mathf.Abs(AngleValue))/2.0f)+(Mathf.Abs(AngleValue)-90.0f);
 		if(Mathf.Sign(AngleValue)==-1.0f)
 		{
-			rangs[0]=-A; // Left
-			rangs[1]=A; // Right
+			rangs[0]=-halfangle; // Left
+			rangs[1]=halfangle; // Right
 		}
 		else
 		{
-			rangs[0]=A; // Left
-			rangs[1]=-A; // Right
+			rangs[0]=halfangle; // Left
+			rangs[1]=-halfangle; // Right
 		}
 		return rangs;
 	}
@@ -490,7 +488,7 @@ public class Lighting_Bar : MonoBehaviour {
 			{
 				float tangle=0.0f;
 				float tangle2=0.0f;
-				bool rv=false;
+				bool joined=false;
 				if(EndPoint)
 				{
 					// Vector3 == in Unity is approximate, so endpoints only need to be within a
@@ -504,7 +502,7 @@ public class Lighting_Bar : MonoBehaviour {
 						tangle=tangle<180.0f ? -(180.0f-tangle) : tangle-180.0f;
 						tangle2=Quaternion.FromToRotation(PolyLines[i].EndP-PolyLines[i].StartP,PolyLines[indx].StartP-PolyLines[indx].EndP).eulerAngles.y;
 						tangle2=tangle2<180.0f ? -(180.0f-tangle2) : tangle2-180.0f;
-						rv=true;
+						joined=true;
 						// AngleType records which ends meet: 0 is this end to the other's start, 1
 						// is end to end, 2 is start to end, and 3 is start to start.
 						// GetSectionCoords uses it to decide the right-hand sign.
@@ -516,7 +514,7 @@ public class Lighting_Bar : MonoBehaviour {
 						tangle=tangle<180.0f ? -(180.0f-tangle) : tangle-180.0f;
 						tangle2=Quaternion.FromToRotation(PolyLines[i].StartP-PolyLines[i].EndP,PolyLines[indx].StartP-PolyLines[indx].EndP).eulerAngles.y;
 						tangle2=tangle2<180.0f ? -(180.0f-tangle2) : tangle2-180.0f;
-						rv=true;
+						joined=true;
 						AngleType.Add(1);
 					}
 				}
@@ -528,7 +526,7 @@ public class Lighting_Bar : MonoBehaviour {
 						tangle=tangle<180.0f ? -(180.0f-tangle) : tangle-180.0f;
 						tangle2=Quaternion.FromToRotation(PolyLines[i].StartP-PolyLines[i].EndP,PolyLines[indx].EndP-PolyLines[indx].StartP).eulerAngles.y;
 						tangle2=tangle2<180.0f ? -(180.0f-tangle2) : tangle2-180.0f;
-						rv=true;
+						joined=true;
 						AngleType.Add(2);
 					}
 					if(PolyLines[indx].StartP==PolyLines[i].StartP)
@@ -537,11 +535,11 @@ public class Lighting_Bar : MonoBehaviour {
 						tangle=tangle<180.0f ? -(180.0f-tangle) : tangle-180.0f;
 						tangle2=Quaternion.FromToRotation(PolyLines[i].EndP-PolyLines[i].StartP,PolyLines[indx].EndP-PolyLines[indx].StartP).eulerAngles.y;
 						tangle2=tangle2<180.0f ? -(180.0f-tangle2) : tangle2-180.0f;
-						rv=true;
+						joined=true;
 						AngleType.Add(3);
 					}
 				}
-				if(rv)
+				if(joined)
 				{
 					// When both bars see the turn with the same sign, the angle is zeroed and this
 					// end gets a square cut.
@@ -585,22 +583,22 @@ public class Lighting_Bar : MonoBehaviour {
 				// With several bars meeting at one point, the angles are sorted. The left cut
 				// comes from one extreme and the right cut from the other, swapped between start
 				// and end, so the bar is trimmed against its outermost neighbours.
-				int Avr=0;
-				int Amp=Anglist.Count-1;
+				int firstindex=0;
+				int lastindex=Anglist.Count-1;
 				int index;
 				int aindex;
-				index=Avr;
-				aindex=Amp;
+				index=firstindex;
+				aindex=lastindex;
 				if(EndPoint==true)
 				{
-					index=Amp;
-					aindex=Avr;
+					index=lastindex;
+					aindex=firstindex;
 				}
-				float Lsignval=0.0f;
+				float leftangle=0.0f;
 				rangs=GetLeftRightAngles(Anglist[index].Value);
-				Lsignval=rangs[0];
+				leftangle=rangs[0];
 				rangs=GetLeftRightAngles(Anglist[aindex].Value);
-				rangs[0]=Lsignval;
+				rangs[0]=leftangle;
 				if(EndPoint)
 				{
 					PolyLines[indx].elAng=rangs[0];
@@ -720,7 +718,7 @@ public class Lighting_Bar : MonoBehaviour {
 					}
 					offst=offst+sections[BarType].MultiPartCount;
 				}
-				int count2 = 0;
+				int webcount = 0;
 				for (int i=loopend;i<verts.Length;i++)
 				{
 					vertices.Add (verts[i].point);
@@ -739,8 +737,8 @@ public class Lighting_Bar : MonoBehaviour {
 						uvs.Add (new Vector2 (0.0f+verts[i].uvoff,0.0f));
 						uvs.Add (new Vector2 (dist+vertsend[i].uvoff,0.0f));
 					}
-					count2 += 2;
-					if (count2 >= 4) {
+					webcount += 2;
+					if (webcount >= 4) {
 						// Web faces go into a separate list so they become submesh 1 and can use
 						// their own material.
 						wrapptriangles.Add (vertices.Count - 1);
@@ -881,7 +879,7 @@ public class Lighting_Bar : MonoBehaviour {
 
 			if(Toolset.expandsidebar)
 			{
-				SettingsHeight=dhOsize;
+				SettingsHeight=expandedheight;
 			}
 			else
 			{
@@ -937,10 +935,10 @@ public class Lighting_Bar : MonoBehaviour {
 		bool hover=false;
 		GUI.skin.box.fixedWidth=SettingsWidth;
 		GUI.skin.box.fixedHeight=SettingsHeight;
-		Vector2 xxx=GUI.skin.GetStyle ("Box").CalcSize (new GUIContent(string.Empty));
+		Vector2 boxsize=GUI.skin.GetStyle ("Box").CalcSize (new GUIContent(string.Empty));
 		// The hover test uses the box size from the window origin. Text fields are only editable
 		// while the pointer is over the panel or an edit is in progress.
-		Rect tester=new Rect(0.0f,0.0f,xxx.x,xxx.y);
+		Rect tester=new Rect(0.0f,0.0f,boxsize.x,boxsize.y);
 		if(tester.Contains(Event.current.mousePosition))
 		{
 			hover=true;
@@ -1048,7 +1046,7 @@ public class Lighting_Bar : MonoBehaviour {
 			if(!editing && GUIUtility.keyboardControl!=0 && hover)
 			{
 				editing=true;
-				chc=GUIUtility.keyboardControl;
+				editcontrol=GUIUtility.keyboardControl;
 			}
 			else
 			{
@@ -1057,21 +1055,21 @@ public class Lighting_Bar : MonoBehaviour {
 					if(Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter))
 					{
 						editing=false;
-						chc=0;
+						editcontrol=0;
 					}
 					if(Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1))
 					{
 						if(!hover)
 						{
 							editing=false;
-							chc=0;
+							editcontrol=0;
 						}
 					}
 					// Editing ends when keyboard focus leaves the control that started it.
-					if(GUIUtility.keyboardControl==0 || GUIUtility.keyboardControl!=chc)
+					if(GUIUtility.keyboardControl==0 || GUIUtility.keyboardControl!=editcontrol)
 					{
 						editing=false;
-						chc=0;
+						editcontrol=0;
 					}
 				}
 			}
@@ -1142,7 +1140,7 @@ public class Lighting_Bar : MonoBehaviour {
 		public float sw;
 		public float sd;
 		public float TrussSize;
-		public Vector3 xScale;
+		public Vector3 localscale;
 	}
 	UndoHistory GetUndoValues(UndoHistory newundo)
 	{
@@ -1150,7 +1148,7 @@ public class Lighting_Bar : MonoBehaviour {
 		newundo.sw=sw;
 		newundo.sd=sd;
 		newundo.TrussSize=TrussSize;
-		newundo.xScale=transform.localScale;
+		newundo.localscale=transform.localScale;
 		return newundo;
 	}
 	UndoHistory SetUndoValues(UndoHistory restoreundo)
@@ -1159,7 +1157,7 @@ public class Lighting_Bar : MonoBehaviour {
 		sd=restoreundo.sd;
 		TrussSize=restoreundo.TrussSize;
 		BarType=restoreundo.BarType;
-		transform.localScale=restoreundo.xScale;
+		transform.localScale=restoreundo.localscale;
 		// SettingsApply rebuilds the mesh from the restored values, and GetSettings then refreshes
 		// the text fields so they do not trigger a second apply.
 		SettingsApply();
@@ -1183,8 +1181,8 @@ public class Lighting_Bar : MonoBehaviour {
 		// The oldest entries are dropped first to keep the history near UndoClass.UndoLength.
 		if(undohistory.Count>=UndoClass.UndoLength)
 		{
-			int rl=undohistory.Count-UndoClass.UndoLength;
-			for(int i=0;i<rl;i++)
+			int removecount=undohistory.Count-UndoClass.UndoLength;
+			for(int i=0;i<removecount;i++)
 			{
 				undohistory.RemoveAt(0);
 			}

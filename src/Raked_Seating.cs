@@ -27,7 +27,7 @@ public class Raked_Seating : MonoBehaviour
         public float Middlesize;
         public float Rightsize;
 		public bool StretchTexture;
-		public Vector3 xScale;
+		public Vector3 localscale;
 	}
 
     public Vector3 p1;
@@ -53,7 +53,7 @@ public class Raked_Seating : MonoBehaviour
     /// Panel height used when the sidebar is expanded. When it is collapsed, only a 50-pixel header
     /// row is shown.
     /// </summary>
-    private float dhOsize = 350.0f;
+    private float expandedheight = 350.0f;
     public string PrefabName = "Raked_Seating";
 
     private bool ShowSettings;
@@ -86,7 +86,7 @@ public class Raked_Seating : MonoBehaviour
     private string osetright;
     private string osetmiddle;
 	private bool editing;
-	private int chc;
+	private int editcontrol;
 
 	private float width;
 	private float height;
@@ -565,32 +565,32 @@ public class Raked_Seating : MonoBehaviour
 			// Example: depth 10, Steps 5, SeatDepth 0.67 and LegRoom 0.33 give incrdepth 2, so
 			// there are 2 rows per step.
 			int rows = Mathf.FloorToInt(incrdepth/(SeatDepth+LegRoom));
-			float hwidth = Middlesize + Leftsize + Rightsize;
+			float aislewidth = Middlesize + Leftsize + Rightsize;
 			// Seats per row fill the width left after the three aisles. Example: width 10 and
 			// aisles 0+1+0 give floor(9/0.54)=16 seats. The 0.36 left over is split as
-			// midchair=0.18 on each side.
-			int width1 = Mathf.FloorToInt((width - hwidth)/SeatWidth);	
-			float midchair = ((width-hwidth) - SeatWidth*width1)/2f;
+			// sidegap=0.18 on each side.
+			int seatsperrow = Mathf.FloorToInt((width - aislewidth)/SeatWidth);	
+			float sidegap = ((width-aislewidth) - SeatWidth*seatsperrow)/2f;
 			SeatPos.Clear();
 			float pos;
-			float depth1;
-			float width2;
+			float steptop;
+			float rowz;
 			int cnt = 0;
 
 			for(i = 0; i < Steps; i ++)
 			{
 				pos = max - i*incrdepth;
 				// Seat height is the top of step i. The seat sits on the tread, not on the floor.
-				depth1 = (i+1)*incrheight;
+				steptop = (i+1)*incrheight;
 
 				for(int r = 0; r < rows; r ++)
 				{
 					// Row z position: the first row sits one seat-plus-legroom behind the step's
 					// front edge, and each further row moves back by that same pitch.
-					width2 = pos - (LegRoom + SeatDepth) * r - (SeatDepth + LegRoom); 				
-					for(int rs = 0; rs < width1; rs ++)
+					rowz = pos - (LegRoom + SeatDepth) * r - (SeatDepth + LegRoom); 				
+					for(int rs = 0; rs < seatsperrow; rs ++)
 					{	
-						topchair = new Vector3(min + midchair + Leftsize + rs*SeatWidth, depth1, width2);
+						topchair = new Vector3(min + sidegap + Leftsize + rs*SeatWidth, steptop, rowz);
 						
 						// Seats whose right edge would cross into the middle aisle, centred on
 						// x=0, move right by the aisle width. This opens a gap of Middlesize.
@@ -623,7 +623,7 @@ public class Raked_Seating : MonoBehaviour
 	        
             // Seat vertices follow the step vertices, so seat triangle indices are offset by this
             // count.
-            int cntoldchair = vertices.Length;
+            int stepvertcount = vertices.Length;
 	        totseatvertices.AddRange(vertices);
 	        totseatuv.AddRange(uvs);
 	        // Normals and tangents are read back from the mesh so that the tangents computed by
@@ -635,7 +635,7 @@ public class Raked_Seating : MonoBehaviour
 
             // Caps merged vertices near 64000 to stay under the 65535 limit of a 16-bit index
             // buffer. Seats that do not fit are drawn in Update.
-            drawableamount = Mathf.FloorToInt((64000 - cntoldchair)/(seatvertices.Length));
+            drawableamount = Mathf.FloorToInt((64000 - stepvertcount)/(seatvertices.Length));
 
             int seatcnt;
             
@@ -677,16 +677,16 @@ public class Raked_Seating : MonoBehaviour
                 {
                     // Seat.vertices.Length equals seatvertices.Length, so each seat's indices
                     // start right after the previous seat's vertices.
-                    int offset = i * Seat.vertices.Length + cntoldchair;
+                    int offset = i * Seat.vertices.Length + stepvertcount;
                     
                     // GetTriangles returns a new array, so adding the offset here does not change
                     // the Seat mesh.
-                    int[] doo = Seat.GetTriangles(z);
-                    for(int q = 0; q < doo.Length; q ++)
+                    int[] seattris = Seat.GetTriangles(z);
+                    for(int q = 0; q < seattris.Length; q ++)
                     {
-                        doo[q] += offset;
+                        seattris[q] += offset;
                     }
-                    tempTris.AddRange(doo);
+                    tempTris.AddRange(seattris);
                 }
                 
                 // Adds one mesh submesh per seat submesh, after the two step submesheses. Renderer
@@ -796,7 +796,7 @@ public class Raked_Seating : MonoBehaviour
             
             if(Toolset.expandsidebar)
             {
-                SettingsHeight = dhOsize;
+                SettingsHeight = expandedheight;
             }
             else
             {
@@ -842,57 +842,57 @@ public class Raked_Seating : MonoBehaviour
     /// </summary>
     void SettingsApply ()
     {
-        Vector3 q = Vector3.zero;
-        Vector3 r = Vector3.zero;
+        Vector3 newp1 = Vector3.zero;
+        Vector3 newp2 = Vector3.zero;
 
 		if(sw > 0 && sw < 100 && sd > 0 && sd < 100 && sh > 0 && sh < 100)
 		{
 		    if(p1.x > p2.x)
 			{
-				r.x = -sw/2f;
-				q.x = sw/2f;
+				newp2.x = -sw/2f;
+				newp1.x = sw/2f;
 			}
 			else
 			{
-				q.x = -sw/2f;
-				r.x = sw/2f;
+				newp1.x = -sw/2f;
+				newp2.x = sw/2f;
 			}
 			
-			Vector3 s;
+			Vector3 newp3;
 			
-			s.x = r.x;
+			newp3.x = newp2.x;
 			
 			// The point that was lower stays at y=0, and the other goes to sh. p2 always shares
 			// p1's height.
 			if(p1.y > p3.y)
 			{
-				s.y = 0;
-				q.y = sh;
+				newp3.y = 0;
+				newp1.y = sh;
 			}
 			else
 			{
-				q.y = 0;
-				s.y = sh;
+				newp1.y = 0;
+				newp3.y = sh;
 			}
 			
-			r.y = q.y;
+			newp2.y = newp1.y;
 			
 			if(p1.z > p2.z)
 			{
-				r.z = -sd/2f;
-				q.z = sd/2f;
+				newp2.z = -sd/2f;
+				newp1.z = sd/2f;
 			}
 			else
 			{
-				q.z = -sd/2f;
-				r.z = sd/2f;
+				newp1.z = -sd/2f;
+				newp2.z = sd/2f;
 			}
 			
-			s.z = r.z;
+			newp3.z = newp2.z;
 			
-	        p1 = q;
-	        p2 = r;
-			p3 = s;
+	        p1 = newp1;
+	        p2 = newp2;
+			p3 = newp3;
 	        SetStructure();
 	        Calculate();
 	        
@@ -1100,8 +1100,8 @@ public class Raked_Seating : MonoBehaviour
             GUILayout.BeginHorizontal();
             GUILayout.Label("Material To Stretch ", "LabelText");
             GUILayout.FlexibleSpace();
-			bool doo = GUILayout.Toggle(StretchTexture, string.Empty);
-			if(doo != StretchTexture)
+			bool stretch = GUILayout.Toggle(StretchTexture, string.Empty);
+			if(stretch != StretchTexture)
 			{
 				StretchTexture = !StretchTexture;
 		        SettingsApply();
@@ -1173,27 +1173,27 @@ public class Raked_Seating : MonoBehaviour
 			if(!editing && GUIUtility.keyboardControl != 0 && overObjectRect)
 			{
 				editing = true;
-				chc = GUIUtility.keyboardControl;
+				editcontrol = GUIUtility.keyboardControl;
 			}
 			else if(editing)
 			{
 				if(Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter))
 				{
 					editing = false;
-					chc = 0;
+					editcontrol = 0;
 				}
 				if(Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1))
 				{
 					if(!overObjectRect)
 					{
 						editing = false;
-						chc = 0;
+						editcontrol = 0;
 					}
 				}
-				if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != chc)
+				if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != editcontrol)
 				{
 					editing = false;
-					chc = 0;
+					editcontrol = 0;
 				}
 			}
 
@@ -1389,7 +1389,7 @@ public class Raked_Seating : MonoBehaviour
         newundo.Middlesize = Middlesize;
         newundo.Rightsize = Rightsize;
 		newundo.StretchTexture = StretchTexture;
-		newundo.xScale = transform.localScale;
+		newundo.localscale = transform.localScale;
 		return newundo;
 	}
 	
@@ -1411,7 +1411,7 @@ public class Raked_Seating : MonoBehaviour
         Middlesize = restoreundo.Middlesize;
         Rightsize = restoreundo.Rightsize;
 		StretchTexture = restoreundo.StretchTexture;
-		transform.localScale = restoreundo.xScale;
+		transform.localScale = restoreundo.localscale;
 		SettingsApply();
 		GetSettings();
 		return restoreundo;
