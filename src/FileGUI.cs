@@ -16,7 +16,7 @@ public class FileGUI : MonoBehaviour
 	//variables
 	//---------------
 
-	private bool btf;
+	private bool bringtofront;
 	public 	int DialogueWidth = 600;
 	public	int DialogueHeight = 384;
 	private GUISkin FileIO_Skin;
@@ -59,7 +59,7 @@ public class FileGUI : MonoBehaviour
 	
 	void Start () 
 	{
-	    btf = true;
+	    bringtofront = true;
 		replacefileQ = false;
 		movedlibdir = true;
 		newprojectname = string.Empty;
@@ -177,10 +177,10 @@ public class FileGUI : MonoBehaviour
 
 			// The window is raised only on the first GUI pass so that it opens above other
 			// windows.
-			if(btf == true) 
+			if(bringtofront == true) 
 			{
 			   GUI.BringWindowToFront(100);
-			   btf = false;
+			   bringtofront = false;
 			}	
 		}
 		
