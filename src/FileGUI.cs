@@ -945,7 +945,7 @@ public class FileGUI : MonoBehaviour
 			GUILayout.BeginVertical();
 			GUILayout.BeginHorizontal();
 			
-			int iIB=0;
+			int thumbsinrow=0;
 	
 			for (int i=0;i<FileIO.LibElements.Count;i++)
 			{	
@@ -976,14 +976,14 @@ public class FileGUI : MonoBehaviour
 						return FileIO.LibElements[i].Localassetpath;
 					}
 					
-						iIB++;
+						thumbsinrow++;
 						// The layout row is closed after every fourth visible thumbnail, giving a
 						// grid four wide.
-						if (iIB==4)
+						if (thumbsinrow==4)
 						{
 							GUILayout.EndHorizontal();
 							GUILayout.BeginHorizontal();
-							iIB=0;
+							thumbsinrow=0;
 						}					
 				}
 	
