@@ -666,15 +666,15 @@ public partial class ComponentXml : MonoBehaviour
             {
                 if (excludeproperties != null)
                 {
-                    bool another = false;
+                    bool excluded = false;
                     for (int i = 0; i < excludeproperties.Length; i++)
                     {
                         if (PI.Name == excludeproperties[i])
                         {
-                            another = true;
+                            excluded = true;
                         }
                     }
-                    if (!another)
+                    if (!excluded)
                     {
                         targetproperties[tarcount] = PI.Name;
                         tarcount++;
@@ -816,15 +816,15 @@ public partial class ComponentXml : MonoBehaviour
             {
                 if (excludeproperties != null)
                 {
-                    bool another = false;
+                    bool excluded = false;
                     for (int i = 0; i < excludeproperties.Length; i++)
                     {
                         if (PI.Name == excludeproperties[i])
                         {
-                            another = true;
+                            excluded = true;
                         }
                     }
-                    if (!another)
+                    if (!excluded)
                     {
                         targetproperties[tarcount] = PI.Name;
                         tarcount++;
