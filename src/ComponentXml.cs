@@ -362,12 +362,12 @@ public partial class ComponentXml : MonoBehaviour
                         string NameOfTexture = ex[p]["UnityEngine.Texture2D"].InnerText;
                         // Every loaded Texture is scanned. Each name match is applied in turn, so
                         // the last matching texture wins.
-                        UnityEngine.Object[] availableMaterials = Resources.FindObjectsOfTypeAll(typeof(Texture));
-                        for (int i = 0; i < availableMaterials.Length; i++)
+                        UnityEngine.Object[] availableTextures = Resources.FindObjectsOfTypeAll(typeof(Texture));
+                        for (int i = 0; i < availableTextures.Length; i++)
                         {
-                            if (availableMaterials[i].name == NameOfTexture)
+                            if (availableTextures[i].name == NameOfTexture)
                             {
-                                mat.SetTexture(p, (Texture)availableMaterials[i]);
+                                mat.SetTexture(p, (Texture)availableTextures[i]);
 
                                 if (ex[p]["WrapMode"] != null)
                                 {
