@@ -244,12 +244,12 @@ public partial class ComponentXml : MonoBehaviour
         string t = "<ExtraProperties>";
         if (M.HasProperty("_MainTex"))
         {
-            Texture2D test = M.GetTexture("_MainTex") as Texture2D;
-            if (test != null)
+            Texture2D maintexture = M.GetTexture("_MainTex") as Texture2D;
+            if (maintexture != null)
             {
                 // The wrap mode is stored as its enum integer and cast back when reading, so
                 // reordering TextureWrapMode values would break saved files.
-                int wrapmode = (int)test.wrapMode;
+                int wrapmode = (int)maintexture.wrapMode;
                 t += "<MTWrapMode>"+wrapmode.ToString()+"</MTWrapMode>";
             }
         }
@@ -283,10 +283,10 @@ public partial class ComponentXml : MonoBehaviour
                     // name among the loaded assets, so two textures with the same name can resolve
                     // to either one.
                     t += "<UnityEngine.Texture2D>" +EscapeXML(M.GetTexture(p).name)+ "</UnityEngine.Texture2D>";
-                    Texture2D test1 = M.GetTexture(p) as Texture2D;
-                    if (test1 != null)
+                    Texture2D texture = M.GetTexture(p) as Texture2D;
+                    if (texture != null)
                     {
-                        int wrapmode = (int)test1.wrapMode;
+                        int wrapmode = (int)texture.wrapMode;
                         t += "<WrapMode>" + wrapmode.ToString() + "</WrapMode>";
                     }
                     t += "<Offset>" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}", M.GetTextureOffset(p).x, M.GetTextureOffset(p).y) + "</Offset>";
@@ -325,11 +325,11 @@ public partial class ComponentXml : MonoBehaviour
                 
                 if (ex["MTWrapMode"] != null)
                 {
-                    Texture2D test = mat.GetTexture("_MainTex") as Texture2D;
+                    Texture2D maintexture = mat.GetTexture("_MainTex") as Texture2D;
                     int wrapmap = int.Parse(ex["MTWrapMode"].InnerText);
-                    if (test != null)
+                    if (maintexture != null)
                     {
-                        test.wrapMode = (TextureWrapMode)wrapmap;
+                        maintexture.wrapMode = (TextureWrapMode)wrapmap;
                     }
                 }
 
@@ -371,11 +371,11 @@ public partial class ComponentXml : MonoBehaviour
 
                                 if (ex[p]["WrapMode"] != null)
                                 {
-                                    Texture2D test1 = mat.GetTexture(p) as Texture2D;
+                                    Texture2D texture = mat.GetTexture(p) as Texture2D;
                                     int wrapmap = int.Parse(ex[p]["WrapMode"].InnerText);
-                                    if (test1 != null)
+                                    if (texture != null)
                                     {
-                                        test1.wrapMode = (TextureWrapMode)wrapmap;
+                                        texture.wrapMode = (TextureWrapMode)wrapmap;
                                     }
                                 }
                                 
