@@ -326,10 +326,10 @@ public partial class ComponentXml : MonoBehaviour
                 if (ex["MTWrapMode"] != null)
                 {
                     Texture2D maintexture = mat.GetTexture("_MainTex") as Texture2D;
-                    int wrapmap = int.Parse(ex["MTWrapMode"].InnerText);
+                    int wrapmode = int.Parse(ex["MTWrapMode"].InnerText);
                     if (maintexture != null)
                     {
-                        maintexture.wrapMode = (TextureWrapMode)wrapmap;
+                        maintexture.wrapMode = (TextureWrapMode)wrapmode;
                     }
                 }
 
@@ -372,10 +372,10 @@ public partial class ComponentXml : MonoBehaviour
                                 if (ex[p]["WrapMode"] != null)
                                 {
                                     Texture2D texture = mat.GetTexture(p) as Texture2D;
-                                    int wrapmap = int.Parse(ex[p]["WrapMode"].InnerText);
+                                    int wrapmode = int.Parse(ex[p]["WrapMode"].InnerText);
                                     if (texture != null)
                                     {
-                                        texture.wrapMode = (TextureWrapMode)wrapmap;
+                                        texture.wrapMode = (TextureWrapMode)wrapmode;
                                     }
                                 }
                                 
