@@ -235,9 +235,9 @@ public partial class ComponentXml : MonoBehaviour
     {
         // "*otherdata" is not a property. PropertiesToXml writes it through as literal text, and
         // it is swapped below for the ExtraProperties block.
-        string[] s = new string[]{"name","shader","color",
+        string[] props = new string[]{"name","shader","color",
                 "mainTexture","mainTextureOffset","mainTextureScale","*otherdata"};
-        string xml = PropertiesToXml(M, s, null);
+        string xml = PropertiesToXml(M, props, null);
         
         // Colours are written as "r:g:b:a" and vectors as "x:y", for example "1:0.5:0:1", with
         // a point for the decimal mark whatever the current culture.
@@ -253,8 +253,8 @@ public partial class ComponentXml : MonoBehaviour
                 t += "<MTWrapMode>"+wrapmode.ToString()+"</MTWrapMode>";
             }
         }
-        string[] so = new string[] { "_SpecColor" , "_Emission", "_ReflectColor" };
-        foreach (string p in so)
+        string[] colorprops = new string[] { "_SpecColor" , "_Emission", "_ReflectColor" };
+        foreach (string p in colorprops)
         {
             if (M.HasProperty(p))
             {
@@ -263,16 +263,16 @@ public partial class ComponentXml : MonoBehaviour
             }
         }
 
-        string[] o = new string[] { "_Shininess", "_Cutoff" };
-        foreach (string p in o)
+        string[] floatprops = new string[] { "_Shininess", "_Cutoff" };
+        foreach (string p in floatprops)
         {
             if (M.HasProperty(p))
             {
                 t += "<" + p + ">" + M.GetFloat(p).ToString(CultureInfo.InvariantCulture) + "</" + p + ">";
             }
         }
-        string[] si = new string[] { "_BumpMap", "_Cube", "_Illum"};
-        foreach (string p in si)
+        string[] textureprops = new string[] { "_BumpMap", "_Cube", "_Illum"};
+        foreach (string p in textureprops)
         {
             if (M.HasProperty(p))
             {
@@ -314,9 +314,9 @@ public partial class ComponentXml : MonoBehaviour
         {
             
             Material mat = new Material(S);
-            string[] s = new string[]{"name","shader","color",
+            string[] props = new string[]{"name","shader","color",
                                   "mainTexture","mainTextureOffset","mainTextureScale","*otherdata"};
-            XmlToProperties(xMaterial.OuterXml, mat, s, null);
+            XmlToProperties(xMaterial.OuterXml, mat, props, null);
             // InnerText of an existing element is never null, so this check only throws when
             // ExtraProperties is missing.
             if (xMaterial["ExtraProperties"].InnerText != null)
@@ -333,8 +333,8 @@ public partial class ComponentXml : MonoBehaviour
                     }
                 }
 
-                string[] so = new string[] { "_SpecColor", "_Emission", "_ReflectColor" };
-                foreach (string p in so)
+                string[] colorprops = new string[] { "_SpecColor", "_Emission", "_ReflectColor" };
+                foreach (string p in colorprops)
                 {
                     if (ex[p] != null)
                     {
@@ -345,8 +345,8 @@ public partial class ComponentXml : MonoBehaviour
                     }
                 }
 
-                string[] o = new string[] { "_Shininess", "_Cutoff" };
-                foreach (string p in o)
+                string[] floatprops = new string[] { "_Shininess", "_Cutoff" };
+                foreach (string p in floatprops)
                 {
                     if (ex[p] != null)
                     {
@@ -354,8 +354,8 @@ public partial class ComponentXml : MonoBehaviour
                     }
                 }
 
-                string[] si = new string[] { "_BumpMap", "_Cube", "_Illum" };
-                foreach (string p in si)
+                string[] textureprops = new string[] { "_BumpMap", "_Cube", "_Illum" };
+                foreach (string p in textureprops)
                 {
                     if (ex[p] != null)
                     {
