@@ -241,7 +241,7 @@ public partial class ComponentXml : MonoBehaviour
         
         // Colours are written as "r:g:b:a" and vectors as "x:y", for example "1:0.5:0:1", with
         // a point for the decimal mark whatever the current culture.
-        string t = "<ExtraProperties>";
+        string extraxml = "<ExtraProperties>";
         if (M.HasProperty("_MainTex"))
         {
             Texture2D maintexture = M.GetTexture("_MainTex") as Texture2D;
@@ -250,7 +250,7 @@ public partial class ComponentXml : MonoBehaviour
                 // The wrap mode is stored as its enum integer and cast back when reading, so
                 // reordering TextureWrapMode values would break saved files.
                 int wrapmode = (int)maintexture.wrapMode;
-                t += "<MTWrapMode>"+wrapmode.ToString()+"</MTWrapMode>";
+                extraxml += "<MTWrapMode>"+wrapmode.ToString()+"</MTWrapMode>";
             }
         }
         string[] colorprops = new string[] { "_SpecColor" , "_Emission", "_ReflectColor" };
@@ -259,7 +259,7 @@ public partial class ComponentXml : MonoBehaviour
             if (M.HasProperty(p))
             {
                 Color t1 = M.GetColor(p);
-                t += "<" + p + ">" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2}:{3}", t1.r, t1.g, t1.b, t1.a) + "</"+p+">";
+                extraxml += "<" + p + ">" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2}:{3}", t1.r, t1.g, t1.b, t1.a) + "</"+p+">";
             }
         }
 
@@ -268,7 +268,7 @@ public partial class ComponentXml : MonoBehaviour
         {
             if (M.HasProperty(p))
             {
-                t += "<" + p + ">" + M.GetFloat(p).ToString(CultureInfo.InvariantCulture) + "</" + p + ">";
+                extraxml += "<" + p + ">" + M.GetFloat(p).ToString(CultureInfo.InvariantCulture) + "</" + p + ">";
             }
         }
         string[] textureprops = new string[] { "_BumpMap", "_Cube", "_Illum"};
@@ -278,25 +278,25 @@ public partial class ComponentXml : MonoBehaviour
             {
                 if (M.GetTexture(p) != null)
                 {
-                    t += "<"+p+">";
+                    extraxml += "<"+p+">";
                     // Only the texture's name is stored. XmlToMaterial finds the texture again by
                     // name among the loaded assets, so two textures with the same name can resolve
                     // to either one.
-                    t += "<UnityEngine.Texture2D>" +EscapeXML(M.GetTexture(p).name)+ "</UnityEngine.Texture2D>";
+                    extraxml += "<UnityEngine.Texture2D>" +EscapeXML(M.GetTexture(p).name)+ "</UnityEngine.Texture2D>";
                     Texture2D texture = M.GetTexture(p) as Texture2D;
                     if (texture != null)
                     {
                         int wrapmode = (int)texture.wrapMode;
-                        t += "<WrapMode>" + wrapmode.ToString() + "</WrapMode>";
+                        extraxml += "<WrapMode>" + wrapmode.ToString() + "</WrapMode>";
                     }
-                    t += "<Offset>" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}", M.GetTextureOffset(p).x, M.GetTextureOffset(p).y) + "</Offset>";
-                    t += "<Scale>" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}", M.GetTextureScale(p).x, M.GetTextureScale(p).y) + "</Scale>";
-                    t += "</"+p+">";
+                    extraxml += "<Offset>" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}", M.GetTextureOffset(p).x, M.GetTextureOffset(p).y) + "</Offset>";
+                    extraxml += "<Scale>" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}", M.GetTextureScale(p).x, M.GetTextureScale(p).y) + "</Scale>";
+                    extraxml += "</"+p+">";
                 }
             }
         }
-        t+="</ExtraProperties>";
-        xml = xml.Replace("*otherdata", t);
+        extraxml+="</ExtraProperties>";
+        xml = xml.Replace("*otherdata", extraxml);
         return xml;
     }
     
