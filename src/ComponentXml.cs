@@ -258,8 +258,8 @@ public partial class ComponentXml : MonoBehaviour
         {
             if (M.HasProperty(p))
             {
-                Color t1 = M.GetColor(p);
-                extraxml += "<" + p + ">" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2}:{3}", t1.r, t1.g, t1.b, t1.a) + "</"+p+">";
+                Color color = M.GetColor(p);
+                extraxml += "<" + p + ">" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2}:{3}", color.r, color.g, color.b, color.a) + "</"+p+">";
             }
         }
 
