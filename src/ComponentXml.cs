@@ -688,10 +688,10 @@ public partial class ComponentXml : MonoBehaviour
             }
         }
         
-        foreach (string g in targetproperties)
+        foreach (string propname in targetproperties)
         {
-            PropertyInfo PI = TargObj.GetType().GetProperty(g, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            XmlElement myElement = xComponent[g];
+            PropertyInfo PI = TargObj.GetType().GetProperty(propname, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            XmlElement myElement = xComponent[propname];
             if (PI != null && myElement != null)
             {
                 string PropType = PI.PropertyType.ToString();
@@ -841,9 +841,9 @@ public partial class ComponentXml : MonoBehaviour
         // NS gains an empty prefix mapping on every call, so repeated calls keep adding the same
         // entry to the shared static.
         NS.Add(string.Empty, string.Empty);
-        foreach (string g in targetproperties)
+        foreach (string propname in targetproperties)
         {
-            PropertyInfo PI = TargObj.GetType().GetProperty(g, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            PropertyInfo PI = TargObj.GetType().GetProperty(propname, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             string toApnd = string.Empty;
             // Read-only properties are skipped. A name starting with "*" falls here too, and is
             // copied verbatim as a placeholder for later Replace calls.
@@ -862,14 +862,14 @@ public partial class ComponentXml : MonoBehaviour
                     {
                         toApnd = toApnd.Replace(toApnd.Trim().Substring(0, index + 2), string.Empty);
                     }
-                    toApnd = "<" + g + ">" + toApnd + "</" + g + ">";
+                    toApnd = "<" + propname + ">" + toApnd + "</" + propname + ">";
                 }
                 else
                 {
                     IList l = PI.GetValue(TargObj, null) as IList;
                     if (l != null)
                     {
-                        toApnd = "<" + g + ">";
+                        toApnd = "<" + propname + ">";
                         foreach (var x in l)
                         {
                             if (x != null)
@@ -879,7 +879,7 @@ public partial class ComponentXml : MonoBehaviour
                                     UnityEngine.Object UO = x as UnityEngine.Object;
                                     if (UO != null)
                                     {
-                                        if (g.Contains("sharedMesh"))
+                                        if (propname.Contains("sharedMesh"))
                                         {
                                             string sharedMesh = UO.name;
                                             // The " Instance" suffix on a shared mesh name is
@@ -901,7 +901,7 @@ public partial class ComponentXml : MonoBehaviour
                                 }
                             }
                         }
-                        toApnd = toApnd + "</" + g + ">";
+                        toApnd = toApnd + "</" + propname + ">";
                     }
                     else
                     {
@@ -913,22 +913,22 @@ public partial class ComponentXml : MonoBehaviour
                                 UnityEngine.Object UO = value as UnityEngine.Object;
                                 if (UO != null)
                                 {
-                                    if (g.Contains("sharedMesh"))
+                                    if (propname.Contains("sharedMesh"))
                                     {
                                         string sharedMesh = UO.name;
                                         sharedMesh = sharedMesh.Replace(" Instance", string.Empty);
                                         sharedMesh = sharedMesh.Trim();
-                                        toApnd = "<" + g + ">" + "<" + UO.GetType().FullName + ">" + EscapeXML(sharedMesh) + "</" + UO.GetType().FullName + ">" + "</" + g + ">";
+                                        toApnd = "<" + propname + ">" + "<" + UO.GetType().FullName + ">" + EscapeXML(sharedMesh) + "</" + UO.GetType().FullName + ">" + "</" + propname + ">";
                                     }
                                     else
                                     {
-                                        toApnd = "<" + g + ">" + "<" + UO.GetType().FullName + ">" + EscapeXML(UO.name) + "</" + UO.GetType().FullName + ">" + "</" + g + ">";
+                                        toApnd = "<" + propname + ">" + "<" + UO.GetType().FullName + ">" + EscapeXML(UO.name) + "</" + UO.GetType().FullName + ">" + "</" + propname + ">";
                                     }
                                 }
                             }
                             else
                             {
-                                toApnd = "<" + g + ">" + "<" + value.GetType().FullName + ">" + EscapeXML(value.ToString()) + "</" + value.GetType().FullName + ">" + "</" + g + ">";
+                                toApnd = "<" + propname + ">" + "<" + value.GetType().FullName + ">" + EscapeXML(value.ToString()) + "</" + value.GetType().FullName + ">" + "</" + propname + ">";
                             }
                         }
                         
@@ -938,9 +938,9 @@ public partial class ComponentXml : MonoBehaviour
             }
             else
             {
-                if (g.Contains("*"))
+                if (propname.Contains("*"))
                 {
-                    toApnd = g;
+                    toApnd = propname;
                 }
                 Content.Append(toApnd);
             }
