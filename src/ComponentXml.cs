@@ -545,9 +545,9 @@ public partial class ComponentXml : MonoBehaviour
                 {
                     // The value type is taken from the inner tag name, so it must be a type
                     // Type.GetType can resolve without an assembly name.
-                    object convTo2 = Convert.ChangeType(myElement.InnerText, 
+                    object convTo = Convert.ChangeType(myElement.InnerText, 
                                               Type.GetType(myElement.FirstChild.Name));
-                    FI.SetValue(TargObj, convTo2 );
+                    FI.SetValue(TargObj, convTo );
                 }
             }
         }
@@ -786,9 +786,9 @@ public partial class ComponentXml : MonoBehaviour
                 }
                 else
                 {
-                    object convTo2 = Convert.ChangeType(myElement.InnerText, 
+                    object convTo = Convert.ChangeType(myElement.InnerText, 
                                               Type.GetType(myElement.FirstChild.Name));
-                    PI.SetValue(TargObj, convTo2, null);
+                    PI.SetValue(TargObj, convTo, null);
                 }
 
             }
