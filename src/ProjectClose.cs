@@ -75,13 +75,13 @@ public class ProjectClose : UnityEngine.MonoBehaviour {
             TraverseScene(t.gameObject);
         }
 
-        System.Xml.XmlDocumentFragment chd = xdoc.CreateDocumentFragment();
+        System.Xml.XmlDocumentFragment scenefragment = xdoc.CreateDocumentFragment();
         // The fragment is built from concatenated strings; names and tags are escaped in
         // TraverseScene.
-        chd.InnerXml = SceneHeirarchy.ToString();
+        scenefragment.InnerXml = SceneHeirarchy.ToString();
 
         System.Xml.XmlElement childobjects = xdoc.CreateElement("Scene_Heirarchy");
-        childobjects.AppendChild(chd);
+        childobjects.AppendChild(scenefragment);
         xdocElement.AppendChild(childobjects);
     }
 
@@ -125,11 +125,11 @@ public class ProjectClose : UnityEngine.MonoBehaviour {
             objectdatahd.Append(ComponentXml.ComponentsToXML(go));
             objectdatahd.Append("</Object_Data>");
         }
-        System.Xml.XmlDocumentFragment obd = xdoc.CreateDocumentFragment();
-        obd.InnerXml = objectdatahd.ToString();
+        System.Xml.XmlDocumentFragment objectfragment = xdoc.CreateDocumentFragment();
+        objectfragment.InnerXml = objectdatahd.ToString();
 
         System.Xml.XmlElement objectdata = xdoc.CreateElement("GameObject_Data");
-        objectdata.AppendChild(obd);
+        objectdata.AppendChild(objectfragment);
         xdocElement.AppendChild(objectdata);
     }
 
@@ -183,11 +183,11 @@ public class ProjectClose : UnityEngine.MonoBehaviour {
             objmatdata.Append("</Material>");
         }
 
-        System.Xml.XmlDocumentFragment obm = xdoc.CreateDocumentFragment();
-        obm.InnerXml = objmatdata.ToString();
+        System.Xml.XmlDocumentFragment materialfragment = xdoc.CreateDocumentFragment();
+        materialfragment.InnerXml = objmatdata.ToString();
 
         System.Xml.XmlElement materialdata = xdoc.CreateElement("Material_Data");
-        materialdata.AppendChild(obm);
+        materialdata.AppendChild(materialfragment);
         xdocElement.AppendChild(materialdata);
     }
 
