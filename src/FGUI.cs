@@ -78,7 +78,7 @@ public class FGUI : MonoBehaviour
                 // Stereo: each eye gets half the physical width, so the X scale maps the design
                 // width onto Screen.width / 2. Example at 3840x1080, where the design size has
                 // become 3840x1080: X scale is 1920 / 3840 = 0.5 and Y scale is 1080 / 1080 = 1.
-                GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3((float)(Screen.width / 2f) / (float)(ScreenWidth*1f), (float)Screen.height / (float)(ScreenHeight*1f), 1f));
+                GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3((Screen.width / 2f) / (ScreenWidth*1f), (float)Screen.height / (ScreenHeight*1f), 1f));
                 stereo = true;
                 // In stereo, swhalf is the design width and not a pixel count. Because of the
                 // matrix above, an X offset of ScreenWidth in GUI coordinates lands exactly one
@@ -89,7 +89,7 @@ public class FGUI : MonoBehaviour
             {
                 // Full-width mapping: the design size is stretched over the whole window,
                 // independently on each axis, so aspect ratio is not preserved.
-                GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3((float)Screen.width / (float)(ScreenWidth*1f), (float)Screen.height / (float)(ScreenHeight*1f), 1f));
+                GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3((float)Screen.width / (ScreenWidth*1f), (float)Screen.height / (ScreenHeight*1f), 1f));
                 stereo = false;
                 // Outside stereo, swhalf is the physical width. StereoPosition is only reached
                 // through the stereo branches of the wrappers.
