@@ -92,8 +92,7 @@ public partial class ComponentXml : MonoBehaviour
 
         foreach (XmlNode component in xComponents)
         {
-            string xml = component.OuterXml;
-            GetSetXML(null, xml, component.Name);
+            GetSetXML(null, component.OuterXml, component.Name);
         }
     }
 
