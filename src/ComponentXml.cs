@@ -92,8 +92,7 @@ public partial class ComponentXml : MonoBehaviour
 
         foreach (XmlNode component in xComponents)
         {
-            string xml = component.OuterXml;
-            GetSetXML(null, xml, component.Name);
+            GetSetXML(null, component.OuterXml, component.Name);
         }
     }
 
@@ -235,68 +234,68 @@ public partial class ComponentXml : MonoBehaviour
     {
         // "*otherdata" is not a property. PropertiesToXml writes it through as literal text, and
         // it is swapped below for the ExtraProperties block.
-        string[] s = new string[]{"name","shader","color",
+        string[] props = new string[]{"name","shader","color",
                 "mainTexture","mainTextureOffset","mainTextureScale","*otherdata"};
-        string xml = PropertiesToXml(M, s, null);
+        string xml = PropertiesToXml(M, props, null);
         
         // Colours are written as "r:g:b:a" and vectors as "x:y", for example "1:0.5:0:1", with
         // a point for the decimal mark whatever the current culture.
-        string t = "<ExtraProperties>";
+        string extraxml = "<ExtraProperties>";
         if (M.HasProperty("_MainTex"))
         {
-            Texture2D test = M.GetTexture("_MainTex") as Texture2D;
-            if (test != null)
+            Texture2D maintexture = M.GetTexture("_MainTex") as Texture2D;
+            if (maintexture != null)
             {
                 // The wrap mode is stored as its enum integer and cast back when reading, so
                 // reordering TextureWrapMode values would break saved files.
-                int wrapmode = (int)test.wrapMode;
-                t += "<MTWrapMode>"+wrapmode.ToString()+"</MTWrapMode>";
+                int wrapmode = (int)maintexture.wrapMode;
+                extraxml += "<MTWrapMode>"+wrapmode.ToString()+"</MTWrapMode>";
             }
         }
-        string[] so = new string[] { "_SpecColor" , "_Emission", "_ReflectColor" };
-        foreach (string p in so)
+        string[] colorprops = new string[] { "_SpecColor" , "_Emission", "_ReflectColor" };
+        foreach (string p in colorprops)
         {
             if (M.HasProperty(p))
             {
-                Color t1 = M.GetColor(p);
-                t += "<" + p + ">" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2}:{3}", t1.r, t1.g, t1.b, t1.a) + "</"+p+">";
+                Color color = M.GetColor(p);
+                extraxml += "<" + p + ">" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2}:{3}", color.r, color.g, color.b, color.a) + "</"+p+">";
             }
         }
 
-        string[] o = new string[] { "_Shininess", "_Cutoff" };
-        foreach (string p in o)
+        string[] floatprops = new string[] { "_Shininess", "_Cutoff" };
+        foreach (string p in floatprops)
         {
             if (M.HasProperty(p))
             {
-                t += "<" + p + ">" + M.GetFloat(p).ToString(CultureInfo.InvariantCulture) + "</" + p + ">";
+                extraxml += "<" + p + ">" + M.GetFloat(p).ToString(CultureInfo.InvariantCulture) + "</" + p + ">";
             }
         }
-        string[] si = new string[] { "_BumpMap", "_Cube", "_Illum"};
-        foreach (string p in si)
+        string[] textureprops = new string[] { "_BumpMap", "_Cube", "_Illum"};
+        foreach (string p in textureprops)
         {
             if (M.HasProperty(p))
             {
                 if (M.GetTexture(p) != null)
                 {
-                    t += "<"+p+">";
+                    extraxml += "<"+p+">";
                     // Only the texture's name is stored. XmlToMaterial finds the texture again by
                     // name among the loaded assets, so two textures with the same name can resolve
                     // to either one.
-                    t += "<UnityEngine.Texture2D>" +EscapeXML(M.GetTexture(p).name)+ "</UnityEngine.Texture2D>";
-                    Texture2D test1 = M.GetTexture(p) as Texture2D;
-                    if (test1 != null)
+                    extraxml += "<UnityEngine.Texture2D>" +EscapeXML(M.GetTexture(p).name)+ "</UnityEngine.Texture2D>";
+                    Texture2D texture = M.GetTexture(p) as Texture2D;
+                    if (texture != null)
                     {
-                        int wrapmode = (int)test1.wrapMode;
-                        t += "<WrapMode>" + wrapmode.ToString() + "</WrapMode>";
+                        int wrapmode = (int)texture.wrapMode;
+                        extraxml += "<WrapMode>" + wrapmode.ToString() + "</WrapMode>";
                     }
-                    t += "<Offset>" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}", M.GetTextureOffset(p).x, M.GetTextureOffset(p).y) + "</Offset>";
-                    t += "<Scale>" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}", M.GetTextureScale(p).x, M.GetTextureScale(p).y) + "</Scale>";
-                    t += "</"+p+">";
+                    extraxml += "<Offset>" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}", M.GetTextureOffset(p).x, M.GetTextureOffset(p).y) + "</Offset>";
+                    extraxml += "<Scale>" + string.Format(CultureInfo.InvariantCulture, "{0}:{1}", M.GetTextureScale(p).x, M.GetTextureScale(p).y) + "</Scale>";
+                    extraxml += "</"+p+">";
                 }
             }
         }
-        t+="</ExtraProperties>";
-        xml = xml.Replace("*otherdata", t);
+        extraxml+="</ExtraProperties>";
+        xml = xml.Replace("*otherdata", extraxml);
         return xml;
     }
     
@@ -314,9 +313,9 @@ public partial class ComponentXml : MonoBehaviour
         {
             
             Material mat = new Material(S);
-            string[] s = new string[]{"name","shader","color",
+            string[] props = new string[]{"name","shader","color",
                                   "mainTexture","mainTextureOffset","mainTextureScale","*otherdata"};
-            XmlToProperties(xMaterial.OuterXml, mat, s, null);
+            XmlToProperties(xMaterial.OuterXml, mat, props, null);
             // InnerText of an existing element is never null, so this check only throws when
             // ExtraProperties is missing.
             if (xMaterial["ExtraProperties"].InnerText != null)
@@ -325,16 +324,16 @@ public partial class ComponentXml : MonoBehaviour
                 
                 if (ex["MTWrapMode"] != null)
                 {
-                    Texture2D test = mat.GetTexture("_MainTex") as Texture2D;
-                    int wrapmap = int.Parse(ex["MTWrapMode"].InnerText);
-                    if (test != null)
+                    Texture2D maintexture = mat.GetTexture("_MainTex") as Texture2D;
+                    int wrapmode = int.Parse(ex["MTWrapMode"].InnerText);
+                    if (maintexture != null)
                     {
-                        test.wrapMode = (TextureWrapMode)wrapmap;
+                        maintexture.wrapMode = (TextureWrapMode)wrapmode;
                     }
                 }
 
-                string[] so = new string[] { "_SpecColor", "_Emission", "_ReflectColor" };
-                foreach (string p in so)
+                string[] colorprops = new string[] { "_SpecColor", "_Emission", "_ReflectColor" };
+                foreach (string p in colorprops)
                 {
                     if (ex[p] != null)
                     {
@@ -345,8 +344,8 @@ public partial class ComponentXml : MonoBehaviour
                     }
                 }
 
-                string[] o = new string[] { "_Shininess", "_Cutoff" };
-                foreach (string p in o)
+                string[] floatprops = new string[] { "_Shininess", "_Cutoff" };
+                foreach (string p in floatprops)
                 {
                     if (ex[p] != null)
                     {
@@ -354,28 +353,28 @@ public partial class ComponentXml : MonoBehaviour
                     }
                 }
 
-                string[] si = new string[] { "_BumpMap", "_Cube", "_Illum" };
-                foreach (string p in si)
+                string[] textureprops = new string[] { "_BumpMap", "_Cube", "_Illum" };
+                foreach (string p in textureprops)
                 {
                     if (ex[p] != null)
                     {
                         string NameOfTexture = ex[p]["UnityEngine.Texture2D"].InnerText;
                         // Every loaded Texture is scanned. Each name match is applied in turn, so
                         // the last matching texture wins.
-                        UnityEngine.Object[] availableMaterials = Resources.FindObjectsOfTypeAll(typeof(Texture));
-                        for (int i = 0; i < availableMaterials.Length; i++)
+                        UnityEngine.Object[] availableTextures = Resources.FindObjectsOfTypeAll(typeof(Texture));
+                        for (int i = 0; i < availableTextures.Length; i++)
                         {
-                            if (availableMaterials[i].name == NameOfTexture)
+                            if (availableTextures[i].name == NameOfTexture)
                             {
-                                mat.SetTexture(p, (Texture)availableMaterials[i]);
+                                mat.SetTexture(p, (Texture)availableTextures[i]);
 
                                 if (ex[p]["WrapMode"] != null)
                                 {
-                                    Texture2D test1 = mat.GetTexture(p) as Texture2D;
-                                    int wrapmap = int.Parse(ex[p]["WrapMode"].InnerText);
-                                    if (test1 != null)
+                                    Texture2D texture = mat.GetTexture(p) as Texture2D;
+                                    int wrapmode = int.Parse(ex[p]["WrapMode"].InnerText);
+                                    if (texture != null)
                                     {
-                                        test1.wrapMode = (TextureWrapMode)wrapmap;
+                                        texture.wrapMode = (TextureWrapMode)wrapmode;
                                     }
                                 }
                                 
@@ -545,9 +544,9 @@ public partial class ComponentXml : MonoBehaviour
                 {
                     // The value type is taken from the inner tag name, so it must be a type
                     // Type.GetType can resolve without an assembly name.
-                    object convTo2 = Convert.ChangeType(myElement.InnerText, 
+                    object convTo = Convert.ChangeType(myElement.InnerText, 
                                               Type.GetType(myElement.FirstChild.Name));
-                    FI.SetValue(TargObj, convTo2 );
+                    FI.SetValue(TargObj, convTo );
                 }
             }
         }
@@ -666,15 +665,15 @@ public partial class ComponentXml : MonoBehaviour
             {
                 if (excludeproperties != null)
                 {
-                    bool another = false;
+                    bool excluded = false;
                     for (int i = 0; i < excludeproperties.Length; i++)
                     {
                         if (PI.Name == excludeproperties[i])
                         {
-                            another = true;
+                            excluded = true;
                         }
                     }
-                    if (!another)
+                    if (!excluded)
                     {
                         targetproperties[tarcount] = PI.Name;
                         tarcount++;
@@ -688,10 +687,10 @@ public partial class ComponentXml : MonoBehaviour
             }
         }
         
-        foreach (string g in targetproperties)
+        foreach (string propname in targetproperties)
         {
-            PropertyInfo PI = TargObj.GetType().GetProperty(g, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            XmlElement myElement = xComponent[g];
+            PropertyInfo PI = TargObj.GetType().GetProperty(propname, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            XmlElement myElement = xComponent[propname];
             if (PI != null && myElement != null)
             {
                 string PropType = PI.PropertyType.ToString();
@@ -786,9 +785,9 @@ public partial class ComponentXml : MonoBehaviour
                 }
                 else
                 {
-                    object convTo2 = Convert.ChangeType(myElement.InnerText, 
+                    object convTo = Convert.ChangeType(myElement.InnerText, 
                                               Type.GetType(myElement.FirstChild.Name));
-                    PI.SetValue(TargObj, convTo2, null);
+                    PI.SetValue(TargObj, convTo, null);
                 }
 
             }
@@ -816,15 +815,15 @@ public partial class ComponentXml : MonoBehaviour
             {
                 if (excludeproperties != null)
                 {
-                    bool another = false;
+                    bool excluded = false;
                     for (int i = 0; i < excludeproperties.Length; i++)
                     {
                         if (PI.Name == excludeproperties[i])
                         {
-                            another = true;
+                            excluded = true;
                         }
                     }
-                    if (!another)
+                    if (!excluded)
                     {
                         targetproperties[tarcount] = PI.Name;
                         tarcount++;
@@ -841,9 +840,9 @@ public partial class ComponentXml : MonoBehaviour
         // NS gains an empty prefix mapping on every call, so repeated calls keep adding the same
         // entry to the shared static.
         NS.Add(string.Empty, string.Empty);
-        foreach (string g in targetproperties)
+        foreach (string propname in targetproperties)
         {
-            PropertyInfo PI = TargObj.GetType().GetProperty(g, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            PropertyInfo PI = TargObj.GetType().GetProperty(propname, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             string toApnd = string.Empty;
             // Read-only properties are skipped. A name starting with "*" falls here too, and is
             // copied verbatim as a placeholder for later Replace calls.
@@ -862,14 +861,14 @@ public partial class ComponentXml : MonoBehaviour
                     {
                         toApnd = toApnd.Replace(toApnd.Trim().Substring(0, index + 2), string.Empty);
                     }
-                    toApnd = "<" + g + ">" + toApnd + "</" + g + ">";
+                    toApnd = "<" + propname + ">" + toApnd + "</" + propname + ">";
                 }
                 else
                 {
                     IList l = PI.GetValue(TargObj, null) as IList;
                     if (l != null)
                     {
-                        toApnd = "<" + g + ">";
+                        toApnd = "<" + propname + ">";
                         foreach (var x in l)
                         {
                             if (x != null)
@@ -879,7 +878,7 @@ public partial class ComponentXml : MonoBehaviour
                                     UnityEngine.Object UO = x as UnityEngine.Object;
                                     if (UO != null)
                                     {
-                                        if (g.Contains("sharedMesh"))
+                                        if (propname.Contains("sharedMesh"))
                                         {
                                             string sharedMesh = UO.name;
                                             // The " Instance" suffix on a shared mesh name is
@@ -901,7 +900,7 @@ public partial class ComponentXml : MonoBehaviour
                                 }
                             }
                         }
-                        toApnd = toApnd + "</" + g + ">";
+                        toApnd = toApnd + "</" + propname + ">";
                     }
                     else
                     {
@@ -913,22 +912,22 @@ public partial class ComponentXml : MonoBehaviour
                                 UnityEngine.Object UO = value as UnityEngine.Object;
                                 if (UO != null)
                                 {
-                                    if (g.Contains("sharedMesh"))
+                                    if (propname.Contains("sharedMesh"))
                                     {
                                         string sharedMesh = UO.name;
                                         sharedMesh = sharedMesh.Replace(" Instance", string.Empty);
                                         sharedMesh = sharedMesh.Trim();
-                                        toApnd = "<" + g + ">" + "<" + UO.GetType().FullName + ">" + EscapeXML(sharedMesh) + "</" + UO.GetType().FullName + ">" + "</" + g + ">";
+                                        toApnd = "<" + propname + ">" + "<" + UO.GetType().FullName + ">" + EscapeXML(sharedMesh) + "</" + UO.GetType().FullName + ">" + "</" + propname + ">";
                                     }
                                     else
                                     {
-                                        toApnd = "<" + g + ">" + "<" + UO.GetType().FullName + ">" + EscapeXML(UO.name) + "</" + UO.GetType().FullName + ">" + "</" + g + ">";
+                                        toApnd = "<" + propname + ">" + "<" + UO.GetType().FullName + ">" + EscapeXML(UO.name) + "</" + UO.GetType().FullName + ">" + "</" + propname + ">";
                                     }
                                 }
                             }
                             else
                             {
-                                toApnd = "<" + g + ">" + "<" + value.GetType().FullName + ">" + EscapeXML(value.ToString()) + "</" + value.GetType().FullName + ">" + "</" + g + ">";
+                                toApnd = "<" + propname + ">" + "<" + value.GetType().FullName + ">" + EscapeXML(value.ToString()) + "</" + value.GetType().FullName + ">" + "</" + propname + ">";
                             }
                         }
                         
@@ -938,9 +937,9 @@ public partial class ComponentXml : MonoBehaviour
             }
             else
             {
-                if (g.Contains("*"))
+                if (propname.Contains("*"))
                 {
-                    toApnd = g;
+                    toApnd = propname;
                 }
                 Content.Append(toApnd);
             }
