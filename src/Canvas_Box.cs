@@ -7,7 +7,7 @@ using System.Globalization;
 public class Canvas_Box : MonoBehaviour {
 	
 	// Settings Vars
-	private float dhOsize = 175;
+	private float expandedheight = 175;
 	private bool ShowSettings = false;
 	private float sw = 0;
 	private float sh = 0;
@@ -343,7 +343,7 @@ public class Canvas_Box : MonoBehaviour {
 			FGUI.SetUp();
 			GUI.skin = SettingsSkin;
 			if (Toolset.expandsidebar) {
-				SettingsHeight = dhOsize;
+				SettingsHeight = expandedheight;
 			} else {
 				SettingsHeight = 50;
 			}

@@ -33,7 +33,7 @@ public class Flood : MonoBehaviour {
 	GUIStyle  ColorBox;
   
     private bool showingBeams;
-	float  dhOsize=200;
+	float  expandedheight=200;
 	public GUISkin SettingsSkin;  
   	bool ShowSettings;
 	float SettingsWidth, SettingsHeight;
@@ -154,7 +154,7 @@ void ShowEdit() {
      		FGUI.SetUp();
      		GUI.skin = SettingsSkin;
      		if (Toolset.expandsidebar) {	
-       			SettingsHeight=dhOsize;
+       			SettingsHeight=expandedheight;
        		} else {
       			SettingsHeight=50;
     		}	

@@ -26,7 +26,7 @@ public partial class Fresnel : MonoBehaviour {
 
 			//Settings sizes
 			if (Toolset.expandsidebar) {
-				SettingsHeight = dhOsize;
+				SettingsHeight = expandedheight;
 			} else {
 				SettingsHeight = 50F;
 			}

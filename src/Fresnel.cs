@@ -36,7 +36,7 @@ public partial class Fresnel : MonoBehaviour {
 	private bool ShowSettings;
 	private float SettingsWidth;
 	private float SettingsHeight;
-	private float dhOsize = 240F;
+	private float expandedheight = 240F;
 
 	//General Variables
 	private string PrefabName = "Fresnel";

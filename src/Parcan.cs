@@ -39,7 +39,7 @@ public class Parcan : MonoBehaviour {
 	private bool ShowSettings = false;
 	private float SettingsWidth;
 	private float SettingsHeight;
-	private float dhOsize = 230f;
+	private float expandedheight = 230f;
 	
 	private ColorPick.Colorpicker ColorPick = new ColorPick.Colorpicker();
 	
@@ -190,7 +190,7 @@ public class Parcan : MonoBehaviour {
 			GUI.skin = SettingsSkin;
 			
 			if(Toolset.expandsidebar) {
-				SettingsHeight = dhOsize;
+				SettingsHeight = expandedheight;
 			}else{
 				SettingsHeight = 50f;
 			}

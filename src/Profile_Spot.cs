@@ -53,7 +53,7 @@ public class Profile_Spot : MonoBehaviour {
 	Boolean ShowSettings=false;
 	float SettingsWidth;		
 	float SettingsHeight;
-	private float dhOsize=350;	
+	private float expandedheight=350;	
 	String PrefabName="Profile_Spot";
 	String PName;
 	
@@ -235,7 +235,7 @@ void SetLightSettings() {
       		FGUI.SetUp();
 			GUI.skin=this.SettingsSkin;	
 			if (Toolset.expandsidebar) { 
-				SettingsHeight=dhOsize;  
+				SettingsHeight=expandedheight;  
 			} else { SettingsHeight=50;		 }
 			SettingsWidth=Toolset.ToolTipRect.width;
 			if (!Toolset.GroupSelection) {
