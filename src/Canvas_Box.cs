@@ -32,7 +32,7 @@ public class Canvas_Box : MonoBehaviour {
 	
 	// State Control Vars
 	private bool editing;
-	private int chc;
+	private int editcontrol;
 	
 	// Prefab Variables
 	private float width;
@@ -562,21 +562,21 @@ public class Canvas_Box : MonoBehaviour {
 			// another control.
 			if (!editing && GUIUtility.keyboardControl != 0 && boxOver) {
 				editing = true;
-				chc = GUIUtility.keyboardControl;
+				editcontrol = GUIUtility.keyboardControl;
 			} else if (editing) {
 				if (Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter)) {
 					editing = false;
-					chc = 0;    
+					editcontrol = 0;    
 				}
 				if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1)) {
 					if (!boxOver) {
 						editing = false;
-						chc = 0;
+						editcontrol = 0;
 					}
 				}
-			    if (GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != chc) {
+			    if (GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != editcontrol) {
 			    	editing = false;
-			    	chc = 0;
+			    	editcontrol = 0;
 			    }
 			}
 			
