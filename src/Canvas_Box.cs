@@ -67,7 +67,7 @@ public class Canvas_Box : MonoBehaviour {
 		public float sh;
 		public float sd;
 		public bool StretchTexture;
-		public Vector3 xScale;
+		public Vector3 localscale;
 		
 	}
 	
@@ -644,7 +644,7 @@ public class Canvas_Box : MonoBehaviour {
 		newundo.StretchTexture = StretchTexture;
 		
 		// Scale Values
-		newundo.xScale = transform.localScale;
+		newundo.localscale = transform.localScale;
 		
 		return newundo;
 		
@@ -659,7 +659,7 @@ public class Canvas_Box : MonoBehaviour {
 		StretchTexture = restoreundo.StretchTexture;
 		
 		// Scale Values
-		transform.localScale = restoreundo.xScale;
+		transform.localScale = restoreundo.localscale;
 		
 		// SettingsApply rebuilds from the restored sizes, and GetSettings then refreshes the text
 		// fields and o-copies from the result, so the restore does not look like a fresh edit.
