@@ -253,13 +253,13 @@ public class Canvas_Box : MonoBehaviour {
 		height = Mathf.Max(p1.y,p3.y) - Mathf.Min(p1.y,p3.y);
 		depth = Mathf.Max(p1.z,p2.z) - Mathf.Min(p1.z,p2.z);
 		
-		Vector3 newvert = new Vector3(width, height, depth);
+		Vector3 dimensions = new Vector3(width, height, depth);
 		
 		for (int i=0;i<vertices.Length;i++) {
 			// The unit cube spans -0.5..0.5 on x and z and 0..1 on y, so scaling by (width,
 			// height, depth) leaves the base at the local origin. Example: width 4 turns x = -0.5
 			// into -2.
-			vertices[i] = Vector3.Scale(vertices[i],newvert);
+			vertices[i] = Vector3.Scale(vertices[i],dimensions);
 		}
 		
 		// Without stretching, uvs grow with the face size, so the texture repeats once per unit
@@ -270,13 +270,13 @@ public class Canvas_Box : MonoBehaviour {
 				// Each face picks the two box sizes lying in its plane, chosen by the axis its
 				// normal points along.
 				if (Mathf.Abs(normals[i].x) > 0) {
-					twoscale = new Vector2(newvert.z,newvert.y);
+					twoscale = new Vector2(dimensions.z,dimensions.y);
 				}
 				if (Mathf.Abs(normals[i].y) > 0) {
-					twoscale = new Vector2(newvert.x,newvert.z);
+					twoscale = new Vector2(dimensions.x,dimensions.z);
 				}
 				if (Mathf.Abs(normals[i].z) > 0) {
-					twoscale = new Vector2(newvert.x,newvert.y);
+					twoscale = new Vector2(dimensions.x,dimensions.y);
 				}
 				uvs[i] = Vector2.Scale(uvs[i],twoscale);
 			}
