@@ -487,8 +487,8 @@ public class DeleteCopyPaste : MonoBehaviour {
 	public void RemoveUndo() {
 		if (undohistory.Count >= UndoClass.UndoLength) {
 			List<int> RemoveFrom = new List<int>();
-			int remove = undohistory.Count - UndoClass.UndoLength;
-			for (int tgr=0;tgr<remove;tgr++) {
+			int removecount = undohistory.Count - UndoClass.UndoLength;
+			for (int tgr=0;tgr<removecount;tgr++) {
 				if (undohistory[tgr].action!=1) { 
 					RemoveFrom.Add(tgr);
 				}
