@@ -488,23 +488,23 @@ public class DeleteCopyPaste : MonoBehaviour {
 		if (undohistory.Count >= UndoClass.UndoLength) {
 			List<int> RemoveFrom = new List<int>();
 			int removecount = undohistory.Count - UndoClass.UndoLength;
-			for (int tgr=0;tgr<removecount;tgr++) {
-				if (undohistory[tgr].action!=1) { 
-					RemoveFrom.Add(tgr);
+			for (int index=0;index<removecount;index++) {
+				if (undohistory[index].action!=1) { 
+					RemoveFrom.Add(index);
 				}
 			}
 			// Removes from the highest index down so that RemoveAt does not shift the indices
 			// still waiting in RemoveFrom.
 			RemoveFrom.Reverse();
 			
-			foreach (int tgr2 in RemoveFrom) {
+			foreach (int removeindex in RemoveFrom) {
 				// A deletion entry holds the only reference to objects parked in TheBin, so they
 				// are destroyed together with the entry.
-				for (int x = 0; x < undohistory[tgr2].Selections.Count; x++) {
-					GameObject go = undohistory[tgr2].Selections[x] as GameObject;
+				for (int x = 0; x < undohistory[removeindex].Selections.Count; x++) {
+					GameObject go = undohistory[removeindex].Selections[x] as GameObject;
 					Destroy(go);
 				}
-				undohistory.RemoveAt(tgr2);
+				undohistory.RemoveAt(removeindex);
 			}
 		}
 	}
