@@ -501,8 +501,7 @@ public class DeleteCopyPaste : MonoBehaviour {
 				// A deletion entry holds the only reference to objects parked in TheBin, so they
 				// are destroyed together with the entry.
 				for (int x = 0; x < undohistory[removeindex].Selections.Count; x++) {
-					GameObject go = undohistory[removeindex].Selections[x] as GameObject;
-					Destroy(go);
+					Destroy(undohistory[removeindex].Selections[x]);
 				}
 				undohistory.RemoveAt(removeindex);
 			}
