@@ -218,14 +218,14 @@ public class DeleteCopyPaste : MonoBehaviour {
 	/// well.
 	/// </summary>
 	void SanitiseFigures() {
-		int len = 0;
+		int index = 0;
 		List<GameObject> tempRemove = new List<GameObject>();
-		for (len = 0; len < Toolset.Selections.Count; len++) {
-			if (Toolset.Selections[len].tag.Contains("FController")) {
-				if (Toolset.Selections.Contains(Toolset.Selections[len].transform.parent.gameObject) == false) {
-					Toolset.Selections.Add(Toolset.Selections[len].transform.parent.gameObject);
+		for (index = 0; index < Toolset.Selections.Count; index++) {
+			if (Toolset.Selections[index].tag.Contains("FController")) {
+				if (Toolset.Selections.Contains(Toolset.Selections[index].transform.parent.gameObject) == false) {
+					Toolset.Selections.Add(Toolset.Selections[index].transform.parent.gameObject);
 				}
-				tempRemove.Add(Toolset.Selections[len]);
+				tempRemove.Add(Toolset.Selections[index]);
 			}
 		}
 		foreach (GameObject tempO in tempRemove) {
