@@ -319,11 +319,11 @@ public class DeleteCopyPaste : MonoBehaviour {
 		//Deletion action recording - when deleting just objects from figures
 		for (int t=0;t<currenthist.OrigParents.Count;t++) {
 			if (currenthist.OrigParents[t].childCount == 0 && currenthist.OrigParents[t].gameObject != FileIO.ProjectGO) { //if not project, has no child objects, check number of compoments
-					Component[] temp = currenthist.OrigParents[t].gameObject.GetComponents<Component>();
+					Component[] components = currenthist.OrigParents[t].gameObject.GetComponents<Component>();
 					// A GameObject with fewer than two components has only its Transform, which
 					// makes it an empty grouping node.
-					if (temp.Length < 2) { //has only Transform component so delete anyway and add to undo list
-						Debug.Log(currenthist.OrigParents[t].gameObject.name + " : has " + temp.Length + " components so deleting also");
+					if (components.Length < 2) { //has only Transform component so delete anyway and add to undo list
+						Debug.Log(currenthist.OrigParents[t].gameObject.name + " : has " + components.Length + " components so deleting also");
 						// Selections and OrigParents are appended together so the same index pairs
 						// an object with the parent it is restored to.
 						currenthist.Selections.Add(currenthist.OrigParents[t].gameObject);
