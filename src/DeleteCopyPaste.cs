@@ -102,28 +102,28 @@ public class DeleteCopyPaste : MonoBehaviour {
 				Toolset.DrawingRelease = true;
 				ClearClipboard();
 				foreach (GameObject tempObject in Toolset.Selections) {
-					GameObject temploop;
+					GameObject copy;
 					// Figures go to the clipboard as a holder that stores only their pose and
 					// settings, not as a clone. On paste they are rebuilt from
 					// RestoreHolderPrefabs.
 					if (tempObject.name.Contains("Figure_Prefab")) {
-						temploop = Instantiate(TempHolderPrefabs[0]) as GameObject;
-						temploop.name = "Clipboard_Figure_Prefab";
+						copy = Instantiate(TempHolderPrefabs[0]) as GameObject;
+						copy.name = "Clipboard_Figure_Prefab";
 						
-						Clipboard_Figure tempscript = temploop.GetComponent<Clipboard_Figure>();
+						Clipboard_Figure tempscript = copy.GetComponent<Clipboard_Figure>();
 						Figure tempfigure = tempObject.GetComponent<Figure>();
 						SetClipFigure(tempfigure, tempscript);
 					} else {
-						temploop = Instantiate(tempObject) as GameObject;
+						copy = Instantiate(tempObject) as GameObject;
 					}
-					temploop.transform.parent = Clipboard.transform;
-					temploop.transform.position = tempObject.transform.position;
-					temploop.transform.rotation = tempObject.transform.rotation;
+					copy.transform.parent = Clipboard.transform;
+					copy.transform.position = tempObject.transform.position;
+					copy.transform.rotation = tempObject.transform.rotation;
 					// The Clipboard root sits at the origin unscaled, so lossyScale stored as
 					// localScale keeps the world size.
-					temploop.transform.localScale = tempObject.transform.lossyScale;
+					copy.transform.localScale = tempObject.transform.lossyScale;
 					// Clips stay inactive so they never render or simulate while on the clipboard.
-					temploop.SetActiveRecursively(false);
+					copy.SetActiveRecursively(false);
 				}
 				// Recorded after copying, because GetUndoValues with action 0 moves the originals
 				// into TheBin.
@@ -148,22 +148,22 @@ public class DeleteCopyPaste : MonoBehaviour {
 				Toolset.DrawingRelease = true;
 				ClearClipboard();
 				foreach (GameObject tempObject in Toolset.Selections) {
-					GameObject temploop;
+					GameObject copy;
 					if (tempObject.name.Contains("Figure_Prefab")) {
-						temploop = Instantiate(TempHolderPrefabs[0]) as GameObject;
-						temploop.name = "Clipboard_Figure_Prefab";
+						copy = Instantiate(TempHolderPrefabs[0]) as GameObject;
+						copy.name = "Clipboard_Figure_Prefab";
 						
-						Clipboard_Figure tempscript = temploop.GetComponent<Clipboard_Figure>();
+						Clipboard_Figure tempscript = copy.GetComponent<Clipboard_Figure>();
 						Figure tempfigure = tempObject.GetComponent<Figure>();
 						SetClipFigure(tempfigure, tempscript);
 					} else {
-						temploop = Instantiate(tempObject) as GameObject;
+						copy = Instantiate(tempObject) as GameObject;
 					}
-					temploop.transform.parent = Clipboard.transform;
-					temploop.transform.position = tempObject.transform.position;
-					temploop.transform.rotation = tempObject.transform.rotation;
-					temploop.transform.localScale = tempObject.transform.lossyScale;
-					temploop.SetActiveRecursively(false);
+					copy.transform.parent = Clipboard.transform;
+					copy.transform.position = tempObject.transform.position;
+					copy.transform.rotation = tempObject.transform.rotation;
+					copy.transform.localScale = tempObject.transform.lossyScale;
+					copy.SetActiveRecursively(false);
 				}
 				Toolset.Selections.Clear();
 				Toolset.Selections.AddRange(tempSelections.ToArray());
@@ -179,28 +179,28 @@ public class DeleteCopyPaste : MonoBehaviour {
 			List<GameObject> tempSelections = new List<GameObject>();
 			foreach (Transform Child in Clipboard.transform) {
 				if (Child.gameObject.name.Contains("Clipboard_Figure_Prefab")) {
-					GameObject temploop = Instantiate(RestoreHolderPrefabs[0]) as GameObject;
-					temploop.name = "Figure_Prefab";
-					temploop.transform.parent = FileIO.ProjectGO.transform;
-					temploop.transform.position = Child.position;
-					temploop.transform.rotation = Child.rotation;
-					temploop.transform.localScale = Child.lossyScale;
+					GameObject copy = Instantiate(RestoreHolderPrefabs[0]) as GameObject;
+					copy.name = "Figure_Prefab";
+					copy.transform.parent = FileIO.ProjectGO.transform;
+					copy.transform.position = Child.position;
+					copy.transform.rotation = Child.rotation;
+					copy.transform.localScale = Child.lossyScale;
 					Clipboard_Figure tempscript = Child.gameObject.GetComponent<Clipboard_Figure>();
-					Figure tempfigure = temploop.GetComponent<Figure>();
+					Figure tempfigure = copy.GetComponent<Figure>();
 					GetClipFigure(tempfigure, tempscript);
 					
 					// A pasted figure is selected through its FController children, the same way
 					// figures are picked in the scene.
-					foreach (Transform FChild in temploop.transform) {
+					foreach (Transform FChild in copy.transform) {
 						if (FChild.gameObject.tag == "FController") {
 							tempSelections.Add(FChild.gameObject);
 						}
 					}
 				} else {
-					GameObject temploop = Instantiate(Child.gameObject) as GameObject;
-					temploop.transform.parent = FileIO.ProjectGO.transform;
-					temploop.SetActiveRecursively(true);
-					tempSelections.Add(temploop);
+					GameObject copy = Instantiate(Child.gameObject) as GameObject;
+					copy.transform.parent = FileIO.ProjectGO.transform;
+					copy.SetActiveRecursively(true);
+					tempSelections.Add(copy);
 				}
 			}
 			Toolset.Selections.Clear();
