@@ -23,7 +23,7 @@ public class Flood : MonoBehaviour {
 	public bool shadowson=true;
     public GameObject lxsymbol;
 
-    ComboBox comboBoxControl1 = new ComboBox();
+    ComboBox beamcombo = new ComboBox();
 	bool waitingrecord;
 
 	Colorpicker ColorPick = new Colorpicker();
@@ -263,7 +263,7 @@ void ShowEdit() {
 			GUILayout.FlexibleSpace();
 			GUILayout.EndVertical();
             int lastbeam=beamtype;
-            comboBoxControl1.List(dropdown, ref showingBeams,ref beamtype, Toolset.floodlightspec[0].BeamTypes[beamtype], Toolset.floodlightspec[0].BeamTypes.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
+            beamcombo.List(dropdown, ref showingBeams,ref beamtype, Toolset.floodlightspec[0].BeamTypes[beamtype], Toolset.floodlightspec[0].BeamTypes.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
             // A beam change is detected by comparing with this flood's type before the list. The
             // shared last-used type then also becomes the default for new floods.
             if (lastbeam != beamtype) {

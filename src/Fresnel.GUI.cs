@@ -142,7 +142,7 @@ public partial class Fresnel : MonoBehaviour {
 
 			//Lists
 			int lastbeam = beamtype;
-			comboBoxControl1.List(btmRect,ref showingBeams,ref beamtype,Toolset.fresnellightspec[0].BeamTypes[beamtype],Toolset.fresnellightspec[0].BeamTypes.ToArray(),"ListDropButton","ListDropBack","ListDrop");
+			beamcombo.List(btmRect,ref showingBeams,ref beamtype,Toolset.fresnellightspec[0].BeamTypes[beamtype],Toolset.fresnellightspec[0].BeamTypes.ToArray(),"ListDropButton","ListDropBack","ListDrop");
 			if (lastbeam != beamtype) {
 				Toolset.LastFresnelBeamType = beamtype;
 				// Keeps the angle inside the new beam type's range before the limits are swapped.

@@ -22,7 +22,7 @@ public partial class Fresnel : MonoBehaviour {
 
 	//Editor Variables
 	private bool waitingrecord;
-	private ComboBox comboBoxControl1 = new ComboBox();
+	private ComboBox beamcombo = new ComboBox();
 	private ColorPick.Colorpicker ColorPick = new ColorPick.Colorpicker();
 	private bool colorpicking;
 	private float oldbeamangle;

@@ -26,8 +26,8 @@ public class Parcan : MonoBehaviour {
 	private bool colorpicking = false;
 	private float oldIntensity;
 	
-	private ComboBox comboBoxControl1 = new ComboBox();
-	private ComboBox comboBoxControl2 = new ComboBox();
+	private ComboBox wattagecombo = new ComboBox();
+	private ComboBox beamcombo = new ComboBox();
 	
 	private Texture2D ColorEdit;
 	private GUIStyle ColorBox;
@@ -294,7 +294,7 @@ public class Parcan : MonoBehaviour {
 
 			// The combo rects were reserved earlier in the layout; the lists are drawn after
 			// EndVertical so an open drop-down paints over the later rows.
-			comboBoxControl1.List(LCrect1, ref showingWattage, ref wattage, Toolset.parwattselection[wattage], Toolset.parwattselection, "ListDropButton", "ListDropBack", "ListDrop");
+			wattagecombo.List(LCrect1, ref showingWattage, ref wattage, Toolset.parwattselection[wattage], Toolset.parwattselection, "ListDropButton", "ListDropBack", "ListDrop");
 			// A wattage change resets the beam type to 0, because the beam list belongs to the
 			// chosen wattage and the old index may not exist in the new list.
 			if(owattage != wattage) {
@@ -309,7 +309,7 @@ public class Parcan : MonoBehaviour {
 			// never open over each other.
 			if(!showingWattage) {
 				int lastbeam = beamtype;
-				comboBoxControl2.List(LCrect2, ref showingBeams, ref beamtype, Toolset.parcanlightspec[wattage].BeamTypes[beamtype],
+				beamcombo.List(LCrect2, ref showingBeams, ref beamtype, Toolset.parcanlightspec[wattage].BeamTypes[beamtype],
 			              			  Toolset.parcanlightspec[wattage].BeamTypes.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
 				if(lastbeam != beamtype) {
 					Toolset.LastParcanBeamType = beamtype;

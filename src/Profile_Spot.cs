@@ -32,8 +32,8 @@ public class Profile_Spot : MonoBehaviour {
 	Boolean waitingrecord=false;
 	float currentdist;
 	
-	ComboBox comboBoxControl1 = new ComboBox();
-	ComboBox comboBoxControl2 = new ComboBox();
+	ComboBox wattagecombo = new ComboBox();
+	ComboBox beamcombo = new ComboBox();
 	ColorPick.Colorpicker ColorPick = new ColorPick.Colorpicker();
 	Boolean colorpicking;
 	Boolean ImagePicking;
@@ -358,7 +358,7 @@ void SetLightSettings() {
 			
 			// The combo boxes are drawn after the vertical layout into rects reserved earlier, so
 			// their drop lists paint over the rows below them.
-			comboBoxControl1.List(LabelRect,ref showingWattage,ref wattage,Toolset.wattselection[wattage], Toolset.wattselection,  ("ListDropButton"), ("ListDropBack"), ("ListDrop"));
+			wattagecombo.List(LabelRect,ref showingWattage,ref wattage,Toolset.wattselection[wattage], Toolset.wattselection,  ("ListDropButton"), ("ListDropBack"), ("ListDrop"));
 			
 			// Beam type lists are per wattage, so a new wattage resets the beam type to 0. The
 			// angle is clamped into that type's range so the slider bounds and posang stay valid.
@@ -376,7 +376,7 @@ void SetLightSettings() {
 		// The beam list is skipped while the wattage list is open, so clicks on the open wattage
 		// drop-down do not also reach the beam combo underneath.
 		if (!showingWattage) {
-			comboBoxControl2.List(LabelRect2,ref showingBeams,ref beamtype,Toolset.profilelightspec[wattage].BeamTypes[beamtype],Toolset.profilelightspec[wattage].BeamTypes.ToArray(),  ("ListDropButton"), ("ListDropBack"), ("ListDrop"));
+			beamcombo.List(LabelRect2,ref showingBeams,ref beamtype,Toolset.profilelightspec[wattage].BeamTypes[beamtype],Toolset.profilelightspec[wattage].BeamTypes.ToArray(),  ("ListDropButton"), ("ListDropBack"), ("ListDrop"));
 			
 			if (obeamtype!=beamtype) {
 					Toolset.LastProfileBeamType=beamtype;
