@@ -85,7 +85,7 @@ public partial class Fresnel : MonoBehaviour {
 			GUILayout.FlexibleSpace();
 			// Reserves space for the beam type list, drawn later so its dropdown lies above the
 			// other controls.
-			Rect btmRect = GUILayoutUtility.GetRect(new GUIContent(string.Empty),GUI.skin.GetStyle("ListDropButton"));
+			Rect beamrect = GUILayoutUtility.GetRect(new GUIContent(string.Empty),GUI.skin.GetStyle("ListDropButton"));
 			GUILayout.EndHorizontal();
 
 			//Colors
@@ -142,7 +142,7 @@ public partial class Fresnel : MonoBehaviour {
 
 			//Lists
 			int lastbeam = beamtype;
-			beamcombo.List(btmRect,ref showingBeams,ref beamtype,Toolset.fresnellightspec[0].BeamTypes[beamtype],Toolset.fresnellightspec[0].BeamTypes.ToArray(),"ListDropButton","ListDropBack","ListDrop");
+			beamcombo.List(beamrect,ref showingBeams,ref beamtype,Toolset.fresnellightspec[0].BeamTypes[beamtype],Toolset.fresnellightspec[0].BeamTypes.ToArray(),"ListDropButton","ListDropBack","ListDrop");
 			if (lastbeam != beamtype) {
 				Toolset.LastFresnelBeamType = beamtype;
 				// Keeps the angle inside the new beam type's range before the limits are swapped.

@@ -239,13 +239,13 @@ public class Parcan : MonoBehaviour {
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Watts :", "LabelText");
 				GUILayout.FlexibleSpace();
-				Rect LCrect1 = GUILayoutUtility.GetRect(new GUIContent(string.Empty), GUI.skin.GetStyle ("ListDropButton"));
+				Rect wattagerect = GUILayoutUtility.GetRect(new GUIContent(string.Empty), GUI.skin.GetStyle ("ListDropButton"));
 				GUILayout.EndHorizontal();
 				
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Beam Type :", "LabelText");
 				GUILayout.FlexibleSpace();
-				Rect LCrect2 = GUILayoutUtility.GetRect(new GUIContent(string.Empty), GUI.skin.GetStyle ("ListDropButton"));
+				Rect beamrect = GUILayoutUtility.GetRect(new GUIContent(string.Empty), GUI.skin.GetStyle ("ListDropButton"));
 				GUILayout.EndHorizontal();
 				
 			
@@ -294,7 +294,7 @@ public class Parcan : MonoBehaviour {
 
 			// The combo rects were reserved earlier in the layout; the lists are drawn after
 			// EndVertical so an open drop-down paints over the later rows.
-			wattagecombo.List(LCrect1, ref showingWattage, ref wattage, Toolset.parwattselection[wattage], Toolset.parwattselection, "ListDropButton", "ListDropBack", "ListDrop");
+			wattagecombo.List(wattagerect, ref showingWattage, ref wattage, Toolset.parwattselection[wattage], Toolset.parwattselection, "ListDropButton", "ListDropBack", "ListDrop");
 			// A wattage change resets the beam type to 0, because the beam list belongs to the
 			// chosen wattage and the old index may not exist in the new list.
 			if(owattage != wattage) {
@@ -309,7 +309,7 @@ public class Parcan : MonoBehaviour {
 			// never open over each other.
 			if(!showingWattage) {
 				int lastbeam = beamtype;
-				beamcombo.List(LCrect2, ref showingBeams, ref beamtype, Toolset.parcanlightspec[wattage].BeamTypes[beamtype],
+				beamcombo.List(beamrect, ref showingBeams, ref beamtype, Toolset.parcanlightspec[wattage].BeamTypes[beamtype],
 			              			  Toolset.parcanlightspec[wattage].BeamTypes.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
 				if(lastbeam != beamtype) {
 					Toolset.LastParcanBeamType = beamtype;

@@ -282,12 +282,12 @@ void SetLightSettings() {
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("Watts :",("LabelText"));
 			GUILayout.FlexibleSpace();
-			Rect LabelRect = GUILayoutUtility.GetRect(new GUIContent(String.Empty),GUI.skin. GetStyle("ListDropButton"));
+			Rect wattagerect = GUILayoutUtility.GetRect(new GUIContent(String.Empty),GUI.skin. GetStyle("ListDropButton"));
 			GUILayout.EndHorizontal();		
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("Beam Type :",("LabelText"));
 			GUILayout.FlexibleSpace();
-			Rect LabelRect2 = GUILayoutUtility.GetRect(new GUIContent(String.Empty),GUI.skin. GetStyle("ListDropButton"));
+			Rect beamrect = GUILayoutUtility.GetRect(new GUIContent(String.Empty),GUI.skin. GetStyle("ListDropButton"));
 			GUILayout.EndHorizontal();		
 		  	GUILayout.BeginHorizontal();
 		  	GUILayout.Label("LEE Filter/Gel Color:",("LabelText"));
@@ -358,7 +358,7 @@ void SetLightSettings() {
 			
 			// The combo boxes are drawn after the vertical layout into rects reserved earlier, so
 			// their drop lists paint over the rows below them.
-			wattagecombo.List(LabelRect,ref showingWattage,ref wattage,Toolset.wattselection[wattage], Toolset.wattselection,  ("ListDropButton"), ("ListDropBack"), ("ListDrop"));
+			wattagecombo.List(wattagerect,ref showingWattage,ref wattage,Toolset.wattselection[wattage], Toolset.wattselection,  ("ListDropButton"), ("ListDropBack"), ("ListDrop"));
 			
 			// Beam type lists are per wattage, so a new wattage resets the beam type to 0. The
 			// angle is clamped into that type's range so the slider bounds and posang stay valid.
@@ -376,7 +376,7 @@ void SetLightSettings() {
 		// The beam list is skipped while the wattage list is open, so clicks on the open wattage
 		// drop-down do not also reach the beam combo underneath.
 		if (!showingWattage) {
-			beamcombo.List(LabelRect2,ref showingBeams,ref beamtype,Toolset.profilelightspec[wattage].BeamTypes[beamtype],Toolset.profilelightspec[wattage].BeamTypes.ToArray(),  ("ListDropButton"), ("ListDropBack"), ("ListDrop"));
+			beamcombo.List(beamrect,ref showingBeams,ref beamtype,Toolset.profilelightspec[wattage].BeamTypes[beamtype],Toolset.profilelightspec[wattage].BeamTypes.ToArray(),  ("ListDropButton"), ("ListDropBack"), ("ListDrop"));
 			
 			if (obeamtype!=beamtype) {
 					Toolset.LastProfileBeamType=beamtype;
