@@ -191,9 +191,9 @@ void ShowEdit() {
    	  GUI.skin.box.fixedWidth=SettingsWidth;
       GUI.skin.box.fixedHeight=SettingsHeight; 
 	  Vector2 size=GUI.skin.GetStyle("Box").CalcSize(new GUIContent(string.Empty));
-   	  Rect UIHostMenuRect=new Rect(0,0,size.x,size.y); 
+   	  Rect boxrect=new Rect(0,0,size.x,size.y); 
    	  // Tells the toolset the pointer is over the panel, so scene clicks there can be ignored.
-   	  if (UIHostMenuRect.Contains(Event.current.mousePosition)) {
+   	  if (boxrect.Contains(Event.current.mousePosition)) {
    	  	Toolset.OverPanel=true;
    	  } else {
    	  	Toolset.OverPanel=false;

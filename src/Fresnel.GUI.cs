@@ -47,10 +47,10 @@ public partial class Fresnel : MonoBehaviour {
 		GUI.skin.box.fixedHeight = SettingsHeight;
 
 		//If Mouse over panel then deny mouse clicks in world space
-		Vector2 mysize = GUI.skin.GetStyle("Box").CalcSize(new GUIContent(string.Empty));
-		Rect dbRecttop = new Rect(0,0,mysize.x,mysize.y);
+		Vector2 boxsize = GUI.skin.GetStyle("Box").CalcSize(new GUIContent(string.Empty));
+		Rect boxrect = new Rect(0,0,boxsize.x,boxsize.y);
 		// Tells the world-space tools to ignore clicks while the mouse is over this panel.
-		if (dbRecttop.Contains(Event.current.mousePosition)) {
+		if (boxrect.Contains(Event.current.mousePosition)) {
 			Toolset.OverPanel = true;
 		} else {
 			Toolset.OverPanel = false;
