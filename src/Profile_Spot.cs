@@ -177,13 +177,13 @@ void SetLightSettings() {
 		// 1 at the narrowest angle and 0 at the widest. With min 20, max 40 and beamangle 25,
 		// posang is 0.75. MinAngle and MaxAngle for a beam type must differ or this divides by
 		// zero.
-		float  posang=1-Convert.ToSingle((beamangle-currentminang)/(currentmaxang-currentminang));
+		float  posang=1-((beamangle-currentminang)/(currentmaxang-currentminang));
 		float minint=Toolset.profilelightspec[wattage].MinAngIntensity[beamtype];
 		float maxint=Toolset.profilelightspec[wattage].MaxAngIntensity[beamtype];
 		// Interpolates between the spec intensities: MinAngIntensity at posang 1, MaxAngIntensity
 		// at posang 0. Continuing the example with minint 800 and maxint 400, topintensity is
 		// 400*0.75+400 = 700.
-		topintensity=Convert.ToSingle((minint-maxint)*posang+maxint);
+		topintensity=((minint-maxint)*posang+maxint);
 		// Intensity is a 0–100 percentage of the spec intensity, so at 50 the light gives 350 in
 		// the example above.
 		light.intensity=topintensity*(Intensity*0.01f);
