@@ -118,8 +118,7 @@ public class Flood : MonoBehaviour {
 	light.color=lightcolor;
 	light.range=Toolset.floodlightspec[0].Range[beamtype];
 	light.spotAngle=Toolset.floodlightspec[0].MinAngle[beamtype];
-	float toplevel=Toolset.floodlightspec[0].MinAngIntensity[beamtype];
-	topintensity=toplevel;
+	topintensity=Toolset.floodlightspec[0].MinAngIntensity[beamtype];
 	// At Intensity 50 with a spec top of 2, the light intensity is 1.
 	light.intensity=topintensity*(Intensity*.01f);				
 	
