@@ -137,8 +137,7 @@ public class Parcan : MonoBehaviour {
 		// both indexes must be valid for that spec.
 		light.range = Toolset.parcanlightspec[wattage].Range[beamtype];
 		light.spotAngle = Toolset.parcanlightspec[wattage].MinAngle[beamtype];
-		float topintensity = Toolset.parcanlightspec[wattage].MinAngIntensity[beamtype];
-		this.topintensity = topintensity;
+		topintensity = Toolset.parcanlightspec[wattage].MinAngIntensity[beamtype];
 		// Intensity is a 0-100 percentage of the spec's peak intensity, e.g. 60 with a peak of 2.5
 		// gives 1.5.
 		light.intensity = topintensity * (Intensity * 0.01f);
