@@ -366,8 +366,8 @@ void ShowEdit() {
 	public void RemoveUndo() {
 		// Drops the oldest entries once the list reaches UndoLength.
 		if (undohistory.Count>=UndoClass.UndoLength) {
-			int newundo=undohistory.Count-UndoClass.UndoLength;
-			for (int i = 0; i < newundo;i++) {
+			int removecount=undohistory.Count-UndoClass.UndoLength;
+			for (int i = 0; i < removecount;i++) {
 				undohistory.RemoveAt(0);	
 			}
 		}
