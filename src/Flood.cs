@@ -377,8 +377,8 @@ void ShowEdit() {
 		// The last entry always mirrors the live state, so undo restores the one before it and
 		// needs at least two entries.
 		if (undohistory.Count>1) {
-			UndoHistory lastone=undohistory[undohistory.Count-2];
-			lastone=SetUndoValues(lastone);
+			UndoHistory restoreundo=undohistory[undohistory.Count-2];
+			restoreundo=SetUndoValues(restoreundo);
 			redohistory.Add(undohistory[undohistory.Count-1]);
 			undohistory.RemoveAt(undohistory.Count-1);
 		}
@@ -386,8 +386,8 @@ void ShowEdit() {
 	
 	public void Redo() {
 		if (redohistory.Count>0) {
-			UndoHistory lastone=redohistory[redohistory.Count-1];	
-			lastone=SetUndoValues(lastone);
+			UndoHistory restoreundo=redohistory[redohistory.Count-1];	
+			restoreundo=SetUndoValues(restoreundo);
 			// The redone record becomes the new live state at the top of the undo list.
 			undohistory.Add(redohistory[redohistory.Count-1]);
 			redohistory.RemoveAt(redohistory.Count-1);
