@@ -86,7 +86,7 @@ public class ObjectSelector : MonoBehaviour {
 						
 						// RaycastAll returns hits in no set order, so they are sorted by distance
 						// below before taking the nearest.
-						RaycastHit[] hits = Physics.RaycastAll(camera.ScreenPointToRay(Input.mousePosition), (float)Mathf.Infinity); // Get all
+						RaycastHit[] hits = Physics.RaycastAll(camera.ScreenPointToRay(Input.mousePosition), Mathf.Infinity); // Get all
 						
 						List<Hitsort> SortedHits = new List<Hitsort>();
 						
