@@ -519,8 +519,8 @@ public class ObjectSelector : MonoBehaviour {
 			GL.Begin(GL.LINES);
 			GL.Color(new Color(1f,1f,1f, 0.5f));
 			int i;
-			int numCorners = Points.Count;
-			for(i = 0; i < numCorners; i++){
+			int numPoints = Points.Count;
+			for(i = 0; i < numPoints; i++){
 				GL.Vertex3(Points[i].x,Points[i].y,Points[i].z);
 			}
 			GL.End();
@@ -529,8 +529,8 @@ public class ObjectSelector : MonoBehaviour {
 				GroupMaterial.SetPass(0);
 				GL.Begin(GL.LINES);
 				GL.Color(new Color(1f,1f,1f, 0.5f));
-				numCorners = GroupPoints.Count;
-				for(i = 0; i < numCorners; i++){
+				numPoints = GroupPoints.Count;
+				for(i = 0; i < numPoints; i++){
 					GL.Vertex3(GroupPoints[i].x,GroupPoints[i].y,GroupPoints[i].z);
 				}
 				GL.End();
