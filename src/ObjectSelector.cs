@@ -548,8 +548,8 @@ public class ObjectSelector : MonoBehaviour {
 		newundo.SelectionRotation = Toolset.SelectionRotation;
 		newundo.SelectionScale = Toolset.SelectionScale;
 		
-		foreach(GameObject g_para in Toolset.Selections){
-			newundo.Selections.Add(g_para);
+		foreach(GameObject selected in Toolset.Selections){
+			newundo.Selections.Add(selected);
 		}
 		
 		return newundo;
@@ -563,10 +563,10 @@ public class ObjectSelector : MonoBehaviour {
 		Toolset.SelectionScale = restoreundo.SelectionScale;
 
 		Toolset.Selections.Clear();
-		foreach(GameObject g_para in restoreundo.Selections){
+		foreach(GameObject selected in restoreundo.Selections){
 			// Objects deactivated since the snapshot are dropped on restore.
-			if(g_para.active){
-				Toolset.Selections.Add(g_para);
+			if(selected.active){
+				Toolset.Selections.Add(selected);
 			}
 		}
 		
