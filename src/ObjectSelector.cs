@@ -391,10 +391,10 @@ public class ObjectSelector : MonoBehaviour {
 			float partrat = 3f;
 			
 			for(i = 0; i < 8; i++){
-				Matrix4x4 cornerpos = Matrix4x4.TRS(myObj.renderer.bounds.center, Quaternion.identity, Vector3.one);
+				Matrix4x4 centermatrix = Matrix4x4.TRS(myObj.renderer.bounds.center, Quaternion.identity, Vector3.one);
 				
 				Vector3 topoint = 
-					cornerpos.MultiplyPoint3x4(new Vector3(
+					centermatrix.MultiplyPoint3x4(new Vector3(
 											ver_x[i] * outbound.x,
 											ver_y[i] * outbound.y,
 											ver_z[i] * outbound.z
@@ -403,21 +403,21 @@ public class ObjectSelector : MonoBehaviour {
 				// Pairs of points form GL.LINES segments, so the list always grows by six per
 				// corner, 48 per object.
 				Points.Add(topoint);
-				Points.Add(cornerpos.MultiplyPoint3x4(new Vector3(
+				Points.Add(centermatrix.MultiplyPoint3x4(new Vector3(
 										ver_x[i] * (outbound.x/partrat),
 										ver_y[i] * outbound.y,
 										ver_z[i] * outbound.z
 										)));
 				
 				Points.Add(topoint);
-				Points.Add(cornerpos.MultiplyPoint3x4(new Vector3(
+				Points.Add(centermatrix.MultiplyPoint3x4(new Vector3(
 										ver_x[i] * outbound.x,
 										ver_y[i] * (outbound.y/partrat),
 										ver_z[i] * outbound.z
 										)));
 				
 				Points.Add(topoint);
-				Points.Add(cornerpos.MultiplyPoint3x4(new Vector3(
+				Points.Add(centermatrix.MultiplyPoint3x4(new Vector3(
 										ver_x[i] * outbound.x,
 										ver_y[i] * outbound.y,
 										ver_z[i] * (outbound.z/partrat)
@@ -441,7 +441,7 @@ public class ObjectSelector : MonoBehaviour {
 				GroupBounds.Encapsulate(GBounds[i]);
 			}
 			
-			Matrix4x4 cornerpos = Matrix4x4.TRS(GroupBounds.center, Quaternion.identity, Vector3.one);
+			Matrix4x4 centermatrix = Matrix4x4.TRS(GroupBounds.center, Quaternion.identity, Vector3.one);
 			
 			float outthickness = 0.01f;
 			Vector3 outbound = GroupBounds.size;
@@ -458,28 +458,28 @@ public class ObjectSelector : MonoBehaviour {
 			
 			for(i = 0; i < 8; i++){
 				Vector3 topoint = 
-					cornerpos.MultiplyPoint3x4(new Vector3(
+					centermatrix.MultiplyPoint3x4(new Vector3(
 											ver_x[i] * outbound.x,
 											ver_y[i] * outbound.y,
 											ver_z[i] * outbound.z
 											)); 
 				
 				GroupPoints.Add(topoint);
-				GroupPoints.Add(cornerpos.MultiplyPoint3x4(new Vector3(
+				GroupPoints.Add(centermatrix.MultiplyPoint3x4(new Vector3(
 										ver_x[i] * (outbound.x/partrat),
 										ver_y[i] * outbound.y,
 										ver_z[i] * outbound.z
 										)));
 				
 				GroupPoints.Add(topoint);
-				GroupPoints.Add(cornerpos.MultiplyPoint3x4(new Vector3(
+				GroupPoints.Add(centermatrix.MultiplyPoint3x4(new Vector3(
 										ver_x[i] * outbound.x,
 										ver_y[i] * (outbound.y/partrat),
 										ver_z[i] * outbound.z
 										)));
 				
 				GroupPoints.Add(topoint);
-				GroupPoints.Add(cornerpos.MultiplyPoint3x4(new Vector3(
+				GroupPoints.Add(centermatrix.MultiplyPoint3x4(new Vector3(
 										ver_x[i] * outbound.x,
 										ver_y[i] * outbound.y,
 										ver_z[i] * (outbound.z/partrat)
