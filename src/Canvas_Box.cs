@@ -7,7 +7,7 @@ using System.Globalization;
 public class Canvas_Box : MonoBehaviour {
 	
 	// Settings Vars
-	private float dhOsize = 175;
+	private float expandedheight = 175;
 	private bool ShowSettings = false;
 	private float sw = 0;
 	private float sh = 0;
@@ -32,7 +32,7 @@ public class Canvas_Box : MonoBehaviour {
 	
 	// State Control Vars
 	private bool editing;
-	private int chc;
+	private int editcontrol;
 	
 	// Prefab Variables
 	private float width;
@@ -67,7 +67,7 @@ public class Canvas_Box : MonoBehaviour {
 		public float sh;
 		public float sd;
 		public bool StretchTexture;
-		public Vector3 xScale;
+		public Vector3 localscale;
 		
 	}
 	
@@ -253,13 +253,13 @@ public class Canvas_Box : MonoBehaviour {
 		height = Mathf.Max(p1.y,p3.y) - Mathf.Min(p1.y,p3.y);
 		depth = Mathf.Max(p1.z,p2.z) - Mathf.Min(p1.z,p2.z);
 		
-		Vector3 newvert = new Vector3(width, height, depth);
+		Vector3 dimensions = new Vector3(width, height, depth);
 		
 		for (int i=0;i<vertices.Length;i++) {
 			// The unit cube spans -0.5..0.5 on x and z and 0..1 on y, so scaling by (width,
 			// height, depth) leaves the base at the local origin. Example: width 4 turns x = -0.5
 			// into -2.
-			vertices[i] = Vector3.Scale(vertices[i],newvert);
+			vertices[i] = Vector3.Scale(vertices[i],dimensions);
 		}
 		
 		// Without stretching, uvs grow with the face size, so the texture repeats once per unit
@@ -270,13 +270,13 @@ public class Canvas_Box : MonoBehaviour {
 				// Each face picks the two box sizes lying in its plane, chosen by the axis its
 				// normal points along.
 				if (Mathf.Abs(normals[i].x) > 0) {
-					twoscale = new Vector2(newvert.z,newvert.y);
+					twoscale = new Vector2(dimensions.z,dimensions.y);
 				}
 				if (Mathf.Abs(normals[i].y) > 0) {
-					twoscale = new Vector2(newvert.x,newvert.z);
+					twoscale = new Vector2(dimensions.x,dimensions.z);
 				}
 				if (Mathf.Abs(normals[i].z) > 0) {
-					twoscale = new Vector2(newvert.x,newvert.y);
+					twoscale = new Vector2(dimensions.x,dimensions.y);
 				}
 				uvs[i] = Vector2.Scale(uvs[i],twoscale);
 			}
@@ -343,7 +343,7 @@ public class Canvas_Box : MonoBehaviour {
 			FGUI.SetUp();
 			GUI.skin = SettingsSkin;
 			if (Toolset.expandsidebar) {
-				SettingsHeight = dhOsize;
+				SettingsHeight = expandedheight;
 			} else {
 				SettingsHeight = 50;
 			}
@@ -562,21 +562,21 @@ public class Canvas_Box : MonoBehaviour {
 			// another control.
 			if (!editing && GUIUtility.keyboardControl != 0 && boxOver) {
 				editing = true;
-				chc = GUIUtility.keyboardControl;
+				editcontrol = GUIUtility.keyboardControl;
 			} else if (editing) {
 				if (Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter)) {
 					editing = false;
-					chc = 0;    
+					editcontrol = 0;    
 				}
 				if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1)) {
 					if (!boxOver) {
 						editing = false;
-						chc = 0;
+						editcontrol = 0;
 					}
 				}
-			    if (GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != chc) {
+			    if (GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != editcontrol) {
 			    	editing = false;
-			    	chc = 0;
+			    	editcontrol = 0;
 			    }
 			}
 			
@@ -644,7 +644,7 @@ public class Canvas_Box : MonoBehaviour {
 		newundo.StretchTexture = StretchTexture;
 		
 		// Scale Values
-		newundo.xScale = transform.localScale;
+		newundo.localscale = transform.localScale;
 		
 		return newundo;
 		
@@ -659,7 +659,7 @@ public class Canvas_Box : MonoBehaviour {
 		StretchTexture = restoreundo.StretchTexture;
 		
 		// Scale Values
-		transform.localScale = restoreundo.xScale;
+		transform.localScale = restoreundo.localscale;
 		
 		// SettingsApply rebuilds from the restored sizes, and GetSettings then refreshes the text
 		// fields and o-copies from the result, so the restore does not look like a fresh edit.

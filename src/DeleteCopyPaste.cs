@@ -102,28 +102,28 @@ public class DeleteCopyPaste : MonoBehaviour {
 				Toolset.DrawingRelease = true;
 				ClearClipboard();
 				foreach (GameObject tempObject in Toolset.Selections) {
-					GameObject temploop;
+					GameObject copy;
 					// Figures go to the clipboard as a holder that stores only their pose and
 					// settings, not as a clone. On paste they are rebuilt from
 					// RestoreHolderPrefabs.
 					if (tempObject.name.Contains("Figure_Prefab")) {
-						temploop = Instantiate(TempHolderPrefabs[0]) as GameObject;
-						temploop.name = "Clipboard_Figure_Prefab";
+						copy = Instantiate(TempHolderPrefabs[0]) as GameObject;
+						copy.name = "Clipboard_Figure_Prefab";
 						
-						Clipboard_Figure tempscript = temploop.GetComponent<Clipboard_Figure>();
+						Clipboard_Figure tempscript = copy.GetComponent<Clipboard_Figure>();
 						Figure tempfigure = tempObject.GetComponent<Figure>();
 						SetClipFigure(tempfigure, tempscript);
 					} else {
-						temploop = Instantiate(tempObject) as GameObject;
+						copy = Instantiate(tempObject) as GameObject;
 					}
-					temploop.transform.parent = Clipboard.transform;
-					temploop.transform.position = tempObject.transform.position;
-					temploop.transform.rotation = tempObject.transform.rotation;
+					copy.transform.parent = Clipboard.transform;
+					copy.transform.position = tempObject.transform.position;
+					copy.transform.rotation = tempObject.transform.rotation;
 					// The Clipboard root sits at the origin unscaled, so lossyScale stored as
 					// localScale keeps the world size.
-					temploop.transform.localScale = tempObject.transform.lossyScale;
+					copy.transform.localScale = tempObject.transform.lossyScale;
 					// Clips stay inactive so they never render or simulate while on the clipboard.
-					temploop.SetActiveRecursively(false);
+					copy.SetActiveRecursively(false);
 				}
 				// Recorded after copying, because GetUndoValues with action 0 moves the originals
 				// into TheBin.
@@ -148,22 +148,22 @@ public class DeleteCopyPaste : MonoBehaviour {
 				Toolset.DrawingRelease = true;
 				ClearClipboard();
 				foreach (GameObject tempObject in Toolset.Selections) {
-					GameObject temploop;
+					GameObject copy;
 					if (tempObject.name.Contains("Figure_Prefab")) {
-						temploop = Instantiate(TempHolderPrefabs[0]) as GameObject;
-						temploop.name = "Clipboard_Figure_Prefab";
+						copy = Instantiate(TempHolderPrefabs[0]) as GameObject;
+						copy.name = "Clipboard_Figure_Prefab";
 						
-						Clipboard_Figure tempscript = temploop.GetComponent<Clipboard_Figure>();
+						Clipboard_Figure tempscript = copy.GetComponent<Clipboard_Figure>();
 						Figure tempfigure = tempObject.GetComponent<Figure>();
 						SetClipFigure(tempfigure, tempscript);
 					} else {
-						temploop = Instantiate(tempObject) as GameObject;
+						copy = Instantiate(tempObject) as GameObject;
 					}
-					temploop.transform.parent = Clipboard.transform;
-					temploop.transform.position = tempObject.transform.position;
-					temploop.transform.rotation = tempObject.transform.rotation;
-					temploop.transform.localScale = tempObject.transform.lossyScale;
-					temploop.SetActiveRecursively(false);
+					copy.transform.parent = Clipboard.transform;
+					copy.transform.position = tempObject.transform.position;
+					copy.transform.rotation = tempObject.transform.rotation;
+					copy.transform.localScale = tempObject.transform.lossyScale;
+					copy.SetActiveRecursively(false);
 				}
 				Toolset.Selections.Clear();
 				Toolset.Selections.AddRange(tempSelections.ToArray());
@@ -179,28 +179,28 @@ public class DeleteCopyPaste : MonoBehaviour {
 			List<GameObject> tempSelections = new List<GameObject>();
 			foreach (Transform Child in Clipboard.transform) {
 				if (Child.gameObject.name.Contains("Clipboard_Figure_Prefab")) {
-					GameObject temploop = Instantiate(RestoreHolderPrefabs[0]) as GameObject;
-					temploop.name = "Figure_Prefab";
-					temploop.transform.parent = FileIO.ProjectGO.transform;
-					temploop.transform.position = Child.position;
-					temploop.transform.rotation = Child.rotation;
-					temploop.transform.localScale = Child.lossyScale;
+					GameObject copy = Instantiate(RestoreHolderPrefabs[0]) as GameObject;
+					copy.name = "Figure_Prefab";
+					copy.transform.parent = FileIO.ProjectGO.transform;
+					copy.transform.position = Child.position;
+					copy.transform.rotation = Child.rotation;
+					copy.transform.localScale = Child.lossyScale;
 					Clipboard_Figure tempscript = Child.gameObject.GetComponent<Clipboard_Figure>();
-					Figure tempfigure = temploop.GetComponent<Figure>();
+					Figure tempfigure = copy.GetComponent<Figure>();
 					GetClipFigure(tempfigure, tempscript);
 					
 					// A pasted figure is selected through its FController children, the same way
 					// figures are picked in the scene.
-					foreach (Transform FChild in temploop.transform) {
+					foreach (Transform FChild in copy.transform) {
 						if (FChild.gameObject.tag == "FController") {
 							tempSelections.Add(FChild.gameObject);
 						}
 					}
 				} else {
-					GameObject temploop = Instantiate(Child.gameObject) as GameObject;
-					temploop.transform.parent = FileIO.ProjectGO.transform;
-					temploop.SetActiveRecursively(true);
-					tempSelections.Add(temploop);
+					GameObject copy = Instantiate(Child.gameObject) as GameObject;
+					copy.transform.parent = FileIO.ProjectGO.transform;
+					copy.SetActiveRecursively(true);
+					tempSelections.Add(copy);
 				}
 			}
 			Toolset.Selections.Clear();
@@ -218,14 +218,14 @@ public class DeleteCopyPaste : MonoBehaviour {
 	/// well.
 	/// </summary>
 	void SanitiseFigures() {
-		int len = 0;
+		int index = 0;
 		List<GameObject> tempRemove = new List<GameObject>();
-		for (len = 0; len < Toolset.Selections.Count; len++) {
-			if (Toolset.Selections[len].tag.Contains("FController")) {
-				if (Toolset.Selections.Contains(Toolset.Selections[len].transform.parent.gameObject) == false) {
-					Toolset.Selections.Add(Toolset.Selections[len].transform.parent.gameObject);
+		for (index = 0; index < Toolset.Selections.Count; index++) {
+			if (Toolset.Selections[index].tag.Contains("FController")) {
+				if (Toolset.Selections.Contains(Toolset.Selections[index].transform.parent.gameObject) == false) {
+					Toolset.Selections.Add(Toolset.Selections[index].transform.parent.gameObject);
 				}
-				tempRemove.Add(Toolset.Selections[len]);
+				tempRemove.Add(Toolset.Selections[index]);
 			}
 		}
 		foreach (GameObject tempO in tempRemove) {
@@ -319,11 +319,11 @@ public class DeleteCopyPaste : MonoBehaviour {
 		//Deletion action recording - when deleting just objects from figures
 		for (int t=0;t<currenthist.OrigParents.Count;t++) {
 			if (currenthist.OrigParents[t].childCount == 0 && currenthist.OrigParents[t].gameObject != FileIO.ProjectGO) { //if not project, has no child objects, check number of compoments
-					Component[] temp = currenthist.OrigParents[t].gameObject.GetComponents<Component>();
+					Component[] components = currenthist.OrigParents[t].gameObject.GetComponents<Component>();
 					// A GameObject with fewer than two components has only its Transform, which
 					// makes it an empty grouping node.
-					if (temp.Length < 2) { //has only Transform component so delete anyway and add to undo list
-						Debug.Log(currenthist.OrigParents[t].gameObject.name + " : has " + temp.Length + " components so deleting also");
+					if (components.Length < 2) { //has only Transform component so delete anyway and add to undo list
+						Debug.Log(currenthist.OrigParents[t].gameObject.name + " : has " + components.Length + " components so deleting also");
 						// Selections and OrigParents are appended together so the same index pairs
 						// an object with the parent it is restored to.
 						currenthist.Selections.Add(currenthist.OrigParents[t].gameObject);
@@ -487,24 +487,23 @@ public class DeleteCopyPaste : MonoBehaviour {
 	public void RemoveUndo() {
 		if (undohistory.Count >= UndoClass.UndoLength) {
 			List<int> RemoveFrom = new List<int>();
-			int remove = undohistory.Count - UndoClass.UndoLength;
-			for (int tgr=0;tgr<remove;tgr++) {
-				if (undohistory[tgr].action!=1) { 
-					RemoveFrom.Add(tgr);
+			int removecount = undohistory.Count - UndoClass.UndoLength;
+			for (int index=0;index<removecount;index++) {
+				if (undohistory[index].action!=1) { 
+					RemoveFrom.Add(index);
 				}
 			}
 			// Removes from the highest index down so that RemoveAt does not shift the indices
 			// still waiting in RemoveFrom.
 			RemoveFrom.Reverse();
 			
-			foreach (int tgr2 in RemoveFrom) {
+			foreach (int removeindex in RemoveFrom) {
 				// A deletion entry holds the only reference to objects parked in TheBin, so they
 				// are destroyed together with the entry.
-				for (int x = 0; x < undohistory[tgr2].Selections.Count; x++) {
-					GameObject go = undohistory[tgr2].Selections[x] as GameObject;
-					Destroy(go);
+				for (int x = 0; x < undohistory[removeindex].Selections.Count; x++) {
+					Destroy(undohistory[removeindex].Selections[x]);
 				}
-				undohistory.RemoveAt(tgr2);
+				undohistory.RemoveAt(removeindex);
 			}
 		}
 	}

@@ -23,7 +23,7 @@ public class Flood : MonoBehaviour {
 	public bool shadowson=true;
     public GameObject lxsymbol;
 
-    ComboBox comboBoxControl1 = new ComboBox();
+    ComboBox beamcombo = new ComboBox();
 	bool waitingrecord;
 
 	Colorpicker ColorPick = new Colorpicker();
@@ -33,7 +33,7 @@ public class Flood : MonoBehaviour {
 	GUIStyle  ColorBox;
   
     private bool showingBeams;
-	float  dhOsize=200;
+	float  expandedheight=200;
 	public GUISkin SettingsSkin;  
   	bool ShowSettings;
 	float SettingsWidth, SettingsHeight;
@@ -118,8 +118,7 @@ public class Flood : MonoBehaviour {
 	light.color=lightcolor;
 	light.range=Toolset.floodlightspec[0].Range[beamtype];
 	light.spotAngle=Toolset.floodlightspec[0].MinAngle[beamtype];
-	float toplevel=Toolset.floodlightspec[0].MinAngIntensity[beamtype];
-	topintensity=toplevel;
+	topintensity=Toolset.floodlightspec[0].MinAngIntensity[beamtype];
 	// At Intensity 50 with a spec top of 2, the light intensity is 1.
 	light.intensity=topintensity*(Intensity*.01f);				
 	
@@ -154,7 +153,7 @@ void ShowEdit() {
      		FGUI.SetUp();
      		GUI.skin = SettingsSkin;
      		if (Toolset.expandsidebar) {	
-       			SettingsHeight=dhOsize;
+       			SettingsHeight=expandedheight;
        		} else {
       			SettingsHeight=50;
     		}	
@@ -191,9 +190,9 @@ void ShowEdit() {
    	  GUI.skin.box.fixedWidth=SettingsWidth;
       GUI.skin.box.fixedHeight=SettingsHeight; 
 	  Vector2 size=GUI.skin.GetStyle("Box").CalcSize(new GUIContent(string.Empty));
-   	  Rect UIHostMenuRect=new Rect(0,0,size.x,size.y); 
+   	  Rect boxrect=new Rect(0,0,size.x,size.y); 
    	  // Tells the toolset the pointer is over the panel, so scene clicks there can be ignored.
-   	  if (UIHostMenuRect.Contains(Event.current.mousePosition)) {
+   	  if (boxrect.Contains(Event.current.mousePosition)) {
    	  	Toolset.OverPanel=true;
    	  } else {
    	  	Toolset.OverPanel=false;
@@ -263,7 +262,7 @@ void ShowEdit() {
 			GUILayout.FlexibleSpace();
 			GUILayout.EndVertical();
             int lastbeam=beamtype;
-            comboBoxControl1.List(dropdown, ref showingBeams,ref beamtype, Toolset.floodlightspec[0].BeamTypes[beamtype], Toolset.floodlightspec[0].BeamTypes.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
+            beamcombo.List(dropdown, ref showingBeams,ref beamtype, Toolset.floodlightspec[0].BeamTypes[beamtype], Toolset.floodlightspec[0].BeamTypes.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
             // A beam change is detected by comparing with this flood's type before the list. The
             // shared last-used type then also becomes the default for new floods.
             if (lastbeam != beamtype) {
@@ -367,8 +366,8 @@ void ShowEdit() {
 	public void RemoveUndo() {
 		// Drops the oldest entries once the list reaches UndoLength.
 		if (undohistory.Count>=UndoClass.UndoLength) {
-			int newundo=undohistory.Count-UndoClass.UndoLength;
-			for (int i = 0; i < newundo;i++) {
+			int removecount=undohistory.Count-UndoClass.UndoLength;
+			for (int i = 0; i < removecount;i++) {
 				undohistory.RemoveAt(0);	
 			}
 		}
@@ -378,8 +377,8 @@ void ShowEdit() {
 		// The last entry always mirrors the live state, so undo restores the one before it and
 		// needs at least two entries.
 		if (undohistory.Count>1) {
-			UndoHistory lastone=undohistory[undohistory.Count-2];
-			lastone=SetUndoValues(lastone);
+			UndoHistory restoreundo=undohistory[undohistory.Count-2];
+			restoreundo=SetUndoValues(restoreundo);
 			redohistory.Add(undohistory[undohistory.Count-1]);
 			undohistory.RemoveAt(undohistory.Count-1);
 		}
@@ -387,8 +386,8 @@ void ShowEdit() {
 	
 	public void Redo() {
 		if (redohistory.Count>0) {
-			UndoHistory lastone=redohistory[redohistory.Count-1];	
-			lastone=SetUndoValues(lastone);
+			UndoHistory restoreundo=redohistory[redohistory.Count-1];	
+			restoreundo=SetUndoValues(restoreundo);
 			// The redone record becomes the new live state at the top of the undo list.
 			undohistory.Add(redohistory[redohistory.Count-1]);
 			redohistory.RemoveAt(redohistory.Count-1);

@@ -26,7 +26,7 @@ public partial class Fresnel : MonoBehaviour {
 
 			//Settings sizes
 			if (Toolset.expandsidebar) {
-				SettingsHeight = dhOsize;
+				SettingsHeight = expandedheight;
 			} else {
 				SettingsHeight = 50F;
 			}
@@ -47,10 +47,10 @@ public partial class Fresnel : MonoBehaviour {
 		GUI.skin.box.fixedHeight = SettingsHeight;
 
 		//If Mouse over panel then deny mouse clicks in world space
-		Vector2 mysize = GUI.skin.GetStyle("Box").CalcSize(new GUIContent(string.Empty));
-		Rect dbRecttop = new Rect(0,0,mysize.x,mysize.y);
+		Vector2 boxsize = GUI.skin.GetStyle("Box").CalcSize(new GUIContent(string.Empty));
+		Rect boxrect = new Rect(0,0,boxsize.x,boxsize.y);
 		// Tells the world-space tools to ignore clicks while the mouse is over this panel.
-		if (dbRecttop.Contains(Event.current.mousePosition)) {
+		if (boxrect.Contains(Event.current.mousePosition)) {
 			Toolset.OverPanel = true;
 		} else {
 			Toolset.OverPanel = false;
@@ -85,7 +85,7 @@ public partial class Fresnel : MonoBehaviour {
 			GUILayout.FlexibleSpace();
 			// Reserves space for the beam type list, drawn later so its dropdown lies above the
 			// other controls.
-			Rect btmRect = GUILayoutUtility.GetRect(new GUIContent(string.Empty),GUI.skin.GetStyle("ListDropButton"));
+			Rect beamrect = GUILayoutUtility.GetRect(new GUIContent(string.Empty),GUI.skin.GetStyle("ListDropButton"));
 			GUILayout.EndHorizontal();
 
 			//Colors
@@ -142,7 +142,7 @@ public partial class Fresnel : MonoBehaviour {
 
 			//Lists
 			int lastbeam = beamtype;
-			comboBoxControl1.List(btmRect,ref showingBeams,ref beamtype,Toolset.fresnellightspec[0].BeamTypes[beamtype],Toolset.fresnellightspec[0].BeamTypes.ToArray(),"ListDropButton","ListDropBack","ListDrop");
+			beamcombo.List(beamrect,ref showingBeams,ref beamtype,Toolset.fresnellightspec[0].BeamTypes[beamtype],Toolset.fresnellightspec[0].BeamTypes.ToArray(),"ListDropButton","ListDropBack","ListDrop");
 			if (lastbeam != beamtype) {
 				Toolset.LastFresnelBeamType = beamtype;
 				// Keeps the angle inside the new beam type's range before the limits are swapped.

@@ -22,7 +22,7 @@ public partial class Fresnel : MonoBehaviour {
 
 	//Editor Variables
 	private bool waitingrecord;
-	private ComboBox comboBoxControl1 = new ComboBox();
+	private ComboBox beamcombo = new ComboBox();
 	private ColorPick.Colorpicker ColorPick = new ColorPick.Colorpicker();
 	private bool colorpicking;
 	private float oldbeamangle;
@@ -36,7 +36,7 @@ public partial class Fresnel : MonoBehaviour {
 	private bool ShowSettings;
 	private float SettingsWidth;
 	private float SettingsHeight;
-	private float dhOsize = 240F;
+	private float expandedheight = 240F;
 
 	//General Variables
 	private string PrefabName = "Fresnel";

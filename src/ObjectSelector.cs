@@ -86,7 +86,7 @@ public class ObjectSelector : MonoBehaviour {
 						
 						// RaycastAll returns hits in no set order, so they are sorted by distance
 						// below before taking the nearest.
-						RaycastHit[] hits = Physics.RaycastAll(camera.ScreenPointToRay(Input.mousePosition), (float)Mathf.Infinity); // Get all
+						RaycastHit[] hits = Physics.RaycastAll(camera.ScreenPointToRay(Input.mousePosition), Mathf.Infinity); // Get all
 						
 						List<Hitsort> SortedHits = new List<Hitsort>();
 						
@@ -391,10 +391,10 @@ public class ObjectSelector : MonoBehaviour {
 			float partrat = 3f;
 			
 			for(i = 0; i < 8; i++){
-				Matrix4x4 cornerpos = Matrix4x4.TRS(myObj.renderer.bounds.center, Quaternion.identity, Vector3.one);
+				Matrix4x4 centermatrix = Matrix4x4.TRS(myObj.renderer.bounds.center, Quaternion.identity, Vector3.one);
 				
 				Vector3 topoint = 
-					cornerpos.MultiplyPoint3x4(new Vector3(
+					centermatrix.MultiplyPoint3x4(new Vector3(
 											ver_x[i] * outbound.x,
 											ver_y[i] * outbound.y,
 											ver_z[i] * outbound.z
@@ -403,21 +403,21 @@ public class ObjectSelector : MonoBehaviour {
 				// Pairs of points form GL.LINES segments, so the list always grows by six per
 				// corner, 48 per object.
 				Points.Add(topoint);
-				Points.Add(cornerpos.MultiplyPoint3x4(new Vector3(
+				Points.Add(centermatrix.MultiplyPoint3x4(new Vector3(
 										ver_x[i] * (outbound.x/partrat),
 										ver_y[i] * outbound.y,
 										ver_z[i] * outbound.z
 										)));
 				
 				Points.Add(topoint);
-				Points.Add(cornerpos.MultiplyPoint3x4(new Vector3(
+				Points.Add(centermatrix.MultiplyPoint3x4(new Vector3(
 										ver_x[i] * outbound.x,
 										ver_y[i] * (outbound.y/partrat),
 										ver_z[i] * outbound.z
 										)));
 				
 				Points.Add(topoint);
-				Points.Add(cornerpos.MultiplyPoint3x4(new Vector3(
+				Points.Add(centermatrix.MultiplyPoint3x4(new Vector3(
 										ver_x[i] * outbound.x,
 										ver_y[i] * outbound.y,
 										ver_z[i] * (outbound.z/partrat)
@@ -441,7 +441,7 @@ public class ObjectSelector : MonoBehaviour {
 				GroupBounds.Encapsulate(GBounds[i]);
 			}
 			
-			Matrix4x4 cornerpos = Matrix4x4.TRS(GroupBounds.center, Quaternion.identity, Vector3.one);
+			Matrix4x4 centermatrix = Matrix4x4.TRS(GroupBounds.center, Quaternion.identity, Vector3.one);
 			
 			float outthickness = 0.01f;
 			Vector3 outbound = GroupBounds.size;
@@ -458,28 +458,28 @@ public class ObjectSelector : MonoBehaviour {
 			
 			for(i = 0; i < 8; i++){
 				Vector3 topoint = 
-					cornerpos.MultiplyPoint3x4(new Vector3(
+					centermatrix.MultiplyPoint3x4(new Vector3(
 											ver_x[i] * outbound.x,
 											ver_y[i] * outbound.y,
 											ver_z[i] * outbound.z
 											)); 
 				
 				GroupPoints.Add(topoint);
-				GroupPoints.Add(cornerpos.MultiplyPoint3x4(new Vector3(
+				GroupPoints.Add(centermatrix.MultiplyPoint3x4(new Vector3(
 										ver_x[i] * (outbound.x/partrat),
 										ver_y[i] * outbound.y,
 										ver_z[i] * outbound.z
 										)));
 				
 				GroupPoints.Add(topoint);
-				GroupPoints.Add(cornerpos.MultiplyPoint3x4(new Vector3(
+				GroupPoints.Add(centermatrix.MultiplyPoint3x4(new Vector3(
 										ver_x[i] * outbound.x,
 										ver_y[i] * (outbound.y/partrat),
 										ver_z[i] * outbound.z
 										)));
 				
 				GroupPoints.Add(topoint);
-				GroupPoints.Add(cornerpos.MultiplyPoint3x4(new Vector3(
+				GroupPoints.Add(centermatrix.MultiplyPoint3x4(new Vector3(
 										ver_x[i] * outbound.x,
 										ver_y[i] * outbound.y,
 										ver_z[i] * (outbound.z/partrat)
@@ -519,8 +519,8 @@ public class ObjectSelector : MonoBehaviour {
 			GL.Begin(GL.LINES);
 			GL.Color(new Color(1f,1f,1f, 0.5f));
 			int i;
-			int numCorners = Points.Count;
-			for(i = 0; i < numCorners; i++){
+			int numPoints = Points.Count;
+			for(i = 0; i < numPoints; i++){
 				GL.Vertex3(Points[i].x,Points[i].y,Points[i].z);
 			}
 			GL.End();
@@ -529,8 +529,8 @@ public class ObjectSelector : MonoBehaviour {
 				GroupMaterial.SetPass(0);
 				GL.Begin(GL.LINES);
 				GL.Color(new Color(1f,1f,1f, 0.5f));
-				numCorners = GroupPoints.Count;
-				for(i = 0; i < numCorners; i++){
+				numPoints = GroupPoints.Count;
+				for(i = 0; i < numPoints; i++){
 					GL.Vertex3(GroupPoints[i].x,GroupPoints[i].y,GroupPoints[i].z);
 				}
 				GL.End();
@@ -548,8 +548,8 @@ public class ObjectSelector : MonoBehaviour {
 		newundo.SelectionRotation = Toolset.SelectionRotation;
 		newundo.SelectionScale = Toolset.SelectionScale;
 		
-		foreach(GameObject g_para in Toolset.Selections){
-			newundo.Selections.Add(g_para);
+		foreach(GameObject selected in Toolset.Selections){
+			newundo.Selections.Add(selected);
 		}
 		
 		return newundo;
@@ -563,10 +563,10 @@ public class ObjectSelector : MonoBehaviour {
 		Toolset.SelectionScale = restoreundo.SelectionScale;
 
 		Toolset.Selections.Clear();
-		foreach(GameObject g_para in restoreundo.Selections){
+		foreach(GameObject selected in restoreundo.Selections){
 			// Objects deactivated since the snapshot are dropped on restore.
-			if(g_para.active){
-				Toolset.Selections.Add(g_para);
+			if(selected.active){
+				Toolset.Selections.Add(selected);
 			}
 		}
 		

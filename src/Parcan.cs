@@ -26,8 +26,8 @@ public class Parcan : MonoBehaviour {
 	private bool colorpicking = false;
 	private float oldIntensity;
 	
-	private ComboBox comboBoxControl1 = new ComboBox();
-	private ComboBox comboBoxControl2 = new ComboBox();
+	private ComboBox wattagecombo = new ComboBox();
+	private ComboBox beamcombo = new ComboBox();
 	
 	private Texture2D ColorEdit;
 	private GUIStyle ColorBox;
@@ -39,7 +39,7 @@ public class Parcan : MonoBehaviour {
 	private bool ShowSettings = false;
 	private float SettingsWidth;
 	private float SettingsHeight;
-	private float dhOsize = 230f;
+	private float expandedheight = 230f;
 	
 	private ColorPick.Colorpicker ColorPick = new ColorPick.Colorpicker();
 	
@@ -137,8 +137,7 @@ public class Parcan : MonoBehaviour {
 		// both indexes must be valid for that spec.
 		light.range = Toolset.parcanlightspec[wattage].Range[beamtype];
 		light.spotAngle = Toolset.parcanlightspec[wattage].MinAngle[beamtype];
-		float topintensity = Toolset.parcanlightspec[wattage].MinAngIntensity[beamtype];
-		this.topintensity = topintensity;
+		topintensity = Toolset.parcanlightspec[wattage].MinAngIntensity[beamtype];
 		// Intensity is a 0-100 percentage of the spec's peak intensity, e.g. 60 with a peak of 2.5
 		// gives 1.5.
 		light.intensity = topintensity * (Intensity * 0.01f);
@@ -190,7 +189,7 @@ public class Parcan : MonoBehaviour {
 			GUI.skin = SettingsSkin;
 			
 			if(Toolset.expandsidebar) {
-				SettingsHeight = dhOsize;
+				SettingsHeight = expandedheight;
 			}else{
 				SettingsHeight = 50f;
 			}
@@ -239,13 +238,13 @@ public class Parcan : MonoBehaviour {
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Watts :", "LabelText");
 				GUILayout.FlexibleSpace();
-				Rect LCrect1 = GUILayoutUtility.GetRect(new GUIContent(string.Empty), GUI.skin.GetStyle ("ListDropButton"));
+				Rect wattagerect = GUILayoutUtility.GetRect(new GUIContent(string.Empty), GUI.skin.GetStyle ("ListDropButton"));
 				GUILayout.EndHorizontal();
 				
 				GUILayout.BeginHorizontal();
 				GUILayout.Label("Beam Type :", "LabelText");
 				GUILayout.FlexibleSpace();
-				Rect LCrect2 = GUILayoutUtility.GetRect(new GUIContent(string.Empty), GUI.skin.GetStyle ("ListDropButton"));
+				Rect beamrect = GUILayoutUtility.GetRect(new GUIContent(string.Empty), GUI.skin.GetStyle ("ListDropButton"));
 				GUILayout.EndHorizontal();
 				
 			
@@ -294,7 +293,7 @@ public class Parcan : MonoBehaviour {
 
 			// The combo rects were reserved earlier in the layout; the lists are drawn after
 			// EndVertical so an open drop-down paints over the later rows.
-			comboBoxControl1.List(LCrect1, ref showingWattage, ref wattage, Toolset.parwattselection[wattage], Toolset.parwattselection, "ListDropButton", "ListDropBack", "ListDrop");
+			wattagecombo.List(wattagerect, ref showingWattage, ref wattage, Toolset.parwattselection[wattage], Toolset.parwattselection, "ListDropButton", "ListDropBack", "ListDrop");
 			// A wattage change resets the beam type to 0, because the beam list belongs to the
 			// chosen wattage and the old index may not exist in the new list.
 			if(owattage != wattage) {
@@ -309,7 +308,7 @@ public class Parcan : MonoBehaviour {
 			// never open over each other.
 			if(!showingWattage) {
 				int lastbeam = beamtype;
-				comboBoxControl2.List(LCrect2, ref showingBeams, ref beamtype, Toolset.parcanlightspec[wattage].BeamTypes[beamtype],
+				beamcombo.List(beamrect, ref showingBeams, ref beamtype, Toolset.parcanlightspec[wattage].BeamTypes[beamtype],
 			              			  Toolset.parcanlightspec[wattage].BeamTypes.ToArray(), "ListDropButton", "ListDropBack", "ListDrop");
 				if(lastbeam != beamtype) {
 					Toolset.LastParcanBeamType = beamtype;

@@ -32,8 +32,8 @@ public class Profile_Spot : MonoBehaviour {
 	Boolean waitingrecord=false;
 	float currentdist;
 	
-	ComboBox comboBoxControl1 = new ComboBox();
-	ComboBox comboBoxControl2 = new ComboBox();
+	ComboBox wattagecombo = new ComboBox();
+	ComboBox beamcombo = new ComboBox();
 	ColorPick.Colorpicker ColorPick = new ColorPick.Colorpicker();
 	Boolean colorpicking;
 	Boolean ImagePicking;
@@ -53,7 +53,7 @@ public class Profile_Spot : MonoBehaviour {
 	Boolean ShowSettings=false;
 	float SettingsWidth;		
 	float SettingsHeight;
-	private float dhOsize=350;	
+	private float expandedheight=350;	
 	String PrefabName="Profile_Spot";
 	String PName;
 	
@@ -177,13 +177,13 @@ void SetLightSettings() {
 		// 1 at the narrowest angle and 0 at the widest. With min 20, max 40 and beamangle 25,
 		// posang is 0.75. MinAngle and MaxAngle for a beam type must differ or this divides by
 		// zero.
-		float  posang=1-Convert.ToSingle((beamangle-currentminang)/(currentmaxang-currentminang));
+		float  posang=1-((beamangle-currentminang)/(currentmaxang-currentminang));
 		float minint=Toolset.profilelightspec[wattage].MinAngIntensity[beamtype];
 		float maxint=Toolset.profilelightspec[wattage].MaxAngIntensity[beamtype];
 		// Interpolates between the spec intensities: MinAngIntensity at posang 1, MaxAngIntensity
 		// at posang 0. Continuing the example with minint 800 and maxint 400, topintensity is
 		// 400*0.75+400 = 700.
-		topintensity=Convert.ToSingle((minint-maxint)*posang+maxint);
+		topintensity=((minint-maxint)*posang+maxint);
 		// Intensity is a 0–100 percentage of the spec intensity, so at 50 the light gives 350 in
 		// the example above.
 		light.intensity=topintensity*(Intensity*0.01f);
@@ -235,7 +235,7 @@ void SetLightSettings() {
       		FGUI.SetUp();
 			GUI.skin=this.SettingsSkin;	
 			if (Toolset.expandsidebar) { 
-				SettingsHeight=dhOsize;  
+				SettingsHeight=expandedheight;  
 			} else { SettingsHeight=50;		 }
 			SettingsWidth=Toolset.ToolTipRect.width;
 			if (!Toolset.GroupSelection) {
@@ -282,12 +282,12 @@ void SetLightSettings() {
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("Watts :",("LabelText"));
 			GUILayout.FlexibleSpace();
-			Rect LabelRect = GUILayoutUtility.GetRect(new GUIContent(String.Empty),GUI.skin. GetStyle("ListDropButton"));
+			Rect wattagerect = GUILayoutUtility.GetRect(new GUIContent(String.Empty),GUI.skin. GetStyle("ListDropButton"));
 			GUILayout.EndHorizontal();		
 			GUILayout.BeginHorizontal();
 			GUILayout.Label("Beam Type :",("LabelText"));
 			GUILayout.FlexibleSpace();
-			Rect LabelRect2 = GUILayoutUtility.GetRect(new GUIContent(String.Empty),GUI.skin. GetStyle("ListDropButton"));
+			Rect beamrect = GUILayoutUtility.GetRect(new GUIContent(String.Empty),GUI.skin. GetStyle("ListDropButton"));
 			GUILayout.EndHorizontal();		
 		  	GUILayout.BeginHorizontal();
 		  	GUILayout.Label("LEE Filter/Gel Color:",("LabelText"));
@@ -358,7 +358,7 @@ void SetLightSettings() {
 			
 			// The combo boxes are drawn after the vertical layout into rects reserved earlier, so
 			// their drop lists paint over the rows below them.
-			comboBoxControl1.List(LabelRect,ref showingWattage,ref wattage,Toolset.wattselection[wattage], Toolset.wattselection,  ("ListDropButton"), ("ListDropBack"), ("ListDrop"));
+			wattagecombo.List(wattagerect,ref showingWattage,ref wattage,Toolset.wattselection[wattage], Toolset.wattselection,  ("ListDropButton"), ("ListDropBack"), ("ListDrop"));
 			
 			// Beam type lists are per wattage, so a new wattage resets the beam type to 0. The
 			// angle is clamped into that type's range so the slider bounds and posang stay valid.
@@ -376,7 +376,7 @@ void SetLightSettings() {
 		// The beam list is skipped while the wattage list is open, so clicks on the open wattage
 		// drop-down do not also reach the beam combo underneath.
 		if (!showingWattage) {
-			comboBoxControl2.List(LabelRect2,ref showingBeams,ref beamtype,Toolset.profilelightspec[wattage].BeamTypes[beamtype],Toolset.profilelightspec[wattage].BeamTypes.ToArray(),  ("ListDropButton"), ("ListDropBack"), ("ListDrop"));
+			beamcombo.List(beamrect,ref showingBeams,ref beamtype,Toolset.profilelightspec[wattage].BeamTypes[beamtype],Toolset.profilelightspec[wattage].BeamTypes.ToArray(),  ("ListDropButton"), ("ListDropBack"), ("ListDrop"));
 			
 			if (obeamtype!=beamtype) {
 					Toolset.LastProfileBeamType=beamtype;
