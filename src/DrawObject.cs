@@ -76,9 +76,9 @@ public class DrawObject : MonoBehaviour
 	public GUISkin Skin;
     private float DialogueWidth;
     private float DialogueHeight = 170f;
-    private float DialogueExpandedHeight = 170f;
+    private float expandedheight = 170f;
 
-    private int editingcontrol = 0;
+    private int editcontrol = 0;
     private bool editing = false;
     private bool customedit = false;
     private bool customadd = false;
@@ -136,7 +136,7 @@ public class DrawObject : MonoBehaviour
             Toolset.OSnapGridSizeS = Toolset.SnapGridSizeS;
         }
 
-        DialogueHeight = DialogueExpandedHeight;
+        DialogueHeight = expandedheight;
     }
 
     public void Reset()
@@ -227,7 +227,7 @@ public class DrawObject : MonoBehaviour
 
             if(GUILayout.Button(string.Empty, "Expand-None"))
             {
-                DialogueHeight = DialogueExpandedHeight;
+                DialogueHeight = expandedheight;
                 expandsidebar = true;
             }
 
@@ -343,7 +343,7 @@ public class DrawObject : MonoBehaviour
             if(!editing && GUIUtility.keyboardControl != 0)
             {
                 editing = true;
-                editingcontrol = GUIUtility.keyboardControl;
+                editcontrol = GUIUtility.keyboardControl;
             }
 
             if(editing)
@@ -351,13 +351,13 @@ public class DrawObject : MonoBehaviour
                 if(Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
                 {
                     editing = false;
-                    editingcontrol = 0;
+                    editcontrol = 0;
                 }
 
-                if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != editingcontrol)
+                if(GUIUtility.keyboardControl == 0 || GUIUtility.keyboardControl != editcontrol)
                 {
                     editing = false;
-                    editingcontrol = 0;
+                    editcontrol = 0;
                 }
             }
 

@@ -42,7 +42,7 @@ public class SPACE_GUI : MonoBehaviour {
 	
 	private float	sidebarwidth = 260;
 	private float	sidebarheight = 50;
-	private float	sidebarexpandedheight = 150;
+	private float	expandedheight = 150;
 	
 	private FileIO.LoadCallback mycallback;
 	
@@ -874,7 +874,7 @@ public class SPACE_GUI : MonoBehaviour {
 		if (!Toolset.walking) {			
 			GUI.skin = ToolTipSkin;			
 			// The help sidebar is pinned to the top right corner. Its height switches between 50
-			// and sidebarexpandedheight when it is expanded.
+			// and expandedheight when it is expanded.
 			Toolset.ToolTipRect = new Rect((FGUI.ScreenWidth-sidebarwidth),0,sidebarwidth,sidebarheight);
 			FGUI.Window(10, Toolset.ToolTipRect , ToolTipBox, string.Empty); 
 		}	
@@ -1243,7 +1243,7 @@ public class SPACE_GUI : MonoBehaviour {
 			if (Toolset.LastToolTip != null | Toolset.CameraMove) {
 				GUILayout.BeginHorizontal();
 				if (GUILayout.Button(string.Empty,"Expand-None")) {
-					sidebarheight = sidebarexpandedheight;
+					sidebarheight = expandedheight;
 					expandsidebar = true;
 				}
 				
@@ -1258,7 +1258,7 @@ public class SPACE_GUI : MonoBehaviour {
 			} else {
 				GUILayout.BeginHorizontal();
 				if (GUILayout.Button(string.Empty,"Expand-None")) {
-					sidebarheight = sidebarexpandedheight;
+					sidebarheight = expandedheight;
 					expandsidebar = true;
 				}
 				
