@@ -365,14 +365,14 @@ public class Raked_Seating : MonoBehaviour
         // Submesh 0: the top (tread) of each step, which is always local vertices 0..3.
         for(i = 0; i < Steps; i ++)
         {
-            int doo = i*cntVerts;
+            int stepoffset = i*cntVerts;
 
-            tris.Add(0+doo);
-            tris.Add(1+doo);
-            tris.Add(2+doo);
-            tris.Add(0+doo);
-            tris.Add(2+doo);
-            tris.Add(3+doo);
+            tris.Add(0+stepoffset);
+            tris.Add(1+stepoffset);
+            tris.Add(2+stepoffset);
+            tris.Add(0+stepoffset);
+            tris.Add(2+stepoffset);
+            tris.Add(3+stepoffset);
         }
         
         triangles = new int [tris.Count];
@@ -385,74 +385,74 @@ public class Raked_Seating : MonoBehaviour
         // (4..23) because the riser was inserted at 4..7.
         for(i = 0; i < Steps; i ++)
         {
-            int doo = i*cntVerts;
+            int stepoffset = i*cntVerts;
 
             if(Steps == 1 || i == Steps-1)
             {
-                tris.Add(4+doo);
-                tris.Add(5+doo);
-                tris.Add(6+doo);
-                tris.Add(4+doo);
-                tris.Add(6+doo);
-                tris.Add(7+doo);
+                tris.Add(4+stepoffset);
+                tris.Add(5+stepoffset);
+                tris.Add(6+stepoffset);
+                tris.Add(4+stepoffset);
+                tris.Add(6+stepoffset);
+                tris.Add(7+stepoffset);
 
-                tris.Add(8+doo);
-                tris.Add(9+doo);
-                tris.Add(10+doo);
-                tris.Add(8+doo);
-                tris.Add(10+doo);
-                tris.Add(11+doo);
+                tris.Add(8+stepoffset);
+                tris.Add(9+stepoffset);
+                tris.Add(10+stepoffset);
+                tris.Add(8+stepoffset);
+                tris.Add(10+stepoffset);
+                tris.Add(11+stepoffset);
 
-                tris.Add(12+doo);
-                tris.Add(13+doo);
-                tris.Add(14+doo);
-                tris.Add(12+doo);
-                tris.Add(14+doo);
-                tris.Add(15+doo);
+                tris.Add(12+stepoffset);
+                tris.Add(13+stepoffset);
+                tris.Add(14+stepoffset);
+                tris.Add(12+stepoffset);
+                tris.Add(14+stepoffset);
+                tris.Add(15+stepoffset);
 
-                tris.Add(16+doo);
-                tris.Add(17+doo);
-                tris.Add(18+doo);
-                tris.Add(16+doo);
-                tris.Add(18+doo);
-                tris.Add(19+doo);
+                tris.Add(16+stepoffset);
+                tris.Add(17+stepoffset);
+                tris.Add(18+stepoffset);
+                tris.Add(16+stepoffset);
+                tris.Add(18+stepoffset);
+                tris.Add(19+stepoffset);
 
-                tris.Add(20+doo);
-                tris.Add(21+doo);
-                tris.Add(22+doo);
-                tris.Add(20+doo);
-                tris.Add(22+doo);
-                tris.Add(23+doo);
+                tris.Add(20+stepoffset);
+                tris.Add(21+stepoffset);
+                tris.Add(22+stepoffset);
+                tris.Add(20+stepoffset);
+                tris.Add(22+stepoffset);
+                tris.Add(23+stepoffset);
             }
             else
             {
-                tris.Add(4+doo);
-                tris.Add(5+doo);
-                tris.Add(6+doo);
-                tris.Add(4+doo);
-                tris.Add(6+doo);
-                tris.Add(7+doo);
+                tris.Add(4+stepoffset);
+                tris.Add(5+stepoffset);
+                tris.Add(6+stepoffset);
+                tris.Add(4+stepoffset);
+                tris.Add(6+stepoffset);
+                tris.Add(7+stepoffset);
 
-                tris.Add(8+doo);
-                tris.Add(9+doo);
-                tris.Add(10+doo);
-                tris.Add(8+doo);
-                tris.Add(10+doo);
-                tris.Add(11+doo);
+                tris.Add(8+stepoffset);
+                tris.Add(9+stepoffset);
+                tris.Add(10+stepoffset);
+                tris.Add(8+stepoffset);
+                tris.Add(10+stepoffset);
+                tris.Add(11+stepoffset);
 
-                tris.Add(12+doo);
-                tris.Add(13+doo);
-                tris.Add(14+doo);
-                tris.Add(12+doo);
-                tris.Add(14+doo);
-                tris.Add(15+doo);
+                tris.Add(12+stepoffset);
+                tris.Add(13+stepoffset);
+                tris.Add(14+stepoffset);
+                tris.Add(12+stepoffset);
+                tris.Add(14+stepoffset);
+                tris.Add(15+stepoffset);
 
-                tris.Add(16+doo);
-                tris.Add(17+doo);
-                tris.Add(18+doo);
-                tris.Add(16+doo);
-                tris.Add(18+doo);
-                tris.Add(19+doo);
+                tris.Add(16+stepoffset);
+                tris.Add(17+stepoffset);
+                tris.Add(18+stepoffset);
+                tris.Add(16+stepoffset);
+                tris.Add(18+stepoffset);
+                tris.Add(19+stepoffset);
             }
         }
 
